@@ -1,0 +1,6 @@
+namespace Zenrilin.Model
+{
+	public class ChampionShipInfo
+	{
+	}
+}

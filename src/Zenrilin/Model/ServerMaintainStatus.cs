@@ -1,0 +1,8 @@
+namespace Zenrilin.Model
+{
+	public class ServerMaintainStatus
+	{
+		public long beginDtm;
+		public long endDtm;
+	}
+}
