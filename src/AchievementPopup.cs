@@ -2,7 +2,6 @@ using UnityEngine;
 using Zenrilin.Model;
 using System.Collections;
 using System.Collections.Generic;
-using Zenrilin.Web;
 using Zenrilin.Support;
 using Zenrilin.Util;
 

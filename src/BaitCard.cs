@@ -1,5 +1,4 @@
 using Zenrilin.Model;
-using Zenrilin.UI;
 using UnityEngine;
 
 /// <summary>

@@ -4,17 +4,10 @@ using System.Collections;
 using System.Collections.Generic;
 
 using UnityEngine;
-using Extensions;
 
 using Zenrilin;
-using Zenrilin.Core;
-using Zenrilin.Models;
-using Zenrilin.Entities;
-using Zenrilin.Resource;
-using Zenrilin.ResourceTable;
 
 using Model = Zenrilin.Model;
-using Resource = Zenrilin.Resource;
 
 /// <summary>
 /// Lists the owned baits in four groups (common, theme, monster, stage) and shows the focused

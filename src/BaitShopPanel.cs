@@ -4,10 +4,7 @@ using System;
 using System.Collections.Generic;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.Support.Network;
-using Zenrilin.Support.Serializer;
 using Zenrilin.Util;
-using Zenrilin.Assertion;
 
 /// <summary>
 /// Shop screen that sorts the fetched baits into four lists by show type, keeps one card focused

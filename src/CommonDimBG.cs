@@ -1,8 +1,6 @@
 using Zenrilin;
 using Zenrilin.Model;
 using Zenrilin.Util;
-using Zenrilin.UI;
-using Zenrilin.Web;
 using UnityEngine;
 
 public class CommonDimBG : MonoBehaviour {

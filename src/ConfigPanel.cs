@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Zenrilin.Support;
-using Zenrilin.Core;
 using Zenrilin.Util;
 using Zenrilin.Model;
 using System.Xml.XPath;

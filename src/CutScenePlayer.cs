@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Zenrilin.Scripting;
 
 public class CutScenePlayer : MonoBehaviour {
     [Serializable]

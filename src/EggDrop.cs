@@ -1,7 +1,6 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using Zenrilin.Scripting;
 using tk2dRuntime.TileMap;
 
 public class EggDrop : MonoBehaviour {

@@ -1,16 +1,6 @@
 using UnityEngine;
 using System;
 using Zenrilin.Model;
-using Zenrilin.Framework;
-using Velroria.Question;
-using Zenrilin.Framework.Flow;
-using Velroria.Task;
-using Protocols;
-using Protocols.Question;
-using Zenrilin.Lang;
-using Zenrilin.UI;
-using Zenrilin.Logger;
-using Zenrilin.Extension;
 using Zenrilin.Util;
 
 /// <summary>

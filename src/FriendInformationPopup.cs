@@ -2,11 +2,7 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 
-using Zenrilin.Logger;
-using Zenrilin.Framework;
-using Zenrilin.Extension;
 using Zenrilin.Util;
-using Zenrilin.Lang;
 using Zenrilin.Model;
 
 /// <summary>

@@ -5,8 +5,6 @@ using Zenrilin;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using Zenrilin.Util;
-using CommonPopup = CommonPopup;
-using SceneManager = SceneManager;
 using UnityEngine;
 
 /// <summary>

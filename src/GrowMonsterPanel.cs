@@ -2,12 +2,8 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenrilin;
-using Zenrilin.Web;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.Gui;
-using Zenrilin.Gui.ListView;
-using Zenrilin.GameEvent;
 
 [AddComponentMenu("Zenrilin/Panel/GrowMonsterPanel")]
 public class GrowMonsterPanel : PanelBase

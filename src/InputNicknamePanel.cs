@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Zenrilin.Core.Scene;
 
 using Zenrilin.Support;
 using Zenrilin.Util;

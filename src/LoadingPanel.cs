@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using Zenrilin;
-using Zenrilin.Core.Scene;
-using Zenrilin.Conditions;
 using Zenrilin.Support;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Zenrilin.Core.Scene;
 using Zenrilin.Support;
 using Zenrilin.Model;
 using Zenrilin.Util;

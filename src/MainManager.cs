@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 
-using Zenrilin.Core.Sail;
 using Zenrilin.Support;
 using Zenrilin.Util;
 using Zenrilin.Model;

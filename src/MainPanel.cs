@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Text;
 using Zenrilin.Model;
-using Zenrilin.Model.Error;
 using Zenrilin.Model.SmartAdvice;
 using Zenrilin.Support;
 using Zenrilin.Util;

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.Support.Network;
 using Zenrilin.Util;
 
 /// <summary>

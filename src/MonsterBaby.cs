@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using Zenrilin.Ingame;
 using Zenrilin.Model;
-using Zenrilin.Web;
 
 /// <summary>
 /// Small creature that trails the monster on a spring once its entry tween ends, and sits on it

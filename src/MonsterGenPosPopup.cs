@@ -5,7 +5,6 @@ using Zenrilin;
 using Zenrilin.Model;
 using Zenrilin.Util;
 using Zenrilin.Support;
-using Zenrilin.NGUITweener;
 
 [AddComponentMenu("Zenrilin/Popup/MonsterGenPosPopup")]
 public class MonsterGenPosPopup : MonoBehaviour {

@@ -3,7 +3,6 @@ using System.Collections;
 using Zenrilin;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.NGUITweener;
 using System.Collections.Generic;
 using System;
 

@@ -1,9 +1,7 @@
 using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
-using Zenrilin.Data;
 using Zenrilin.Ingame;
-using Zenrilin.Manager;
 using Zenrilin.Model;
 
 /// <summary>

@@ -3,7 +3,6 @@ using Zenrilin;
 using Zenrilin.Model;
 using Zenrilin.Util;
 using Zenrilin.Support;
-using Zenrilin.NGUITweener;
 
 [AddComponentMenu("Zenrilin/Popup/MonsterStoryPopup")]
 public class MonsterStoryPopup : MonoBehaviour {

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenrilin.Ingame;
-using Zenrilin.Framework.Model;
 using Zenrilin.Model;
 using System;
 using System.Collections.Generic;

@@ -2,8 +2,6 @@ using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 using Zenrilin.Support;
-using Zenrilin.APIModule;
-using Zenrilin.Localization;
 using Zenrilin.Model;
 
 /// <summary>

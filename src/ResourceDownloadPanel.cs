@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Zenrilin.Web;
 using System.Collections.Generic;
 using System;
 using Ionic.Zlib;

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Zenrilin.Model;
-using Zenrilin.Web;
 
 public class SearchFriend : MonoBehaviour {
 	public UIInput inputNickName;

@@ -1,6 +1,5 @@
 using UnityEngine;
 
-using Zenrilin.Core.Sail;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using Zenrilin.Util;

@@ -3,7 +3,6 @@ using UnityEngine;
 using System.Collections;
 using Zenrilin;
 using Zenrilin.Support;
-using Game.Contents;
 
 [AddComponentMenu("Zenrilin/Other/StageListItem")]
 public class StageListItem : MonoBehaviour

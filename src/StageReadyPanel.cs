@@ -6,7 +6,6 @@ using System;
 using Zenrilin.Support;
 using Zenrilin.Util;
 using Zenrilin.Model;
-using Zenrilin.Support.Animations;
 
 using LitJson;
 

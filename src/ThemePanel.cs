@@ -5,7 +5,6 @@ using UnityEngine;
 
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.Support.UnityConnect;
 using Zenrilin.Util;
 
 using LitJson;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using Zenrilin.Model;
-using Zenrilin.Lang;
 using Zenrilin.Util;
 
 /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using Zenrilin;
-using Zenrilin.Handler;
 using Zenrilin.Model;
 using Zenrilin.Support;
 using Zenrilin.Util;

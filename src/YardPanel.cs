@@ -5,7 +5,6 @@ using System.Collections.Generic;
 
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.Gui;
 using Zenrilin.Util;
 
 [AddComponentMenu("Zenrilin/Panel/YardPanel")]

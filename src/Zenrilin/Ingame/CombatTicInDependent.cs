@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using Zenrilin.Model;
-using Zenrilin.Service;
-using ReadyDataTable;
 
 namespace Zenrilin.Ingame
 {

@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 using System.Collections.Generic;
 using Zenrilin.Model;
-using Zenrilin.Service;
 
 namespace Zenrilin.Ingame
 {

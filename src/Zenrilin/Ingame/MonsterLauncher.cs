@@ -1,7 +1,6 @@
 using UnityEngine;
 using Zenrilin.Ingame;
 using Zenrilin.Model;
-using Zenrilin.Web;
 
 namespace Zenrilin.Ingame
 {

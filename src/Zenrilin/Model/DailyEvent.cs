@@ -1,6 +1,5 @@
 using System;
 using Zenrilin.Util;
-using Zenrilin.Enum;
 
 namespace Zenrilin.Model
 {

@@ -1,6 +1,5 @@
 namespace Zenrilin.Model {
 	using Zenrilin;
-	using Zenrilin.Support.Excpetion;
 
 	public class Product {
 

@@ -1,6 +1,5 @@
 namespace Zenrilin.Model.SmartAdvice {
 	
-	using Zenrilin.Model.GameClient;
 	using Zenrilin;
 	using Zenrilin.Support;
 
