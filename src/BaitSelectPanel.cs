@@ -101,7 +101,7 @@ public class BaitSelectPanel : PanelBase
 				// Price and money icon come from the first product only, which is assumed to
 				// exist.
 				BaitPriceLabel.text = bait.products[0].price.ToString("N0");
-				BaitPriceSprite.spriteName = Zenrilin.SpriteName.MoneyTypeIcon(bait.products[0].priceMoneyType);
+				BaitPriceSprite.spriteName = SpriteName.MoneyTypeIcon(bait.products[0].priceMoneyType);
 				// An owned bait (amount above 0) shows Use; amount 0 shows Buy instead.
 				UseButtonPanel.SetActive(bait.amount > 0);
 				UseButton.isEnabled = bait.amount > 0;

@@ -310,7 +310,7 @@ public class BaitYardDeckPanel : PanelBase
             // 생산가능한 미끼가 없는 경우 조언
             if (!canProduct)
             {
-                SceneManager.SmartAdviceOnAny(SmartAdvice.CheckPoint.RESERVED_1);
+                SceneManager.SmartAdviceOnAny(Zenrilin.Model.SmartAdvice.CheckPoint.RESERVED_1);
             }
         }
 

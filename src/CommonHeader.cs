@@ -380,7 +380,7 @@ public class CommonHeader : MonoBehaviour
         }
     }
 
-    public void AnimateLastChange(float duration)
+    public void AnimateLastChange(float duration = 1f)
     {
         NepPanel.AnimateLastChange(duration);
         TunePanel.AnimateLastChange(duration);

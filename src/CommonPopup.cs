@@ -223,6 +223,15 @@ public class CommonPopup : MonoBehaviour
         }));
     }
 
+    /// <summary>
+    /// The same for a request whose result type is fixed by the factory, so the callback's type
+    /// need not be written at the call.
+    /// </summary>
+    public Coroutine ShowProgress<T>(ApiRequest<T> request, Action<T> action = null, Func<int, string, bool> errorHandler = null)
+    {
+        return ShowProgress<T>((ApiRequest)request, action, errorHandler);
+    }
+
     public Coroutine ShowProgress(ApiRequest request, Action action = null, Func<int, string, bool> errorHandler = null)
     {
         progressing = true;

@@ -266,7 +266,7 @@ public class EssenceDungeonEntrancePanel : PanelBase
         // With no plays left the run starts as practice, and practice skips both the gem check and
         // the essence cap warning.
         var param = new StageStartParam() {
-            dungeonType = rankingContainer.possiblePlayCount > 0 ? StageStartParam.DungeonType.ESSENCE : StageStartParam.DungeonType.PRACTICE_ESSENCE ,
+            dungeonType = rankingContainer.possiblePlayCount > 0 ? StageStartParam.DungeonType.ESSENCE : StageStartParam.DungeonType.ESSENCE_PRACTICE ,
             CombatDeckNum = (int)combatDeckType,
             deckType = combatDeckType,
             configBGM = Constant.Configuration(Constant.Config.BGM),

@@ -562,7 +562,7 @@ public class GrowMonsterPanel : PanelBase
 
         // Sacrificing any monster with rarity, grade 3 or higher, or level 30 or higher uses the
         // stronger confirmation text.
-        bool luxury = SourceMonsters.Find(m => m.rarity >= 3 || m.monsterGrade >= 3 || m.level >= 30) != null;
+        bool luxury = SourceMonsters.Find(m => (int)m.rarity >= 3 || (int)m.monsterGrade >= 3 || m.level >= 30) != null;
         if (luxury)
         {
             SceneManager.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK_CANCEL, "CONFIRM_GROW", () => GrowMonster());

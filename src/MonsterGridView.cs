@@ -564,7 +564,7 @@ public class MonsterGridView : MonoBehaviour {
         }
     }
 
-    public void UpdateView(UIScrollBar sb) {
+    public void UpdateView(UIScrollBar sb = null) {
         Vector3 panelPos = Transform.localPosition;
         // The panel's y offset in cell units gives the first row in view. The result is never
         // negative.

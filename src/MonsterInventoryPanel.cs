@@ -93,7 +93,7 @@ public class MonsterInventoryPanel : PanelBase
 		},
 		MonsterInfoPanelOptions = new MonsterInfoPanel.Options()
 		{
-			ButtonEnabled = MonsterInfoPanel.MonsterInfoCommand.LETTER_GROW
+			ButtonEnabled = MonsterInfoPanel.MonsterInfoCommand.GROW
 		}
 	};
 	

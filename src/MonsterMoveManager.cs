@@ -544,7 +544,7 @@ public class MonsterMoveManager : MonoBehaviour
 		ingameManager.monster2D.GetComponent<tk2dSpriteAnimator>().Stop();
 		if (ingameManager.combatStat != null)
 		{
-			if (ingameManager.combatStat.GetCurrentPhase() == CombatPlayerStat.CombatPhase.NORMAL)
+			if (ingameManager.combatStat.GetCurrentPhase() != Phase.DEFENCE)
 			{
 				ingameManager.monster2D.GetComponent<tk2dSpriteAnimator>().Play("move");
 			}
@@ -553,7 +553,7 @@ public class MonsterMoveManager : MonoBehaviour
 				ingameManager.monster2D.GetComponent<tk2dSpriteAnimator>().Play("attackMove");
 			}
 		}
-		else if (ingameManager.tutorialObject.GetComponent<CombatTutorial>().tutorialPhase == CombatTutorial.Phase.SLOW)
+		else if (ingameManager.tutorialObject.GetComponent<CombatTutorial>().tutorialPhase == Phase.SLOW)
 		{
 			ingameManager.monster2D.GetComponent<tk2dSpriteAnimator>().Play("move");
 		}

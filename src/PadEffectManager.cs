@@ -375,7 +375,7 @@ public class PadEffectManager : MonoBehaviour
 		if (clipname == "CritBreak")
 		{
 			this.padParticleEffect[index].startLifetime = 0.2f;
-			if (this.gameManager.combatStat.GetCurrentPhase() == CombatStat.PHASE.PLAYER_ATTACK)
+			if (this.gameManager.combatStat.GetCurrentPhase() == Zenrilin.Model.Phase.OFFENCE)
 			{
 				// Outside the player attack phase, no color is set here. The pooled system keeps
 				// whatever start color it had from its last use.
@@ -393,7 +393,7 @@ public class PadEffectManager : MonoBehaviour
 		else if (this.gameManager.GetComboCount() >= 50)
 		{
 			this.padParticleEffect[index].startLifetime = 0.1f;
-			if (this.gameManager.combatStat.GetCurrentPhase() == CombatStat.PHASE.PLAYER_ATTACK)
+			if (this.gameManager.combatStat.GetCurrentPhase() == Zenrilin.Model.Phase.OFFENCE)
 			{
 				this.padParticleEffect[index].startColor = new Color(1f, 0.3529412f, 0f);
 			}

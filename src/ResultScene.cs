@@ -222,7 +222,7 @@ public class ResultScene : MonoBehaviour {
 			Debug.Log("3 fail");
 		}
 
-        if (SceneManager.Instance != null && !SceneManager.Instance.SmartAdviceOnAny(SmartAdvice.CheckPoint.RESERVED_4) )
+        if (SceneManager.Instance != null && !SceneManager.Instance.SmartAdviceOnAny(Zenrilin.Model.SmartAdvice.CheckPoint.RESERVED_4) )
         {
 
         }

@@ -736,6 +736,15 @@ public class SceneManager : MonoBehaviour
     }
 
 
+    /// <summary>
+    /// The popup whose name is its class name, e.g. Popup&lt;LoadingPopup&gt;().
+    /// </summary>
+    public T Popup<T>() where T : Component
+    {
+        return Popup<T>(typeof(T).Name);
+    }
+
+
     public CommonPopup Popup(string name)
     {
         return Popup<CommonPopup>(name);

@@ -334,7 +334,7 @@ public class ThemePanel : PanelBase
 		
 		// Below the unlock tier the click shows advice instead of opening the theme.
 		if( player.tier < item.Theme.unlockTier ) {
-		    SceneManager.SmartAdviceOnAny( SmartAdvice.CheckPoint.RESERVED_1 );
+		    SceneManager.SmartAdviceOnAny( Zenrilin.Model.SmartAdvice.CheckPoint.RESERVED_1 );
 		}
 		else {
 			// The cutscene is shown when displayCutScene is false; otherwise the stage scene opens

@@ -49,7 +49,7 @@ namespace Zenrilin.Ingame
             {
                 // Tiles are changed only during the battle phase; already critical tiles are
                 // skipped.
-                if(gameManager.padsList[i].IsLive() && gameManager.combatStat.GetCurrentPhase() == BaseCombatStat.CombatPhase.BATTLE
+                if(gameManager.padsList[i].IsLive() && gameManager.combatStat.GetCurrentPhase() == Zenrilin.Model.Phase.OFFENCE
                     && !gameManager.padsList[i].IsCritical())
                 {
                     gameManager.padsList[i].ChangePadToCritcal();

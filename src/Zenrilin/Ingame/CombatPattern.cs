@@ -97,7 +97,7 @@ namespace Zenrilin.Ingame
 
 		public override void Clicked(int padIndex, bool isCritical, bool isCounter)
 		{
-			if (monsterPhaseData.GetPhaseType() == PhaseType.ATTACK)
+			if (monsterPhaseData.GetPhaseType() == Phase.ATTACK)
 			{
 				//attack phase
 				ingameManager.AddSkillCount(1);

@@ -136,7 +136,7 @@ namespace Zenrilin.Ingame
 
 		public override void Clicked(int padIndex, bool isCritical, bool isCounter)
 		{
-			if (monsterPhaseData.GetPhaseType() == PhaseType.ATTACK)
+			if (monsterPhaseData.GetPhaseType() == Phase.ATTACK)
 			{
 				ingameManager.AddSkillCount(1);
 				ingameManager.AddComboCount(1);

@@ -1,0 +1,867 @@
+// Stand-in for the game server's API methods: one answer per ApiRequestFactory method, each result
+// in the shape of the model type the client parses it into (src/Zenrilin/Model). It keeps the
+// state its answers show (nickname, terms flag, sold monsters, stage results, purchases paid in
+// game money) and applies no game rules beyond that. Purchases with real money are never paid.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Collections.Specialized;
+using LitJson;
+
+namespace StandIn.Server
+{
+	/// <summary>An error answer: a code other than 200 with its message.</summary>
+	public class ApiError : Exception
+	{
+		public readonly int Code;
+
+		public ApiError(int code, string message) : base(message)
+		{
+			Code = code;
+		}
+	}
+
+	/// <summary>One API call: its method name, arguments, the caller's account (found by the SID
+	/// header) and the inventory changes to send back as modifyData.</summary>
+	public class Call
+	{
+		public readonly GameServer Server;
+		public readonly string Name;
+		public readonly NameValueCollection Query;
+		public readonly JsonData Body;
+		public JsonData Account;
+		public JsonData Modify;
+
+		public Call(GameServer server, string name, NameValueCollection query, string body, string sid)
+		{
+			Server = server;
+			Name = name;
+			Query = query;
+			if (!string.IsNullOrEmpty(body) && (body.TrimStart().StartsWith("{") || body.TrimStart().StartsWith("[")))
+				Body = JsonMapper.ToObject(body);
+			Account = server.State.FindBySid(sid);
+		}
+
+		public GameState State
+		{
+			get { return Server.State; }
+		}
+
+		public JsonData Player
+		{
+			get { return Account["player"]; }
+		}
+
+		/// <summary>A scalar argument from the query string, else a field of the JSON body.</summary>
+		public string Str(string key)
+		{
+			string value = Query[key];
+			if (value == null && Body != null && Body.IsObject && Body.ContainsKey(key) && Body[key] != null)
+				value = Body[key].ToString();
+			return value;
+		}
+
+		public int Int(string key)
+		{
+			string value = Str(key);
+			return string.IsNullOrEmpty(value) ? 0 : int.Parse(value);
+		}
+
+		public long Long(string key)
+		{
+			string value = Str(key);
+			return string.IsNullOrEmpty(value) ? 0 : long.Parse(value);
+		}
+
+		public bool Bool(string key)
+		{
+			return string.Equals(Str(key), "true", StringComparison.OrdinalIgnoreCase);
+		}
+
+		/// <summary>A list argument: the repeated query key.</summary>
+		public List<long> Longs(string key)
+		{
+			var list = new List<long>();
+			string[] values = Query.GetValues(key);
+			if (values != null)
+				foreach (string value in values)
+					list.Add(long.Parse(value));
+			return list;
+		}
+
+		/// <summary>Adds an item to one list of modifyData (insertMonsters, deleteGemNums, ...).</summary>
+		public void Changed(string list, object item)
+		{
+			if (Modify == null)
+				Modify = Json.J();
+			if (!Modify.ContainsKey(list))
+				Modify[list] = Json.List();
+			Modify[list].Add(Json.Of(item));
+		}
+	}
+
+	public static class GameApi
+	{
+		// Methods that answer without a session: the log-in steps and the terms agreement, which
+		// the client sends before its first log-in.
+		static readonly HashSet<string> Open = new HashSet<string>
+		{
+			"MN", "Login", "AutoLogin", "Join", "CheckId", "CancelWithdraw", "ResetPassword", "AgreeTerm",
+		};
+
+		static readonly Dictionary<string, Func<Call, object>> Methods = new Dictionary<string, Func<Call, object>>();
+
+		/// <summary>The envelope for a call: {code, msg, result, modifyData, dailyEvent}.</summary>
+		public static JsonData Answer(Call call)
+		{
+			Func<Call, object> method;
+			int code = 200;
+			string msg = "OK";
+			object result = null;
+			if (!Methods.TryGetValue(call.Name, out method))
+			{
+				code = 404;
+				msg = "No such API method: " + call.Name;
+			}
+			else if (call.Account == null && !Open.Contains(call.Name))
+			{
+				code = 300;
+				msg = "ACCESS_DENIED";
+			}
+			else
+			{
+				try
+				{
+					result = method(call);
+				}
+				catch (ApiError e)
+				{
+					code = e.Code;
+					msg = e.Message;
+				}
+				catch (Exception e)
+				{
+					code = 500;
+					msg = e.GetType().Name + ": " + e.Message;
+				}
+			}
+			JsonData envelope = Json.J("code", code, "msg", msg, "modifyData", call.Modify, "dailyEvent", null);
+			// No result is left out rather than sent as null, which a value-type T cannot take.
+			if (result != null)
+				envelope["result"] = Json.Of(result);
+			return envelope;
+		}
+
+		static void On(string name, Func<Call, object> method)
+		{
+			Methods[name] = method;
+		}
+
+		static JsonData Item(JsonData list, string key, long value)
+		{
+			foreach (JsonData item in list)
+				if ((long)item[key] == value) return item;
+			throw new ApiError(800, "No item " + key + " " + value);
+		}
+
+		static void Pay(Call c, JsonData product, int count)
+		{
+			string moneyType = (string)product["priceMoneyType"];
+			int price = (int)product["price"] * count;
+			if (!GameState.HasMoney(c.Account, moneyType, price))
+				throw new ApiError(800, "NOT_ENOUGH_MONEY");
+			GameState.AddMoney(c.Account, moneyType, -price);
+		}
+
+		static JsonData LoginResult(JsonData account)
+		{
+			return Json.J("memberNum", (string)account["memberNum"], "sid", (string)account["sid"],
+				"status", GameState.Status(account), "guestId", (string)account["memberNum"]);
+		}
+
+		/// <summary>The player's log-in account becomes the call's account, so the answer carries its
+		/// Player header.</summary>
+		static JsonData LogIn(Call c, JsonData account)
+		{
+			if ((bool)account["withdrawn"])
+				throw new ApiError(2005, "USER_DELETED");
+			c.Account = account;
+			return LoginResult(account);
+		}
+
+		static string DeckName(string deckType)
+		{
+			// The client sends DeckType.ToString(); aliases of one value name the same deck.
+			if (deckType == "ONE") return "COMBAT1";
+			if (deckType != null && deckType.StartsWith("ATTACH_")) return "COMBAT" + deckType.Substring(7);
+			return deckType;
+		}
+
+		static JsonData Home(Call c, JsonData reward)
+		{
+			var notice = Json.J("num", 1, "title", "Welcome", "content", "The stand-in server is running.",
+				"url", null, "createDtm", Json.Now(), "confirmed", false);
+			return Json.J(
+				"playerDailyReward", reward, "notices", Json.List(notice), "newNotice", true, "newMonster", false,
+				"gatcharEvent", false, "shopEvent", false, "themeEvent", false, "remainDailyMissionCount", 0,
+				"newCollectionMonster", false, "newArrivalMail", false, "emergencyDailyMission", false, "yardFull", false,
+				"playableTheme", c.State.Theme(c.Account, (int)c.Player["recentThemeNum"]), "stageNum", (int)c.Player["recentStageNum"],
+				"newRecommenderCompensation", false, "approchAchievement", false, "onTimeEventReward", false,
+				"essenceDungeonPlayCount", 3, "hole", Json.J("leftSeconds", 0, "open", false, "timeLastUpdated", 0.0),
+				"tierUpComplete", false, "reviveEnable", false, "reviveCost", Json.List(), "reincarnation", false);
+		}
+
+		/// <summary>The first call of a day with isLogin pays the attendance reward (100 tune) once.</summary>
+		static JsonData DailyReward(Call c, bool isLogin)
+		{
+			string today = DateTime.Now.ToString("yyyy-MM-dd");
+			var todayReward = Json.J("moneyType", "TUNE", "amount", 100, "monster", null);
+			string rewardType = "ALREADY_TODAY_REWARDED";
+			if (isLogin && (string)c.Account["lastDailyReward"] != today)
+			{
+				c.Account["lastDailyReward"] = today;
+				c.Account["dailyRewardDays"] = (int)c.Account["dailyRewardDays"] + 1;
+				GameState.AddMoney(c.Account, "TUNE", 100);
+				rewardType = "BREAK_CONTINUE_ATTEND";
+			}
+			return Json.J("dayCount", (int)c.Account["dailyRewardDays"], "breakDayCount", 0, "rewardType", rewardType,
+				"todayReward", todayReward, "tomorrowReward", Json.J("moneyType", "TUNE", "amount", 100, "monster", null),
+				"accumulateReward", null);
+		}
+
+		static JsonData Inventory(Call c)
+		{
+			return Json.J("playerNum", (int)c.Player["playerNum"], "monsters", c.Account["monsters"], "baits", c.Account["baits"],
+				"playerGems", c.Account["gems"], "gemList", Json.J(), "gemUsedSlot", 0);
+		}
+
+		static JsonData YardDetail(int maxProduction, string deckType, JsonData account)
+		{
+			var deck = Json.List();
+			foreach (JsonData m in account["monsters"])
+				foreach (JsonData d in m["monsterDecks"])
+					if ((string)d["deckType"] == deckType) deck.Add(m);
+			return Json.J("currentProduction", 0.0, "buffedProduction", 0, "maxProduction", maxProduction, "maxDeckCost", 20,
+				"defaultProductivityPerSec", 0.0, "productivityPerSec", 0.0, "deckMonsters", deck, "buffEndDtm", 0L,
+				"productivityPerSecBuffed", 0.0, "productivityPerSecSkilled", 0.0, "buffRemainSec", 0, "buff", null);
+		}
+
+		static JsonData Yard(Call c)
+		{
+			return Json.J(
+				"tuneYard", YardDetail((int)c.Player["maxYardTune"], "TUNE_YARD", c.Account),
+				"essenceYard", YardDetail((int)c.Player["maxYardEssence"], "ESSENCE_YARD", c.Account),
+				"gatcharPointYard", YardDetail((int)c.Player["maxYardGatcharPoint"], "GATCHAR_POINT_YARD", c.Account),
+				"baitYard", Json.J("baitNum", 0, "baitName", "", "baitDescription", "", "deckMonsters", YardDetail(0, "BAIT_YARD", c.Account)["deckMonsters"],
+					"currentProduction", 0.0, "maxProduction", 0, "productionTime", 60, "baitProductionEndDtm", 0L,
+					"baitProductState", "NOT_PRODUCT", "doubleProduct", false, "baitProductionRemainSec", 0),
+				"freeGatchar", false, "gatcharAvailable", false, "yardBuff", null, "yardGatcharResult", null,
+				"productionUpdateDtm", Json.Now(), "gatcharFee", 10, "freeGatcharRequiredSec", 3600, "buffRemainSec", 0);
+		}
+
+		static JsonData Friend(JsonData account, string status)
+		{
+			JsonData p = account["player"];
+			return Json.J("playerNum", (int)p["playerNum"], "requestNum", 0, "pend", status == "NORMAL" ? 1 : 0, "leftTime", 0L,
+				"nickname", (string)p["nickname"], "createDtm", Json.Now(), "updateDtm", Json.Now(), "recommend", true,
+				"reviveCount", 0, "status", status);
+		}
+
+		static JsonData FriendEntry(Call c, int playerNum)
+		{
+			foreach (JsonData f in c.Account["friends"])
+				if ((int)f["playerNum"] == playerNum) return f;
+			return null;
+		}
+
+		static void SetFriend(JsonData account, int playerNum, string status)
+		{
+			JsonData friends = account["friends"];
+			for (int i = 0; i < friends.Count; i++)
+				if ((int)friends[i]["playerNum"] == playerNum)
+				{
+					if (status == null) ((IList)friends).RemoveAt(i);
+					else friends[i]["status"] = status;
+					return;
+				}
+			if (status != null)
+				friends.Add(Json.J("playerNum", playerNum, "status", status));
+		}
+
+		static JsonData Recommends(Call c, string nickname, string searchType)
+		{
+			var list = Json.List();
+			foreach (JsonData account in c.State.Data["accounts"])
+			{
+				JsonData p = account["player"];
+				if (account == c.Account || !(bool)account["characterCreated"] || FriendEntry(c, (int)p["playerNum"]) != null) continue;
+				if (nickname != null && ((string)p["nickname"]).IndexOf(nickname, StringComparison.OrdinalIgnoreCase) < 0) continue;
+				list.Add(Json.J("playerNum", (int)p["playerNum"], "nickname", (string)p["nickname"], "updateDtm", Json.Now(),
+					"recommend", true, "reviveCount", 0, "searchType", searchType));
+			}
+			return list;
+		}
+
+		static JsonData DailyMissionReward(int requiredPoint)
+		{
+			return Json.J("missionGrade", 1, "requiredPoint", requiredPoint, "amount", 10, "monster", null, "reward", false);
+		}
+
+		static JsonData DailyMissions()
+		{
+			return Json.J("playerDailyMissions", Json.List(), "currentReward", DailyMissionReward(10), "nextReward", DailyMissionReward(20),
+				"currentGradeRewards", Json.List(DailyMissionReward(10), DailyMissionReward(20)), "dailyMissionGradeUp", false,
+				"missionGrade", 1, "maxRewardPoint", 20, "rewardPoint", 0, "missionCount", 0, "remainMissionCount", 0, "refreshPrice", 10);
+		}
+
+		static JsonData Ranking(Call c)
+		{
+			return Json.J("rankings", Json.List(), "possiblePlayCount", 3, "maxPlayCount", 3, "myRank", 0, "scrore", 0,
+				"level", (int)c.Player["level"], "predictRewardEssence", 0, "playTime", 0.0, "possibleCombat", true);
+		}
+
+		/// <summary>New monsters from a gacha, added to the inventory and sent as insertMonsters.</summary>
+		static JsonData GachaMonsters(Call c, int count)
+		{
+			var results = Json.List();
+			var random = new Random();
+			for (int i = 0; i < count; i++)
+			{
+				JsonData monster = c.State.Monster(random.Next(1, GameState.SpeciesCount + 1), null, 0);
+				monster["newCollected"] = true;
+				c.Account["monsters"].Add(monster);
+				c.Changed("insertMonsters", monster);
+				results.Add(Json.J("resultMonster", monster, "resultMoneyAmount", 0, "resultBaitAmount", 0));
+			}
+			return results;
+		}
+
+		static JsonData GachaGems(Call c, int count)
+		{
+			var results = Json.List();
+			for (int i = 0; i < count; i++)
+			{
+				JsonData gem = c.State.Gem(1, 1, 1, "HP +##", 5.0);
+				c.Account["gems"].Add(gem);
+				c.Changed("insertGems", gem);
+				results.Add(Json.J("resultGem", gem, "resultMoneyAmount", 0, "resultBaitAmount", 0));
+			}
+			return results;
+		}
+
+		/// <summary>Adds baits of one kind: more of a bait already held, else a new entry.</summary>
+		static void AddBaits(Call c, int baitNum, int amount)
+		{
+			foreach (JsonData bait in c.Account["baits"])
+				if ((int)bait["baitNum"] == baitNum)
+				{
+					bait["amount"] = (int)bait["amount"] + amount;
+					c.Changed("modifyBaits", bait);
+					return;
+				}
+			JsonData added = c.State.Bait(baitNum, amount);
+			c.Account["baits"].Add(added);
+			c.Changed("insertBaits", added);
+		}
+
+		static void RemoveMonster(Call c, long playerMonsterNum)
+		{
+			JsonData monster = Item(c.Account["monsters"], "playerMonsterNum", playerMonsterNum);
+			((IList)c.Account["monsters"]).Remove(monster);
+			c.Changed("deleteMonsterNums", playerMonsterNum);
+		}
+
+		static GameApi()
+		{
+			// Log-in, account and terms.
+			On("MN", c => "");
+			On("Login", c =>
+			{
+				string memberNum = c.Str("memberNum");
+				bool naver = c.Str("loginType") == "NAVER";
+				JsonData account = naver ? c.State.Find("naverMemberNo", memberNum) : c.State.Find("memberNum", memberNum);
+				if (account == null)
+				{
+					account = c.State.CreateAccount();
+					if (naver) account["naverMemberNo"] = memberNum;
+				}
+				account["sid"] = GameState.NewSid();
+				return LogIn(c, account);
+			});
+			On("AutoLogin", c =>
+			{
+				JsonData account = c.State.FindBySid(c.Str("otp"));
+				if (account == null)
+					throw new ApiError(2001, "SESSION_EXPIRED");
+				return LogIn(c, account);
+			});
+			On("Join", c =>
+			{
+				if (c.State.Find("loginId", c.Str("id")) != null)
+					throw new ApiError(2002, "ID_ALREADY_USED");
+				JsonData account = c.State.CreateAccount();
+				account["loginId"] = c.Str("id");
+				account["password"] = c.Str("password");
+				return LogIn(c, account);
+			});
+			On("CheckId", c => c.State.Find("loginId", c.Str("id")) == null);
+			On("CancelWithdraw", c =>
+			{
+				JsonData account = c.State.Find("naverMemberNo", c.Str("memberNum")) ?? c.State.Find("memberNum", c.Str("memberNum"));
+				if (account == null)
+					throw new ApiError(2003, "NO_SUCH_USER");
+				account["withdrawn"] = false;
+				account["sid"] = GameState.NewSid();
+				return LogIn(c, account);
+			});
+			On("Switch", c =>
+			{
+				c.Account["naverMemberNo"] = c.Str("naverMemberNum");
+				return LoginResult(c.Account);
+			});
+			On("ResetPassword", c => null);
+			On("AgreeTerm", c =>
+			{
+				if (c.Account != null) c.Account["termAgreed"] = true;
+				return true;
+			});
+			On("CheckSID", c => true);
+			On("Logout", c =>
+			{
+				c.Account["sid"] = GameState.NewSid();
+				c.Account = null;
+				return true;
+			});
+			On("Withdraw", c =>
+			{
+				c.Account["withdrawn"] = true;
+				c.Account["sid"] = GameState.NewSid();
+				c.Account = null;
+				return null;
+			});
+			On("CheckNickname", c =>
+			{
+				string nick = c.Str("nickname") ?? "";
+				if (nick.Trim().Length == 0 || nick.Length > 12)
+					throw new ApiError(2500, "BAD_NICKNAME");
+				foreach (JsonData account in c.State.Data["accounts"])
+					if (account != c.Account && (string)account["player"]["nickname"] == nick)
+						throw new ApiError(2502, "DUPLICATED_NICKNAME");
+				return true;
+			});
+			On("CreateCharacter", c =>
+			{
+				Methods["CheckNickname"](c);
+				string recommender = c.Str("recommender");
+				if (!string.IsNullOrEmpty(recommender))
+				{
+					bool found = false;
+					foreach (JsonData account in c.State.Data["accounts"])
+						found |= (string)account["player"]["nickname"] == recommender;
+					if (!found) throw new ApiError(2503, "RECOMMENDER_NOT_FOUND");
+				}
+				c.Player["nickname"] = c.Str("nickname");
+				c.Account["characterCreated"] = true;
+				return true;
+			});
+			On("TutorialStatus", c =>
+			{
+				c.Player["tutorialStatus"] = c.Str("tutorialStatus");
+				return true;
+			});
+			On("DamageTutorialEnd", c => true);
+
+			// Start-up, home and notices.
+			On("GetImagePopupNotice", c => Json.List());
+			On("GetBannerImage", c => null);
+			On("GetPlayerDailyRewawrd", c => Home(c, DailyReward(c, c.Bool("isLogin"))));
+			On("GetHome", c => Home(c, DailyReward(c, false)));
+			On("NoticeList", c => Json.J("notices", Home(c, null)["notices"], "checkNoticeCount", 0, "totalNoticeCount", 1));
+			On("RegistGCMKey", c => null);
+			On("UnregistGCMKey", c => null);
+			On("GetFeedList", c => Json.List());
+			On("GetFeedMonsterInfo", c => c.State.Monster(1, null, 0));
+			On("GetConfiguration", c =>
+			{
+				JsonData push = c.Account["push"];
+				return Json.J("playerNum", (int)c.Player["playerNum"], "tuneYardPush", (bool)push["tuneYardPush"],
+					"essenceYardPush", (bool)push["essenceYardPush"], "gatcharPointYardPush", (bool)push["gatcharPointYardPush"],
+					"baitYardPush", (bool)push["baitYardPush"], "appVersion", "1.0.0", "iapProductTypes", Json.List("NEP"),
+					"questionTypes", Json.List("GAME", "PAYMENT", "ETC"));
+			});
+			On("SetPushStatus", c =>
+			{
+				foreach (string key in new[] { "tuneYardPush", "essenceYardPush", "gatcharPointYardPush", "baitYardPush" })
+					c.Account["push"][key] = c.Bool(key);
+				return true;
+			});
+			On("UseCoupon", c => { throw new ApiError(800, "COUPON_NOT_FOUND"); });
+			On("SendCustomerRequest", c => null);
+			On("DisplayAdvice", c => true);
+			On("GetAdviceProducts", c => c.State.Product(501));
+
+			// Inventory, monsters, gems and baits.
+			On("GetInventory", c => Inventory(c));
+			On("UpdateInventory", c =>
+			{
+				foreach (JsonData m in c.Account["monsters"])
+					m["newCollected"] = false;
+				return null;
+			});
+			On("GetInventoryFee", c => Json.J(
+				"growBaseFee", 10, "growMoneyType", "TUNE",
+				"normalUpgradeFee", Json.J("R1", 100, "R2", 200, "R3", 300, "R4", 400, "R5", 500), "normalUpgradeMoneyType", "TUNE",
+				"premiumUpgradeBaseFee", Json.J("R1", Json.J("D", 10, "C", 10, "B", 10, "A", 10, "S", 10), "R2", Json.J("D", 20, "C", 20, "B", 20, "A", 20, "S", 20),
+					"R3", Json.J("D", 30, "C", 30, "B", 30, "A", 30, "S", 30), "R4", Json.J("D", 40, "C", 40, "B", 40, "A", 40, "S", 40),
+					"R5", Json.J("D", 50, "C", 50, "B", 50, "A", 50, "S", 50)),
+				"premiumUpgradeSubtractionFee", Json.J("R1", 1, "R2", 2, "R3", 3, "R4", 4, "R5", 5),
+				"premiumUpgradeBonusRate", Json.J("D", 0, "C", 5, "B", 10, "A", 15, "S", 20), "premiumUpgradeMoneyType", "NEP"));
+			On("GetCollectionList", c => c.State.Collection(c.Account));
+			On("GetMonsterCollectionInformation", c => c.State.CollectionData(c.Int("monsterNum"), false));
+			On("SellMonster", c =>
+			{
+				var results = Json.List();
+				foreach (long num in c.Longs("playerMonsterNums"))
+				{
+					JsonData monster = Item(c.Account["monsters"], "playerMonsterNum", num);
+					GameState.AddMoney(c.Account, (string)monster["sellMoneyType"], (int)monster["sellPrice"]);
+					results.Add(Json.J("playerMonsterNum", (int)num, "moneyType", (string)monster["sellMoneyType"], "price", (int)monster["sellPrice"]));
+					RemoveMonster(c, num);
+				}
+				return results;
+			});
+			On("SellBait", c =>
+			{
+				JsonData bait = Item(c.Account["baits"], "baitNum", c.Int("baitNum"));
+				int amount = (int)bait["amount"];
+				int total = amount * (int)bait["sellPrice"];
+				((IList)c.Account["baits"]).Remove(bait);
+				c.Changed("deleteBaitNums", (int)bait["baitNum"]);
+				GameState.AddMoney(c.Account, (string)bait["sellMoneyType"], total);
+				return Json.J("baitNum", (int)bait["baitNum"], "moneyType", (string)bait["sellMoneyType"], "sellPrice", (int)bait["sellPrice"],
+					"sellAmount", amount, "totalPrice", total);
+			});
+			// Grow and upgrade use up the source monsters; the target stays as it is (no rules here).
+			On("GrowMonster", c =>
+			{
+				foreach (long num in c.Longs("sourcePlayerMonsterNums"))
+					RemoveMonster(c, num);
+				c.Changed("modifyMonsters", Item(c.Account["monsters"], "playerMonsterNum", c.Long("targetPlayerMonsterNum")));
+				return true;
+			});
+			On("UpgradeMonster", c => Methods["GrowMonster"](c));
+			On("ExtendInventory", c =>
+			{
+				if (!GameState.HasMoney(c.Account, "NEP", 50))
+					throw new ApiError(800, "NOT_ENOUGH_MONEY");
+				GameState.AddMoney(c.Account, "NEP", -50);
+				c.Player["inventorySlot"] = (int)c.Player["inventorySlot"] + 10;
+				return true;
+			});
+			On("ExpandCombatDeck", c =>
+			{
+				if (!GameState.HasMoney(c.Account, "NEP", 10))
+					throw new ApiError(800, "NOT_ENOUGH_MONEY");
+				GameState.AddMoney(c.Account, "NEP", -10);
+				c.Player["usableCombatDeckCount"] = Math.Min(5, (int)c.Player["usableCombatDeckCount"] + 1);
+				return (int)c.Player["usableCombatDeckCount"];
+			});
+			// Deck saves carry UpdateCombatDeckData / UpdateYardDeckData: the deck's new members.
+			On("SaveCombatDeck", c =>
+			{
+				string deckType = DeckName(c.Str("deckType"));
+				foreach (JsonData monster in c.Account["monsters"])
+				{
+					JsonData decks = monster["monsterDecks"];
+					for (int i = decks.Count - 1; i >= 0; i--)
+						if (DeckName((string)decks[i]["deckType"]) == deckType) ((IList)decks).RemoveAt(i);
+				}
+				foreach (JsonData slot in c.Body["deckUpdates"])
+				{
+					JsonData monster = Item(c.Account["monsters"], "playerMonsterNum", (long)slot["playerMonsterNum"]);
+					monster["monsterDecks"].Add(Json.J("deckType", deckType, "deckNum", (int)slot["deckNum"]));
+				}
+				foreach (JsonData monster in c.Account["monsters"])
+					c.Changed("modifyMonsters", monster);
+				if (deckType.StartsWith("COMBAT"))
+					c.Player["lastUseCombatDeckNum"] = int.Parse(deckType.Substring(6));
+				return true;
+			});
+			On("UpdateYardDeck", c =>
+			{
+				Methods["SaveCombatDeck"](c);
+				return Yard(c);
+			});
+			On("UpdateBaitYardDeck", c => Methods["UpdateYardDeck"](c));
+			On("GemInstall", c =>
+			{
+				string slot = c.Int("slotNo") == 1 ? "gemFirst" : c.Int("slotNo") == 2 ? "gemSecond" : "gemSkill";
+				JsonData monster = Item(c.Account["monsters"], "playerMonsterNum", c.Long("playerMonsterNum"));
+				JsonData gem = Item(c.Account["gems"], "playerGemNum", c.Long("playerGemNum"));
+				bool install = c.Name == "GemInstall";
+				monster[slot] = install ? c.Long("playerGemNum") : 0L;
+				gem["installed"] = install ? 1 : 0;
+				c.Changed("modifyMonsters", monster);
+				c.Changed("modifyGems", gem);
+				return true;
+			});
+			On("GemUninstall", c => Methods["GemInstall"](c));
+			On("SellGem", c =>
+			{
+				foreach (long num in c.Longs("playerGemNums"))
+				{
+					((IList)c.Account["gems"]).Remove(Item(c.Account["gems"], "playerGemNum", num));
+					c.Changed("deleteGemNums", num);
+				}
+				return null;
+			});
+
+			// Themes, stages and combat.
+			On("GetThemeList", c => c.State.Themes(c.Account));
+			On("GetStageList", c =>
+			{
+				int theme = c.Int("themeNum");
+				var stages = Json.List();
+				for (int s = 1; GameState.ValidStage(theme, s); s++)
+					stages.Add(c.State.Stage(c.Account, theme, s, false));
+				return Json.J("stages", stages, "hardStages", Json.List(), "theme", c.State.Theme(c.Account, theme),
+					"hardOpen", false, "possibleCombat", true, "remainDailyMissionCount", 0);
+			});
+			On("GetStage", c =>
+			{
+				int theme = c.Int("themeNum"), stage = c.Int("stageNum");
+				if (!GameState.ValidStage(theme, stage))
+					throw new ApiError(3500, "NO_SUCH_STAGE");
+				return Json.J("stage", c.State.Stage(c.Account, theme, stage, c.Bool("hard")), "possibleCombat", true, "playerHoleHistory", null);
+			});
+			On("BeginStage", c =>
+			{
+				int theme = c.Int("themeNum"), stage = c.Int("stageNum");
+				if (!GameState.ValidStage(theme, stage))
+					throw new ApiError(3500, "NO_SUCH_STAGE");
+				c.Player["recentThemeNum"] = theme;
+				c.Player["recentStageNum"] = stage;
+				c.Player["totalStagePlay"] = (int)c.Player["totalStagePlay"] + 1;
+				int first = (theme - 1) * 3 + stage;
+				return Json.J("stagePlayNum", c.State.NextNum(), "showDamageTutorial", false, "damageTurotialAdviceNum", 0,
+					"enemies", Json.List(GameState.Enemy(first), GameState.Enemy(first + 1), GameState.Enemy(first + 2)),
+					"newFlags", Json.List(false, false, false), "combatDailyMissions", Json.List(), "gem", null);
+			});
+			On("BeginTowerStage", c => Methods["BeginStage"](c));
+			On("CalculateCombat", c => true);
+			On("EndStage", c =>
+			{
+				int theme = c.Int("themeNum"), stage = c.Int("stageNum");
+				bool cleared = c.Body["turnResults"].Count > 0;
+				foreach (JsonData turn in c.Body["turnResults"])
+					cleared &= (bool)turn;
+				string key = theme + "-" + stage;
+				JsonData results = c.Account["stageResults"];
+				if (!results.ContainsKey(key))
+					results[key] = Json.J("clearedCount", 0, "bestScore", 0);
+				if (cleared)
+				{
+					results[key]["clearedCount"] = (int)results[key]["clearedCount"] + 1;
+					c.Player["totalStageClear"] = (int)c.Player["totalStageClear"] + 1;
+				}
+				results[key]["bestScore"] = Math.Max((int)results[key]["bestScore"], c.Int("score"));
+				return Json.J("cleared", cleared, "gainedXp", Json.List(0, 0, 0), "levelup", false, "levelupRequiredXp", 0,
+					"levelupResultXp", 0, "monsters", Json.List(), "newFlags", Json.List(false, false, false),
+					"bestCombatRecord", null, "playerCombatRecord", null);
+			});
+			On("RetryStage", c => true);
+			On("RewardCommentEvent", c => true);
+			On("DailyMissionCounting", c => true);
+
+			// Shops and gacha. Real-money purchases (ChargeNep, ChargeNepNew) are never paid.
+			On("GetShopInformation", c => Json.J("tuneProduct", c.State.Product(101), "essenceProduct", c.State.Product(102),
+				"nepProducts", Json.List(c.State.Product(201), c.State.Product(202))));
+			On("ChargeTune", c =>
+			{
+				JsonData product = c.State.Product(c.Int("productNum"));
+				Pay(c, product, 1);
+				GameState.AddMoney(c.Account, c.Name == "ChargeTune" ? "TUNE" : "ESSENCE", (int)product["moneyAmount"]);
+				return null;
+			});
+			On("ChargeEssence", c => Methods["ChargeTune"](c));
+			On("ChargeNep", c => { throw new ApiError(800, "PAYMENT_NOT_VERIFIED"); });
+			On("ChargeNepNew", c => { throw new ApiError(800, "PAYMENT_NOT_VERIFIED"); });
+			On("GetBaitShopList", c => Json.List(c.State.BaitProduct(1)));
+			On("PurchaseBait", c =>
+			{
+				JsonData product = c.State.Product(401);
+				Pay(c, product, 1);
+				AddBaits(c, 1, (int)product["baitAmount"]);
+				return true;
+			});
+			On("PurchaseProducts", c =>
+			{
+				JsonData product = c.State.Product(c.Int("productNum"));
+				Pay(c, product, 1);
+				AddBaits(c, 1, (int)product["moneyAmount"]);
+				return Json.List(Json.J("resultBait", c.State.Bait(1, (int)product["moneyAmount"]), "resultMoneyAmount", 0,
+					"resultBaitAmount", (int)product["moneyAmount"]));
+			});
+			On("GetGachaFee", c => Json.J("normalGatchars", c.State.Product(301), "betterGatchars", Json.List(c.State.Product(302)),
+				"bestGatchars", Json.List(c.State.Product(303)), "gemGatchars", Json.List(c.State.Product(304))));
+			On("DoNormalGacha", c =>
+			{
+				int count = Math.Max(1, c.Int("count"));
+				Pay(c, c.State.Product(c.Int("productNum")), count);
+				return GachaMonsters(c, count);
+			});
+			On("DoPremiumGacha", c =>
+			{
+				Pay(c, c.State.Product(c.Int("productNum")), 1);
+				return GachaMonsters(c, 1);
+			});
+			On("DoNormalGemGacha", c =>
+			{
+				int amount = Math.Max(1, c.Int("amount"));
+				Pay(c, c.State.Product(c.Int("productNum")), amount);
+				return GachaGems(c, amount);
+			});
+			On("DoPremiumGemGacha", c =>
+			{
+				Pay(c, c.State.Product(c.Int("productNum")), 1);
+				return GachaGems(c, 1);
+			});
+
+			// Player, achievements and daily missions.
+			On("GetPlayerInformation", c =>
+			{
+				int count = c.Account["monsters"].Count;
+				return Json.J("captureMonsterCount", count, "stagePlayCount", (int)c.Player["totalStagePlay"],
+					"stageClearCount", (int)c.Player["totalStageClear"], "ownedMonsterCount", count,
+					"tuneProductivityPerSec", 0.0, "tuneProductivityPerSecByBuffed", 0.0, "essenceProductivityPerSec", 0.0,
+					"essenceProductivityPerSecByBuffed", 0.0, "gatcharPointProductivityPerSec", 0.0, "gatcharPointProductivityPerSecByBuffed", 0.0,
+					"tuneProductivityPerSecBySkilled", 0.0, "essenceProductivityPerSecBySkilled", 0.0, "gatcharPointProductivityPerSecBySkilled", 0.0,
+					"monsterGradeCount", Json.J(), "monsterRarityCount", Json.J(), "monsterLevelCount", Json.J(), "monsterTypeCount", Json.J(),
+					"tierUp", (bool)c.Player["tierUpEnable"], "nextTierMaxTune", (int)c.Player["nextTierMaxTune"],
+					"nextTierEssenceTune", (int)c.Player["nextTierMaxEssence"], "tierUpCost", (int)c.Player["tierUpCost"],
+					"tierUpMoneyType", "NEP", "openThemeName", "Theme 2");
+			});
+			On("TierUp", c =>
+			{
+				int cost = (int)c.Player["tierUpCost"];
+				if (!GameState.HasMoney(c.Account, "NEP", cost))
+					throw new ApiError(1100, "NOT_ENOUGH_MONEY");
+				GameState.AddMoney(c.Account, "NEP", -cost);
+				c.Player["tier"] = (int)c.Player["tier"] + 1;
+				return true;
+			});
+			On("GetAchievementList", c => Json.J("clearedAchievements", Json.List(), "unClearedAchievements", Json.List()));
+			On("GetUnconfirmedAchievementList", c => Json.List());
+			On("ClearUnconfirmedAchievementList", c => true);
+			On("DailyMissionList", c => DailyMissions());
+			On("DailyMissionRefresh", c => DailyMissions());
+			On("DailyMissionUpgrade", c => DailyMissions());
+			On("DailyMissionPerform", c => true);
+			On("DailyMissionCancel", c => true);
+			On("DailyMissionReward", c => true);
+			On("DailyMissionRewardList", c => Json.J("dailyMissionRewards", Json.List(DailyMissionReward(10), DailyMissionReward(20)),
+				"missionGrade", 1, "maxRewardPoint", 20, "rewardPoint", 0, "prevGradeMission", false, "nextGradeMission", false));
+			On("DailyMissionPopupList", c => Json.J("num", 1, "missionId", 1, "status", "COMPLETE", "displayType", "NORMAL",
+				"name", "Play a stage", "description", "Play any stage once.", "rewardPoint", 10, "performCount", 1, "clearCount", 1,
+				"iconNum", 1, "themeNum", 1, "stageNum", 1, "missionMonsters", Json.List(), "bait", null));
+			On("DailyMissionPopupConfirm", c => true);
+			On("DailyMissionNotifyComplete", c => null);
+
+			// Friends. A request waits as REQUESTING on one side and PENDING on the other.
+			On("GetFriendList", c =>
+			{
+				var lists = new Dictionary<string, JsonData> { { "NORMAL", Json.List() }, { "PENDING", Json.List() }, { "REQUESTING", Json.List() } };
+				foreach (JsonData f in c.Account["friends"])
+				{
+					JsonData other = c.State.FindByPlayerNum((int)f["playerNum"]);
+					if (other != null) lists[(string)f["status"]].Add(Friend(other, (string)f["status"]));
+				}
+				return Json.J("friendsCount", lists["NORMAL"].Count, "pendingCount", lists["PENDING"].Count,
+					"requestCount", lists["REQUESTING"].Count, "deleteCount", 0, "friendsList", lists["NORMAL"],
+					"pendingList", lists["PENDING"], "requestList", lists["REQUESTING"], "deleteList", Json.List(),
+					"recommenderLevelList", Json.List(), "recommendCount", 0, "friendDeleteDtm", 0L);
+			});
+			On("RecommendedFriends", c => Recommends(c, null, "SYSTEM"));
+			On("SearchFriend", c => Recommends(c, c.Str("nickname") ?? "", "SEARCH"));
+			On("RequestFriend", c =>
+			{
+				JsonData other = c.State.FindByPlayerNum(c.Int("playerNum"));
+				if (other == null) throw new ApiError(3001, "NO_SUCH_PLAYER");
+				SetFriend(c.Account, c.Int("playerNum"), "REQUESTING");
+				SetFriend(other, (int)c.Player["playerNum"], "PENDING");
+				return 1;
+			});
+			On("AcceptFriend", c =>
+			{
+				JsonData other = c.State.FindByPlayerNum(c.Int("playerNum"));
+				if (other == null) throw new ApiError(3001, "NO_SUCH_PLAYER");
+				SetFriend(c.Account, c.Int("playerNum"), "NORMAL");
+				SetFriend(other, (int)c.Player["playerNum"], "NORMAL");
+				return 1;
+			});
+			On("DeleteFriend", c =>
+			{
+				JsonData other = c.State.FindByPlayerNum(c.Int("playerNum"));
+				SetFriend(c.Account, c.Int("playerNum"), null);
+				if (other != null) SetFriend(other, (int)c.Player["playerNum"], null);
+				return true;
+			});
+			On("DeleteFriendReal", c => Methods["DeleteFriend"](c));
+			On("SendFriendGacha", c => true);
+			On("RequestReward", c => Json.List());
+			On("FriendInfo", c =>
+			{
+				JsonData other = c.State.FindByPlayerNum(c.Int("playerNum"));
+				if (other == null) throw new ApiError(3001, "NO_SUCH_PLAYER");
+				JsonData p = other["player"];
+				var deck = Json.List();
+				foreach (JsonData m in other["monsters"])
+					if (m["monsterDecks"].Count > 0 && ((string)m["monsterDecks"][0]["deckType"]).StartsWith("COMBAT")) deck.Add(m);
+				return Json.J("friendNum", (int)p["playerNum"], "stageNum", (int)p["recentStageNum"], "themeNum", (int)p["recentThemeNum"],
+					"playCount", (int)p["totalStagePlay"], "clearCount", (int)p["totalStageClear"], "recommend", true, "deckInfo", deck,
+					"baseHP", (int)p["baseHp"], "baseAttackPower", (int)p["baseAttackPower"], "raidDamage", 0, "raidCount", 0,
+					"nickname", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes((string)p["nickname"])),
+					"maxDeckCost", (int)p["maxDeckCost"], "level", (int)p["level"], "reviveCount", 0);
+			});
+
+			// Essence dungeon and raid.
+			On("GetEssenceDungeonRanking", c => Ranking(c));
+			On("GetEssenceDungeonFriendRanking", c => Json.List());
+			On("EssenceDungeonStart", c => Json.J("enemies", Json.List(GameState.Enemy(1), GameState.Enemy(2), GameState.Enemy(3)),
+				"playNum", c.State.NextNum()));
+			On("EssenceDungeonEnd", c => true);
+			On("RaidInfomation", c => Json.J(
+				"activeUserCount", 1, "demandJoinCount", 10, "nowJoinCount", 0, "leftSeconds", 3600L, "nepPoint", 10, "compCount", 0,
+				"serverTime", Json.Now(), "activeSkill", false, "enable", true, "raidActiveSkill", null,
+				"raidRunningStatus", Json.J("statusNum", 1, "monsterNum", 1, "monsterHp", 100000L, "monsterAp", 100, "joinCount", 0,
+					"damage", 0, "healHp", 0, "raidStatus", "RUNNING"),
+				"playerRaidHistory", Json.J("raidHistoryNum", 1, "raidStatusNum", 1, "playerNum", (int)c.Player["playerNum"],
+					"raidDamage", 0, "joinCount", 0, "raidStatus", "RUNNING"),
+				"raidMonster", Json.J("monsterNum", 1, "needCount", 10, "minDamage", 1000, "monsterName", "Sprout King",
+					"monsterStory", "The raid boss.", "imgUrl", c.State.ImageUrl + "raid1.png", "createDtm", Json.Now(), "updateDtm", Json.Now(),
+					"monsterRarity", "R5"),
+				"friendBonus", Json.J("addAttackPower", 0.0, "addHp", 0.0), "comTable", Json.List(),
+				"raidRank", Json.J("rank", 1L, "persent", 0.0, "cutLineDamages", Json.List()), "raidHistories", Json.List()));
+			On("RaidStart", c =>
+			{
+				c.Player["totalRaidPlay"] = (int)c.Player["totalRaidPlay"] + 1;
+				JsonData raid = Methods["RaidInfomation"](c) as JsonData;
+				return Json.J("playerRaidHistory", raid["playerRaidHistory"], "raidRunningStatus", raid["raidRunningStatus"],
+					"raidEnemy", GameState.Enemy(1), "friendsNames", Json.List(), "friendsLevel", Json.List());
+			});
+			On("RaidEnd", c => true);
+			On("RaidHistory", c => Json.List());
+			On("RaidRewardInfo", c => Json.List());
+			On("RaidFriendBonus", c => Json.J("addAttackPower", 0.0, "addHp", 0.0));
+			On("RaidGetReward", c => true);
+
+			// Yard.
+			On("GetYardMain", c => Yard(c));
+			On("GatherYard", c => Yard(c));
+			On("CancelBait", c => Yard(c));
+			On("YardGacha", c => Yard(c));
+			On("YardTierUp", c => true);
+			On("GetYardBaits", c => Json.List());
+		}
+	}
+}

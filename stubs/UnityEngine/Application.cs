@@ -1,0 +1,276 @@
+// Stand-in for Unity 4.x's application services: Application (levels, platform, paths, Quit,
+// OpenURL), Time (advanced by Engine.Frame), Debug (to the console), Resources and AssetBundle
+// (there are no assets here), TextAsset, Screen, SystemInfo and Input (no touches, no keys).
+using System;
+using System.IO;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+
+namespace UnityEngine
+{
+	public sealed class Application
+	{
+		public static string loadedLevelName { get { return Engine.s_LoadedLevelName; } }
+		public static int loadedLevel { get { return Engine.s_LoadedLevel; } }
+		public static int levelCount { get { return Engine.LevelCount; } }
+		public static bool isLoadingLevel { get { return Engine.IsLoadingLevel; } }
+
+		// The level is loaded at the end of the current frame (see Engine).
+		public static void LoadLevel(string name) { Engine.RequestLevel(name, false); }
+		public static void LoadLevel(int index) { Engine.RequestLevel(index, false); }
+		public static AsyncOperation LoadLevelAsync(string levelName) { return Engine.RequestLevel(levelName, true); }
+		public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLevel(index, true); }
+
+		public static RuntimePlatform platform
+		{
+			get
+			{
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) return RuntimePlatform.WindowsPlayer;
+				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) return RuntimePlatform.OSXPlayer;
+				return RuntimePlatform.LinuxPlayer;
+			}
+		}
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+
+		public static void Quit() { Engine.s_QuitRequested = true; }
+
+		public static void OpenURL(string url) { Debug.Log("Application.OpenURL: " + url); }
+
+		public static string persistentDataPath
+		{
+			get
+			{
+				string path = Engine.PersistentDataPathOverride;
+				if (string.IsNullOrEmpty(path)) path = Environment.GetEnvironmentVariable("ZENRILIN_DATA");
+				if (string.IsNullOrEmpty(path))
+				{
+					string home = Environment.GetFolderPath(Environment.SpecialFolder.UserProfile);
+					path = string.IsNullOrEmpty(home) ? Path.Combine(Path.GetTempPath(), "zenrilin") : Path.Combine(home, ".zenrilin");
+				}
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
+
+		public static string temporaryCachePath
+		{
+			get
+			{
+				string path = Path.Combine(Path.GetTempPath(), "zenrilin-cache");
+				Directory.CreateDirectory(path);
+				return path;
+			}
+		}
+
+		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
+		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
+
+		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
+		public static bool runInBackground { get; set; }
+		public static int targetFrameRate { get; set; }
+		public static ThreadPriority backgroundLoadingPriority { get; set; }
+	}
+
+	public sealed class Time
+	{
+		static float s_Time, s_DeltaTime, s_UnscaledDeltaTime, s_RealTime, s_LevelLoadTime;
+		static int s_FrameCount;
+		static float s_TimeScale = 1f;
+
+		public static float time { get { return s_Time; } }
+		public static float deltaTime { get { return s_DeltaTime; } }
+		public static float smoothDeltaTime { get { return s_DeltaTime; } }
+		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
+		public static float realtimeSinceStartup { get { return s_RealTime; } }
+		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
+		public static int frameCount { get { return s_FrameCount; } }
+		public static float fixedDeltaTime { get; set; }
+
+		public static float timeScale
+		{
+			get { return s_TimeScale; }
+			set { s_TimeScale = value; }
+		}
+
+		internal static void Advance(float dt)
+		{
+			s_FrameCount++;
+			s_UnscaledDeltaTime = dt;
+			s_DeltaTime = dt * s_TimeScale;
+			s_Time += s_DeltaTime;
+			s_RealTime += dt;
+		}
+
+		internal static void LevelLoaded() { s_LevelLoadTime = s_Time; }
+
+		internal static void ResetClock()
+		{
+			s_Time = s_DeltaTime = s_UnscaledDeltaTime = s_RealTime = s_LevelLoadTime = 0f;
+			s_FrameCount = 0;
+			s_TimeScale = 1f;
+		}
+	}
+
+	public sealed class Debug
+	{
+		public static bool isDebugBuild { get { return true; } }
+
+		public static void Log(object message) { Write("[Log] ", message); }
+		public static void Log(object message, Object context) { Write("[Log] ", message); }
+		public static void LogWarning(object message) { Write("[Warning] ", message); }
+		public static void LogWarning(object message, Object context) { Write("[Warning] ", message); }
+		public static void LogError(object message) { Write("[Error] ", message); }
+		public static void LogError(object message, Object context) { Write("[Error] ", message); }
+		public static void LogException(Exception exception) { Write("[Exception] ", exception); }
+		public static void LogException(Exception exception, Object context) { Write("[Exception] ", exception); }
+
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void Break() { }
+
+		static void Write(string prefix, object message)
+		{
+			Console.WriteLine(prefix + (message == null ? "Null" : message.ToString()));
+		}
+	}
+
+	// There are no built-in assets: every Load answers null.
+	public sealed class Resources
+	{
+		public static Object Load(string path) { return null; }
+		public static Object Load(string path, Type systemTypeInstance) { return null; }
+		public static T Load<T>(string path) where T : Object { return null; }
+		public static Object[] LoadAll(string path) { return new Object[0]; }
+		public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
+		public static void UnloadAsset(Object assetToUnload) { }
+
+		public static AsyncOperation UnloadUnusedAssets()
+		{
+			AsyncOperation op = new AsyncOperation();
+			op.m_Progress = 1f;
+			op.m_IsDone = true;
+			return op;
+		}
+	}
+
+	// A bundle file cannot be read here: CreateFromFile gives a bundle for an existing file (null
+	// otherwise), and that bundle contains nothing.
+	public sealed class AssetBundle : Object
+	{
+		public static AssetBundle CreateFromFile(string path)
+		{
+			if (path == null || !File.Exists(path)) return null;
+			AssetBundle bundle = new AssetBundle();
+			bundle.name = Path.GetFileName(path);
+			return bundle;
+		}
+
+		public Object mainAsset { get { return null; } }
+		public bool Contains(string name) { return false; }
+		public Object Load(string name) { return null; }
+		public Object Load(string name, Type type) { return null; }
+		public Object[] LoadAll() { return new Object[0]; }
+		public Object[] LoadAll(Type type) { return new Object[0]; }
+		public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }
+	}
+
+	public class TextAsset : Object
+	{
+		byte[] m_Bytes = new byte[0];
+
+		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
+		public byte[] bytes { get { return m_Bytes; } }
+	}
+
+	public sealed class Screen
+	{
+		static int s_Width = 1136, s_Height = 640;
+		static ScreenOrientation s_Orientation = ScreenOrientation.LandscapeLeft;
+
+		public static int width { get { return s_Width; } }
+		public static int height { get { return s_Height; } }
+		public static float dpi { get { return 326f; } }
+		public static bool fullScreen { get; set; }
+		public static int sleepTimeout { get; set; }
+
+		public static void SetResolution(int width, int height, bool fullscreen)
+		{
+			s_Width = width;
+			s_Height = height;
+			fullScreen = fullscreen;
+		}
+
+		public static ScreenOrientation orientation
+		{
+			get { return s_Orientation; }
+			set { s_Orientation = value; }
+		}
+		public static bool autorotateToPortrait { get; set; }
+		public static bool autorotateToPortraitUpsideDown { get; set; }
+		public static bool autorotateToLandscapeLeft { get; set; }
+		public static bool autorotateToLandscapeRight { get; set; }
+	}
+
+	public sealed class SystemInfo
+	{
+		public static string deviceUniqueIdentifier
+		{
+			get
+			{
+				using (SHA1 sha = SHA1.Create())
+				{
+					byte[] hash = sha.ComputeHash(Encoding.UTF8.GetBytes(Environment.MachineName + "/" + Environment.UserName));
+					StringBuilder sb = new StringBuilder();
+					foreach (byte b in hash) sb.Append(b.ToString("x2"));
+					return sb.ToString();
+				}
+			}
+		}
+		public static string deviceName { get { return Environment.MachineName; } }
+		public static string deviceModel { get { return RuntimeInformation.OSArchitecture + " " + RuntimeInformation.FrameworkDescription; } }
+		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
+		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
+		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
+		public static int processorCount { get { return Environment.ProcessorCount; } }
+	}
+
+	public struct Touch
+	{
+		public int fingerId { get; set; }
+		public Vector2 position { get; set; }
+		public Vector2 deltaPosition { get; set; }
+		public float deltaTime { get; set; }
+		public int tapCount { get; set; }
+		public TouchPhase phase { get; set; }
+	}
+
+	// No input device: no touches, no keys, no buttons.
+	public sealed class Input
+	{
+		public static int touchCount { get { return 0; } }
+		public static Touch[] touches { get { return new Touch[0]; } }
+		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
+		public static bool multiTouchEnabled { get; set; }
+		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 acceleration { get { return Vector3.zero; } }
+		public static bool anyKey { get { return false; } }
+		public static bool anyKeyDown { get { return false; } }
+		public static string inputString { get { return ""; } }
+		public static bool GetMouseButton(int button) { return false; }
+		public static bool GetMouseButtonDown(int button) { return false; }
+		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetKey(KeyCode key) { return false; }
+		public static bool GetKeyDown(KeyCode key) { return false; }
+		public static bool GetKeyUp(KeyCode key) { return false; }
+		public static bool GetKey(string name) { return false; }
+		public static bool GetKeyDown(string name) { return false; }
+		public static bool GetKeyUp(string name) { return false; }
+		public static float GetAxis(string axisName) { return 0f; }
+		public static float GetAxisRaw(string axisName) { return 0f; }
+	}
+}
