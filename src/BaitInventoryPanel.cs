@@ -317,7 +317,7 @@ public class BaitInventoryPanel : PanelBase
 		// 미끼 삭제
 		if (data.deleteBaitNums != null)
 		{
-			for (int i = 0; i < data.deleteBaitNums.Length; i++)
+			for (int i = 0; i < data.deleteBaitNums.Count; i++)
 			{
 				int baitNum = data.deleteBaitNums[i];
 

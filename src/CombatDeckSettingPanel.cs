@@ -46,12 +46,12 @@ public class CombatDeckSettingPanel : PanelBase {
 		/// <summary>
 		/// Equal values take the "not changed" colours; any rise or fall picks the matching pair.
 		/// </summary>
-		private Color GetForegroundColor(float current, float prev) {
+		private Color GetForegroundColor(double current, double prev) {
 			if (current > prev) return incForeground;
 			if (current == prev) return notForeground;
 			return decForeground;
 		}
-		private Color GetBackgroundColor(float current, float prev) {
+		private Color GetBackgroundColor(double current, double prev) {
 			if (current > prev) return incBackground;
 			if (current == prev) return notBackground;
 			return decBackground;

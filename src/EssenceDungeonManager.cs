@@ -83,7 +83,6 @@ public class EssenceDungeonManager : CombatPlayManager
 
 		combatResult = new CombatResult();
 		combatResult.Init(integrity);
-		combatResult.enemies = new List<Enemy>();
 		player = SessionUtil.FindPlayer();
 		oldPlayer = player;
 

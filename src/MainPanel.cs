@@ -842,7 +842,7 @@ public class MainPanel : PanelBase
                 param.themeNum = home.playableTheme.themeNum;
                 param.stageNum = home.stageNum;
 
-                SceneManager.GoToScene("stage", home.playableTheme, param);
+                SceneManager.GoToScene("stage", new object[] { home.playableTheme, param });
             }
             
             return;

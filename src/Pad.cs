@@ -233,7 +233,7 @@ public class Pad : MonoBehaviour {
         // the result into [0.1, 1]. A passed 0.1 is kept, while a passed 1.0 is replaced.
         if (forecastTime < 0.1f || forecastTime >= 1f)
         {
-            this.forecastTime = combatManager.GetMonsterPhaseData().padForecastTime;
+            this.forecastTime = (float)combatManager.GetMonsterPhaseData().padForecastTime;
         }
         else
         {
@@ -264,14 +264,14 @@ public class Pad : MonoBehaviour {
                     {
                         if (ingameManager.combatSkills[j].IsActive() && ingameManager.combatSkills[j].IsActive())
                         {
-                            appearTime += ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                            appearTime += (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                         }
                     }
                     if (ingameManager.combatSkills[j].GetIconSpriteName() == "skill_icon_43")
                     {
                         if (ingameManager.combatSkills[j].IsActive() && ingameManager.combatSkills[j].IsActive())
                         {
-                            appearTime += ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                            appearTime += (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                         }
                     }
                 }
@@ -281,7 +281,7 @@ public class Pad : MonoBehaviour {
         }
         
         currentAppearTime = appearTime;
-        currentCoolTime = combatManager.GetMonsterPhaseData().padCoolTime;
+        currentCoolTime = (float)combatManager.GetMonsterPhaseData().padCoolTime;
 
         int specialPadIdUsingStat = specialPadId;
         bool isWideSpecialPad = false;
@@ -493,7 +493,7 @@ public class Pad : MonoBehaviour {
                             // These skills turn buffEffectStat into a countdown rate of 2 minus
                             // the stat. A stat of 0.5 makes time run at 1.5 times normal speed,
                             // and a stat of 1 leaves it unchanged.
-                            addTimeScaleValue = 2f - ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                            addTimeScaleValue = 2f - (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                             break;
                         }
                     }
@@ -512,11 +512,11 @@ public class Pad : MonoBehaviour {
                         {
                             if (ingameManager.combatSkills[j].GetIconSpriteName() == "skill_icon_45" && ingameManager is RaidCombatManager)
                             {
-                                addTimeScaleValue = 2f - ingameManager.combatSkills[j].combatSkill.dotDamageMultiply;
+                                addTimeScaleValue = 2f - (float)ingameManager.combatSkills[j].combatSkill.dotDamageMultiply;
                             }
                             else
                             {
-                                addTimeScaleValue = 2f - ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                                addTimeScaleValue = 2f - (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                             }
                             break;
                         }
@@ -681,12 +681,12 @@ public class Pad : MonoBehaviour {
                             {
                                 if (ingameManager.combatSkills[j].GetIconSpriteName() == "skill_icon_45" && ingameManager is RaidCombatManager)
                                 {
-                                    timeScaleValue = 2f - ingameManager.combatSkills[j].combatSkill.buffEffectStat
-                                                            + ingameManager.combatSkills[j].combatSkill.dotDamageMultiply;
+                                    timeScaleValue = (float)(2f - ingameManager.combatSkills[j].combatSkill.buffEffectStat
+                                                            + ingameManager.combatSkills[j].combatSkill.dotDamageMultiply);
                                 }
                                 else
                                 {
-                                    timeScaleValue = 2f - ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                                    timeScaleValue = 2f - (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                                 }
                                 break;
                             }
@@ -704,11 +704,11 @@ public class Pad : MonoBehaviour {
                             {
                                 if (ingameManager.combatSkills[j].GetIconSpriteName() == "skill_icon_45" && ingameManager is RaidCombatManager)
                                 {
-                                    timeScaleValue = 2f - ingameManager.combatSkills[j].combatSkill.dotDamageMultiply;
+                                    timeScaleValue = 2f - (float)ingameManager.combatSkills[j].combatSkill.dotDamageMultiply;
                                 }
                                 else
                                 {
-                                    timeScaleValue = 2f - ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                                    timeScaleValue = 2f - (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                                 }
                                 break;
                             }
@@ -1614,13 +1614,13 @@ public class Pad : MonoBehaviour {
                     if (ingameManager.combatSkills[j].GetIconSpriteName() == "skill_icon_28"
                         && ingameManager.combatSkills[j].IsActive())
                     {
-                        addTime += ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                        addTime += (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                         ingameManager.playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", "skill_icon_28");
                     }
                     if (ingameManager.combatSkills[j].GetIconSpriteName() == "skill_icon_44"
                         && ingameManager.combatSkills[j].IsActive())
                     {
-                        addTime += ingameManager.combatSkills[j].combatSkill.buffEffectStat;
+                        addTime += (float)ingameManager.combatSkills[j].combatSkill.buffEffectStat;
                         ingameManager.playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", "skill_icon_44");
                     }
                 }
@@ -1636,7 +1636,7 @@ public class Pad : MonoBehaviour {
                 {
                     if (ingameManager.itemList[j].GetIconSpriteName() == "buffSkill_icon_4")
                     {
-                        addTime += ingameManager.itemList[j].combatSkill.buffEffectStat;
+                        addTime += (float)ingameManager.itemList[j].combatSkill.buffEffectStat;
                         ingameManager.playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", ingameManager.itemList[j].GetIconSpriteName());
                         break;
                     }

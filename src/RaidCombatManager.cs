@@ -22,6 +22,8 @@ public class RaidCombatManager : CombatPlayManager
 
 	private RaidStartResult startResult;
 	private bool monsterLive;
+	// The boss's shared HP when this fight began.
+	private int startHp;
 
 	private void Awake()
 	{
@@ -79,7 +81,10 @@ public class RaidCombatManager : CombatPlayManager
 			yield return StartCoroutine(ingamePanel.SceneManager.LoadInventory());
 		}
 		SetDeck(ingamePanel.stageParam.deckType);
-		enemyCombatStat = new EnemyCombatStat(integrity, startResult.raidEnemy, Zenrilin.Model.PlayType.INGAME_COMBAT, null);
+		enemyCombatStat = new EnemyCombatStat(integrity, startResult.raidEnemy, Zenrilin.Model.PlayType.INGAME_COMBAT, startResult.raidRunningStatus);
+		startHp = enemyCombatStat.GetCurrentHp(integrity);
+		// The raid boss fights with its raid phases.
+		startResult.raidEnemy.monsterPhaseDatas = startResult.raidEnemy.raidMonsterPhaseData;
 		combatStat = new CombatStat(startResult.raidEnemy, this);
 		combatStat.GetCombat().SetPadIndex();
 
@@ -103,13 +108,18 @@ public class RaidCombatManager : CombatPlayManager
 	}
 
 	/// <summary>
-	/// Builds the player's stat, cards and skills from the deck.
+	/// Builds the player's stat, cards and skills from the deck. The friend bonus is a percent of
+	/// the deck's HP and attack power; a negative one counts as 0.
 	/// </summary>
 	private void SetDeck(DeckType deckType)
 	{
 		currentDeckType = deckType;
 		playerDecks = ingamePanel.SceneManager.Inventory.GetDeck(deckType);
-		playerCombatStat = new PlayerCombatStat(integrity, playerDecks, player, 0, 0);
+		PlayerCombatStat deckStat = new PlayerCombatStat(integrity, playerDecks, player);
+		RaidFriendBonus bonus = ingamePanel.stageParam.raidInfo.friendBonus;
+		playerCombatStat = new PlayerCombatStat(integrity, playerDecks, player,
+			(int)(Math.Max(bonus.addHp, 0) / 100 * deckStat.GetMaxHp()),
+			(int)(Math.Max(bonus.addAttackPower, 0) / 100 * deckStat.GetAttackPower()));
 
 		for (int i = 0; i < playerMonster.Count; i++)
 		{
@@ -179,7 +189,7 @@ public class RaidCombatManager : CombatPlayManager
 
 	private int GetDamage()
 	{
-		return enemyCombatStat.GetMaxHp() - enemyCombatStat.GetCurrentHp(integrity);
+		return startHp - enemyCombatStat.GetCurrentHp(integrity);
 	}
 
 	private void Update()
@@ -480,16 +490,11 @@ public class RaidCombatManager : CombatPlayManager
 		}
 		else
 		{
-			PlayPhaseMove();
+			fadePanel3D.SetActive(combatStat.GetCurrentPhase() == Phase.DEFENCE);
 			phaseTime = combatStat.GetPhaseTime();
 			ticInterval = 0;
 			stageStatus = StageStatus.PHASE;
 		}
-	}
-
-	private void PlayPhaseMove()
-	{
-		fadePanel3D.SetActive(combatStat.GetCurrentPhase() == Phase.DEFENCE);
 	}
 
 	// One boss only: nothing to defeat and bring on.
@@ -517,7 +522,7 @@ public class RaidCombatManager : CombatPlayManager
 		timeWarningSprite.GetComponent<WarningScript>().StopWarning();
 
 		startMessage.SetActive(true);
-		PlayPhaseMove();
+		fadePanel3D.SetActive(combatStat.GetCurrentPhase() == Phase.DEFENCE);
 		if (configSFX)
 		{
 			AudioSource.PlayClipAtPoint(startFightSound, gameObject.transform.position);

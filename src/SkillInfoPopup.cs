@@ -125,7 +125,7 @@ public class SkillInfoPopup : MonoBehaviour {
 			combatSkillIcon.transform.localPosition = new Vector3(combatSkillIcon.transform.localPosition.x, -66.45f, combatSkillIcon.transform.localPosition.z);
 		}
 		else {
-			gemObject.SetSlot (skill.gemSlotType);
+			gemObject.SetSlot (skill.gemSlotType, false);
 		}
 	}
 	

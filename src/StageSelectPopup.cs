@@ -3,6 +3,7 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using Zenrilin.Model;
+using Zenrilin.Support;
 using Zenrilin.Util;
 
 /// <summary>

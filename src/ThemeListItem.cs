@@ -103,7 +103,7 @@ public class ThemeListItem : MonoBehaviour {
 		BannerText popup = SceneManager.Instance.Popup<BannerText>("BannerText");
 		popup.onFinishAnimation = () => waiting = false;
 		
-		popup.ShowBanner(theme.themeName, false);
+		popup.ShowBanner(this.theme.themeName, false);
 		
 		while(waiting) {
 			yield return null;

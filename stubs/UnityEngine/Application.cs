@@ -13,14 +13,10 @@ namespace UnityEngine
 	{
 		public static string loadedLevelName { get { return Engine.s_LoadedLevelName; } }
 		public static int loadedLevel { get { return Engine.s_LoadedLevel; } }
-		public static int levelCount { get { return Engine.LevelCount; } }
-		public static bool isLoadingLevel { get { return Engine.IsLoadingLevel; } }
 
 		// The level is loaded at the end of the current frame (see Engine).
 		public static void LoadLevel(string name) { Engine.RequestLevel(name, false); }
-		public static void LoadLevel(int index) { Engine.RequestLevel(index, false); }
 		public static AsyncOperation LoadLevelAsync(string levelName) { return Engine.RequestLevel(levelName, true); }
-		public static AsyncOperation LoadLevelAsync(int index) { return Engine.RequestLevel(index, true); }
 
 		public static RuntimePlatform platform
 		{
@@ -32,7 +28,6 @@ namespace UnityEngine
 			}
 		}
 		public static bool isEditor { get { return false; } }
-		public static bool isPlaying { get { return true; } }
 
 		public static void Quit() { Engine.s_QuitRequested = true; }
 
@@ -75,7 +70,7 @@ namespace UnityEngine
 
 	public sealed class Time
 	{
-		static float s_Time, s_DeltaTime, s_UnscaledDeltaTime, s_RealTime, s_LevelLoadTime;
+		static float s_Time, s_DeltaTime, s_UnscaledDeltaTime, s_RealTime;
 		static int s_FrameCount;
 		static float s_TimeScale = 1f;
 
@@ -84,9 +79,7 @@ namespace UnityEngine
 		public static float smoothDeltaTime { get { return s_DeltaTime; } }
 		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return s_RealTime; } }
-		public static float timeSinceLevelLoad { get { return s_Time - s_LevelLoadTime; } }
 		public static int frameCount { get { return s_FrameCount; } }
-		public static float fixedDeltaTime { get; set; }
 
 		public static float timeScale
 		{
@@ -103,11 +96,9 @@ namespace UnityEngine
 			s_RealTime += dt;
 		}
 
-		internal static void LevelLoaded() { s_LevelLoadTime = s_Time; }
-
 		internal static void ResetClock()
 		{
-			s_Time = s_DeltaTime = s_UnscaledDeltaTime = s_RealTime = s_LevelLoadTime = 0f;
+			s_Time = s_DeltaTime = s_UnscaledDeltaTime = s_RealTime = 0f;
 			s_FrameCount = 0;
 			s_TimeScale = 1f;
 		}
@@ -128,10 +119,6 @@ namespace UnityEngine
 
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void Break() { }
 
 		static void Write(string prefix, object message)
 		{
@@ -145,8 +132,6 @@ namespace UnityEngine
 		public static Object Load(string path) { return null; }
 		public static Object Load(string path, Type systemTypeInstance) { return null; }
 		public static T Load<T>(string path) where T : Object { return null; }
-		public static Object[] LoadAll(string path) { return new Object[0]; }
-		public static Object[] LoadAll(string path, Type systemTypeInstance) { return new Object[0]; }
 		public static void UnloadAsset(Object assetToUnload) { }
 
 		public static AsyncOperation UnloadUnusedAssets()
@@ -170,12 +155,8 @@ namespace UnityEngine
 			return bundle;
 		}
 
-		public Object mainAsset { get { return null; } }
-		public bool Contains(string name) { return false; }
 		public Object Load(string name) { return null; }
 		public Object Load(string name, Type type) { return null; }
-		public Object[] LoadAll() { return new Object[0]; }
-		public Object[] LoadAll(Type type) { return new Object[0]; }
 		public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }
 	}
 
@@ -194,15 +175,12 @@ namespace UnityEngine
 
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
-		public static float dpi { get { return 326f; } }
-		public static bool fullScreen { get; set; }
-		public static int sleepTimeout { get; set; }
 
+		// The host picks the screen size with this (1136x640 by default).
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
 			s_Width = width;
 			s_Height = height;
-			fullScreen = fullscreen;
 		}
 
 		public static ScreenOrientation orientation
@@ -236,7 +214,6 @@ namespace UnityEngine
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 		public static DeviceType deviceType { get { return DeviceType.Desktop; } }
 		public static int systemMemorySize { get { return (int)(GC.GetGCMemoryInfo().TotalAvailableMemoryBytes / (1024 * 1024)); } }
-		public static int processorCount { get { return Environment.ProcessorCount; } }
 	}
 
 	public struct Touch
@@ -253,24 +230,12 @@ namespace UnityEngine
 	public sealed class Input
 	{
 		public static int touchCount { get { return 0; } }
-		public static Touch[] touches { get { return new Touch[0]; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-		public static bool multiTouchEnabled { get; set; }
 		public static Vector3 mousePosition { get { return Vector3.zero; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static bool anyKey { get { return false; } }
-		public static bool anyKeyDown { get { return false; } }
-		public static string inputString { get { return ""; } }
 		public static bool GetMouseButton(int button) { return false; }
 		public static bool GetMouseButtonDown(int button) { return false; }
 		public static bool GetMouseButtonUp(int button) { return false; }
 		public static bool GetKey(KeyCode key) { return false; }
-		public static bool GetKeyDown(KeyCode key) { return false; }
-		public static bool GetKeyUp(KeyCode key) { return false; }
-		public static bool GetKey(string name) { return false; }
-		public static bool GetKeyDown(string name) { return false; }
-		public static bool GetKeyUp(string name) { return false; }
-		public static float GetAxis(string axisName) { return 0f; }
-		public static float GetAxisRaw(string axisName) { return 0f; }
 	}
 }

@@ -69,7 +69,7 @@ namespace UnityEngine
 		// ================= host API =================
 
 		/// <summary>Registers the code that builds the scene loaded by Application.LoadLevel(name).
-		/// Registration order gives the level index (Application.loadedLevel, LoadLevel(int)).</summary>
+		/// Registration order gives the level index (Application.loadedLevel).</summary>
 		public static void RegisterScene(string name, Action build)
 		{
 			s_Scenes[name] = build;
@@ -786,19 +786,6 @@ namespace UnityEngine
 			return s_PendingLevelOp;
 		}
 
-		internal static AsyncOperation RequestLevel(int index, bool async)
-		{
-			if (index < 0 || index >= s_SceneOrder.Count)
-			{
-				Debug.LogError("Level " + index + " couldn't be loaded because it has not been added to the build settings.");
-				return null;
-			}
-			return RequestLevel(s_SceneOrder[index], async);
-		}
-
-		internal static bool IsLoadingLevel { get { return s_PendingLevel != null || s_Loading; } }
-		internal static int LevelCount { get { return s_SceneOrder.Count; } }
-
 		static void LoadPendingLevel()
 		{
 			AsyncOperation op = s_PendingLevelOp;
@@ -816,8 +803,6 @@ namespace UnityEngine
 
 			s_LoadedLevelName = name;
 			s_LoadedLevel = s_SceneOrder.IndexOf(name);
-			Time.LevelLoaded();
-			HashSet<GameObject> before = new HashSet<GameObject>(s_GameObjects, ReferenceEqualityComparer.Instance);
 			s_Loading = true;
 			try
 			{
@@ -831,9 +816,10 @@ namespace UnityEngine
 			{
 				s_Loading = false;
 			}
+			// Wake what the builder made (already awake behaviours are left as they are).
 			foreach (GameObject go in s_GameObjects.ToArray())
 			{
-				if (before.Contains(go) || go.m_Destroyed || !go.activeInHierarchy) continue;
+				if (go.m_Destroyed || !go.activeInHierarchy) continue;
 				foreach (Component c in go.m_Components.ToArray())
 				{
 					MonoBehaviour mb = c as MonoBehaviour;

@@ -1,6 +1,5 @@
 // Stand-in for Unity 4.x's enums and script attributes used by the game and the other stand-ins.
-// Values follow Unity's numbering; attributes are metadata only (RequireComponent is honoured by
-// GameObject.AddComponent).
+// Values follow Unity's numbering; attributes are metadata only.
 using System;
 
 namespace UnityEngine
@@ -20,13 +19,8 @@ namespace UnityEngine
 		OSXEditor = 0,
 		OSXPlayer = 1,
 		WindowsPlayer = 2,
-		OSXWebPlayer = 3,
-		OSXDashboardPlayer = 4,
-		WindowsWebPlayer = 5,
 		WindowsEditor = 7,
 		IPhonePlayer = 8,
-		PS3 = 9,
-		XBOX360 = 10,
 		Android = 11,
 		LinuxPlayer = 13
 	}
@@ -95,39 +89,7 @@ namespace UnityEngine
 	public enum KeyCode
 	{
 		None = 0,
-		Backspace = 8,
-		Tab = 9,
-		Clear = 12,
-		Return = 13,
-		Pause = 19,
-		Escape = 27,
-		Space = 32,
-		Alpha0 = 48, Alpha1 = 49, Alpha2 = 50, Alpha3 = 51, Alpha4 = 52,
-		Alpha5 = 53, Alpha6 = 54, Alpha7 = 55, Alpha8 = 56, Alpha9 = 57,
-		A = 97, B = 98, C = 99, D = 100, E = 101, F = 102, G = 103, H = 104, I = 105, J = 106,
-		K = 107, L = 108, M = 109, N = 110, O = 111, P = 112, Q = 113, R = 114, S = 115, T = 116,
-		U = 117, V = 118, W = 119, X = 120, Y = 121, Z = 122,
-		Delete = 127,
-		KeypadEnter = 271,
-		UpArrow = 273,
-		DownArrow = 274,
-		RightArrow = 275,
-		LeftArrow = 276,
-		Insert = 277,
-		Home = 278,
-		End = 279,
-		PageUp = 280,
-		PageDown = 281,
-		RightShift = 303,
-		LeftShift = 304,
-		RightControl = 305,
-		LeftControl = 306,
-		RightAlt = 307,
-		LeftAlt = 308,
-		Mouse0 = 323,
-		Mouse1 = 324,
-		Mouse2 = 325,
-		Menu = 319
+		Escape = 27
 	}
 
 	public enum WrapMode
@@ -160,14 +122,6 @@ namespace UnityEngine
 		LowerRight = 8
 	}
 
-	public enum FontStyle
-	{
-		Normal = 0,
-		Bold = 1,
-		Italic = 2,
-		BoldAndItalic = 3
-	}
-
 	public enum TextureFormat
 	{
 		Alpha8 = 1,
@@ -179,28 +133,6 @@ namespace UnityEngine
 		DXT1 = 10,
 		DXT5 = 12,
 		RGBA4444 = 13
-	}
-
-	public enum FilterMode
-	{
-		Point = 0,
-		Bilinear = 1,
-		Trilinear = 2
-	}
-
-	public enum TextureWrapMode
-	{
-		Repeat = 0,
-		Clamp = 1
-	}
-
-	public enum CameraClearFlags
-	{
-		Skybox = 1,
-		Color = 2,
-		SolidColor = 2,
-		Depth = 3,
-		Nothing = 4
 	}
 
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
@@ -221,15 +153,5 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = false)]
 	public sealed class ExecuteInEditMode : Attribute
 	{
-	}
-
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-	public sealed class RequireComponent : Attribute
-	{
-		internal Type m_Type0, m_Type1, m_Type2;
-
-		public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; }
-		public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
 	}
 }

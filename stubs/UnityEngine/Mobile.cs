@@ -17,7 +17,6 @@ namespace UnityEngine
 	public static class AndroidJNI
 	{
 		public static int AttachCurrentThread() { return 0; }
-		public static int DetachCurrentThread() { return 0; }
 	}
 
 	public class AndroidJavaObject : IDisposable
@@ -28,22 +27,11 @@ namespace UnityEngine
 
 		public void Call(string methodName, params object[] args) { }
 		public ReturnType Call<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-		public void CallStatic(string methodName, params object[] args) { }
-		public ReturnType CallStatic<ReturnType>(string methodName, params object[] args) { return default(ReturnType); }
-
-		public FieldType Get<FieldType>(string fieldName) { return Dummy<FieldType>(); }
-		public void Set<FieldType>(string fieldName, FieldType val) { }
-		public FieldType GetStatic<FieldType>(string fieldName) { return Dummy<FieldType>(); }
-		public void SetStatic<FieldType>(string fieldName, FieldType val) { }
-
-		static T Dummy<T>()
+		public FieldType GetStatic<FieldType>(string fieldName)
 		{
-			if (typeof(T) == typeof(AndroidJavaObject)) return (T)(object)new AndroidJavaObject("java.lang.Object");
-			return default(T);
+			if (typeof(FieldType) == typeof(AndroidJavaObject)) return (FieldType)(object)new AndroidJavaObject("java.lang.Object");
+			return default(FieldType);
 		}
-
-		public IntPtr GetRawObject() { return IntPtr.Zero; }
-		public IntPtr GetRawClass() { return IntPtr.Zero; }
 
 		public void Dispose() { }
 

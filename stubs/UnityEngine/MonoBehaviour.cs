@@ -12,8 +12,6 @@ namespace UnityEngine
 		internal bool m_OnEnableCalled;
 		internal int m_StartState;      // 0 not queued, 1 queued, 2 Start called
 
-		public bool useGUILayout { get; set; }
-
 		public static void print(object message) { Debug.Log(message); }
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return Engine.StartCoroutine(this, routine, null); }

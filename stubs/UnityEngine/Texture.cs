@@ -12,9 +12,6 @@ namespace UnityEngine
 	{
 		public virtual int width { get { return 0; } set { } }
 		public virtual int height { get { return 0; } set { } }
-		public FilterMode filterMode { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
-		public int anisoLevel { get; set; }
 	}
 
 	public sealed class Texture2D : Texture
@@ -23,15 +20,12 @@ namespace UnityEngine
 		int m_Height;
 		Color32[] m_Pixels;
 
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-
 		public Texture2D(int width, int height, TextureFormat format, bool mipmap)
 		{
 			m_Width = width;
 			m_Height = height;
 			m_Pixels = new Color32[width * height];
 			this.format = format;
-			mipmapCount = mipmap ? 1 : 0;
 			name = "";
 		}
 
@@ -45,19 +39,12 @@ namespace UnityEngine
 		public override int width { get { return m_Width; } set { } }
 		public override int height { get { return m_Height; } set { } }
 		public TextureFormat format { get; private set; }
-		public int mipmapCount { get; private set; }
 
 		public Color32[] GetPixels32() { return (Color32[])m_Pixels.Clone(); }
-		public Color32[] GetPixels32(int miplevel) { return GetPixels32(); }
 
 		public void SetPixels32(Color32[] colors)
 		{
 			Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length));
-		}
-
-		public Color[] GetPixels()
-		{
-			return GetPixels(0, 0, m_Width, m_Height);
 		}
 
 		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
@@ -69,25 +56,6 @@ namespace UnityEngine
 			return block;
 		}
 
-		public void SetPixels(Color[] colors)
-		{
-			SetPixels(0, 0, m_Width, m_Height, colors);
-		}
-
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int row = 0; row < blockHeight; row++)
-				for (int col = 0; col < blockWidth; col++)
-					m_Pixels[(y + row) * m_Width + x + col] = colors[row * blockWidth + col];
-		}
-
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, m_Width - 1);
-			y = Mathf.Clamp(y, 0, m_Height - 1);
-			return m_Pixels[y * m_Width + x];
-		}
-
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x < 0 || y < 0 || x >= m_Width || y >= m_Height) return;
@@ -96,8 +64,6 @@ namespace UnityEngine
 
 		// The pixels held here are the texture; there is no GPU copy to upload.
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
-		public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
 
 		public bool Resize(int width, int height)
 		{
@@ -105,12 +71,6 @@ namespace UnityEngine
 			m_Height = height;
 			m_Pixels = new Color32[width * height];
 			return true;
-		}
-
-		public bool Resize(int width, int height, TextureFormat format, bool hasMipMap)
-		{
-			this.format = format;
-			return Resize(width, height);
 		}
 
 		// Shelf packing, tallest first, into the smallest power-of-two square (up to maximumAtlasSize)

@@ -135,7 +135,7 @@ namespace Zenrilin.Ingame
 
 		public override float GetTicInterval()
 		{
-			return monsterPhaseData.ticInterval;
+			return (float)monsterPhaseData.ticInterval;
 		}
 
 		private void ShowPad()
@@ -182,8 +182,8 @@ namespace Zenrilin.Ingame
 			{
 				int index = Random.Range(0, candidatePadPosition.Count);
 				ingameManager.padsList[candidatePadPosition[index]].Selected(CombatPlayManager.GetPadPositionByIndex(candidatePadPosition[index]), IsCritical(), FindSpecialPadId(), monsterPhaseData.GetPhaseType(),
-				                                                             monsterPhaseData.padForecastTime + Random.Range(monsterPhaseData.minAdjustValue, monsterPhaseData.maxAdjustValue),
-				                                                             monsterPhaseData.padAppearTime + Random.Range(monsterPhaseData.delayMinAdjustValue, monsterPhaseData.delayMaxAdjustValue));
+				                                                             (float)monsterPhaseData.padForecastTime + Random.Range((float)monsterPhaseData.minAdjustValue, (float)monsterPhaseData.maxAdjustValue),
+				                                                             (float)monsterPhaseData.padAppearTime + Random.Range((float)monsterPhaseData.delayMinAdjustValue, (float)monsterPhaseData.delayMaxAdjustValue));
 				// Removing the chosen slot keeps two pads from landing on the same cell in one
 				// wave.
 				candidatePadPosition.RemoveAt(index);

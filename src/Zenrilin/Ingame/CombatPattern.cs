@@ -28,7 +28,7 @@ namespace Zenrilin.Ingame
 			// The first pattern entry is read here, so patternDatas must not be empty or Init
 			// fails.
 			this.padIndex = CombatPlayManager.GetPadIndexByRowCol(monsterPhaseData.patternDatas[patternIndex].rowOrder, monsterPhaseData.patternDatas[patternIndex].columnOrder);
-			this.nextInterval = monsterPhaseData.patternDatas[patternIndex].interval;
+			this.nextInterval = (float)monsterPhaseData.patternDatas[patternIndex].interval;
 			base.Init(monsterPhaseData, playerCritRate, enemyCritRate, enemyCriticalFactor, playerCriticalFactor,  manager);
 		}
 
@@ -42,12 +42,12 @@ namespace Zenrilin.Ingame
 				    && ingameManager.CheckPossiblePadSpwanPosition(CombatPlayManager.GetPadPositionByIndex(padIndex)))
 				{
 					ingameManager.padsList[padIndex].Selected(CombatPlayManager.GetPadPositionByIndex(padIndex), IsCritical(), FindSpecialPadId(), monsterPhaseData.GetPhaseType(),
-					                                          monsterPhaseData.patternDatas[patternIndex].padForecastTime + UnityEngine.Random.Range(monsterPhaseData.minAdjustValue, monsterPhaseData.maxAdjustValue),
-					                                          monsterPhaseData.patternDatas[patternIndex].padDelayTime < 0.5f ? monsterPhaseData.padAppearTime+ UnityEngine.Random.Range(monsterPhaseData.delayMinAdjustValue, monsterPhaseData.delayMaxAdjustValue) : monsterPhaseData.patternDatas[patternIndex].padDelayTime + UnityEngine.Random.Range(monsterPhaseData.delayMinAdjustValue, monsterPhaseData.delayMaxAdjustValue));
+					                                          (float)monsterPhaseData.patternDatas[patternIndex].padForecastTime + UnityEngine.Random.Range((float)monsterPhaseData.minAdjustValue, (float)monsterPhaseData.maxAdjustValue),
+					                                          monsterPhaseData.patternDatas[patternIndex].padDelayTime < 0.5f ? (float)monsterPhaseData.padAppearTime+ UnityEngine.Random.Range((float)monsterPhaseData.delayMinAdjustValue, (float)monsterPhaseData.delayMaxAdjustValue) : (float)monsterPhaseData.patternDatas[patternIndex].padDelayTime + UnityEngine.Random.Range((float)monsterPhaseData.delayMinAdjustValue, (float)monsterPhaseData.delayMaxAdjustValue));
 				}
 				// The interval is read from the entry just played, so it sets the wait before the
 				// next entry.
-				nextInterval = monsterPhaseData.patternDatas[patternIndex].interval;
+				nextInterval = (float)monsterPhaseData.patternDatas[patternIndex].interval;
 				++patternIndex;
 				if (patternIndex < monsterPhaseData.patternDatas.Count)
 				{

@@ -5,7 +5,8 @@ using Zenrilin.Model;
 /// <summary>
 /// Phase clock of one enemy. The enemy's phases run in phaseOrder and start over after the last
 /// one; each phase gets a fresh ICombat of its combat type, initialised with the critical rates
-/// and factors of both sides. The pad pop counts of the manager start at 0 in every phase.
+/// and factors of both sides, and handed to every pad. The pad pop counts of the manager start
+/// at 0 in every phase.
 /// </summary>
 public class CombatStat
 {
@@ -53,6 +54,12 @@ public class CombatStat
 		PlayerCombatStat playerCombatStat = manager.GetPlayerCombatStat();
 		combat.Init(phaseData, playerCombatStat.GetCriticalRate(), (float)enemy.criticalAttackRate, (float)enemy.criticalAttackFactor, playerCombatStat.GetCriticalFactor(), manager);
 		currentPhase = phaseData.GetPhaseType();
+
+		// The pads report taps, timeouts and cool downs to the combat of the running phase.
+		foreach (Pad pad in manager.padsList)
+		{
+			pad.combatManager = combat;
+		}
 
 		manager.amoebaPopCount = 0;
 		manager.movingPadPopCount = 0;

@@ -89,8 +89,8 @@ namespace Zenrilin.Ingame
 				{
 					int index = UnityEngine.Random.Range(0, candidatePadPosition.Count);
 					ingameManager.padsList[candidatePadPosition[index]].Selected(CombatPlayManager.GetPadPositionByIndex(candidatePadPosition[index]), IsCritical(), FindSpecialPadId(), monsterPhaseData.GetPhaseType(),
-					                                                             monsterPhaseData.padForecastTime + UnityEngine.Random.Range(monsterPhaseData.minAdjustValue, monsterPhaseData.maxAdjustValue),
-					                                                             monsterPhaseData.padAppearTime + UnityEngine.Random.Range(monsterPhaseData.delayMinAdjustValue, monsterPhaseData.delayMaxAdjustValue));
+					                                                             (float)monsterPhaseData.padForecastTime + UnityEngine.Random.Range((float)monsterPhaseData.minAdjustValue, (float)monsterPhaseData.maxAdjustValue),
+					                                                             (float)monsterPhaseData.padAppearTime + UnityEngine.Random.Range((float)monsterPhaseData.delayMinAdjustValue, (float)monsterPhaseData.delayMaxAdjustValue));
 					candidatePadPosition.RemoveAt(index);
 				}
 			}
@@ -173,7 +173,7 @@ namespace Zenrilin.Ingame
 
 		public override float GetTicInterval()
 		{
-			return monsterPhaseData.ticInterval;
+			return (float)monsterPhaseData.ticInterval;
 		}
 	}
 }

@@ -186,7 +186,7 @@ namespace Zenrilin.Ingame
 				// Disables the tap collider so a tap cannot skip the drill while the pad is live.
 				gameObject.GetComponent<BoxCollider>().enabled = false;
 
-				step2Pads[0].Generation(Phase.OFFENCE, 0);
+				step2Pads[0].Generation(Phase.OFFENCE, 0, false);
 
 				step2Fingers[0].SetActive(true);
 
@@ -237,7 +237,7 @@ namespace Zenrilin.Ingame
 
 				// Only this drill passes a direction, and Step2PadsRegenerate repeats the same
 				// arguments for case 1 so a retry looks identical.
-				step2Pads[1].Generation(Phase.OFFENCE, 1, Direction.DOWN);
+				step2Pads[1].Generation(Phase.OFFENCE, 1, Direction.DOWN, false);
 
 				step2Fingers[1].SetActive(true);
 
@@ -286,7 +286,7 @@ namespace Zenrilin.Ingame
 				textBoxBottom.SetActive(true);
 				talkLabel[5].gameObject.SetActive(true);
 				
-				step2Pads[2].Generation(Phase.OFFENCE, 2);
+				step2Pads[2].Generation(Phase.OFFENCE, 2, false);
 				
 				step2Fingers[2].SetActive(true);
 
@@ -801,7 +801,7 @@ namespace Zenrilin.Ingame
 	{
 		for(int i = 0; i < step4Pads.Count; i++)
 		{
-			step4Pads[i].Generation(Phase.OFFENCE, 0);
+			step4Pads[i].Generation(Phase.OFFENCE, 0, false);
 			yield return new WaitForSeconds(0.2f);
 		}
 	}
@@ -814,7 +814,7 @@ namespace Zenrilin.Ingame
 			// after a pad is spawned.
 			if(!step5Pads[i].IsLive())
 			{
-				step5Pads[i].Generation(Phase.DEFENCE, 0);
+				step5Pads[i].Generation(Phase.DEFENCE, 0, false);
 				yield return new WaitForSeconds(0.2f);
 			}
 		}
@@ -839,13 +839,13 @@ namespace Zenrilin.Ingame
 		switch(num)
 		{
 		case 0:
-			step2Pads[0].Generation(Phase.OFFENCE, 0);
+			step2Pads[0].Generation(Phase.OFFENCE, 0, false);
 			break;
 		case 1:
-			step2Pads[1].Generation(Phase.OFFENCE, 1, Direction.DOWN);
+			step2Pads[1].Generation(Phase.OFFENCE, 1, Direction.DOWN, false);
 			break;
 		case 2:
-			step2Pads[2].Generation(Phase.OFFENCE, 2);
+			step2Pads[2].Generation(Phase.OFFENCE, 2, false);
 			break;
 		}
 

@@ -17,7 +17,7 @@ namespace Zenrilin.Ingame
 		public virtual void Init(MonsterPhaseData monsterPhaseData, float playerCriticalRate, float enemyCriticlRate, float enemyCriticalFactor, float playerCriticalFactor, CombatPlayManager manager)
 		{
 			// Rolled once per phase, so every pad in the phase uses the same concealed-pad rate.
-			currentSpecial4Rate = UnityEngine.Random.Range(monsterPhaseData.specialPad4AppearMinRate, monsterPhaseData.specialPad4AppearMaxRate);
+			currentSpecial4Rate = UnityEngine.Random.Range((float)monsterPhaseData.specialPad4AppearMinRate, (float)monsterPhaseData.specialPad4AppearMaxRate);
 		}
 
 		//use for pattern compare

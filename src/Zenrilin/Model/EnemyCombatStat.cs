@@ -10,7 +10,7 @@ namespace Zenrilin.Model
 
 		private string hpKey;
 		private int maxHp;
-		private long currentHp;
+		private int currentHp;
 		private int attackPower;
 		private float criticalFactor;
 
@@ -42,9 +42,9 @@ namespace Zenrilin.Model
 		/// <summary>
 		/// Returns 0 when the HP fails the integrity check.
 		/// </summary>
-		public long GetCurrentHp(CombatIntegrity integrity)
+		public int GetCurrentHp(CombatIntegrity integrity)
 		{
-			if (integrity.IsRightValue(hpKey, (int)currentHp))
+			if (integrity.IsRightValue(hpKey, currentHp))
 			{
 				return currentHp;
 			}
@@ -52,7 +52,8 @@ namespace Zenrilin.Model
 		}
 
 		/// <summary>
-		/// The HP is kept between 0 and max HP, and changes only if the store accepts it.
+		/// The HP is kept between 0 and max HP, and changes only if the store accepts it. A long is
+		/// taken since heals add long amounts.
 		/// </summary>
 		public void SetCurrentHp(CombatIntegrity integrity, long hp)
 		{
@@ -64,9 +65,9 @@ namespace Zenrilin.Model
 			{
 				hp = 0;
 			}
-			if (integrity.IsIntegrityValue(hpKey, (int)currentHp, (int)hp))
+			if (integrity.IsIntegrityValue(hpKey, currentHp, (int)hp))
 			{
-				currentHp = hp;
+				currentHp = (int)hp;
 			}
 		}
 

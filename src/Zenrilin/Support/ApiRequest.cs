@@ -156,7 +156,7 @@ namespace Zenrilin.Support
         /// session id are read again.
         /// </summary>
         public IEnumerator Send<T>(
-            Action<T> okAction,
+            Action<T> okAction = null,
             Func<int, string, bool> errorHandler = null,
             Action<float> progressAction = null)
         {
