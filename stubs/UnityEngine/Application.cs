@@ -129,9 +129,22 @@ namespace UnityEngine
 	// There are no built-in assets: every Load answers null.
 	public sealed class Resources
 	{
-		public static Object Load(string path) { return null; }
-		public static Object Load(string path, Type systemTypeInstance) { return null; }
-		public static T Load<T>(string path) where T : Object { return null; }
+		public static Object Load(string path) { return Placeholder(path, typeof(Object)); }
+		public static Object Load(string path, Type systemTypeInstance) { return Placeholder(path, systemTypeInstance); }
+		public static T Load<T>(string path) where T : Object { return Placeholder(path, typeof(T)) as T; }
+
+		/// <summary>There are no prefabs or sounds here: an asset the host registered as a blank
+		/// placeholder (Engine.Assets), else a blank texture where a texture is asked for (the art
+		/// is missing), else nothing.</summary>
+		internal static Object Placeholder(string name, Type type)
+		{
+			Object asset;
+			if (Engine.Assets.TryGetValue(name, out asset) && type.IsInstanceOfType(asset)) return asset;
+			if (type != typeof(Texture2D)) return null;
+			Texture2D texture = new Texture2D(128, 128, TextureFormat.ARGB32, false);
+			texture.name = name;
+			return texture;
+		}
 		public static void UnloadAsset(Object assetToUnload) { }
 
 		public static AsyncOperation UnloadUnusedAssets()
@@ -144,7 +157,7 @@ namespace UnityEngine
 	}
 
 	// A bundle file cannot be read here: CreateFromFile gives a bundle for an existing file (null
-	// otherwise), and that bundle contains nothing.
+	// otherwise), and that bundle holds only blank placeholder textures.
 	public sealed class AssetBundle : Object
 	{
 		public static AssetBundle CreateFromFile(string path)
@@ -156,7 +169,7 @@ namespace UnityEngine
 		}
 
 		public Object Load(string name) { return null; }
-		public Object Load(string name, Type type) { return null; }
+		public Object Load(string name, Type type) { return Resources.Placeholder(name, type); }
 		public void Unload(bool unloadAllLoadedObjects) { m_Destroyed = true; }
 	}
 

@@ -12,7 +12,7 @@
 //   5. Coroutines whose wait is over (null or any other value: next frame; WaitForSeconds: game
 //      time; a Coroutine: until it ends; AsyncOperation: until isDone; a nested IEnumerator runs
 //      in place, like Unity 5.3 and later).
-//   6. LateUpdate; 7. coroutines waiting on WaitForEndOfFrame; 8. due Destroy calls;
+//   6. LateUpdate, then OnGUI (once: there is one GUI event a frame); 7. coroutines waiting on WaitForEndOfFrame; 8. due Destroy calls;
 //   9. a level requested with Application.LoadLevel(Async): every root object not marked with
 //      DontDestroyOnLoad is destroyed, then the scene's builder runs. Awake/OnEnable of the objects
 //      a builder makes run after the builder returns (as Unity wakes a scene once it is loaded), so
@@ -77,6 +77,10 @@ namespace UnityEngine
 		}
 
 		/// <summary>Set by Application.Quit().</summary>
+		/// <summary>Blank placeholders of the assets in the game's Resources folders, by path
+		/// (Unity reads them from the project; the art is missing here).</summary>
+		public static readonly Dictionary<string, Object> Assets = new Dictionary<string, Object>();
+
 		public static bool QuitRequested { get { return s_QuitRequested; } }
 
 		/// <summary>Application.persistentDataPath (also where PlayerPrefs are kept). Setting it
@@ -114,6 +118,8 @@ namespace UnityEngine
 			RunCoroutines();
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
 				if (IsRunning(mb)) CallMessage(mb, "LateUpdate");
+			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
+				if (IsRunning(mb)) CallMessage(mb, "OnGUI");
 			RunEndOfFrame();
 			RunDestroys();
 			if (s_PendingLevel != null) LoadPendingLevel();
