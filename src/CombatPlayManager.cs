@@ -6,6 +6,7 @@ using UnityEngine;
 
 using Zenrilin.Ingame;
 using Zenrilin.Model;
+using Zenrilin.Util;
 
 using ICSharpCode.SharpZipLib.Zip;
 using LitJson;
@@ -91,6 +92,7 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	protected bool loadEnd = false;
     protected bool wasCallCoroutineStageResult = false;
     protected bool winning = false;
+	protected bool monsterLive;
 	
 	// 스테이지 상태 관리. 이 상태에 따라 행동이 달라짐.
 	public StageStatus stageStatus;
@@ -474,33 +476,880 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	
 #region public method - interface CCombatEventListener
 
-	protected abstract void ProcessLoading();
-	protected abstract void ProcessInitStage();
 	protected abstract void ProcessThrowBait();
-	protected abstract void ProcessInitEnemy();
-	protected abstract void ProcessPhase();
-	protected abstract void ProcessPhaseEndWait();
-	protected abstract void ProcessPhaseChange();
 	protected abstract void ProcessDefeatMonster();
 	protected abstract void ProcessNextEnemy();
 	protected abstract void ProcessNextEnemyWait();
-	protected abstract void ProcessFinish();
-	protected abstract void ProcessRetryWait();
-	protected abstract void ProcessTutorial();
-	protected abstract void ProcessFail();
-	protected abstract void ProcessFailWait();
-	protected abstract void ProcessResumeCountDown();
 	protected abstract IEnumerator ProcessStageResult();
 	protected abstract void LoadBundle();
 
-	public abstract void Pause();
-	public abstract void Resume();
-	public abstract void PauseExit();
-
-	public abstract void SetItemOption(string opt);
-	public abstract void ReleaseItemOption(string opt);
-
 	public abstract void ChangeDeck(DeckType type);
+
+	/// <summary>
+	/// Runs the process of the current stage status; the combat managers' Update starts with it.
+	/// </summary>
+	protected void ProcessStageStatus()
+	{
+		switch (stageStatus)
+		{
+			case StageStatus.LOADING:
+				ProcessLoading();
+				break;
+			case StageStatus.INIT_STAGE:
+				ProcessInitStage();
+				break;
+			case StageStatus.THROW_BAIT:
+				ProcessThrowBait();
+				break;
+			case StageStatus.INIT_ENEMY:
+				ProcessInitEnemy();
+				break;
+
+			case StageStatus.PHASE:
+				ProcessPhase();
+				break;
+
+			case StageStatus.PHASE_END_WAIT:
+				ProcessPhaseEndWait();
+				break;
+
+			case StageStatus.PHASE_CHANGE:
+				ProcessPhaseChange();
+				break;
+
+			case StageStatus.SHOW_SKILL_EFFECT:
+				ProcessShowSkillEffect();
+				break;
+
+			case StageStatus.DEFEAT_MONSTER:
+				ProcessDefeatMonster();
+				break;
+
+			case StageStatus.NEXT_ENEMY:
+				ProcessNextEnemy();
+				break;
+
+			case StageStatus.NEXT_ENEMY_WAIT:
+				ProcessNextEnemyWait();
+				break;
+
+			case StageStatus.FINISH:
+				ProcessFinish();
+				break;
+
+			case StageStatus.RETRY_WAIT:
+				ProcessRetryWait();
+				break;
+
+			case StageStatus.TUTORIAL:
+				ProcessTutorial();
+				break;
+
+			case StageStatus.FAIL:
+				ProcessFail();
+				break;
+
+			case StageStatus.FAIL_WAIT:
+				ProcessFailWait();
+				break;
+
+			case StageStatus.RESUME_WAIT_COUNTDOWN:
+				ProcessResumeCountDown();
+				break;
+		}
+	}
+
+	/// <summary>
+	/// Once loaded, the loading screen fades out and the HUD shows.
+	/// </summary>
+	protected virtual void ProcessLoading()
+	{
+		if (loadEnd)
+		{
+			if (loadingFadeSprite.alpha <= 0.1f)
+			{
+				loadingPanel.SetActive(false);
+				topPanel.SetActive(true);
+				bottomPanel.SetActive(true);
+				stageStatus = StageStatus.INIT_STAGE;
+			}
+			loadingFadeSprite.alpha -= Time.deltaTime * 2.0f;
+		}
+	}
+
+	/// <summary>
+	/// The player's HP bar fills, then the enemy comes.
+	/// </summary>
+	protected virtual void ProcessInitStage()
+	{
+		if (HpBarSlidingWait == false)
+		{
+			playerHpBar.sliderValue = Mathf.Min(playerHpBar.sliderValue + Time.deltaTime, 1.0f);
+			if (playerHpBar.sliderValue == 1.0f)
+			{
+				ShowPlayerHpLabel();
+				stageStatus = StageStatus.THROW_BAIT;
+			}
+		}
+	}
+
+	/// <summary>
+	/// Once the enemy is in, its HP bar fills and the fight begins.
+	/// </summary>
+	protected virtual void ProcessInitEnemy()
+	{
+		if (isMonsterPop)
+		{
+			enemyHpBar.sliderValue = Mathf.Min(enemyHpBar.sliderValue + Time.deltaTime, 1.0f);
+			if (enemyHpBar.sliderValue == 1.0f)
+			{
+				ShowEnemyHpLabel();
+				stageStatus = StageStatus.NONE;
+				StartCoroutine(BeginCombat(0.0f));
+				combatResult.SetMaxCombatTime(combatStat.GetCombatTime());
+			}
+		}
+	}
+
+	protected virtual void ProcessPhase()
+	{
+		if (phaseTime > 0)
+		{
+			float anotherTimeDown = 0f;
+
+			if (ticInterval > 0)
+			{
+				ticInterval -= Time.deltaTime;
+			}
+			else
+			{
+				if (!timeStop)
+				{
+					combatStat.GetCombat().Tic();
+
+					ticInterval = combatStat.GetCombat().GetTicInterval(); // time reset
+					ticInterval -= Time.deltaTime;
+
+					if (combatStat.GetCombat().GetType().Name.ToString() == typeof(CombatPattern).Name.ToString())
+					{
+						for (int i = 0; i < skillOpt.Count; i++)
+						{
+							if (skillOpt[i] == "FastPad")
+							{
+								for (int j = 0; j < combatSkills.Count; j++)
+								{
+									if (combatSkills[j].GetIconSpriteName() == "skill_icon_29" && combatSkills[j].IsActive())
+									{
+										anotherTimeDown += (((float)combatSkills[j].combatSkill.buffEffectStat * 5 + 5) * 0.01f);
+									}
+								}
+								break;
+							}
+						}
+					}
+				}
+			}
+
+			if (!timeStop)
+			{
+				phaseTime -= Time.deltaTime + anotherTimeDown;
+			}
+
+			if (amoebaPopCount < combatStat.GetCombat().GetMaxSpecialPad3PopCount())
+			{
+				amoebaAppearRate = (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) < 1 ? (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) : 1;
+			}
+
+			if (movingPadPopCount < combatStat.GetCombat().GetMaxSpecialPad5PopCount())
+			{
+				movingPadAppearRate = (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) < 1 ? (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) : 1;
+			}
+		}
+		else
+		{
+			stageStatus = StageStatus.PHASE_END_WAIT;
+		}
+	}
+
+	/// <summary>
+	/// When no pad is left the phase changes; a new phase waits 1 s with its sound, and a defence
+	/// phase ends Berserker.
+	/// </summary>
+	protected virtual void ProcessPhaseEndWait()
+	{
+		if (combatStat.GetCombat().IsExistActivatePad() == false)
+		{
+			phaseInterval = 0;
+
+			combatStat.PhaseChange();
+			if (combatStat.GetBeforePhase() != combatStat.GetCurrentPhase())
+			{
+				phaseInterval = 1.0f;
+				phaseChangeSoundEffect.CheckSoundEffect();
+				phaseChangeSoundEffect.Init(configSFX, combatStat.GetCurrentPhase());
+
+				if (combatStat.GetCurrentPhase() == Phase.DEFENCE)
+				{
+					for (int i = 0; i < 3; i++)
+					{
+						if (combatSkills[i].IsActive() && combatSkills[i] is Berserker)
+						{
+							combatSkills[i].DeActivate();
+						}
+					}
+					if (configSFX)
+					{
+						AudioSource.PlayClipAtPoint(defenceCutSound, gameObject.transform.position);
+					}
+				}
+			}
+
+			stageStatus = StageStatus.PHASE_CHANGE;
+		}
+	}
+
+	/// <summary>
+	/// After the phase interval the new phase runs.
+	/// </summary>
+	protected virtual void ProcessPhaseChange()
+	{
+		if (phaseInterval >= 0)
+		{
+			phaseInterval -= Time.deltaTime;
+			padTouchPossible = false;
+		}
+		else
+		{
+			PlayPhaseMove();
+			phaseTime = combatStat.GetPhaseTime();
+			ticInterval = 0;
+			stageStatus = StageStatus.PHASE;
+		}
+	}
+
+	/// <summary>
+	/// The 3D fade and the monster's move for the current phase.
+	/// </summary>
+	protected virtual void PlayPhaseMove()
+	{
+		if (combatStat.GetCurrentPhase() == Phase.DEFENCE)
+		{
+			fadePanel3D.SetActive(true);
+			monster2D.GetComponent<tk2dSpriteAnimator>().Play("attackMove");
+		}
+		else
+		{
+			fadePanel3D.SetActive(false);
+			monster2D.GetComponent<tk2dSpriteAnimator>().Play("move");
+		}
+	}
+
+	// Statuses only IngameManager acts on: its result, retry, tutorial and defeat countdown.
+	protected virtual void ProcessFinish() {}
+	protected virtual void ProcessRetryWait() {}
+	protected virtual void ProcessTutorial() {}
+	protected virtual void ProcessFail() {}
+	protected virtual void ProcessFailWait() {}
+
+	/// <summary>
+	/// The start of a combat manager's Start: sounds, asset bundles, pad effects and the integrity
+	/// store.
+	/// </summary>
+	protected void LoadCombat()
+	{
+		resumeCountSound = (AudioClip)Resources.Load("Sound/CombatSE/SkillSE/se_skill_22");
+		timeBonusSound = (AudioClip)Resources.Load("Sound/Common/se_icon");
+		LoadBundle();
+		LoadSound();
+
+		padEffectManager.Init(this);
+		integrity = new CombatIntegrity();
+		integrity.Init();
+	}
+
+	/// <summary>
+	/// Three empty skill slots, a new combat result and the player, once the fight is started.
+	/// </summary>
+	protected void PrepareCombat()
+	{
+		combatSkills.Add(null);
+		combatSkills.Add(null);
+		combatSkills.Add(null);
+
+		combatResult = new CombatResult();
+		combatResult.Init(integrity);
+		player = SessionUtil.FindPlayer();
+		oldPlayer = player;
+	}
+
+	/// <summary>
+	/// Shows the deck's monsters on the player's cards and gives each slot its monster's skill, a
+	/// NoneSkill where the slot or the monster's skill is empty.
+	/// </summary>
+	protected void SetDeckMonsters(DeckType deckType)
+	{
+		for (int i = 0; i < playerMonster.Count; i++)
+		{
+			Monster monster = playerDecks.Find(m => m.GetSlotNumber(deckType) == i + 1);
+			playerMonster[i].gameObject.SetActive(monster != null);
+			if (monster != null)
+			{
+				playerMonster[i].Monster = monster;
+			}
+
+			if (monster != null && monster.combatSkill != null)
+			{
+				AddSkillByNum(monster.combatSkill, i);
+			}
+			else
+			{
+				combatSkills[i] = new NoneSkill();
+				combatSkills[i].Init(this, new CombatSkill(), i);
+			}
+			skillButtons[i].GetComponent<SkillButtonScript>().Init(combatSkills[i]);
+		}
+	}
+
+	/// <summary>
+	/// After delayTime the clock is set and the start message shows for startTime (with the fight
+	/// sound at the first enemy); then the phase runs. Waits while paused.
+	/// </summary>
+	protected IEnumerator BeginCombat(float delayTime)
+	{
+		phaseChangeSoundEffect.Init(configSFX, combatStat.GetCurrentPhase());
+
+		padTouchPossible = false;
+		startTime = 1.0f;
+		yield return new WaitForSeconds(delayTime);
+		while (isPause)
+		{
+			yield return null;
+		}
+
+		ResetCombatTime();
+
+		startMessage.SetActive(true);
+		PlayPhaseMove();
+		if (playLevel == 0 && configSFX)
+		{
+			AudioSource.PlayClipAtPoint(startFightSound, gameObject.transform.position);
+		}
+
+		yield return new WaitForSeconds(startTime);
+		while (isPause)
+		{
+			yield return null;
+		}
+		startMessage.SetActive(false);
+		fadePanelForSkill.SetActive(false);
+
+		winning = false;
+		phaseTime = combatStat.GetPhaseTime();
+		EnterPhase();
+	}
+
+	/// <summary>
+	/// Buttons off, the clock at the fight's combat time, no bonus time and no time warning.
+	/// </summary>
+	protected void ResetCombatTime()
+	{
+		SetButtonsEnable(false);
+		combatTime = combatStat.GetCombatTime();
+		combatTimeInt = Mathf.CeilToInt(combatTime);
+		combatTimeLabel.text = combatTimeInt.ToString();
+		TimeBonusSetting(false, false);
+		timeWarningSprite.GetComponent<WarningScript>().StopWarning();
+	}
+
+	/// <summary>
+	/// The fight runs: pads, the first tic at once, PHASE, buttons on and the monster alive.
+	/// </summary>
+	protected void EnterPhase()
+	{
+		padTouchPossible = true;
+		ticInterval = 0;
+		stageStatus = StageStatus.PHASE;
+
+		wasCallCoroutineStageResult = false;
+
+		SetButtonsEnable(true);
+
+		monsterLive = true;
+	}
+
+	/// <summary>
+	/// One frame of the fight's clock: the real combat time grows, combat time and then bonus time
+	/// run down at GetTimeFactor's speed (not while timeStop), the label and warnings follow, and
+	/// at 0 TimeOver ends the fight. Returns TimeOver's false when it spent a Revive instead.
+	/// </summary>
+	protected bool CountDownCombatTime()
+	{
+		float timeFactor = GetTimeFactor();
+		combatResult.AddRealCombatTime(Time.deltaTime * timeFactor);
+		padTouchPossible = true;
+
+		if (!timeStop)
+		{
+			if (combatTime > 0)
+			{
+				combatTime -= Time.deltaTime * timeFactor;
+			}
+			else
+			{
+				bonusTime -= Time.deltaTime * timeFactor;
+			}
+		}
+
+		if (Mathf.CeilToInt(combatTime) != combatTimeInt)
+		{
+			combatTimeInt = Mathf.CeilToInt(combatTime);
+			combatTimeLabel.text = combatTimeInt.ToString();
+			if (combatTimeInt == 0 && bonusTimeInt > 0)
+			{
+				combatTimeLabel.text = bonusTimeInt.ToString();
+				TimeBonusSetting(true, true);
+			}
+			if (combatTimeInt < 8)
+			{
+				if (configSFX)
+				{
+					timeWarnSound.Play();
+				}
+				timeWarningSprite.GetComponent<WarningScript>().WarningLoop(5f);
+			}
+		}
+
+		if (combatTimeInt == 0 && Mathf.CeilToInt(bonusTime) != bonusTimeInt)
+		{
+			bonusTimeInt = Mathf.CeilToInt(bonusTime);
+			timeBonusSlider.sliderValue = bonusTimeInt / 5.0f;
+			combatTimeLabel.text = bonusTimeInt.ToString();
+			combatTimeLabel.gameObject.GetComponent<TweenScale>().Reset();
+			combatTimeLabel.gameObject.GetComponent<TweenScale>().Play(true);
+			if (configSFX)
+			{
+				AudioSource.PlayClipAtPoint(timeBonusSound, transform.position);
+			}
+		}
+
+		if (combatTimeInt == 0 && bonusTimeInt == 0)
+		{
+			return TimeOver();
+		}
+		return true;
+	}
+
+	/// <summary>
+	/// The clock's speed: an active TimeBoost or TimeBreak skill makes it 2 - its buffEffectStat.
+	/// </summary>
+	protected float GetTimeFactor()
+	{
+		float timeFactor = 1f;
+
+		for (int i = 0; i < skillOpt.Count; i++)
+		{
+			if (skillOpt[i] == "TimeBoost")
+			{
+				for (int j = 0; j < combatSkills.Count; j++)
+				{
+					if (combatSkills[j].GetIconSpriteName() == "skill_icon_20")
+					{
+						timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
+						break;
+					}
+				}
+				break;
+			}
+			if (skillOpt[i] == "TimeBreak")
+			{
+				for (int j = 0; j < combatSkills.Count; j++)
+				{
+					if ((combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_21") ||
+						(combatSkills[j].GetIconSpriteName() == "skill_icon_45"))
+					{
+						timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
+						break;
+					}
+				}
+				break;
+			}
+		}
+		return timeFactor;
+	}
+
+	/// <summary>
+	/// Combat and bonus time are out: the fight ends in TIME OVER and the stage result. A Revive
+	/// skill held is spent instead, and then it returns false: the caller's Update ends there.
+	/// </summary>
+	protected bool TimeOver()
+	{
+		combatStat.EndCombat();
+		ResetSkill(false);
+		SetButtonsEnable(false);
+		padTouchPossible = false;
+		for (int i = 0; i < skillOpt.Count; i++)
+		{
+			if (skillOpt[i] == "Revive")
+			{
+				ReleaseSkillOption("Revive");
+				playerBuffIconPanel.GetComponent<BuffIconManager>().SendMessage("ResetBuffIcon", "skill_icon_32");
+				return false;
+			}
+		}
+		timeWarningSprite.GetComponent<WarningScript>().StopWarning();
+		stageStatus = StageStatus.NONE;
+
+		if (configSFX)
+		{
+			AudioSource.PlayClipAtPoint(HitSound[3], transform.position);
+		}
+
+		fadePanel3D.SetActive(true);
+		ingamePanel.SceneManager.Popup<BannerText>("BannerText").ShowBanner("TIME OVER", true);
+
+		wasCallCoroutineStageResult = true;
+		StartCoroutine("ProcessStageResult");
+		return true;
+	}
+
+	/// <summary>
+	/// In the fight buff icons, passive skills and cool times run down; out of it the skill buttons
+	/// are off.
+	/// </summary>
+	protected void ProcessSkillTimers()
+	{
+		if (IsCombatPhase())
+		{
+			playerBuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+			playerDebuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+			enemyBuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+			enemyDebuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+
+			ProcessPassiveActiveTimer();
+
+			foreach (GameObject skill in skillButtons)
+			{
+				skill.GetComponent<SkillButtonScript>().DecreaseCoolTime(Time.deltaTime);
+			}
+		}
+		else
+		{
+			foreach (GameObject skill in skillButtons)
+			{
+				skill.GetComponent<SkillButtonScript>().DisableButton();
+			}
+		}
+	}
+
+	public virtual void Pause()
+	{
+		if (wasCallCoroutineStageResult == false)
+		{
+			EnterPause();
+
+			fadePanel.SetActive(true);
+			pausePanel.SetActive(true);
+
+			PauseAnimations();
+		}
+	}
+
+	/// <summary>
+	/// Stops play and keeps the status to come back to (the one before a skill effect as well).
+	/// </summary>
+	protected void EnterPause()
+	{
+		isPause = true;
+		pauseButton.SetActive(false);
+		SetButtonsEnable(false);
+		padTouchPossible = false;
+
+		resumeWaitCountDown.SetActive(false);
+
+		if (stageStatus != StageStatus.RESUME_WAIT_COUNTDOWN)
+		{
+			if (stageStatus == StageStatus.SHOW_SKILL_EFFECT)
+			{
+				secondBeforeStatus = beforeStatus;
+			}
+			else
+			{
+				combatStat.GetCombat().ChangePadStatusToNone();
+			}
+
+			beforeStatus = stageStatus;
+		}
+		stageStatus = StageStatus.PAUSE;
+	}
+
+	/// <summary>
+	/// Freezes the camera, skill buttons, monster, missiles, pads and looping skill sounds.
+	/// </summary>
+	protected void PauseAnimations()
+	{
+		// Camera & Skill Animations
+		camera3D.GetComponent<CameraShake>().Pause();
+
+		foreach(GameObject item in skillButtons)
+		{
+			item.GetComponent<SkillButtonScript>().pause = true;
+		}
+
+		// Monster Animations
+		monsterMoveManager.pause = true;
+
+		foreach (GameObject missile in monsterMoveManager.monsterMissileList)
+		{
+			missile.GetComponent<MonsterMissile>().Pause();
+			missile.GetComponent<ParticleSystem>().Pause();
+		}
+		foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
+		{
+			if (pos.activeSelf)
+			{
+				pos.GetComponent<MissileBreakAnimator>().Pause();
+			}
+		}
+		foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
+		{
+			if (playerMissile.activeSelf == true)
+			{
+				playerMissile.GetComponent<PlayerMissile>().Pause();
+				playerMissile.GetComponent<ParticleSystem>().Pause();
+			}
+		}
+
+		// Pad Animations
+		foreach (Pad pad in padsList)
+		{
+			pad.Pause();
+		}
+
+		if (configSFX)
+		{
+			for (int i = 0; i < combatSkills.Count; i++)
+			{
+				if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
+				{
+					if ((combatSkills[i].skillSoundSource).loop == true)
+					{
+						(combatSkills[i].skillSoundSource).Stop();
+					}
+				}
+			}
+		}
+	}
+
+	public virtual void Resume()
+	{
+		StartResumeCountDown();
+
+		fadePanel.SetActive(false);
+		pausePanel.SetActive(false);
+
+		stageStatus = StageStatus.RESUME_WAIT_COUNTDOWN;
+	}
+
+	/// <summary>
+	/// Shows the resume count from 3 with its sound and the pause button again.
+	/// </summary>
+	protected void StartResumeCountDown()
+	{
+		resumeWaitCount = 3;
+		resumeWaitTime = RESUME_WAIT_TIME;
+		resumeWaitCountDown.SetActive(true);
+
+		if (configSFX)
+		{
+			AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+		}
+		resumeWaitCountDown.GetComponentInChildren<UILabel>().text = resumeWaitCount.ToString();
+		pauseButton.SetActive(true);
+	}
+
+	/// <summary>
+	/// Counts 3, 2, 1, GO over RESUME_WAIT_TIME, then play goes on.
+	/// </summary>
+	protected virtual void ProcessResumeCountDown()
+	{
+		if (resumeWaitTime > 0)
+		{
+			CountDownResume();
+		}
+		else
+		{
+			EndPause();
+		}
+	}
+
+	/// <summary>
+	/// One frame of the resume count: 2 under 2.1 s, 1 under 1.4 s, GO! under 0.7 s.
+	/// </summary>
+	protected void CountDownResume()
+	{
+		switch (resumeWaitCount)
+		{
+			case 3:
+				if (resumeWaitTime < 2.1f)
+				{
+					resumeWaitCount--;
+					resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "2";
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+					if (configSFX)
+					{
+						AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+					}
+				}
+				break;
+			case 2:
+				if (resumeWaitTime < 1.4f)
+				{
+					resumeWaitCount--;
+					resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "1";
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+					if (configSFX)
+					{
+						AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+					}
+				}
+				break;
+			case 1:
+				if (resumeWaitTime < 0.7f)
+				{
+					resumeWaitCount--;
+					resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "GO!";
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+					if (configSFX)
+					{
+						AudioSource.PlayClipAtPoint(ComboSound[1], transform.position);
+					}
+				}
+				break;
+
+			default:
+				break;
+		}
+		resumeWaitTime -= Time.deltaTime;
+	}
+
+	/// <summary>
+	/// Play goes on from the status kept by EnterPause, and everything PauseAnimations froze moves
+	/// again.
+	/// </summary>
+	protected void EndPause()
+	{
+		resumeWaitCountDown.SetActive(false);
+
+		isPause = false;
+		padTouchPossible = true;
+
+		if (beforeStatus != StageStatus.SHOW_SKILL_EFFECT)
+		{
+			combatStat.GetCombat().ChangePadStatusToBefore();
+		}
+		stageStatus = beforeStatus;
+		SetButtonsEnable(true);
+
+		camera3D.GetComponent<CameraShake>().Resume();
+		foreach (GameObject item in skillButtons)
+		{
+			item.GetComponent<SkillButtonScript>().pause = false;
+		}
+
+		// Monster Animations
+		monsterMoveManager.pause = false;
+
+		foreach (GameObject missile in monsterMoveManager.monsterMissileList)
+		{
+			missile.GetComponent<MonsterMissile>().Resume();
+			missile.GetComponent<ParticleSystem>().Play();
+		}
+
+		foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
+		{
+			if (pos.activeSelf)
+			{
+				pos.GetComponent<MissileBreakAnimator>().Resume();
+			}
+		}
+		foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
+		{
+			if (playerMissile.activeSelf == true)
+			{
+				playerMissile.GetComponent<PlayerMissile>().Resume();
+				playerMissile.GetComponent<ParticleSystem>().Play();
+			}
+		}
+
+		// Pad Animations
+		foreach (Pad pad in padsList)
+		{
+			pad.Resume();
+		}
+
+		if (configSFX)
+		{
+			for (int i = 0; i < combatSkills.Count; i++)
+			{
+				if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
+				{
+					if ((combatSkills[i].skillSoundSource).loop == true)
+					{
+						(combatSkills[i].skillSoundSource).Play();
+					}
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Leaves for the scene before the fight, from the pause panel or the result panel; given up
+	/// unless the result is shown.
+	/// </summary>
+	public virtual void PauseExit()
+	{
+		combatResult.giveUp = stageStatus != StageStatus.FINISH;
+		ingamePanel.SceneManager.ResetPanelHistory();
+		ingamePanel.SceneManager.GoBack(combatResult);
+	}
+
+	public virtual void SetItemOption(string opt)
+	{
+		if (itemOpt.Count < 4)
+		{
+			itemOpt.Add(opt);
+		}
+	}
+
+	public virtual void ReleaseItemOption(string opt)
+	{
+		itemOpt.Remove(opt);
+	}
+
+	private void OnDestroy()
+	{
+		if (bundleBg != null)
+		{
+			bundleBg.Unload(true);
+		}
+		if (bundleSkill != null)
+		{
+			bundleSkill.Unload(true);
+		}
+		if (bundleMonster != null)
+		{
+			bundleMonster.Unload(true);
+		}
+	}
 	
 	#endregion
 	
@@ -1447,9 +2296,61 @@ public abstract class CombatPlayManager : MonoBehaviour {
     /// </summary>
     /// <param name="isCritical">If set to <c>true</c> is critical.</param>
     /// <param name="damagePercent">Damage percent.</param>
-	public abstract void DamageToPlayer(bool isCritical, float damagePercent);
+	public virtual void DamageToPlayer(bool isCritical, float damagePercent)
+	{
+		int receiveDamage = Mathf.RoundToInt(UnityEngine.Random.Range(enemyCombatStat.GetAttackPower() * 0.9f, enemyCombatStat.GetAttackPower() * 1.1f));
+		receiveDamage = Mathf.RoundToInt(receiveDamage * damagePercent);
+		if (isCritical)
+		{
+			receiveDamage = Mathf.RoundToInt(receiveDamage + receiveDamage * enemyCombatStat.GetCriticalFactor());
+		}
+		DamageToPlayer(receiveDamage);
+	}
 
-	public abstract void DamageToPlayer(int damage);
+	/// <summary>
+	/// An Invincibility skill of the player's takes the damage; at 0 HP the player is dead.
+	/// </summary>
+	public virtual void DamageToPlayer(int damage)
+	{
+		if (wasCallCoroutineStageResult == false)
+		{
+			playerHpBarHighLight.Warning();
+
+			int receiveDamage = DamageAfterInvincibility(damage);
+			playerCombatStat.ModifyHp(integrity, receiveDamage * -1);
+			ShowPlayerHpLabel();
+
+			if (playerCombatStat.GetCurrentHp(integrity) == 0)
+			{
+				PlayerDead();
+			}
+		}
+	}
+
+	/// <summary>
+	/// What is left of a hit on the player: nothing while an Invincibility skill is active.
+	/// </summary>
+	protected int DamageAfterInvincibility(int receiveDamage)
+	{
+		for (int i = 0; i < skillOpt.Count; i++)
+		{
+			if (skillOpt[i] == "Invincibility")
+			{
+				for (int j = 0; j < 3; j++)
+				{
+					if (combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_15" || combatSkills[j].GetIconSpriteName() == "skill_icon_46")
+					{
+						playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", combatSkills[j].GetIconSpriteName());
+						receiveDamage = 0;
+						playerHpBarHighLight.WarningInvincibility();
+						break;
+					}
+				}
+				break;
+			}
+		}
+		return receiveDamage;
+	}
 	
 	 
     /// <summary>
@@ -1457,15 +2358,160 @@ public abstract class CombatPlayManager : MonoBehaviour {
     /// critical hit 공격에 대한 Flag 처리.
     /// </summary>
     /// <param name="isCritical">If set to <c>true</c> is critical.</param>
-	public abstract void DamageToEnemy(bool isCritical);
+	public virtual void DamageToEnemy(bool isCritical)
+	{
+		if (wasCallCoroutineStageResult == false && (int)combatStat.GetCurrentPhase() == (int)Phase.OFFENCE)
+		{
+			foreach (string icon in new string[] { "skill_icon_19", "skill_icon_39", "skill_icon_03", "skill_icon_36" })
+			{
+				if (skillOpt.Contains(icon))
+				{
+					playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", icon);
+				}
+			}
+		}
 
-	public abstract void DamageToEnemy(int damage);
+		int damage = Mathf.RoundToInt(UnityEngine.Random.Range(playerCombatStat.GetAttackPower() * 0.9f, playerCombatStat.GetAttackPower() * 1.1f));
+		if (isCritical)
+		{
+			damage = Mathf.RoundToInt(damage + damage * playerCombatStat.GetCriticalFactor());
+		}
+		DamageToEnemy(damage, isCritical, true);
+	}
 
-	public abstract void DamageToEnemyNoEffect(int damage);
+	public virtual void DamageToEnemy(int damage)
+	{
+		DamageToEnemy(damage, false, true);
+	}
 
-	protected abstract void PlayerDead();
+	public virtual void DamageToEnemyNoEffect(int damage)
+	{
+		DamageToEnemy(damage, false, false);
+	}
 
-	protected abstract void MonsterDead();
+	/// <summary>
+	/// A monster under Invincibility takes 0; the effect flag adds the hit animation, sound and
+	/// damage label (the raid boss's at half size).
+	/// </summary>
+	private void DamageToEnemy(int damage, bool isCritical, bool effect)
+	{
+		if (wasCallCoroutineStageResult == false)
+		{
+			if (monsterSkillOpt.Contains("Invincibility"))
+			{
+				damage = 0;
+				enemyBuffIconPanel.GetComponent<BuffIconManager>().ActivateBuffIconEffect("skill_icon_15");
+			}
+			enemyCombatStat.ModifyHp(integrity, damage * -1);
+
+			if (effect)
+			{
+				enemyHpBarHighLight.Warning();
+				monsterMoveManager.damageEffectAnimator.GetComponent<tk2dSpriteAnimator>().Play("EssenceMissileBreak");
+				monsterMoveManager.damageEffectAnimator.GetComponent<tk2dSpriteAnimator>().PlayFromFrame(1);
+				monsterMoveManager.Shaking();
+				if (configSFX)
+				{
+					AudioSource.PlayClipAtPoint(audioClipMonsterHit, gameObject.transform.position);
+				}
+				CreateMonsterDamageLabel(damage, isCritical, this is RaidCombatManager);
+			}
+
+			ShowEnemyHpLabel();
+			MonsterDead();
+		}
+	}
+
+	/// <summary>
+	/// The fight stops in GAME OVER and the stage result, unless an unused Revive skill brings the
+	/// player back: HP at its share of the maximum, fresh pads, the next phase after 1 s.
+	/// </summary>
+	protected virtual void PlayerDead()
+	{
+		if (wasCallCoroutineStageResult == false)
+		{
+			wasCallCoroutineStageResult = true;
+
+			combatStat.EndCombat();
+			stageStatus = StageStatus.NONE;
+			ResetSkill(false);
+			SetButtonsEnable(false);
+			padTouchPossible = false;
+
+			if (reviveUsed == false && skillOpt.Contains("Revive"))
+			{
+				for (int j = 0; j < 3; j++)
+				{
+					if (combatSkills[j].GetIconSpriteName() == "skill_icon_32")
+					{
+						reviveUsed = true;
+						ButtonUsedMark("skill_icon_32");
+
+						combatSkills[j].PlayPreEffect();
+						ReleaseSkillOption("Revive");
+						int revivedHp = (int)(GetPlayerCombatStat().GetMaxHp() * combatSkills[j].combatSkill.buffEffectStat);
+						GetPlayerCombatStat().SetCurrentHp(integrity, revivedHp);
+						playerHpBar.sliderValue = 1;
+						ShowPlayerHpLabel();
+						playerHpEffect.GetComponent<PlayerHpEffectManager>().SendMessage("CreateLabelEffect", "+" + revivedHp.ToString());
+						foreach (Pad pad in padsList)
+						{
+							pad.Init();
+						}
+						combatStat.PhaseChange();
+						StartCoroutine(BeginCombat(1.0f));
+						playerBuffIconPanel.GetComponent<BuffIconManager>().SendMessage("ResetBuffIcon", "skill_icon_32");
+						return;
+					}
+				}
+			}
+			if (configSFX)
+			{
+				AudioSource.PlayClipAtPoint(HitSound[3], transform.position);
+			}
+
+			fadePanel3D.SetActive(true);
+			ingamePanel.SceneManager.Popup<BannerText>("BannerText").ShowBanner("GAME OVER", true);
+
+			StartCoroutine(ProcessStageResult());
+		}
+	}
+
+	/// <summary>
+	/// At 0 HP the monster falls, once: the fight stops and EnemyDefeated says what follows.
+	/// </summary>
+	protected virtual void MonsterDead()
+	{
+		if (monsterLive && enemyCombatStat.GetCurrentHp(integrity) == 0)
+		{
+			monsterLive = false;
+			if (configSFX)
+			{
+				AudioSource.PlayClipAtPoint(ComboSound[1], transform.position);
+			}
+
+			timeWarningSprite.GetComponent<WarningScript>().StopWarning();
+			combatStat.EndCombat();
+			ResetSkill(false);
+			SetButtonsEnable(false);
+			padTouchPossible = false;
+
+			EnemyDefeated();
+		}
+	}
+
+	/// <summary>
+	/// The fallen monster wins the fight: the stage result follows.
+	/// </summary>
+	protected virtual void EnemyDefeated()
+	{
+		stageStatus = StageStatus.NONE;
+		beforeStatus = StageStatus.NONE;
+		wasCallCoroutineStageResult = true;
+		winning = true;
+		combatResult.Win();
+		StartCoroutine(ProcessStageResult());
+	}
 
 	public void PlayerHpSliding()
 	{
@@ -2093,11 +3139,15 @@ public abstract class CombatPlayManager : MonoBehaviour {
 		}
 	}
 	
-	public abstract void TutorialDamageToPlayer(int val);
+	// The tutorial is IngameManager's.
+	public virtual void TutorialDamageToPlayer(int val) {}
 	
-	public abstract void TutorialDamageToEnemy(int val);
+	public virtual void TutorialDamageToEnemy(int val) {}
 
-	public abstract void SetMaxComboToResult();
+	public virtual void SetMaxComboToResult()
+	{
+		combatResult.SetMaxComboCount(comboCount);
+	}
 
 	
 	#region skill

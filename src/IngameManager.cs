@@ -151,7 +151,6 @@ public class IngameManager : CombatPlayManager
 
 		float					levelUpShowTime = 4.0f;
 		int						turn = 1;
-		private bool			monsterLive;
 
 		private Vector3			monsterOriginScale;
 		private Quaternion		monsterOriginRotation;
@@ -261,14 +260,7 @@ public class IngameManager : CombatPlayManager
 
 		IEnumerator Start()
 		{
-				resumeCountSound = (AudioClip)Resources.Load("Sound/CombatSE/SkillSE/se_skill_22");
-				timeBonusSound = (AudioClip)Resources.Load("Sound/Common/se_icon");
-				LoadBundle();
-				LoadSound();
-
-				padEffectManager.Init(this);
-				integrity = new CombatIntegrity();
-				integrity.Init();
+				LoadCombat();
 
 				monsterOriginScale = monster2D.transform.localScale;
 				monsterOriginRotation = monster2D.transform.localRotation;
@@ -322,14 +314,7 @@ public class IngameManager : CombatPlayManager
 					enemyRageCheck.Add(false);
 					enemyRageCheck.Add(false);
 
-					combatSkills.Add(null);
-					combatSkills.Add(null);
-					combatSkills.Add(null);
-
-					combatResult = new CombatResult();
-					combatResult.Init(integrity);
-					player = SessionUtil.FindPlayer();
-					oldPlayer = player;
+					PrepareCombat();
 
 					if (ingamePanel.SceneManager.Inventory == null)
 					{
@@ -678,108 +663,13 @@ public class IngameManager : CombatPlayManager
 
 		void Update()
 		{
-				switch (stageStatus)
-				{
-						case StageStatus.LOADING:
-								ProcessLoading();
-								break;
-						case StageStatus.INIT_STAGE:
-								ProcessInitStage();
-								break;
-						case StageStatus.THROW_BAIT:
-								ProcessThrowBait();
-								break;
-						case StageStatus.INIT_ENEMY:
-								ProcessInitEnemy();
-								break;
-
-						case StageStatus.PHASE:
-								ProcessPhase();
-								break;
-
-						case StageStatus.PHASE_END_WAIT:
-								ProcessPhaseEndWait();
-								break;
-
-						case StageStatus.PHASE_CHANGE:
-								ProcessPhaseChange();
-								break;
-
-						case StageStatus.SHOW_SKILL_EFFECT:
-							ProcessShowSkillEffect();
-							break;
-
-						case StageStatus.DEFEAT_MONSTER:
-								ProcessDefeatMonster();
-								break;
-
-						case StageStatus.NEXT_ENEMY:
-								ProcessNextEnemy();
-								break;
-
-						case StageStatus.NEXT_ENEMY_WAIT:
-								ProcessNextEnemyWait();
-								break;
-
-						case StageStatus.FINISH:
-								ProcessFinish();
-								break;
-
-						case StageStatus.RETRY_WAIT:
-								ProcessRetryWait();
-								break;
-
-						case StageStatus.TUTORIAL:
-								ProcessTutorial();
-								break;
-
-						case StageStatus.FAIL:
-								ProcessFail();
-								break;
-
-						case StageStatus.FAIL_WAIT:
-								ProcessFailWait();
-								break;
-
-						case StageStatus.RESUME_WAIT_COUNTDOWN:
-								ProcessResumeCountDown();
-								break;
-				}
+				ProcessStageStatus();
 
 				if (!isTutorial)
 				{
 					if (IsCombatPhase() == true && wasCallCoroutineStageResult == false)
 					{
-						float timeFactor = 1f;
-
-						for (int i = 0; i < skillOpt.Count; i++)
-						{
-							if (skillOpt[i] == "TimeBoost")
-							{
-								for (int j = 0; j < combatSkills.Count; j++)
-								{
-									if (combatSkills[j].GetIconSpriteName() == "skill_icon_20")
-									{
-										timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
-										break;
-									}
-								}
-								break;
-							}
-							if (skillOpt[i] == "TimeBreak")
-							{
-								for (int j = 0; j < combatSkills.Count; j++)
-								{
-									if ((combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_21") ||
-										(combatSkills[j].GetIconSpriteName() == "skill_icon_45"))
-									{
-										timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
-										break;
-									}
-								}
-								break;
-							}
-						}
+						float timeFactor = GetTimeFactor();
 
 						combatResult.AddRealCombatTime(Time.deltaTime * timeFactor);
 
@@ -848,57 +738,14 @@ public class IngameManager : CombatPlayManager
 
 						if (combatTimeInt == 0 && bonusTimeInt == 0)
 						{
-							
-								combatStat.EndCombat();
-								ResetSkill(false);
-								SetButtonsEnable(false);
-								padTouchPossible = false;
-								for (int i = 0; i < skillOpt.Count; i++)
+								if (!TimeOver())
 								{
-										if (skillOpt[i] == "Revive")
-										{
-												ReleaseSkillOption("Revive");
-												playerBuffIconPanel.GetComponent<BuffIconManager>().SendMessage("ResetBuffIcon", "skill_icon_32");
-												return;
-										}
+										return;
 								}
-								timeWarningSprite.GetComponent<WarningScript>().StopWarning();
-								stageStatus = StageStatus.NONE;
-
-								if (configSFX)
-								{
-										AudioSource.PlayClipAtPoint(HitSound[3], transform.position);
-								}
-
-								fadePanel3D.SetActive(true);
-								ingamePanel.SceneManager.Popup<BannerText>("BannerText").ShowBanner("TIME OVER", true);
-
-								wasCallCoroutineStageResult = true;
-								StartCoroutine("ProcessStageResult");
 						}
 					}
 
-					if (IsCombatPhase())
-					{
-						playerBuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
-						playerDebuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
-						enemyBuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
-						enemyDebuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
-
-						ProcessPassiveActiveTimer();
-
-						foreach (GameObject skill in skillButtons)
-						{
-							skill.GetComponent<SkillButtonScript>().DecreaseCoolTime(Time.deltaTime);
-						}
-					}
-					else
-					{
-						foreach (GameObject skill in skillButtons)
-						{
-							skill.GetComponent<SkillButtonScript>().DisableButton();
-						}
-					}
+					ProcessSkillTimers();
 
 					if (pausePanel.activeSelf == false && resumeWaitCountDown.activeSelf == false && firstCombatHelperPanel.activeSelf == false)
 					{
@@ -1574,66 +1421,6 @@ public class IngameManager : CombatPlayManager
 				}
 		}
 
-		protected override void ProcessPhase()
-		{
-				if (phaseTime > 0)
-				{
-						float anotherTimeDown = 0f;
-
-						if (ticInterval > 0)
-						{
-								ticInterval -= Time.deltaTime;
-						}
-						else
-						{
-								if (!timeStop)
-								{
-										combatStat.GetCombat().Tic();
-
-										ticInterval = combatStat.GetCombat().GetTicInterval(); // time reset
-										ticInterval -= Time.deltaTime;
-
-										if (combatStat.GetCombat().GetType().Name.ToString() == typeof(CombatPattern).Name.ToString())
-										{
-												for (int i = 0; i < skillOpt.Count; i++)
-												{
-														if (skillOpt[i] == "FastPad")
-														{
-																for (int j = 0; j < combatSkills.Count; j++)
-																{
-																		if (combatSkills[j].GetIconSpriteName() == "skill_icon_29" && combatSkills[j].IsActive())
-																		{
-																				anotherTimeDown += (((float)combatSkills[j].combatSkill.buffEffectStat * 5 + 5) * 0.01f);
-																		}
-																}
-																break;
-														}
-												}
-										}
-								}
-						}
-
-						if (!timeStop)
-						{
-							phaseTime -= Time.deltaTime + anotherTimeDown;
-						}
-
-						if (amoebaPopCount < combatStat.GetCombat().GetMaxSpecialPad3PopCount())
-						{
-								amoebaAppearRate = (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) < 1 ? (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) : 1;
-						}
-
-					if (movingPadPopCount < combatStat.GetCombat().GetMaxSpecialPad5PopCount())
-					{
-							movingPadAppearRate = (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) < 1 ? (1 - phaseTime / combatStat.GetPhaseTime() + 0.2f) : 1;
-					}
-				}
-				else
-				{
-						stageStatus = StageStatus.PHASE_END_WAIT;
-				}
-		}
-
 		protected override void ProcessPhaseEndWait()
 		{
 				if(combatStat.GetCombat().IsExistActivatePad() == false)
@@ -1917,27 +1704,13 @@ public class IngameManager : CombatPlayManager
 				yield return null;
 			}
 
-				SetButtonsEnable(false);
-				combatTime = combatStat.GetCombatTime();
-				combatTimeInt = Mathf.CeilToInt(combatTime);
-				combatTimeLabel.text = combatTimeInt.ToString();
-				TimeBonusSetting(false, false);
-				timeWarningSprite.GetComponent<WarningScript>().StopWarning();
+				ResetCombatTime();
 				roundSprite.GetComponent<UISprite>().spriteName = "icon_round" + turn;
 				roundNumImageLabel.text = turn.ToString();
 
 				startMessage.SetActive(true);
 
-				if (combatStat.GetCurrentPhase() == Phase.DEFENCE)
-				{
-						fadePanel3D.SetActive(true);
-						monster2D.GetComponent<tk2dSpriteAnimator>().Play("attackMove");
-				}
-				else
-				{
-						fadePanel3D.SetActive(false);
-						monster2D.GetComponent<tk2dSpriteAnimator>().Play("move");
-				}
+				PlayPhaseMove();
 
 				if (turn == 1 && configSFX)
 				{
@@ -1970,15 +1743,7 @@ public class IngameManager : CombatPlayManager
 					}
 					defenceCutScenePanel.SetActive(false);
 				}
-				padTouchPossible = true;
-				ticInterval = 0;
-				stageStatus = StageStatus.PHASE;
-
-				wasCallCoroutineStageResult = false;
-
-				SetButtonsEnable(true);
-
-				monsterLive = true;
+				EnterPhase();
 		}
 
 		protected override IEnumerator ProcessStageResult()
@@ -2510,22 +2275,6 @@ public class IngameManager : CombatPlayManager
 				}
 		}
 
-		private void OnDestroy()
-		{
-				if (bundleBg != null)
-				{
-						bundleBg.Unload(true);
-				}
-				if (bundleSkill != null)
-				{
-						bundleSkill.Unload(true);
-				}
-				if (bundleMonster != null)
-				{
-						bundleMonster.Unload(true);
-				}
-		}
-
 		public void FailMonsterFocusOn(int index)
 		{
 			foreach (GameObject go in failMonsterFocus)
@@ -2569,23 +2318,7 @@ public class IngameManager : CombatPlayManager
 								receiveDamage = 0;
 						}
 						
-						for (int i = 0; i < skillOpt.Count; i++)
-						{
-								if (skillOpt[i] == "Invincibility")
-								{
-										for (int j = 0; j < 3; j++)
-										{
-												if (combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_15" || combatSkills[j].GetIconSpriteName() == "skill_icon_46")
-												{
-														playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", combatSkills[j].GetIconSpriteName());
-														receiveDamage = 0;
-														playerHpBarHighLight.WarningInvincibility();
-														break;
-												}
-										}
-										break;
-								}
-						}
+						receiveDamage = DamageAfterInvincibility(receiveDamage);
 
 						if (isCritical == true)
 						{
@@ -2619,23 +2352,7 @@ public class IngameManager : CombatPlayManager
 						playerHpBarHighLight.Warning();
 
 						int receiveDamage = damage;
-						for (int i = 0; i < skillOpt.Count; i++)
-						{
-								if (skillOpt[i] == "Invincibility")
-								{
-										for (int j = 0; j < 3; j++)
-										{
-												if (combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_15" || combatSkills[j].GetIconSpriteName() == "skill_icon_46")
-												{
-														playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", combatSkills[j].GetIconSpriteName());
-														receiveDamage = 0;
-														playerHpBarHighLight.WarningInvincibility();
-														break;
-												}
-										}
-										break;
-								}
-						}
+						receiveDamage = DamageAfterInvincibility(receiveDamage);
 						if (!cheatPlayerInvincible)
 						{
 								playerCombatStat.ModifyHp(integrity, receiveDamage * -1);
@@ -2956,14 +2673,6 @@ public class IngameManager : CombatPlayManager
 				}
 		}
 
-		public override void SetItemOption(string opt)
-		{
-				if (itemOpt.Count < 4)
-				{
-						itemOpt.Add(opt);
-				}
-		}
-
 		public override void ReleaseItemOption(string opt)
 		{
 				for (int i = 0; i < itemOpt.Count; i++)
@@ -2975,11 +2684,6 @@ public class IngameManager : CombatPlayManager
 				}
 		}
 
-		public override void SetMaxComboToResult()
-		{
-				combatResult.SetMaxComboCount(comboCount);
-		}
-
 		public override void ChangeDeck(DeckType type)
 		{
 		}
@@ -2988,82 +2692,12 @@ public class IngameManager : CombatPlayManager
 		{
 				if (wasCallCoroutineStageResult == false)
 				{
-						isPause = true;
-						pauseButton.SetActive(false);
-						SetButtonsEnable(false);
-						padTouchPossible = false;
-
-						resumeWaitCountDown.SetActive(false);
-
-						if (stageStatus != StageStatus.RESUME_WAIT_COUNTDOWN)
-						{
-								if (stageStatus == StageStatus.SHOW_SKILL_EFFECT)
-								{
-										secondBeforeStatus = beforeStatus;
-								}
-								else
-								{
-										combatStat.GetCombat().ChangePadStatusToNone();
-								}
-
-								beforeStatus = stageStatus;
-						}
-						stageStatus = StageStatus.PAUSE;
+						EnterPause();
 
 						fadePanel.SetActive(true);
 						pausePanel.SetActive(true);
 
-						// Camera & Skill Animations
-						camera3D.GetComponent<CameraShake>().Pause();
-
-						foreach(GameObject item in skillButtons)
-						{
-								item.GetComponent<SkillButtonScript>().pause = true;
-						}
-
-						// Monster Animations
-						monsterMoveManager.pause = true;
-
-						foreach (GameObject missile in monsterMoveManager.monsterMissileList)
-						{
-								missile.GetComponent<MonsterMissile>().Pause();
-								missile.GetComponent<ParticleSystem>().Pause();
-						}
-						foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
-						{
-								if (pos.activeSelf)
-								{
-										pos.GetComponent<MissileBreakAnimator>().Pause();
-								}
-						}
-						foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
-						{
-								if (playerMissile.activeSelf == true)
-								{
-										playerMissile.GetComponent<PlayerMissile>().Pause();
-										playerMissile.GetComponent<ParticleSystem>().Pause();
-								}
-						}
-
-						// Pad Animations
-						foreach (Pad pad in padsList)
-						{
-								pad.Pause();
-						}
-
-						if (configSFX)
-						{
-								for (int i = 0; i < combatSkills.Count; i++)
-								{
-										if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
-										{
-												if ((combatSkills[i].skillSoundSource).loop == true)
-												{
-														(combatSkills[i].skillSoundSource).Stop();
-												}
-										}
-								}
-						}
+						PauseAnimations();
 
 						if (killCheatCountLeft > 4)
 						{
@@ -3074,81 +2708,11 @@ public class IngameManager : CombatPlayManager
 
 		public void FirstCombatHelpPause()
 		{
-				isPause = true;
-				pauseButton.SetActive(false);
-				SetButtonsEnable(false);
-				padTouchPossible = false;
-
-				resumeWaitCountDown.SetActive(false);
-
-				if (stageStatus != StageStatus.RESUME_WAIT_COUNTDOWN)
-				{
-						if (stageStatus == StageStatus.SHOW_SKILL_EFFECT)
-						{
-								secondBeforeStatus = beforeStatus;
-						}
-						else
-						{
-								combatStat.GetCombat().ChangePadStatusToNone();
-						}
-
-						beforeStatus = stageStatus;
-				}
-				stageStatus = StageStatus.PAUSE;
+				EnterPause();
 
 				firstCombatHelperPanel.SetActive(true);
 
-				// Camera & Skill Animations
-				camera3D.GetComponent<CameraShake>().Pause();
-
-				foreach (GameObject item in skillButtons)
-				{
-						item.GetComponent<SkillButtonScript>().pause = true;
-				}
-
-				// Monster Animations
-				monsterMoveManager.pause = true;
-
-				foreach (GameObject missile in monsterMoveManager.monsterMissileList)
-				{
-						missile.GetComponent<MonsterMissile>().Pause();
-						missile.GetComponent<ParticleSystem>().Pause();
-				}
-				foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
-				{
-						if (pos.activeSelf)
-						{
-								pos.GetComponent<MissileBreakAnimator>().Pause();
-						}
-				}
-				foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
-				{
-						if (playerMissile.activeSelf == true)
-						{
-								playerMissile.GetComponent<PlayerMissile>().Pause();
-								playerMissile.GetComponent<ParticleSystem>().Pause();
-						}
-				}
-
-				// Pad Animations
-				foreach (Pad pad in padsList)
-				{
-						pad.Pause();
-				}
-
-				if (configSFX)
-				{
-						for (int i = 0; i < combatSkills.Count; i++)
-						{
-								if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
-								{
-										if ((combatSkills[i].skillSoundSource).loop == true)
-										{
-												(combatSkills[i].skillSoundSource).Stop();
-										}
-								}
-						}
-				}
+				PauseAnimations();
 
 				if (killCheatCountLeft > 4)
 				{
@@ -3158,16 +2722,7 @@ public class IngameManager : CombatPlayManager
 
 		public override void Resume()
 		{
-				resumeWaitCount = 3;
-				resumeWaitTime = RESUME_WAIT_TIME;
-				resumeWaitCountDown.SetActive(true);
-
-				if (configSFX)
-				{
-						AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
-				}
-				resumeWaitCountDown.GetComponentInChildren<UILabel>().text = resumeWaitCount.ToString();
-				pauseButton.SetActive(true);
+				StartResumeCountDown();
 
 				fadePanel.SetActive(false);
 				pausePanel.SetActive(false);
@@ -3180,123 +2735,11 @@ public class IngameManager : CombatPlayManager
 		{
 				if (resumeWaitTime > 0)
 				{
-						switch (resumeWaitCount)
-						{
-								case 3:
-										if (resumeWaitTime < 2.1f)
-										{
-												resumeWaitCount--;
-												resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "2";
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
-												if (configSFX)
-												{
-														AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
-												}
-										}
-										break;
-								case 2:
-										if (resumeWaitTime < 1.4f)
-										{
-												resumeWaitCount--;
-												resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "1";
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
-												if (configSFX)
-												{
-														AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
-												}
-										}
-										break;
-								case 1:
-										if (resumeWaitTime < 0.7f)
-										{
-												resumeWaitCount--;
-												resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "GO!";
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
-												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
-												if (configSFX)
-												{
-														AudioSource.PlayClipAtPoint(ComboSound[1], transform.position);
-												}
-										}
-										break;
-
-								default:
-										break;
-						}
-						resumeWaitTime -= Time.deltaTime;
+						CountDownResume();
 				}
 				else
 				{
-						resumeWaitCountDown.SetActive(false);
-
-						isPause = false;
-						padTouchPossible = true;
-
-						if (beforeStatus != StageStatus.SHOW_SKILL_EFFECT)
-						{
-								combatStat.GetCombat().ChangePadStatusToBefore();
-						}
-						stageStatus = beforeStatus;
-						SetButtonsEnable(true);
-
-						camera3D.GetComponent<CameraShake>().Resume();
-						foreach (GameObject item in skillButtons)
-						{
-								item.GetComponent<SkillButtonScript>().pause = false;
-						}
-
-						// Monster Animations
-						monsterMoveManager.pause = false;
-
-						foreach (GameObject missile in monsterMoveManager.monsterMissileList)
-						{
-								missile.GetComponent<MonsterMissile>().Resume();
-								missile.GetComponent<ParticleSystem>().Play();
-						}
-
-						foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
-						{
-								if (pos.activeSelf)
-								{
-										pos.GetComponent<MissileBreakAnimator>().Resume();
-								}
-						}
-						foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
-						{
-								if (playerMissile.activeSelf == true)
-								{
-										playerMissile.GetComponent<PlayerMissile>().Resume();
-										playerMissile.GetComponent<ParticleSystem>().Play();
-								}
-						}
-
-						// Pad Animations
-						foreach (Pad pad in padsList)
-						{
-								pad.Resume();
-						}
-
-						if (configSFX)
-						{
-								for (int i = 0; i < combatSkills.Count; i++)
-								{
-										if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
-										{
-												if ((combatSkills[i].skillSoundSource).loop == true)
-												{
-														(combatSkills[i].skillSoundSource).Play();
-												}
-										}
-								}
-						}
+						EndPause();
 
 						cheatButton.SetActive(false);
 						if (cheatPanel.activeSelf)

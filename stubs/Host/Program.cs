@@ -65,7 +65,7 @@ public static class Program
 	{
 		foreach (CommonPopup popup in UnityEngine.Object.FindObjectsOfType<CommonPopup>())
 		{
-			if (!(popup is LoadingPopup) && popup.gameObject.activeInHierarchy && popup.OkButton.activeSelf)
+			if (!(popup is LoadingPopup) && !(popup is BannerText) && popup.gameObject.activeInHierarchy && popup.OkButton.activeSelf)
 			{
 				Console.WriteLine("[Host] tap OK on \"" + popup.Message + "\"");
 				popup.OnClickOk();

@@ -4,6 +4,7 @@
 // would have filled in. Nothing here lays out or plays the game.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 
@@ -22,10 +23,10 @@ public static class Scenes
 		{ "ingame", new[] { ("IngamePanel", typeof(IngamePanel)), ("StageReadyPanel", typeof(StageReadyPanel)), ("CombatDeckSelectPanel", typeof(CombatDeckSelectPanel)) } },
 		{ "essenceDungeonIngame", new[] { ("IngamePanel", typeof(IngamePanel)) } },
 		{ "raidIngame", new[] { ("IngamePanel", typeof(IngamePanel)) } },
-		{ "deck", new[] { ("CombatDeckSettingPanel", typeof(CombatDeckSettingPanel)) } },
+		{ "deck", new[] { ("CombatDeckSettingPanel", typeof(CombatDeckSettingPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "inventory", new[] { ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)), ("BaitInventoryPanel", typeof(BaitInventoryPanel)) } },
-		{ "grow", new[] { ("GrowMonsterPanel", typeof(GrowMonsterPanel)) } },
-		{ "upgrade", new[] { ("UpgradeMonsterPanel", typeof(UpgradeMonsterPanel)) } },
+		{ "grow", new[] { ("GrowMonsterPanel", typeof(GrowMonsterPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
+		{ "upgrade", new[] { ("UpgradeMonsterPanel", typeof(UpgradeMonsterPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "gem", new[] { ("GemPanel", typeof(GemPanel)) } },
 		{ "yard", new[] { ("YardPanel", typeof(YardPanel)), ("BaitYardDeckPanel", typeof(BaitYardDeckPanel)) } },
 		{ "gacha", new[] { ("GachaPanel", typeof(GachaPanel)) } },
@@ -53,6 +54,94 @@ public static class Scenes
 		("ReincarnationPopup", typeof(ReincarnationPopup)), ("PopupGacha", typeof(PopupGacha)), ("BuyBaitPopup", typeof(PopupBuyBait)), ("MonsterSortByPopup", typeof(MonsterSortByPopup)),
 		("GiftPopup", typeof(GiftPopup)), ("ChampionShipRewardPopup", typeof(ChampionShipRewardPopup)), ("ChampionShipRecordPopup", typeof(ChampionShipRecordPopup)),
 		("BaitInfoPopup", typeof(BaitInfoPopup)), ("AchievementPopup", typeof(AchievementPopup)),
+	};
+
+	/// <summary>
+	/// The prefabs that the code instantiates and then uses, by "Class.field": the components the
+	/// code takes from each copy.
+	/// </summary>
+	static readonly Dictionary<string, Type[]> prefabs = new Dictionary<string, Type[]>
+	{
+		{ "FriendPanel.friendBarPrefab", new[] { typeof(FriendBar) } }, { "FriendPanel.friendSearchBarPrefab", new[] { typeof(FriendSearchBar) } },
+		{ "AchievementPanel.achievementPrefab", new[] { typeof(AchievementPane), typeof(UIButtonMessage), typeof(UIDragPanelContents), typeof(BoxCollider) } },
+		{ "DetailIcon.iconPrefab", new[] { typeof(AchievementDetailIcon) } }, { "MonsterGridView.MonsterCardPrefab", new[] { typeof(MonsterCard) } }, { "MonsterInfoPanel.CardPrefab", new[] { typeof(MonsterCard) } }, { "GrowMonsterPanel.TargetCardPrefab", new[] { typeof(MonsterCard) } },
+		{ "GrowMonsterPanel.SourceCardPrefab", new[] { typeof(MonsterCard) } }, { "UpgradeMonsterPanel.TargetCardPrefab", new[] { typeof(MonsterCard) } },
+		{ "UpgradeMonsterPanel.SourceCardPrefab", new[] { typeof(MonsterCard) } }, { "GemInventory.gemPrefab", new[] { typeof(GemObject) } },
+		{ "GemEquip.gemObjectPrefab", new[] { typeof(GemObject) } }, { "AchievementPopup.achievementPane", new[] { typeof(AchievementPopupPane) } },
+		{ "MoneyPopup.CommonHeaderPrefab", new[] { typeof(CommonHeader) } }, { "NepPopup.ButtonNepPrefab", new[] { typeof(NepListItem) } },
+		{ "NepPopup.IAPobject", new[] { typeof(IAPobject) } }, { "DeckListPanel.CardPrefab", new[] { typeof(MonsterCard) } },
+		{ "ResultScene.capsulePrefab", new[] { typeof(GachaCapsule), typeof(CenterZoom), typeof(ClickToCenter), typeof(BoxCollider) } },
+		{ "GachaCapsule.cardLargePrefab", new[] { typeof(MonsterCard) } }, { "EggDrop.eggPrefab", new[] { typeof(TweenPosition), typeof(TweenScale), typeof(tk2dSpriteAnimator) } },
+		{ "NepGachaPopup.bannerPrefab", new[] { typeof(NepGachaBannerButton) } },
+		{ "YardDeckPanel.MonsterCardPrefab", new[] { typeof(MonsterCard) } }, { "BaitYardDeckPanel.MonsterCardPrefab", new[] { typeof(MonsterCard) } },
+		{ "BaitYardDeckPanel.BaitCardPrefab", new[] { typeof(BaitCard) } }, { "YardPanel.smokePrefab", new[] { typeof(tk2dSpriteAnimator) } },
+		{ "MonsterBaitPanel.MonsterCardPrefab", new[] { typeof(MonsterCard) } }, { "BaitShopPanel.buttonBuyBaitPrefab", new[] { typeof(ButtonBuyBait) } },
+		{ "DailyMissionPanel.rewardCardPrefab", new[] { typeof(DailyMissionRewardCard) } }, { "DailyMissionRewardPanel.rewardCardPrefab", new[] { typeof(DailyMissionRewardCard) } },
+		{ "DailyMissionPanel.missionPanePrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
+		{ "DailyMissionPanel.missionPaneMonsterPrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
+		{ "DailyMissionPanel.missionPaneBaitPrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
+		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
+	};
+
+	/// <summary>The components that sit on the same object as a wired one in the scene files, by
+	/// the wired type (a grid view clips its cards with its own panel).</summary>
+	static readonly Dictionary<Type, Type[]> companions = new Dictionary<Type, Type[]>
+	{
+		{ typeof(MonsterGridView), new[] { typeof(UIPanel) } }, { typeof(StringFormat), new[] { typeof(UILabel) } }, { typeof(UIDraggablePanel), new[] { typeof(UIPanel) } },
+		{ typeof(MonsterInfoPanel), new[] { typeof(MonsterItem) } },
+	};
+
+	/// <summary>The Inspector values of wired components that the code relies on, by type.</summary>
+	static readonly Dictionary<Type, Action<Component>> values = new Dictionary<Type, Action<Component>>
+	{
+		// A monster grid shows 8 cards a row (5 beside the open detail panel, see MonsterGridView.Fold).
+		{ typeof(MonsterGridView), c => ((MonsterGridView)c).Grid.maxPerLine = 8 },
+		// The yard's three worker slots are numbered from 1.
+		{ typeof(YardPanel), c => { for (int i = 0; i < 3; i++) ((YardPanel)c).YardDeck.Monsters[i].slotNumber = i + 1; } },
+	};
+
+	/// <summary>The components that the code takes from the objects of GameObject fields, by
+	/// "Class.field".</summary>
+	static readonly Dictionary<string, Type[]> objects = new Dictionary<string, Type[]>
+	{
+		{ "MonsterCard.DisabledSprite", new[] { typeof(UISprite) } },
+		{ "ResultScene.alphaLayer", new[] { typeof(TweenAlpha) } }, { "ResultScene.capsuleGrid", new[] { typeof(UIGrid), typeof(UIPanel), typeof(UIDraggablePanel) } },
+		{ "EggDrop.alphaLayer", new[] { typeof(TweenAlpha) } }, { "NepGachaPopup.GridPanel", new[] { typeof(UIGrid) } },
+		{ "NepGachaBannerButton.banner", new[] { typeof(MeshRenderer) } }, { "YardItem.Root", new[] { typeof(CenterZoom), typeof(ClickToCenter) } }, { "ChampionShipPanel.rankGrid", new[] { typeof(UIGrid) } },
+		{ "ReportPrinter.printerMachine", new[] { typeof(TweenPosition) } }, { "ReportPrinter.paper", new[] { typeof(TweenPosition) } },
+		{ "ReportPrinter.toggleButton", new[] { typeof(TweenPosition) } }, { "ReportPrinter.sideButtonGroup", new[] { typeof(TweenPosition) } },
+	};
+
+	/// <summary>The children that the code finds by name under an object of a wired type: each
+	/// path (from the scene's root when it starts with "/") with the components taken from it.</summary>
+	static readonly Dictionary<Type, (string path, Type[] parts)[]> children = new Dictionary<Type, (string, Type[])[]>
+	{
+		{ typeof(MonsterItem), new[] { ("Card", new Type[0]) } },
+		{ typeof(MyInfoPanel), new[] { ("ReportPrinter", new[] { typeof(ReportPrinter) }) } },
+		{ typeof(BannerText), new[] { ("Letter", new[] { typeof(UILabel), typeof(TweenScale), typeof(TweenPosition) }) } },
+		{ typeof(NepListItem), new[] { ("LabelPrice", new[] { typeof(UILabel) }), ("LabelAmount", new[] { typeof(UILabel) }), ("SpriteIcon", new[] { typeof(UISprite) }) } },
+		{ typeof(GachaPanel), new[] { ("/Camera/Anchor/Popup/CommonDimBG", new[] { typeof(CommonDimBG) }),
+			("/Camera/Anchor/Background/ZoomAnimation", new[] { typeof(TweenScale), typeof(TweenPosition) }),
+			("CheapGachaPopup", new[] { typeof(TweenPosition), typeof(CheapGachaPopup) }), ("NepGachaPopup", new[] { typeof(TweenPosition), typeof(NepGachaPopup) }),
+			("GemGachaPopup", new[] { typeof(TweenPosition), typeof(GemGachaPopup) }), ("CutScene", new[] { typeof(CutScenePlayer) }),
+			("ResultScene", new[] { typeof(ResultScene) }), ("EggDrop", new[] { typeof(EggDrop) }), ("Phone1", new[] { typeof(ObjectPhone) }),
+			("Phone2", new[] { typeof(ObjectPhone) }), ("Phone3", new[] { typeof(ObjectPhone) }),
+			("Phone4", new[] { typeof(ObjectPhone), typeof(TweenScale), typeof(AudioSource), typeof(GemVendingMachine) }),
+			("Character", new Type[0]), ("SkipButton", new Type[0]) } },
+		{ typeof(CheapGachaPopup), new[] { ("Button1/Label", new[] { typeof(UILabel) }), ("Button2/Label", new[] { typeof(UILabel) }), ("Button2/LabelCaption", new[] { typeof(UILabel) }) } },
+		{ typeof(GemVendingMachine), new[] { ("gemPhone/gachaIdle", new Type[0]), ("gemPhone/gachaPlay", new Type[0]) } },
+		{ typeof(ResultScene), new[] { ("DragArea", new[] { typeof(BoxCollider) }), ("LeftPopup/FeelGood", new Type[0]), ("LeftPopup", new[] { typeof(LeftPopup) }),
+			("capsuleCounterLayer/countGacha/SpriteIcon", new[] { typeof(UISprite) }) } },
+		{ typeof(GachaCapsule), new[] { ("Capsule/Animation", new Type[0]) } },
+	};
+
+	/// <summary>The length of the arrays and lists that a scene file fills, by "Class.field"; the
+	/// other arrays stay empty.</summary>
+	static readonly Dictionary<string, int> arrays = new Dictionary<string, int>
+	{
+		{ "CutScenePlayer.sceneList", 0 }, { "YardDeckPanel.Monsters", 3 }, { "BaitYardDeckPanel.MonsterCard", 3 }, { "BaitYardDeckPanel.WorkerSlotPos", 3 }, { "FriendPanel.checkboxes", 4 }, { "GrowMonsterPanel.SourceCardSlot", 5 }, { "UpgradeMonsterPanel.SourceCardSlot", 5 }, { "RewardFriend.gifts", 4 }, { "AchievementTopButton.buttonLabels", 2 }, { "ThemePanel.ThemeListItems", 5 },
+		{ "DeckListPanel.Monsters", 3 }, { "CombatDeckSelectPanel.elixirs", 4 },
+		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
 	};
 
 	/// <summary>The combat manager of each in-game scene, found by its tag.</summary>
@@ -100,16 +189,31 @@ public static class Scenes
 		foreach (var (name, type) in panels[scene])
 		{
 			GameObject go = Child(panelRoot, name);
-			go.SetActive(false);
+			// A panel whose Awake hides it is saved active in its scene file.
+			go.SetActive(type == typeof(EssenceDungeonEntrancePanel));
+			Type[] with;
+			if (companions.TryGetValue(type, out with))
+				foreach (Type companion in with)
+					go.AddComponent(companion);
 			Component panel = go.AddComponent(type);
 			if (panel is ResourceDownloadPanel)
 				((ResourceDownloadPanel)panel).backgroundImages = new[] { Image(go, "Background1"), Image(go, "Background2"), Image(go, "Background3") };
 			if (panel is PopupBanner)
-				Child(Child(go, "Banner"), "BannerImage");
+				Child(Child(go, "Banner"), "BannerImage").AddComponent<MeshRenderer>();
+			if (panel is ConfigPanel)
+				Toggles((ConfigPanel)panel);
 			Wire(panel, 0);
+			if (panel is StagePanel)
+				((StagePanel)panel).StageListItemPrefab = StageListItem(((StagePanel)panel).StageListPanel);
+			if (panel is StageReadyPanel)
+				MapImage(((StageReadyPanel)panel).WinCountClearPanel.Panel);
 			if (manager.InitialPanel == null)
 				manager.InitialPanel = (PanelBase)panel;
 		}
+
+		// The daily event banner placed in the main scene.
+		if (scene == "main")
+			Wire(Child(root, "DailyEventBanner").AddComponent<DailyEventBanner>(), 0);
 
 		GameObject popupRoot = Child(root, "Popup");
 		foreach (var (name, type) in popups)
@@ -117,9 +221,24 @@ public static class Scenes
 			GameObject go = Child(popupRoot, name);
 			go.SetActive(type == typeof(AchievementPopup));
 			Wire(go.AddComponent(type), 0);
+			if (name == "CouponPopup")
+				Child(go, "CouponInput").AddComponent<UIInput>();
+			if (name == "TunePopup" || name == "EssencePopup")
+				go.GetComponent<MoneyPopup>().chargeType = name == "TunePopup" ? Zenrilin.Model.MoneyType.TUNE : Zenrilin.Model.MoneyType.ESSENCE;
 			if (type == typeof(SceneTransition))
 				go.AddComponent<TweenAlpha>();
+			// The full-inventory popup relabels its OK button through the button's "Label".
+			if (type == typeof(FullInventoryPopup))
+			{
+				GameObject label = Child(go.GetComponent<CommonPopup>().OkButton, "Label");
+				label.AddComponent<UILabel>();
+				label.AddComponent<UILocalize>();
+			}
 		}
+		// A banner or a scene transition destroys itself when it has played; the next one comes from the "popup" bundle.
+		Engine.Assets["BannerText"] = Prefab("BannerText", new[] { typeof(BannerText) });
+		Engine.Assets["SceneTransition"] = Prefab("SceneTransition", new[] { typeof(SceneTransition), typeof(TweenAlpha) });
+		Engine.Assets["SmartAdviceGameObject"] = Prefab("SmartAdviceGameObject", new[] { typeof(SmartAdviceGameObject) });
 
 		if (managers.TryGetValue(scene, out var combat))
 		{
@@ -127,7 +246,47 @@ public static class Scenes
 				new GameObject(tag) { tag = tag }.AddComponent<Camera>();
 			GameObject go = new GameObject(combat.type.Name);
 			go.tag = combat.tag;
-			Wire(go.AddComponent(combat.type), 0);
+			Component combatManager = go.AddComponent(combat.type);
+			// The manager's panel fields refer to the scene's panels (the in-game panel refers back to the manager).
+			foreach (FieldInfo field in combat.type.GetFields(BindingFlags.Instance | BindingFlags.Public))
+				if (typeof(PanelBase).IsAssignableFrom(field.FieldType))
+					field.SetValue(combatManager, panelRoot.GetComponentsInChildren(field.FieldType, true).FirstOrDefault());
+			IngamePanel ingamePanel = panelRoot.GetComponentsInChildren<IngamePanel>(true).FirstOrDefault();
+			if (ingamePanel != null)
+				ingamePanel.ingameManager = (CombatPlayManager)combatManager;
+			Wire(combatManager, 0);
+		}
+	}
+
+	/// <summary>The settings' toggles as the Inspector lists them: the code matches "YARD" and a
+	/// digit, "RAID", "EVENT" and "YARD_ALL" exactly.</summary>
+	static void Toggles(ConfigPanel config)
+	{
+		string[] keys = { "BGM", "SFX", "VIBRATE", "YARD1", "YARD2", "YARD3", "YARD4", "RAID", "EVENT", "YARD_ALL" };
+		config.toggleButtons = Array.ConvertAll(keys, key => new ConfigPanel.ConfigToggleButton { key = key });
+		foreach (ConfigPanel.ConfigToggleButton button in config.toggleButtons)
+			Wire(button, Child(config.gameObject, button.key), 1);
+	}
+
+	/// <summary>The stage button that the stage map shows first and copies for the other stages.</summary>
+	static GameObject StageListItem(GameObject parent)
+	{
+		GameObject go = Child(parent, "StageListItem");
+		go.SetActive(false);
+		Wire(go.AddComponent<StageListItem>(), 1);
+		MapImage(Child(go, "Unlocked"));
+		return go;
+	}
+
+	/// <summary>The map of a win-count stage: "mapImage/map{n}" for each win goal, one sprite a win.</summary>
+	static void MapImage(GameObject parent)
+	{
+		GameObject root = Child(parent, "mapImage");
+		for (int n = 1; n <= 5; n++)
+		{
+			GameObject map = Child(root, "map" + n);
+			for (int i = 0; i < n; i++)
+				Child(map, "piece" + (i + 1)).AddComponent<UISprite>();
 		}
 	}
 
@@ -154,6 +313,27 @@ public static class Scenes
 	static void Wire(Component component, int depth)
 	{
 		Wire(component, component.gameObject, depth);
+		(string path, Type[] parts)[] named;
+		if (children.TryGetValue(component.GetType(), out named))
+			foreach (var (path, parts) in named)
+			{
+				GameObject go = path.StartsWith("/") ? component.transform.root.gameObject : component.gameObject;
+				foreach (string name in path.TrimStart('/').Split('/'))
+				{
+					Transform found = go.transform.FindChild(name);
+					go = found != null ? found.gameObject : Child(go, name);
+				}
+				foreach (Type part in parts)
+					if (go.GetComponent(part) == null)
+					{
+						Component added = go.AddComponent(part);
+						if (part.Assembly != typeof(MonoBehaviour).Assembly)
+							Wire(added, depth + 1);
+					}
+			}
+		Action<Component> set;
+		if (values.TryGetValue(component.GetType(), out set))
+			set(component);
 	}
 
 	static void Wire(object target, GameObject owner, int depth)
@@ -162,35 +342,126 @@ public static class Scenes
 		{
 			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				// A prefab field refers to an asset, not to an object of the scene: the art is missing.
-				if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(target) != null
-					|| field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
+				if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(target) != null)
+					continue;
+				string key = t.Name + "." + field.Name;
+				Type[] prefabTypes;
+				if (prefabs.TryGetValue(key, out prefabTypes))
+				{
+					field.SetValue(target, Prefab(field.Name, prefabTypes));
+					continue;
+				}
+				// A list's item prefab is an asset, which the list copies because it has no parent: here an
+				// object at the scene's root, with the list's item component (a filter would show a template
+				// kept inactive under the grid).
+				if (field.Name == "ItemPrefab" && t.IsGenericType && t.GetGenericTypeDefinition() == typeof(ListViewBase<,>))
+				{
+					GameObject item = new GameObject(field.Name);
+					Wire(item.AddComponent(t.GetGenericArguments()[0]), depth + 1);
+					field.SetValue(target, item);
+					continue;
+				}
+				// Any other prefab field refers to an asset, not to an object of the scene: the art is missing.
+				if (field.Name.IndexOf("prefab", StringComparison.OrdinalIgnoreCase) >= 0)
 					continue;
 
 				Type type = field.FieldType;
-				if (type.IsArray && (type.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(type.GetElementType())))
+				int length;
+				if (arrays.TryGetValue(key, out length))
+				{
+					Type element = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+					Array items = Array.CreateInstance(element, length);
+					for (int i = 0; i < length; i++)
+					{
+						GameObject item = Child(owner, field.Name + i);
+						if (element == typeof(GameObject))
+							items.SetValue(item, i);
+						else if (typeof(Component).IsAssignableFrom(element))
+						{
+							items.SetValue(item.AddComponent(element), i);
+							// A deck's slots are numbered from 1.
+							if (element == typeof(MonsterItem))
+								((MonsterItem)items.GetValue(i)).slotNumber = i + 1;
+							if (element.Assembly != typeof(MonoBehaviour).Assembly)
+								Wire((Component)items.GetValue(i), depth + 1);
+						}
+						else
+						{
+							items.SetValue(Activator.CreateInstance(element), i);
+							Wire(items.GetValue(i), item, depth + 1);
+						}
+					}
+					field.SetValue(target, type.IsArray ? items : Activator.CreateInstance(type, items));
+				}
+				else if (type.IsArray && (type.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(type.GetElementType())))
 				{
 					field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
 				}
 				else if (type == typeof(GameObject))
 				{
-					field.SetValue(target, Child(owner, field.Name));
+					GameObject child = Child(owner, field.Name);
+					Type[] parts;
+					if (objects.TryGetValue(key, out parts))
+						foreach (Type part in parts)
+							child.AddComponent(part);
+					field.SetValue(target, child);
 				}
 				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Transform) && Wirable(type, depth))
 				{
-					Component value = Child(owner, field.Name).AddComponent(type);
+					GameObject child = Child(owner, field.Name);
+					Type[] with;
+					if (companions.TryGetValue(type, out with))
+						foreach (Type companion in with)
+							child.AddComponent(companion);
+					Component value = child.AddComponent(type);
 					field.SetValue(target, value);
+					Action<Component> set;
 					if (type.Assembly != typeof(MonoBehaviour).Assembly)
 						Wire(value, depth + 1);
+					else if (values.TryGetValue(type, out set))
+						set(value);
 				}
 				else if (type.IsClass && type.IsSerializable && !typeof(UnityEngine.Object).IsAssignableFrom(type) && type.GetConstructor(Type.EmptyTypes) != null && depth < 3)
 				{
 					object value = Activator.CreateInstance(type);
 					field.SetValue(target, value);
-					Wire(value, owner, depth + 1);
+					// A list shows and hides its grid's parent: its own section of the panel.
+					Wire(value, ListView(type) ? Child(owner, field.Name) : owner, depth + 1);
 				}
 			}
 		}
+	}
+
+	/// <summary>
+	/// A prefab as an asset: a template under an inactive holder outside the scene's tree, so it
+	/// wakes only in its copies, with the component the code takes from the copy, wired.
+	/// </summary>
+	static GameObject Prefab(string name, Type[] types)
+	{
+		// A destroyed holder (from the scene before) compares equal to null.
+		if (prefabHolder == null)
+		{
+			prefabHolder = new GameObject("Prefabs");
+			prefabHolder.SetActive(false);
+		}
+		GameObject go = Child(prefabHolder, name);
+		foreach (Type type in types)
+		{
+			Component component = go.AddComponent(type);
+			if (type.Assembly != typeof(MonoBehaviour).Assembly)
+				Wire(component, 0);
+		}
+		return go;
+	}
+
+	static GameObject prefabHolder;
+
+	static bool ListView(Type type)
+	{
+		for (; type != null; type = type.BaseType)
+			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(ListViewBase<,>))
+				return true;
+		return false;
 	}
 
 	static bool Wirable(Type type, int depth)

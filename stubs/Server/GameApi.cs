@@ -145,7 +145,9 @@ namespace StandIn.Server
 					msg = e.GetType().Name + ": " + e.Message;
 				}
 			}
-			JsonData envelope = Json.J("code", code, "msg", msg, "modifyData", call.Modify, "dailyEvent", null);
+			// The day's event, when the state holds one ("dailyEvent", a DailyEvent), goes with every answer.
+			JsonData envelope = Json.J("code", code, "msg", msg, "modifyData", call.Modify,
+				"dailyEvent", call.State.Data.ContainsKey("dailyEvent") ? call.State.Data["dailyEvent"] : null);
 			// No result is left out rather than sent as null, which a value-type T cannot take.
 			if (result != null)
 				envelope["result"] = Json.Of(result);
@@ -186,6 +188,7 @@ namespace StandIn.Server
 			if ((bool)account["withdrawn"])
 				throw new ApiError(2005, "USER_DELETED");
 			c.Account = account;
+			account["updateDtm"] = Json.Now();
 			return LoginResult(account);
 		}
 
@@ -204,7 +207,7 @@ namespace StandIn.Server
 			return Json.J(
 				"playerDailyReward", reward, "notices", Json.List(notice), "newNotice", true, "newMonster", false,
 				"gatcharEvent", false, "shopEvent", false, "themeEvent", false, "remainDailyMissionCount", 0,
-				"newCollectionMonster", false, "newArrivalMail", false, "emergencyDailyMission", false, "yardFull", false,
+				"newCollectionMonster", false, "newArrivalMail", c.Account.ContainsKey("mailbox") && c.Account["mailbox"].Count > 0, "emergencyDailyMission", false, "yardFull", false,
 				"playableTheme", c.State.Theme(c.Account, (int)c.Player["recentThemeNum"]), "stageNum", (int)c.Player["recentStageNum"],
 				"newRecommenderCompensation", false, "approchAchievement", false, "onTimeEventReward", false,
 				"essenceDungeonPlayCount", 3, "hole", Json.J("leftSeconds", 0, "open", false, "timeLastUpdated", 0.0),
@@ -259,11 +262,16 @@ namespace StandIn.Server
 				"productionUpdateDtm", Json.Now(), "gatcharFee", 10, "freeGatcharRequiredSec", 3600, "buffRemainSec", 0);
 		}
 
-		static JsonData Friend(JsonData account, string status)
+		/// <summary>A friend of the list; leftTime: the minutes until a free gacha can be sent to
+		/// the friend again, a day after the last one.</summary>
+		static JsonData Friend(JsonData account, JsonData entry)
 		{
 			JsonData p = account["player"];
-			return Json.J("playerNum", (int)p["playerNum"], "requestNum", 0, "pend", status == "NORMAL" ? 1 : 0, "leftTime", 0L,
-				"nickname", (string)p["nickname"], "createDtm", Json.Now(), "updateDtm", Json.Now(), "recommend", true,
+			string status = (string)entry["status"];
+			long sent = entry.ContainsKey("gachaSentDtm") ? (long)entry["gachaSentDtm"] : 0L;
+			long leftTime = Math.Max(0L, (sent + 24L * 60 * 60 * 1000 - Json.Now()) / (60 * 1000));
+			return Json.J("playerNum", (int)p["playerNum"], "requestNum", 0, "pend", status == "NORMAL" ? 1 : 0, "leftTime", leftTime,
+				"nickname", (string)p["nickname"], "createDtm", Json.Now(), "updateDtm", (long)account["updateDtm"], "recommend", true,
 				"reviveCount", 0, "status", status);
 		}
 
@@ -296,28 +304,109 @@ namespace StandIn.Server
 				JsonData p = account["player"];
 				if (account == c.Account || !(bool)account["characterCreated"] || FriendEntry(c, (int)p["playerNum"]) != null) continue;
 				if (nickname != null && ((string)p["nickname"]).IndexOf(nickname, StringComparison.OrdinalIgnoreCase) < 0) continue;
-				list.Add(Json.J("playerNum", (int)p["playerNum"], "nickname", (string)p["nickname"], "updateDtm", Json.Now(),
+				list.Add(Json.J("playerNum", (int)p["playerNum"], "nickname", (string)p["nickname"], "updateDtm", (long)account["updateDtm"],
 					"recommend", true, "reviveCount", 0, "searchType", searchType));
 			}
 			return list;
 		}
 
-		static JsonData DailyMissionReward(int requiredPoint)
+		// The daily mission rewards of each grade (1 to 3) are at these points, 10 NEP a grade each;
+		// a refresh of the missions to take costs 10 NEP.
+		static readonly int[] RewardPoints = { 10, 20, 30 };
+		const int MaxMissionGrade = 3, MissionRefreshPrice = 10;
+
+		/// <summary>A reward of the grade; "reward" tells that it can be taken now: it is of the
+		/// player's grade, its points are reached and it is not taken yet.</summary>
+		static JsonData DailyMissionReward(JsonData mission, int grade, int requiredPoint)
 		{
-			return Json.J("missionGrade", 1, "requiredPoint", requiredPoint, "amount", 10, "monster", null, "reward", false);
+			bool taken = false;
+			foreach (JsonData point in mission["taken"])
+				taken |= (int)point == requiredPoint;
+			bool reward = grade == (int)mission["grade"] && (int)mission["rewardPoint"] >= requiredPoint && !taken;
+			return Json.J("missionGrade", grade, "requiredPoint", requiredPoint, "amount", 10 * grade, "monster", null, "reward", reward);
 		}
 
-		static JsonData DailyMissions()
+		static JsonData DailyMissionRewards(JsonData mission, int grade)
 		{
-			return Json.J("playerDailyMissions", Json.List(), "currentReward", DailyMissionReward(10), "nextReward", DailyMissionReward(20),
-				"currentGradeRewards", Json.List(DailyMissionReward(10), DailyMissionReward(20)), "dailyMissionGradeUp", false,
-				"missionGrade", 1, "maxRewardPoint", 20, "rewardPoint", 0, "missionCount", 0, "remainMissionCount", 0, "refreshPrice", 10);
+			var rewards = Json.List();
+			foreach (int point in RewardPoints)
+				rewards.Add(DailyMissionReward(mission, grade, point));
+			return rewards;
+		}
+
+		/// <summary>The player's daily missions: the last reward reached and the next one.</summary>
+		static JsonData DailyMissions(Call c)
+		{
+			JsonData mission = c.Account["dailyMission"];
+			int grade = (int)mission["grade"], points = (int)mission["rewardPoint"];
+			JsonData current = null, next = null;
+			foreach (JsonData reward in DailyMissionRewards(mission, grade))
+			{
+				if ((int)reward["requiredPoint"] <= points) current = reward;
+				else if (next == null) next = reward;
+			}
+			return Json.J("playerDailyMissions", mission["missions"], "currentReward", current, "nextReward", next,
+				"currentGradeRewards", DailyMissionRewards(mission, grade), "dailyMissionGradeUp", (bool)mission["gradeUp"],
+				"missionGrade", grade, "maxRewardPoint", RewardPoints[RewardPoints.Length - 1], "rewardPoint", points,
+				"missionCount", (int)mission["missionCount"], "remainMissionCount", (int)mission["remainMissionCount"], "refreshPrice", MissionRefreshPrice);
+		}
+
+		static JsonData DailyMission(Call c, string status)
+		{
+			foreach (JsonData m in c.Account["dailyMission"]["missions"])
+				if ((long)m["num"] == c.Long("missionNum") && (string)m["status"] == status) return m;
+			throw new ApiError(800, "NO_SUCH_MISSION");
+		}
+
+		// The report's level groups; here each covers ten levels, the last one the rest.
+		static readonly string[] LevelBands = { "FIRST", "SECOND", "THIRD", "FOURTH", "FIFTH", "SIXTH" };
+
+		/// <summary>The player's monsters counted by one of their values: every key present, other
+		/// values (aliases such as grade "R") under their own name.</summary>
+		static JsonData Counts(JsonData account, Func<JsonData, string> value, params string[] keys)
+		{
+			JsonData counts = Json.J();
+			foreach (string key in keys)
+				counts[key] = 0;
+			foreach (JsonData monster in account["monsters"])
+			{
+				string key = value(monster);
+				counts[key] = (counts.ContainsKey(key) ? (int)counts[key] : 0) + 1;
+			}
+			return counts;
+		}
+
+		const int EssenceDungeonPlays = 3;
+
+		/// <summary>The essence dungeon ranking (Ranking, Model/Ranking.cs): the best ranked run of
+		/// each player (of the player and the friends only, when friendsOnly), best score first.</summary>
+		static List<JsonData> Rankings(Call c, bool friendsOnly)
+		{
+			var list = new List<JsonData>();
+			foreach (JsonData account in c.State.Data["accounts"])
+			{
+				JsonData run = account["essenceDungeon"], p = account["player"];
+				JsonData friend = FriendEntry(c, (int)p["playerNum"]);
+				if (!(bool)run["ranked"] || (friendsOnly && account != c.Account && (friend == null || (string)friend["status"] != "NORMAL"))) continue;
+				list.Add(Json.J("playerNum", (int)p["playerNum"], "nickname", (string)p["nickname"], "rank", 0, "score", (int)run["score"],
+					"level", (int)run["level"], "playTime", (double)run["playTime"], "createDtm", Json.Now(), "reviveCount", (int)p["reviveCount"]));
+			}
+			list.Sort((x, y) => (int)y["score"] - (int)x["score"]);
+			for (int i = 0; i < list.Count; i++)
+				list[i]["rank"] = i + 1;
+			return list;
 		}
 
 		static JsonData Ranking(Call c)
 		{
-			return Json.J("rankings", Json.List(), "possiblePlayCount", 3, "maxPlayCount", 3, "myRank", 0, "scrore", 0,
-				"level", (int)c.Player["level"], "predictRewardEssence", 0, "playTime", 0.0, "possibleCombat", true);
+			JsonData run = c.Account["essenceDungeon"];
+			int myRank = 0;
+			var rankings = Rankings(c, false);
+			foreach (JsonData r in rankings)
+				if ((int)r["playerNum"] == (int)c.Player["playerNum"]) myRank = (int)r["rank"];
+			return Json.J("rankings", Json.Items(rankings), "possiblePlayCount", (int)run["playCount"], "maxPlayCount", EssenceDungeonPlays,
+				"myRank", myRank, "scrore", (int)run["score"], "level", (int)run["level"], "predictRewardEssence", 0,
+				"playTime", (double)run["playTime"], "possibleCombat", true);
 		}
 
 		/// <summary>New monsters from a gacha, added to the inventory and sent as insertMonsters.</summary>
@@ -391,8 +480,9 @@ namespace StandIn.Server
 			On("AutoLogin", c =>
 			{
 				JsonData account = c.State.FindBySid(c.Str("otp"));
+				// 2001 is the client's wrong-checksum code; a session nobody holds is no such user.
 				if (account == null)
-					throw new ApiError(2001, "SESSION_EXPIRED");
+					throw new ApiError(2003, "NO_SUCH_USER");
 				return LogIn(c, account);
 			});
 			On("Join", c =>
@@ -462,6 +552,9 @@ namespace StandIn.Server
 				}
 				c.Player["nickname"] = c.Str("nickname");
 				c.Account["characterCreated"] = true;
+				foreach (JsonData account in c.State.Data["accounts"])
+					if (!string.IsNullOrEmpty(recommender) && (string)account["player"]["nickname"] == recommender)
+						account["recommendCount"] = (int)account["recommendCount"] + 1;
 				return true;
 			});
 			On("TutorialStatus", c =>
@@ -472,13 +565,31 @@ namespace StandIn.Server
 			On("DamageTutorialEnd", c => true);
 
 			// Start-up, home and notices.
-			On("GetImagePopupNotice", c => Json.List());
+			// The image notices kept in the state under "imagePopupNotices"; none unless set.
+			On("GetImagePopupNotice", c => c.State.Data.ContainsKey("imagePopupNotices") ? c.State.Data["imagePopupNotices"] : Json.List());
 			On("GetBannerImage", c => null);
 			On("GetPlayerDailyRewawrd", c => Home(c, DailyReward(c, c.Bool("isLogin"))));
 			On("GetHome", c => Home(c, DailyReward(c, false)));
-			On("NoticeList", c => Json.J("notices", Home(c, null)["notices"], "checkNoticeCount", 0, "totalNoticeCount", 1));
-			On("RegistGCMKey", c => null);
-			On("UnregistGCMKey", c => null);
+			// Pages run newest first: the page after lastNoticeNo holds the older notices; the counts cover the page.
+			On("NoticeList", c =>
+			{
+				int last = c.Int("lastNoticeNo");
+				var page = Json.List();
+				foreach (JsonData notice in Home(c, null)["notices"])
+					if (last == 0 || (int)notice["num"] < last) page.Add(notice);
+				return Json.J("notices", page, "checkNoticeCount", 0, "totalNoticeCount", page.Count);
+			});
+			// The device's push key ("dt"), kept until unregistered.
+			On("RegistGCMKey", c =>
+			{
+				c.Account["gcmKey"] = c.Str("dt");
+				return null;
+			});
+			On("UnregistGCMKey", c =>
+			{
+				((IDictionary)c.Account).Remove("gcmKey");
+				return null;
+			});
 			On("GetFeedList", c => Json.List());
 			On("GetFeedMonsterInfo", c => c.State.Monster(1, null, 0));
 			On("GetConfiguration", c =>
@@ -495,9 +606,24 @@ namespace StandIn.Server
 					c.Account["push"][key] = c.Bool(key);
 				return true;
 			});
-			On("UseCoupon", c => { throw new ApiError(800, "COUPON_NOT_FOUND"); });
-			On("SendCustomerRequest", c => null);
-			On("DisplayAdvice", c => true);
+			// No coupons are known here: every code is not found (3001, the client's NOT_FOUND_COUPON).
+			On("UseCoupon", c => { throw new ApiError(3001, "NOT_FOUND_COUPON"); });
+			On("SendCustomerRequest", c =>
+			{
+				if (!c.State.Data.ContainsKey("customerRequests"))
+					c.State.Data["customerRequests"] = Json.List();
+				c.State.Data["customerRequests"].Add(c.Body);
+				return null;
+			});
+			// An advice is shown once: it joins the player's playerRemoveAdvices.
+			On("DisplayAdvice", c =>
+			{
+				JsonData shown = c.Player["playerRemoveAdvices"];
+				foreach (JsonData id in shown)
+					if ((int)id == c.Int("adviceId")) return true;
+				shown.Add(c.Int("adviceId"));
+				return true;
+			});
 			On("GetAdviceProducts", c => c.State.Product(501));
 
 			// Inventory, monsters, gems and baits.
@@ -736,7 +862,10 @@ namespace StandIn.Server
 					"tuneProductivityPerSec", 0.0, "tuneProductivityPerSecByBuffed", 0.0, "essenceProductivityPerSec", 0.0,
 					"essenceProductivityPerSecByBuffed", 0.0, "gatcharPointProductivityPerSec", 0.0, "gatcharPointProductivityPerSecByBuffed", 0.0,
 					"tuneProductivityPerSecBySkilled", 0.0, "essenceProductivityPerSecBySkilled", 0.0, "gatcharPointProductivityPerSecBySkilled", 0.0,
-					"monsterGradeCount", Json.J(), "monsterRarityCount", Json.J(), "monsterLevelCount", Json.J(), "monsterTypeCount", Json.J(),
+					"monsterGradeCount", Counts(c.Account, m => (string)m["monsterGrade"], "S", "A", "B", "C", "D"),
+					"monsterRarityCount", Counts(c.Account, m => (string)m["monsterRarity"], "R1", "R2", "R3", "R4", "R5"),
+					"monsterLevelCount", Counts(c.Account, m => LevelBands[Math.Min(((int)m["level"] - 1) / 10, 5)], LevelBands),
+					"monsterTypeCount", Counts(c.Account, m => (string)m["monsterType"], "FIGHTER", "WORKER"),
 					"tierUp", (bool)c.Player["tierUpEnable"], "nextTierMaxTune", (int)c.Player["nextTierMaxTune"],
 					"nextTierEssenceTune", (int)c.Player["nextTierMaxEssence"], "tierUpCost", (int)c.Player["tierUpCost"],
 					"tierUpMoneyType", "NEP", "openThemeName", "Theme 2");
@@ -750,36 +879,102 @@ namespace StandIn.Server
 				c.Player["tier"] = (int)c.Player["tier"] + 1;
 				return true;
 			});
-			On("GetAchievementList", c => Json.J("clearedAchievements", Json.List(), "unClearedAchievements", Json.List()));
-			On("GetUnconfirmedAchievementList", c => Json.List());
-			On("ClearUnconfirmedAchievementList", c => true);
-			On("DailyMissionList", c => DailyMissions());
-			On("DailyMissionRefresh", c => DailyMissions());
-			On("DailyMissionUpgrade", c => DailyMissions());
-			On("DailyMissionPerform", c => true);
-			On("DailyMissionCancel", c => true);
-			On("DailyMissionReward", c => true);
-			On("DailyMissionRewardList", c => Json.J("dailyMissionRewards", Json.List(DailyMissionReward(10), DailyMissionReward(20)),
-				"missionGrade", 1, "maxRewardPoint", 20, "rewardPoint", 0, "prevGradeMission", false, "nextGradeMission", false));
-			On("DailyMissionPopupList", c => Json.J("num", 1, "missionId", 1, "status", "COMPLETE", "displayType", "NORMAL",
-				"name", "Play a stage", "description", "Play any stage once.", "rewardPoint", 10, "performCount", 1, "clearCount", 1,
-				"iconNum", 1, "themeNum", 1, "stageNum", 1, "missionMonsters", Json.List(), "bait", null));
-			On("DailyMissionPopupConfirm", c => true);
+			On("GetAchievementList", c =>
+			{
+				JsonData cleared = Json.List(), open = Json.List();
+				foreach (JsonData a in c.Account["achievements"])
+					((bool)a["achieved"] ? cleared : open).Add(a);
+				return Json.J("clearedAchievements", cleared, "unClearedAchievements", open);
+			});
+			// Achievements reached and not yet shown to the player; the Player header's
+			// needConfirmAchievement tells there are some.
+			On("GetUnconfirmedAchievementList", c => c.Account["unconfirmedAchievements"]);
+			On("ClearUnconfirmedAchievementList", c =>
+			{
+				c.Account["unconfirmedAchievements"] = Json.List();
+				return true;
+			});
+			// Daily missions: one at a time is taken (PERFORM) out of the missions left for the day; a
+			// cancelled one can be taken again. Completing one is not known here.
+			On("DailyMissionList", c => DailyMissions(c));
+			On("DailyMissionPerform", c =>
+			{
+				JsonData mission = c.Account["dailyMission"];
+				foreach (JsonData m in mission["missions"])
+					if ((string)m["status"] == "PERFORM") throw new ApiError(800, "MISSION_ALREADY_PERFORM");
+				if ((int)mission["remainMissionCount"] <= 0) throw new ApiError(800, "NO_MISSION_LEFT");
+				DailyMission(c, "RECEIVE")["status"] = "PERFORM";
+				mission["remainMissionCount"] = (int)mission["remainMissionCount"] - 1;
+				return true;
+			});
+			On("DailyMissionCancel", c =>
+			{
+				DailyMission(c, "PERFORM")["status"] = "RECEIVE";
+				return true;
+			});
+			// A refresh replaces the missions to take by the next ones of the catalogue.
+			On("DailyMissionRefresh", c =>
+			{
+				if (!GameState.HasMoney(c.Account, "NEP", MissionRefreshPrice)) throw new ApiError(800, "NOT_ENOUGH_MONEY");
+				GameState.AddMoney(c.Account, "NEP", -MissionRefreshPrice);
+				JsonData missions = c.Account["dailyMission"]["missions"];
+				for (int i = 0; i < missions.Count; i++)
+					if ((string)missions[i]["status"] == "RECEIVE")
+						missions[i] = c.State.DailyMission((int)missions[i]["missionId"] + missions.Count);
+				return DailyMissions(c);
+			});
+			// The grade-up ticket, when the player has one, raises the grade by one.
+			On("DailyMissionUpgrade", c =>
+			{
+				JsonData mission = c.Account["dailyMission"];
+				if (!(bool)mission["gradeUp"] || (int)mission["grade"] >= MaxMissionGrade) throw new ApiError(800, "NO_GRADE_UP");
+				mission["grade"] = (int)mission["grade"] + 1;
+				mission["gradeUp"] = false;
+				return DailyMissions(c);
+			});
+			On("DailyMissionReward", c =>
+			{
+				JsonData mission = c.Account["dailyMission"];
+				JsonData reward = DailyMissionReward(mission, (int)mission["grade"], c.Int("requiredPoint"));
+				if (!(bool)reward["reward"]) throw new ApiError(800, "NO_REWARD");
+				mission["taken"].Add(c.Int("requiredPoint"));
+				GameState.AddMoney(c.Account, "NEP", (int)reward["amount"]);
+				return true;
+			});
+			On("DailyMissionRewardList", c =>
+			{
+				JsonData mission = c.Account["dailyMission"];
+				int grade = c.Int("grade");
+				return Json.J("dailyMissionRewards", DailyMissionRewards(mission, grade), "missionGrade", grade,
+					"maxRewardPoint", RewardPoints[RewardPoints.Length - 1], "rewardPoint", (int)mission["rewardPoint"],
+					"prevGradeMission", grade > 1, "nextGradeMission", grade < MaxMissionGrade);
+			});
+			// A completed mission is shown once; the Player header's needConfirmDailyMission tells
+			// there is one.
+			On("DailyMissionPopupList", c => GameState.UnconfirmedMission(c.Account));
+			On("DailyMissionPopupConfirm", c =>
+			{
+				foreach (JsonData m in c.Account["dailyMission"]["missions"])
+					if ((string)m["status"] == "COMPLETE") m["confirmed"] = true;
+				return true;
+			});
 			On("DailyMissionNotifyComplete", c => null);
 
-			// Friends. A request waits as REQUESTING on one side and PENDING on the other.
+			// Friends. A request waits as REQUESTING on one side and PENDING on the other; a deleted
+			// friend waits as DELETING on the deleting side until it is removed for good.
 			On("GetFriendList", c =>
 			{
-				var lists = new Dictionary<string, JsonData> { { "NORMAL", Json.List() }, { "PENDING", Json.List() }, { "REQUESTING", Json.List() } };
+				var lists = new Dictionary<string, JsonData> { { "NORMAL", Json.List() }, { "PENDING", Json.List() }, { "REQUESTING", Json.List() }, { "DELETING", Json.List() } };
 				foreach (JsonData f in c.Account["friends"])
 				{
 					JsonData other = c.State.FindByPlayerNum((int)f["playerNum"]);
-					if (other != null) lists[(string)f["status"]].Add(Friend(other, (string)f["status"]));
+					if (other != null) lists[(string)f["status"]].Add(Friend(other, f));
 				}
 				return Json.J("friendsCount", lists["NORMAL"].Count, "pendingCount", lists["PENDING"].Count,
-					"requestCount", lists["REQUESTING"].Count, "deleteCount", 0, "friendsList", lists["NORMAL"],
-					"pendingList", lists["PENDING"], "requestList", lists["REQUESTING"], "deleteList", Json.List(),
-					"recommenderLevelList", Json.List(), "recommendCount", 0, "friendDeleteDtm", 0L);
+					"requestCount", lists["REQUESTING"].Count, "deleteCount", lists["DELETING"].Count, "friendsList", lists["NORMAL"],
+					"pendingList", lists["PENDING"], "requestList", lists["REQUESTING"], "deleteList", lists["DELETING"],
+					"recommenderLevelList", c.Account["recommenderLevels"], "recommendCount", (int)c.Account["recommendCount"],
+					"friendDeleteDtm", (long)c.Account["friendDeleteDtm"]);
 			});
 			On("RecommendedFriends", c => Recommends(c, null, "SYSTEM"));
 			On("SearchFriend", c => Recommends(c, c.Str("nickname") ?? "", "SEARCH"));
@@ -802,13 +997,37 @@ namespace StandIn.Server
 			On("DeleteFriend", c =>
 			{
 				JsonData other = c.State.FindByPlayerNum(c.Int("playerNum"));
+				SetFriend(c.Account, c.Int("playerNum"), "DELETING");
+				if (other != null) SetFriend(other, (int)c.Player["playerNum"], null);
+				c.Account["friendDeleteDtm"] = Json.Now();
+				return true;
+			});
+			On("DeleteFriendReal", c =>
+			{
+				JsonData other = c.State.FindByPlayerNum(c.Int("playerNum"));
 				SetFriend(c.Account, c.Int("playerNum"), null);
 				if (other != null) SetFriend(other, (int)c.Player["playerNum"], null);
 				return true;
 			});
-			On("DeleteFriendReal", c => Methods["DeleteFriend"](c));
-			On("SendFriendGacha", c => true);
-			On("RequestReward", c => Json.List());
+			On("SendFriendGacha", c =>
+			{
+				JsonData entry = FriendEntry(c, c.Int("playerNum"));
+				if (entry == null || (string)entry["status"] != "NORMAL") throw new ApiError(3001, "NO_SUCH_FRIEND");
+				entry["gachaSentDtm"] = Json.Now();
+				return true;
+			});
+			// A referral reward (reward level 10, 20, ... for the players who named this one as their
+			// recommender) is paid once, in NEP as many as the level's number.
+			On("RequestReward", c =>
+			{
+				int level = c.Int("rewardLevel");
+				foreach (JsonData taken in c.Account["recommenderLevels"])
+					if ((int)taken == level) return Json.List();
+				c.Account["recommenderLevels"].Add(level);
+				int amount = level;
+				GameState.AddMoney(c.Account, "NEP", amount);
+				return Json.List(Json.J("resultMoneyType", "NEP", "resultMoneyAmount", amount, "resultBaitAmount", 0));
+			});
 			On("FriendInfo", c =>
 			{
 				JsonData other = c.State.FindByPlayerNum(c.Int("playerNum"));
@@ -826,7 +1045,7 @@ namespace StandIn.Server
 
 			// Essence dungeon and raid.
 			On("GetEssenceDungeonRanking", c => Ranking(c));
-			On("GetEssenceDungeonFriendRanking", c => Json.List());
+			On("GetEssenceDungeonFriendRanking", c => Json.Items(Rankings(c, true)));
 			On("EssenceDungeonStart", c => Json.J("enemies", Json.List(GameState.Enemy(1), GameState.Enemy(2), GameState.Enemy(3)),
 				"playNum", c.State.NextNum()));
 			On("EssenceDungeonEnd", c => true);

@@ -152,6 +152,17 @@ namespace StandIn.Server
 				"push", Json.J("tuneYardPush", true, "essenceYardPush", true, "gatcharPointYardPush", true, "baitYardPush", true),
 				"stageResults", Json.J(),
 				"friends", Json.List(),
+				"recommendCount", 0,
+				"recommenderLevels", Json.List(),
+				"friendDeleteDtm", 0L,
+				"updateDtm", Json.Now(),
+				"achievements", Json.List(
+					Achievement(1, "Hunter", "Clear stages.", "MULTIPLE", 1, 10, 50),
+					Achievement(2, "First draw", "Draw a gacha.", "SINGLE_ONCE", 1)),
+				"unconfirmedAchievements", Json.List(),
+				"essenceDungeon", Json.J("playCount", 3, "ranked", false, "score", 0, "level", 0, "playTime", 0.0, "playNum", 0L, "practice", false),
+				"dailyMission", Json.J("grade", 1, "rewardPoint", 0, "missionCount", 3, "remainMissionCount", 3, "gradeUp", false,
+					"taken", Json.List(), "missions", Json.List(DailyMission(1), DailyMission(2), DailyMission(3))),
 				"player", NewPlayer(memberNum - 100000),
 				"monsters", Json.List(),
 				"gems", Json.List(),
@@ -203,7 +214,50 @@ namespace StandIn.Server
 			player["sid"] = (string)account["sid"];
 			player["ownedMonsterCount"] = account["monsters"].Count;
 			player["status"] = Status(account);
+			player["needConfirmAchievement"] = account.ContainsKey("unconfirmedAchievements") && account["unconfirmedAchievements"].Count > 0;
+			player["needConfirmDailyMission"] = UnconfirmedMission(account) != null;
 			return Json.Text(player);
+		}
+
+		/// <summary>An Achievement (Model/AchievementInfo.cs) not yet begun: one level for each
+		/// count to reach, 10 NEP a level.</summary>
+		static JsonData Achievement(int num, string name, string description, string viewType, params int[] counts)
+		{
+			var details = Json.List();
+			for (int i = 0; i < counts.Length; i++)
+				details.Add(Json.J("num", num, "level", i + 1, "clearCount", counts[i], "rewardMoneyType", "NEP", "rewardAmount", 10, "achieved", false));
+			return Json.J("num", num, "rewardMoneyType", "NEP", "rewardAmount", 10, "clearedCount", counts[0], "accumulateCount", 0,
+				"level", 0, "achieved", false, "almostComplete", false, "achievementDetails", details, "viewType", viewType,
+				"name", name, "description", description, "iconNum", num);
+		}
+
+		// missionId, name, description
+		static readonly object[][] Missions =
+		{
+			new object[] { 1, "Play a stage", "Play any stage once." },
+			new object[] { 2, "Clear a stage", "Clear any stage once." },
+			new object[] { 3, "Grow a monster", "Grow any monster once." },
+			new object[] { 4, "Draw a gacha", "Draw any gacha once." },
+			new object[] { 5, "Gather the yard", "Gather the tune of the yard." },
+		};
+
+		/// <summary>A PlayerDailyMission (Model/PlayerDailyMission.cs) of the catalogue, to take.</summary>
+		public JsonData DailyMission(int missionId)
+		{
+			object[] m = Missions[(missionId - 1) % Missions.Length];
+			return Json.J("num", NextNum(), "missionId", (int)m[0], "status", "RECEIVE", "displayType", "NORMAL",
+				"name", (string)m[1], "description", (string)m[2], "rewardPoint", 10, "performCount", 1, "clearCount", 0,
+				"combatDailyMissionType", null, "iconNum", (int)m[0], "themeNum", 1, "stageNum", 1, "missionMonsters", Json.List(),
+				"bait", null, "confirmed", false);
+		}
+
+		/// <summary>A completed daily mission not yet shown to the player.</summary>
+		public static JsonData UnconfirmedMission(JsonData account)
+		{
+			if (account.ContainsKey("dailyMission"))
+				foreach (JsonData m in account["dailyMission"]["missions"])
+					if ((string)m["status"] == "COMPLETE" && !(bool)m["confirmed"]) return m;
+			return null;
 		}
 
 		public static string Status(JsonData account)

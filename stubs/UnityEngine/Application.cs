@@ -22,6 +22,7 @@ namespace UnityEngine
 		{
 			get
 			{
+				if (Engine.Platform.HasValue) return Engine.Platform.Value;
 				if (RuntimeInformation.IsOSPlatform(OSPlatform.Windows)) return RuntimePlatform.WindowsPlayer;
 				if (RuntimeInformation.IsOSPlatform(OSPlatform.OSX)) return RuntimePlatform.OSXPlayer;
 				return RuntimePlatform.LinuxPlayer;

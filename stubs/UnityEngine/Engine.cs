@@ -93,6 +93,10 @@ namespace UnityEngine
 		}
 		internal static string PersistentDataPathOverride { get { return s_PersistentDataPath; } }
 
+		/// <summary>The platform Application.platform reports, as on a device of that kind; null (the
+		/// default, and after Reset) reports the system the host runs on.</summary>
+		public static RuntimePlatform? Platform { get; set; }
+
 		/// <summary>Queues work (from any thread) to run on the frame thread at the start of the next frame.</summary>
 		public static void Post(Action action)
 		{
@@ -186,6 +190,7 @@ namespace UnityEngine
 			s_LoadedLevelName = "";
 			s_LoadedLevel = -1;
 			s_QuitRequested = false;
+			Platform = null;
 			Time.ResetClock();
 			PlayerPrefs.Drop();
 		}
@@ -740,16 +745,52 @@ namespace UnityEngine
 		}
 
 		// References to objects inside the copied hierarchy are pointed at their copies (also inside
-		// arrays and List<T> of Unity objects, which get their own copy).
+		// arrays and List<T> of Unity objects, which get their own copy). An object of a
+		// [Serializable] class of the game's, or an array or List<T> of them, is copied by value
+		// as Unity's serializer copies it, and remapped in turn.
 		static void Remap(Component c, Dictionary<Object, Object> map)
 		{
-			for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+			Remap(c, typeof(Component), map, 0);
+		}
+
+		static void Remap(object c, Type stop, Dictionary<Object, Object> map, int depth)
+		{
+			for (Type t = c.GetType(); t != null && t != stop; t = t.BaseType)
 			{
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
 					object value = f.GetValue(c);
 					Object replacement;
-					if (value is Object)
+					if (value != null && depth < 7 && ByValue(value.GetType()))
+					{
+						object copy = CopyByValue(value);
+						Remap(copy, typeof(object), map, depth + 1);
+						f.SetValue(c, copy);
+					}
+					else if (value is Array && depth < 7 && ByValue(value.GetType().GetElementType()))
+					{
+						Array copy = (Array)((Array)value).Clone();
+						for (int i = 0; i < copy.Length; i++)
+						{
+							if (copy.GetValue(i) == null) continue;
+							copy.SetValue(CopyByValue(copy.GetValue(i)), i);
+							Remap(copy.GetValue(i), typeof(object), map, depth + 1);
+						}
+						f.SetValue(c, copy);
+					}
+					else if (value is IList && depth < 7 && value.GetType().IsGenericType && value.GetType().GetGenericTypeDefinition() == typeof(List<>)
+						&& ByValue(value.GetType().GetGenericArguments()[0]))
+					{
+						IList copy = (IList)Activator.CreateInstance(value.GetType());
+						foreach (object item in (IList)value)
+						{
+							object element = item == null ? null : CopyByValue(item);
+							if (element != null) Remap(element, typeof(object), map, depth + 1);
+							copy.Add(element);
+						}
+						f.SetValue(c, copy);
+					}
+					else if (value is Object)
 					{
 						if (map.TryGetValue((Object)value, out replacement)) f.SetValue(c, replacement);
 					}
@@ -776,6 +817,20 @@ namespace UnityEngine
 					}
 				}
 			}
+		}
+
+		static bool ByValue(Type type)
+		{
+			return type.IsClass && (type.Attributes & TypeAttributes.Serializable) != 0 && !typeof(Object).IsAssignableFrom(type)
+				&& !typeof(Delegate).IsAssignableFrom(type) && !type.IsArray && type != typeof(string)
+				&& type.Assembly != typeof(object).Assembly && !type.Assembly.GetName().Name.StartsWith("System");
+		}
+
+		static readonly MethodInfo s_MemberwiseClone = typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic);
+
+		static object CopyByValue(object value)
+		{
+			return s_MemberwiseClone.Invoke(value, null);
 		}
 
 		// ================= levels =================

@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using LitJson;
+using UnityEngine;
+using Xunit;
+using Zenrilin.Model;
+using Zenrilin.Util;
+
+namespace Zenrilin.Tests
+{
+	public class EconomyTests
+	{
+		static SceneManager Manager { get { return SceneManager.Instance; } }
+
+		static JsonData Player(Game game) { return game.Server.State.Data["accounts"][0]["player"]; }
+
+		/// <summary>Runs frames without the host's taps, so the test taps the popups itself.</summary>
+		static bool Wait(Func<bool> done, float seconds = 10f) { return Engine.RunUntil(done, seconds); }
+
+		static string Message() { return Manager.Popup("CommonPopup").Message; }
+
+		static bool Shown(string popup) { return Manager.Popup(popup).gameObject.activeSelf; }
+
+		[Theory]
+		[InlineData("OnClickTuneButton", "TunePopup", "tune", 1000)]
+		[InlineData("OnClickEssenceButton", "EssencePopup", "essence", 500)]
+		public void ShopTopsUpEnergyWithNep(string button, string popup, string money, int amount)
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				int nep = (int)Player(game)["nep"], before = (int)Player(game)[money];
+				ShopPanel shop = game.GoTo<ShopPanel>("shop");
+				Assert.True(Wait(() => shop.TunePriceLabel.text == "10"));
+
+				shop.SendMessage(button);
+				Assert.True(Shown(popup));
+				Manager.Popup(popup).SendMessage("OnClickChargeButton");
+
+				Assert.True(Wait(() => Shown("CommonPopup")));
+				Assert.Equal("POPUP_COMPLETE_" + money.ToUpper(), Message());
+				Assert.Equal(before + amount, (int)Player(game)[money]);
+				Assert.Equal(nep - 10, (int)Player(game)["nep"]);
+				Assert.Equal(before + amount, money == "tune" ? SessionUtil.FindPlayer().tune : SessionUtil.FindPlayer().essence);
+			}
+		}
+
+		[Fact]
+		public void ShortOfNepTheTopUpOffersNepAndChargesNothing()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Player(game)["nep"] = 5;
+				ShopPanel shop = game.GoTo<ShopPanel>("shop");
+				Assert.True(Wait(() => SessionUtil.FindPlayer().nep == 5));
+
+				shop.SendMessage("OnClickTuneButton");
+				Manager.Popup("TunePopup").SendMessage("OnClickChargeButton");
+				Assert.Equal("POPUP_LACK_OF_NEP", Message());
+				Manager.Popup("CommonPopup").OnClickOk();
+
+				Assert.True(Wait(() => Shown("NepPopup")));
+				Assert.Equal(1100, (int)Player(game)["tune"]);
+				Assert.Equal(5, (int)Player(game)["nep"]);
+			}
+		}
+
+		[Fact]
+		public void FullTuneOpensNoTopUp()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Player(game)["tune"] = 5000;
+				ShopPanel shop = game.GoTo<ShopPanel>("shop");
+				Assert.True(Wait(() => SessionUtil.FindPlayer().tune == 5000));
+
+				shop.SendMessage("OnClickTuneButton");
+				Assert.False(Shown("TunePopup"));
+				Assert.Equal("POPUP_MAX_TUNE", Message());
+			}
+		}
+
+		[Fact]
+		public void BuyingNepWithRealMoneyStaysUnpaid()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				ShopPanel shop = game.GoTo<ShopPanel>("shop");
+				shop.SendMessage("OnClickNepButton");
+				NepListItem[] items = null;
+				Assert.True(Wait(() => (items = Manager.Popup("NepPopup").GetComponentsInChildren<NepListItem>()).Length == 2));
+
+				items[0].OnClickButton();
+				Assert.True(Wait(() => Message() == "PURCHASE_NOT_SUPPORTED_DEVICE"));
+				Assert.True(Wait(() => !Shown("NepPopup")));
+				Assert.Equal(500, (int)Player(game)["nep"]);
+				Assert.Equal(500, SessionUtil.FindPlayer().nep);
+			}
+		}
+
+		static T Find<T>(Component parent) where T : Component
+		{
+			T[] found = parent.GetComponentsInChildren<T>();
+			return found.Length > 0 ? found[0] : null;
+		}
+
+		/// <summary>The bait shop from the shop's bait button, with its first bait focused.</summary>
+		static BaitShopPanel BaitShop(Game game)
+		{
+			game.GoTo<ShopPanel>("shop").SendMessage("OnClickBaitButton");
+			Assert.True(game.Run(() => Game.Panel is BaitShopPanel && Find<ButtonBuyBait>(Game.Panel) != null));
+			return (BaitShopPanel)Game.Panel;
+		}
+
+		[Fact]
+		public void BaitShopSellsBaitForTune()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				BaitShopPanel shop = BaitShop(game);
+				BaitCard card = Find<BaitCard>(shop.BaitListTheme.Grid);
+				Assert.Equal("3", card.Amount.text);
+
+				Find<ButtonBuyBait>(shop).OnClickButton();
+				Assert.True(Shown("BuyBaitPopup"));
+				Manager.Popup("BuyBaitPopup").SendMessage("OnClickBuy");
+				Assert.True(Wait(() => Message() == "POPUP_COMPLETE_BAIT" && Shown("CommonPopup")));
+				Assert.Equal(6, InventoryData.Inventory.baits.Find(b => b.baitNum == 1).amount);
+				Assert.Equal(1050, (int)Player(game)["tune"]);
+
+				Manager.Popup("CommonPopup").OnClickOk();
+				Assert.Equal("6", card.Amount.text);
+			}
+		}
+
+		[Fact]
+		public void BaitShopShortOfTuneOffersTuneInstead()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Player(game)["tune"] = 40;
+				BaitShopPanel shop = BaitShop(game);
+				Find<ButtonBuyBait>(shop).OnClickButton();
+				Manager.Popup("BuyBaitPopup").SendMessage("OnClickBuy");
+				Assert.Equal("POPUP_LACK_OF_TUNE", Message());
+				Manager.Popup("CommonPopup").OnClickOk();
+
+				Assert.True(Shown("TunePopup"));
+				Assert.Equal(3, InventoryData.Inventory.baits.Find(b => b.baitNum == 1).amount);
+				Assert.Equal(40, (int)Player(game)["tune"]);
+			}
+		}
+
+		[Fact]
+		public void BaitInventorySellsTheFocusedBait()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				game.GoTo<MonsterInventoryPanel>("inventory").SendMessage("OnToggleMonsterBait");
+				Assert.True(game.Run(() => Game.Panel is BaitInventoryPanel && Find<BaitCard>(Game.Panel) != null));
+				var panel = (BaitInventoryPanel)Game.Panel;
+				Assert.True(panel.SellButton.isEnabled);
+
+				panel.SendMessage("OnClickSell");
+				Assert.True(Wait(() => Shown("CommonPopup")));
+				Assert.Empty(InventoryData.Inventory.baits);
+				Assert.Equal(0, game.Server.State.Data["accounts"][0]["baits"].Count);
+				Assert.Equal(1130, (int)Player(game)["tune"]);
+				Assert.True(Wait(() => panel.BaitListTheme.Items.Count == 0));
+				Assert.False(panel.SellButton.gameObject.activeSelf);
+			}
+		}
+
+		[Fact]
+		public void SyncInsertsThenReplacesThenDeletesMonstersBaitsAndGems()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Inventory inventory = InventoryData.Inventory;
+				long kept = inventory.monsters[0].playerMonsterNum, sold = inventory.monsters[1].playerMonsterNum;
+				long usedGem = inventory.playerGems[1].playerGemNum, soldGem = inventory.playerGems[0].playerGemNum;
+				Assert.Equal(2, inventory.gemUsedSlot);
+
+				InventoryData.Sync(new ResultModifyContainer
+				{
+					insertMonsters = new List<Monster> { new Monster { playerMonsterNum = 9001 } },
+					modifyMonsters = new List<Monster> { new Monster { playerMonsterNum = kept, level = 7 }, new Monster { playerMonsterNum = 9999 } },
+					deleteMonsterNums = new List<long> { sold, 9001 },
+					insertBaits = new List<Bait> { new Bait { baitNum = 2, amount = 1 } },
+					modifyBaits = new List<Bait> { new Bait { baitNum = 1, amount = 8 }, new Bait { baitNum = 7 } },
+					deleteBaitNums = new List<int> { 2 },
+					insertGems = new List<Gem> { new Gem { playerGemNum = 8001, gemNum = 3, gemLevel = 1 } },
+					modifyGems = new List<Gem> { new Gem { playerGemNum = usedGem, gemNum = 5, gemLevel = 1, installed = 1 } },
+					deleteGemNums = new List<long> { soldGem },
+				});
+
+				Assert.Equal(3, inventory.monsters.Count);
+				Assert.Equal(7, inventory.monsters[0].level);
+				Assert.DoesNotContain(inventory.monsters, m => m.playerMonsterNum == sold || m.playerMonsterNum == 9001 || m.playerMonsterNum == 9999);
+				Assert.Equal(8, Assert.Single(inventory.baits).amount);
+				Assert.Equal(new long[] { usedGem, 8001 }, inventory.playerGems.ConvertAll(g => g.playerGemNum));
+				Assert.Equal(1, inventory.gemUsedSlot);
+			}
+		}
+
+		/// <summary>The gacha screen once its machines are in place.</summary>
+		static GachaPanel Gacha(Game game)
+		{
+			GachaPanel gacha = game.GoTo<GachaPanel>("gacha");
+			Assert.True(Wait(() => Find<CheapGachaPopup>(gacha).transform.FindChild("Button1/Label").GetComponent<UILabel>().text == "100"));
+			return gacha;
+		}
+
+		[Fact]
+		public void CheapGachaDrawsAMonsterForGachaPoints()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				int monsters = InventoryData.Inventory.monsters.Count;
+				GachaPanel gacha = Gacha(game);
+				gacha.OnClickPhone1();
+				Find<CheapGachaPopup>(gacha).OnClickButton1();
+				Assert.Equal("CONFIRM_CHEAP_GACHA", Message());
+				Manager.Popup("CommonPopup").OnClickOk();
+
+				ResultScene result = Find<ResultScene>(gacha);
+				Assert.True(Wait(() => result.capsuleCounterLabel.text == "1/1", 20));
+				Assert.Equal(monsters + 1, InventoryData.Inventory.monsters.Count);
+				Assert.Equal(200, (int)Player(game)["gatcharPoint"]);
+				Assert.Equal(200, SessionUtil.FindPlayer().gatcharPoint);
+			}
+		}
+
+		[Fact]
+		public void PremiumGachaDrawsAMonsterForNep()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				int monsters = InventoryData.Inventory.monsters.Count;
+				GachaPanel gacha = Gacha(game);
+				gacha.OnClickPhone2();
+				NepGachaBannerButton banner = Find<NepGachaBannerButton>(gacha);
+				Assert.Equal("Better gacha", banner.descriptionLabel.text);
+				banner.OnClickButton();
+				Assert.Equal("CONFIRM_GACHA", Message());
+				Manager.Popup("CommonPopup").OnClickOk();
+
+				ResultScene result = Find<ResultScene>(gacha);
+				Assert.True(Wait(() => result.capsuleCounterLabel.text == "1/1", 20));
+				Assert.Equal(monsters + 1, InventoryData.Inventory.monsters.Count);
+				Assert.Equal(470, (int)Player(game)["nep"]);
+				Assert.Equal(470, SessionUtil.FindPlayer().nep);
+
+				// Buy again: the same machine and product, confirmed once more.
+				result.SendMessage("OnClickRetryButton");
+				Assert.Equal("CONFIRM_GACHA", Message());
+				Manager.Popup("CommonPopup").OnClickOk();
+				Assert.True(Wait(() => InventoryData.Inventory.monsters.Count == monsters + 2));
+				Assert.Equal(440, (int)Player(game)["nep"]);
+			}
+		}
+
+		[Theory]
+		[InlineData("OnClickPhone1", "gatcharPoint", 50, "CommonPopup", "NOT_ENOUGH_GACHA")]
+		[InlineData("OnClickPhone1", "inventorySlot", 4, "FullInventoryPopup", "ALERT_INVENTORY_FULL_POPUP")]
+		[InlineData("OnClickPhone4", "gatcharPoint", 300, "CommonPopup", "GEM_GACHA_NOT_OPEN_POPUP")]
+		public void GachaMachineThatCannotDrawOnlyTellsWhy(string phone, string field, int value, string popup, string message)
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Player(game)[field] = value;
+				GachaPanel gacha = Gacha(game);
+				gacha.SendMessage(phone);
+
+				Assert.True(Shown(popup));
+				Assert.Equal(message, Manager.Popup(popup).Message);
+				Assert.DoesNotContain(gacha.GetComponentsInChildren<ObjectPhone>(), p => p.Selected);
+				Assert.Equal(4, InventoryData.Inventory.monsters.Count);
+				Assert.Equal(2, InventoryData.Inventory.playerGems.Count);
+			}
+		}
+
+		[Fact]
+		public void YardProbe()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				YardPanel yard = game.GoTo<YardPanel>("yard");
+				Wait(() => false, 3);
+			}
+		}
+	}
+}

@@ -1,0 +1,42 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+using Xunit.Abstractions;
+using Zenrilin.Model;
+using Zenrilin.Util;
+
+namespace Zenrilin.Tests
+{
+	public class StageTests
+	{
+		readonly ITestOutputHelper output;
+		public StageTests(ITestOutputHelper output) { this.output = output; }
+
+		[Fact]
+		public void Explore()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				var theme = game.GoTo<ThemePanel>("theme");
+				Assert.True(game.Run(() => theme.ThemeListItems[0].gameObject.activeSelf));
+				theme.SendMessage("OnCompleteSceneAnimation");
+				Assert.True(game.Run(() => theme.ThemeListItems[0].Theme.unlockTier == 1));
+				theme.ThemeListItems[0].SendMessage("OnClick");
+				Assert.True(game.Run(() => Game.Panel is StagePanel && ((StagePanel)Game.Panel).StageListItemPrefab.activeSelf));
+				var stage = (StagePanel)Game.Panel;
+				var items = stage.StageListPanel.GetComponentsInChildren<StageListItem>();
+				output.WriteLine("stage items: " + items.Length);
+				items[0].SendMessage("OnClick");
+				Assert.True(game.Run(() => Game.Panel is StageReadyPanel));
+				Game.Panel.SendMessage("OnClickReady");
+				Assert.True(game.Run(() => Game.Panel is CombatDeckSelectPanel));
+				game.Run(() => false, 1);
+				Game.Panel.SendMessage("OnClickGo");
+				Assert.True(game.Run(() => Application.loadedLevelName == "ingame", 30));
+				game.Run(() => false, 20);
+			}
+		}
+	}
+}
