@@ -1050,7 +1050,8 @@ public abstract class CombatPlayManager : MonoBehaviour {
 			fadePanel.SetActive(true);
 			pausePanel.SetActive(true);
 
-			PauseAnimations();
+			camera3D.GetComponent<CameraShake>().Pause();
+			SetAnimationsPaused(true);
 		}
 	}
 
@@ -1083,57 +1084,84 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	}
 
 	/// <summary>
-	/// Freezes the camera, skill buttons, monster, missiles, pads and looping skill sounds.
+	/// Freezes or restarts skill buttons, the monster, missiles, pads and looping skill sounds.
 	/// </summary>
-	protected void PauseAnimations()
+	protected void SetAnimationsPaused(bool pause)
 	{
-		// Camera & Skill Animations
-		camera3D.GetComponent<CameraShake>().Pause();
-
-		foreach(GameObject item in skillButtons)
+		foreach (GameObject item in skillButtons)
 		{
-			item.GetComponent<SkillButtonScript>().pause = true;
+			item.GetComponent<SkillButtonScript>().pause = pause;
 		}
-
-		// Monster Animations
-		monsterMoveManager.pause = true;
+		monsterMoveManager.pause = pause;
 
 		foreach (GameObject missile in monsterMoveManager.monsterMissileList)
 		{
-			missile.GetComponent<MonsterMissile>().Pause();
-			missile.GetComponent<ParticleSystem>().Pause();
-		}
-		foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
-		{
-			if (pos.activeSelf)
+			if (pause)
 			{
-				pos.GetComponent<MissileBreakAnimator>().Pause();
+				missile.GetComponent<MonsterMissile>().Pause();
+				missile.GetComponent<ParticleSystem>().Pause();
+			}
+			else
+			{
+				missile.GetComponent<MonsterMissile>().Resume();
+				missile.GetComponent<ParticleSystem>().Play();
+			}
+		}
+		foreach (GameObject missileAni in monsterMoveManager.missileBreakAnimators)
+		{
+			if (missileAni.activeSelf)
+			{
+				if (pause)
+				{
+					missileAni.GetComponent<MissileBreakAnimator>().Pause();
+				}
+				else
+				{
+					missileAni.GetComponent<MissileBreakAnimator>().Resume();
+				}
 			}
 		}
 		foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
 		{
-			if (playerMissile.activeSelf == true)
+			if (playerMissile.activeSelf)
 			{
-				playerMissile.GetComponent<PlayerMissile>().Pause();
-				playerMissile.GetComponent<ParticleSystem>().Pause();
+				if (pause)
+				{
+					playerMissile.GetComponent<PlayerMissile>().Pause();
+					playerMissile.GetComponent<ParticleSystem>().Pause();
+				}
+				else
+				{
+					playerMissile.GetComponent<PlayerMissile>().Resume();
+					playerMissile.GetComponent<ParticleSystem>().Play();
+				}
 			}
 		}
-
-		// Pad Animations
 		foreach (Pad pad in padsList)
 		{
-			pad.Pause();
+			if (pause)
+			{
+				pad.Pause();
+			}
+			else
+			{
+				pad.Resume();
+			}
 		}
 
 		if (configSFX)
 		{
 			for (int i = 0; i < combatSkills.Count; i++)
 			{
-				if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
+				if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null && combatSkills[i].skillSoundSource.loop)
 				{
-					if ((combatSkills[i].skillSoundSource).loop == true)
+					if (pause)
 					{
-						(combatSkills[i].skillSoundSource).Stop();
+						combatSkills[i].skillSoundSource.Stop();
+					}
+					else
+					{
+						combatSkills[i].skillSoundSource.Play();
 					}
 				}
 			}
@@ -1187,63 +1215,24 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	/// </summary>
 	protected void CountDownResume()
 	{
-		switch (resumeWaitCount)
+		if ((resumeWaitCount == 3 && resumeWaitTime < 2.1f) || (resumeWaitCount == 2 && resumeWaitTime < 1.4f) || (resumeWaitCount == 1 && resumeWaitTime < 0.7f))
 		{
-			case 3:
-				if (resumeWaitTime < 2.1f)
-				{
-					resumeWaitCount--;
-					resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "2";
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
-					if (configSFX)
-					{
-						AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
-					}
-				}
-				break;
-			case 2:
-				if (resumeWaitTime < 1.4f)
-				{
-					resumeWaitCount--;
-					resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "1";
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
-					if (configSFX)
-					{
-						AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
-					}
-				}
-				break;
-			case 1:
-				if (resumeWaitTime < 0.7f)
-				{
-					resumeWaitCount--;
-					resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "GO!";
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
-					resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
-					if (configSFX)
-					{
-						AudioSource.PlayClipAtPoint(ComboSound[1], transform.position);
-					}
-				}
-				break;
-
-			default:
-				break;
+			resumeWaitCount--;
+			resumeWaitCountDown.GetComponentInChildren<UILabel>().text = resumeWaitCount > 0 ? resumeWaitCount.ToString() : "GO!";
+			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+			if (configSFX)
+			{
+				AudioSource.PlayClipAtPoint(resumeWaitCount > 0 ? resumeCountSound : ComboSound[1], transform.position);
+			}
 		}
 		resumeWaitTime -= Time.deltaTime;
 	}
 
 	/// <summary>
-	/// Play goes on from the status kept by EnterPause, and everything PauseAnimations froze moves
-	/// again.
+	/// Play goes on from the status kept by EnterPause, and the camera and animations move again.
 	/// </summary>
 	protected void EndPause()
 	{
@@ -1260,55 +1249,7 @@ public abstract class CombatPlayManager : MonoBehaviour {
 		SetButtonsEnable(true);
 
 		camera3D.GetComponent<CameraShake>().Resume();
-		foreach (GameObject item in skillButtons)
-		{
-			item.GetComponent<SkillButtonScript>().pause = false;
-		}
-
-		// Monster Animations
-		monsterMoveManager.pause = false;
-
-		foreach (GameObject missile in monsterMoveManager.monsterMissileList)
-		{
-			missile.GetComponent<MonsterMissile>().Resume();
-			missile.GetComponent<ParticleSystem>().Play();
-		}
-
-		foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
-		{
-			if (pos.activeSelf)
-			{
-				pos.GetComponent<MissileBreakAnimator>().Resume();
-			}
-		}
-		foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
-		{
-			if (playerMissile.activeSelf == true)
-			{
-				playerMissile.GetComponent<PlayerMissile>().Resume();
-				playerMissile.GetComponent<ParticleSystem>().Play();
-			}
-		}
-
-		// Pad Animations
-		foreach (Pad pad in padsList)
-		{
-			pad.Resume();
-		}
-
-		if (configSFX)
-		{
-			for (int i = 0; i < combatSkills.Count; i++)
-			{
-				if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
-				{
-					if ((combatSkills[i].skillSoundSource).loop == true)
-					{
-						(combatSkills[i].skillSoundSource).Play();
-					}
-				}
-			}
-		}
+		SetAnimationsPaused(false);
 	}
 
 	/// <summary>

@@ -7,7 +7,6 @@ using UnityEngine;
 using Zenrilin.Ingame;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.Util;
 
 /// <summary>
 /// Combat manager of scene "essenceDungeonIngame". The enemies of the start result are fought one

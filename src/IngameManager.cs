@@ -2697,7 +2697,9 @@ public class IngameManager : CombatPlayManager
 						fadePanel.SetActive(true);
 						pausePanel.SetActive(true);
 
-						PauseAnimations();
+						// Camera & Skill Animations
+						camera3D.GetComponent<CameraShake>().Pause();
+						SetAnimationsPaused(true);
 
 						if (killCheatCountLeft > 4)
 						{
@@ -2712,7 +2714,9 @@ public class IngameManager : CombatPlayManager
 
 				firstCombatHelperPanel.SetActive(true);
 
-				PauseAnimations();
+				// Camera & Skill Animations
+				camera3D.GetComponent<CameraShake>().Pause();
+				SetAnimationsPaused(true);
 
 				if (killCheatCountLeft > 4)
 				{

@@ -4,10 +4,8 @@ using System.Collections.Generic;
 using System.Security.Cryptography;
 using System.Text;
 using UnityEngine;
-using Zenrilin.Ingame;
 using Zenrilin.Model;
 using Zenrilin.Support;
-using Zenrilin.Util;
 
 /// <summary>
 /// Combat manager of scene "raidIngame". The raid boss of the start result is fought on one clock

@@ -67,7 +67,7 @@ public static class Scenes
 		{ "DetailIcon.iconPrefab", new[] { typeof(AchievementDetailIcon) } }, { "MonsterGridView.MonsterCardPrefab", new[] { typeof(MonsterCard) } }, { "MonsterInfoPanel.CardPrefab", new[] { typeof(MonsterCard) } }, { "GrowMonsterPanel.TargetCardPrefab", new[] { typeof(MonsterCard) } },
 		{ "GrowMonsterPanel.SourceCardPrefab", new[] { typeof(MonsterCard) } }, { "UpgradeMonsterPanel.TargetCardPrefab", new[] { typeof(MonsterCard) } },
 		{ "UpgradeMonsterPanel.SourceCardPrefab", new[] { typeof(MonsterCard) } }, { "GemInventory.gemPrefab", new[] { typeof(GemObject) } },
-		{ "GemEquip.gemObjectPrefab", new[] { typeof(GemObject) } }, { "AchievementPopup.achievementPane", new[] { typeof(AchievementPopupPane) } },
+		{ "GemEquip.gemObjectPrefab", new[] { typeof(GemObject) } }, { "BookMonsterInfoPanel.CardPrefab", new[] { typeof(MonsterCard) } }, { "AchievementPopup.achievementPane", new[] { typeof(AchievementPopupPane) } },
 		{ "MoneyPopup.CommonHeaderPrefab", new[] { typeof(CommonHeader) } }, { "NepPopup.ButtonNepPrefab", new[] { typeof(NepListItem) } },
 		{ "NepPopup.IAPobject", new[] { typeof(IAPobject) } }, { "DeckListPanel.CardPrefab", new[] { typeof(MonsterCard) } },
 		{ "ResultScene.capsulePrefab", new[] { typeof(GachaCapsule), typeof(CenterZoom), typeof(ClickToCenter), typeof(BoxCollider) } },
@@ -81,6 +81,7 @@ public static class Scenes
 		{ "DailyMissionPanel.missionPaneMonsterPrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
 		{ "DailyMissionPanel.missionPaneBaitPrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
 		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
+		{ "EssenceDungeonRecord.rankBarPrefab", new[] { typeof(EssenceDungeonRankBar), typeof(UIButtonMessage) } },
 	};
 
 	/// <summary>The components that sit on the same object as a wired one in the scene files, by
@@ -98,16 +99,41 @@ public static class Scenes
 		{ typeof(MonsterGridView), c => ((MonsterGridView)c).Grid.maxPerLine = 8 },
 		// The yard's three worker slots are numbered from 1.
 		{ typeof(YardPanel), c => { for (int i = 0; i < 3; i++) ((YardPanel)c).YardDeck.Monsters[i].slotNumber = i + 1; } },
+		// The worker gacha's sun rises and sets with the tween of group 1.
+		{ typeof(HelpGacha), c => ((HelpGacha)c).buffSun.GetComponent<TweenPosition>().tweenGroup = 1 },
 	};
 
-	/// <summary>The components that the code takes from the objects of GameObject fields, by
-	/// "Class.field".</summary>
+	/// <summary>The components that the code takes from the objects of GameObject fields (or of the
+	/// items of GameObject lists, or beside the component of a component field), by "Class.field".</summary>
 	static readonly Dictionary<string, Type[]> objects = new Dictionary<string, Type[]>
 	{
 		{ "MonsterCard.DisabledSprite", new[] { typeof(UISprite) } },
+		{ "CombatPlayManager.skillButtons", new[] { typeof(BoxCollider), typeof(SkillButtonScript) } }, { "CombatPlayManager.timeWarningSprite", new[] { typeof(WarningScript) } },
+		{ "CombatPlayManager.playerBuffIconPanel", new[] { typeof(BuffIconManager) } }, { "CombatPlayManager.playerDebuffIconPanel", new[] { typeof(BuffIconManager) } },
+		{ "CombatPlayManager.enemyBuffIconPanel", new[] { typeof(BuffIconManager) } }, { "CombatPlayManager.enemyDebuffIconPanel", new[] { typeof(BuffIconManager) } },
+		{ "CombatPlayManager.playerHpEffect", new[] { typeof(PlayerHpEffectManager) } }, { "CombatPlayManager.camera3D", new[] { typeof(CameraShake) } },
+		{ "CombatPlayManager.firstCombatHelperPanel", new[] { typeof(FirstCombatHelperPanel) } }, { "CombatPlayManager.combatTimeLabel", new[] { typeof(TweenScale) } },
+		{ "CombatPlayManager.skillPointLabel", new[] { typeof(CommonLabelCountEffect) } }, { "CombatPlayManager.playerCardTween", new[] { typeof(TweenScale) } },
+		{ "MonsterMoveManager.damageEffectAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
+		{ "MonsterMoveManager.monsterMissile", new[] { typeof(ParticleSystem), typeof(MonsterMissile) } },
+		{ "MonsterMoveManager.playerMissile", new[] { typeof(ParticleSystem), typeof(PlayerMissile) } },
+		{ "MonsterMoveManager.missileBreakAniamtor", new[] { typeof(MissileBreakAnimator) } },
+		{ "IngameManager.expLabel", new[] { typeof(CommonLabelCountEffect) } }, { "IngameManager.expProgressLabel", new[] { typeof(CommonLabelCountEffectRandom) } },
+		{ "IngameManager.expProgressBar", new[] { typeof(CommonSliderEffect) } }, { "IngameManager.failExpLabel", new[] { typeof(CommonLabelCountEffect) } },
+		{ "IngameManager.failExpProgressLabel", new[] { typeof(CommonLabelCountEffectRandom) } }, { "IngameManager.failExpProgressBar", new[] { typeof(CommonSliderEffect) } },
+		{ "IngameManager.timeBonusScoreLabel", new[] { typeof(CommonLabelCountEffect) } }, { "IngameManager.sumScoreLabel", new[] { typeof(CommonLabelCountEffect) } },
+		{ "IngameManager.comboBonusScoreLabel", new[] { typeof(CommonLabelCountEffectRandom) } }, { "IngameManager.clearBonusScoreLabel", new[] { typeof(CommonLabelCountEffectRandom) } },
+		{ "IngameManager.failPanelMonsterGrid", new[] { typeof(UIGrid) } }, { "IngameManager.pausePanelMonsterGrid", new[] { typeof(UIGrid) } },
+		{ "IngameManager.captureMonsterInfoPanel", new[] { typeof(MonsterItem), typeof(MonsterInfoPanel) } }, { "IngameManager.captureMonsterInfoCard", new[] { typeof(MonsterCard) } },
+		{ "IngameManager.beforeStageButton", new[] { typeof(UIImageButton) } }, { "IngameManager.reStageButton", new[] { typeof(UIImageButton) } },
+		{ "IngameManager.retryButton", new[] { typeof(UIImageButton) } }, { "IngameManager.captureMonsterGem", new[] { typeof(GainGemAniEventReceiver) } },
+		{ "GainGemAniEventReceiver.gem", new[] { typeof(UIButtonMessage) } }, { "IngameManager.baitObject", new[] { typeof(Animation), typeof(UISprite) } },
+		{ "IngameManager.baitPumping", new[] { typeof(TweenPosition) } }, { "IngameManager.baitPanel", new[] { typeof(TweenPosition) } },
+		{ "IngameManager.baitHighlight", new[] { typeof(TweenScale), typeof(TweenRotation), typeof(TweenAlpha) } }, { "IngameManager.resultBottom", new[] { typeof(TweenPosition) } },
 		{ "ResultScene.alphaLayer", new[] { typeof(TweenAlpha) } }, { "ResultScene.capsuleGrid", new[] { typeof(UIGrid), typeof(UIPanel), typeof(UIDraggablePanel) } },
 		{ "EggDrop.alphaLayer", new[] { typeof(TweenAlpha) } }, { "NepGachaPopup.GridPanel", new[] { typeof(UIGrid) } },
-		{ "NepGachaBannerButton.banner", new[] { typeof(MeshRenderer) } }, { "YardItem.Root", new[] { typeof(CenterZoom), typeof(ClickToCenter) } }, { "ChampionShipPanel.rankGrid", new[] { typeof(UIGrid) } },
+		{ "NepGachaBannerButton.banner", new[] { typeof(MeshRenderer) } }, { "YardItem.Root", new[] { typeof(CenterZoom), typeof(ClickToCenter) } },
+		{ "HelpGacha.buffSun", new[] { typeof(TweenPosition) } }, { "ChampionShipPanel.rankGrid", new[] { typeof(UIGrid) } },
 		{ "ReportPrinter.printerMachine", new[] { typeof(TweenPosition) } }, { "ReportPrinter.paper", new[] { typeof(TweenPosition) } },
 		{ "ReportPrinter.toggleButton", new[] { typeof(TweenPosition) } }, { "ReportPrinter.sideButtonGroup", new[] { typeof(TweenPosition) } },
 	};
@@ -117,6 +143,8 @@ public static class Scenes
 	static readonly Dictionary<Type, (string path, Type[] parts)[]> children = new Dictionary<Type, (string, Type[])[]>
 	{
 		{ typeof(MonsterItem), new[] { ("Card", new Type[0]) } },
+		{ typeof(CombatDeckSettingPanel), new[] { ("Navigator/Grid", new[] { typeof(ZenrilinUIGrid) }), ("Navigator/SampleSprite1", new[] { typeof(UISprite) }),
+			("Navigator/SampleSprite2", new[] { typeof(UISprite) }), ("Navigator/Background", new Type[0]) } },
 		{ typeof(MyInfoPanel), new[] { ("ReportPrinter", new[] { typeof(ReportPrinter) }) } },
 		{ typeof(BannerText), new[] { ("Letter", new[] { typeof(UILabel), typeof(TweenScale), typeof(TweenPosition) }) } },
 		{ typeof(NepListItem), new[] { ("LabelPrice", new[] { typeof(UILabel) }), ("LabelAmount", new[] { typeof(UILabel) }), ("SpriteIcon", new[] { typeof(UISprite) }) } },
@@ -139,9 +167,36 @@ public static class Scenes
 	/// other arrays stay empty.</summary>
 	static readonly Dictionary<string, int> arrays = new Dictionary<string, int>
 	{
-		{ "CutScenePlayer.sceneList", 0 }, { "YardDeckPanel.Monsters", 3 }, { "BaitYardDeckPanel.MonsterCard", 3 }, { "BaitYardDeckPanel.WorkerSlotPos", 3 }, { "FriendPanel.checkboxes", 4 }, { "GrowMonsterPanel.SourceCardSlot", 5 }, { "UpgradeMonsterPanel.SourceCardSlot", 5 }, { "RewardFriend.gifts", 4 }, { "AchievementTopButton.buttonLabels", 2 }, { "ThemePanel.ThemeListItems", 5 },
+		{ "CutScenePlayer.sceneList", 0 }, { "YardDeckPanel.Monsters", 3 }, { "BaitYardDeckPanel.MonsterCard", 3 }, { "BaitYardDeckPanel.WorkerSlotPos", 3 }, { "FriendPanel.checkboxes", 4 }, { "GrowMonsterPanel.SourceCardSlot", 5 }, { "UpgradeMonsterPanel.SourceCardSlot", 5 }, { "MonsterInfoPanel.Skills", 3 }, { "RewardFriend.gifts", 4 }, { "AchievementTopButton.buttonLabels", 2 }, { "ThemePanel.ThemeListItems", 5 },
+		{ "CombatPlayManager.padsList", 24 }, { "CombatPlayManager.playerMonster", 3 }, { "CombatPlayManager.playerCardTween", 3 },
+		{ "CombatPlayManager.pauseSkillIcon", 3 }, { "CombatPlayManager.skillButtons", 3 }, { "CombatPlayManager.skillSound", 3 },
+		{ "IngameManager.captureMonsterCard", 3 }, { "IngameManager.targetMark", 3 }, { "IngameManager.pauseMonsterCard", 3 },
+		{ "IngameManager.failMonsterCard", 3 }, { "IngameManager.failMonsterFocus", 3 }, { "MonsterMoveManager.wayPoint", 9 },
+		{ "SpecialPadTutorial.amoebaTweenObjects", 3 },
 		{ "DeckListPanel.Monsters", 3 }, { "CombatDeckSelectPanel.elixirs", 4 },
 		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
+	};
+
+	/// <summary>
+	/// The prefabs of the in-game scenes that the code loads by name from Resources or from the
+	/// "ingameMonster" and "playerSkill" bundles: the components the code takes from each copy,
+	/// with the children it finds by name.
+	/// </summary>
+	static readonly Dictionary<string, Type[]> combatAssets = new Dictionary<string, Type[]>
+	{
+		{ "Monster", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "Monster/TailAnimation", new[] { typeof(tk2dSprite) } },
+		{ "BabyMonster", new[] { typeof(MonsterBaby) } }, { "BabyMonster/BabyAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
+		{ "NextMonster", new Type[0] }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] }, { "Revive", new Type[0] },
+		{ "TouchMaster", new[] { typeof(tk2dSpriteAnimator) } }, { "BloodSuckingAnimator", new[] { typeof(tk2dSpriteAnimator) } },
+		{ "Ingame/FollowingGem", new[] { typeof(SpringPosition), typeof(FollowingGem) } },
+		{ "Ingame/Prefab/PadBreakAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
+		{ "Ingame/TimeOutEffect", new[] { typeof(UISprite), typeof(TweenPosition), typeof(TweenAlpha), typeof(TweenScale) } },
+		{ "Ingame/Prefab/MissTextSprite", new[] { typeof(UISprite) } }, { "Ingame/Prefab/CriticalTextSprite", new[] { typeof(UISprite) } },
+		{ "Ingame/Prefab/CounterTextSprite", new[] { typeof(UISprite) } }, { "Ingame/Prefab/GuardTextSprite", new[] { typeof(UISprite) } },
+		{ "Ingame/Prefab/TouchPointSprite", new[] { typeof(UISprite) } }, { "Ingame/Prefab/PadParticleEffect", new[] { typeof(ParticleSystem) } },
+		{ "Ingame/Prefab/PadBackAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "Ingame/Prefab/PadBackSkillAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
+		{ "Ingame/Prefab/MovingPadEffect", new[] { typeof(ParticleSystem) } },
+		{ "Ingame/Prefab/PadComboEffect", new[] { typeof(TweenScale), typeof(PadComboEffect) } }, { "Ingame/Prefab/PadComboEffect/Label", new[] { typeof(UILabel) } },
 	};
 
 	/// <summary>The combat manager of each in-game scene, found by its tag.</summary>
@@ -242,10 +297,24 @@ public static class Scenes
 
 		if (managers.TryGetValue(scene, out var combat))
 		{
+			// The 2D camera looks at the pads of the UI (the UI root scales the screen to two units high).
 			foreach (string tag in new[] { "2DCamera", "3DCamera" })
-				new GameObject(tag) { tag = tag }.AddComponent<Camera>();
+				new GameObject(tag) { tag = tag }.AddComponent<Camera>().orthographic = tag == "2DCamera";
+			GameObject.FindWithTag("2DCamera").GetComponent<Camera>().orthographicSize = 1f;
+			foreach (var asset in combatAssets)
+			{
+				int slash = asset.Key.LastIndexOf('/');
+				Engine.Assets.TryGetValue(slash < 0 ? "" : asset.Key.Substring(0, slash), out UnityEngine.Object parent);
+				GameObject prefab = parent is GameObject ? Child((GameObject)parent, asset.Key.Substring(slash + 1)) : Prefab(asset.Key, new Type[0]);
+				foreach (Type part in asset.Value)
+					Wire(prefab.AddComponent(part), 1);
+				if (!(parent is GameObject))
+					Engine.Assets[asset.Key] = prefab;
+			}
+			((GameObject)Engine.Assets["Monster"]).tag = "monster";
 			GameObject go = new GameObject(combat.type.Name);
 			go.tag = combat.tag;
+			go.AddComponent<AudioSource>();
 			Component combatManager = go.AddComponent(combat.type);
 			// The manager's panel fields refer to the scene's panels (the in-game panel refers back to the manager).
 			foreach (FieldInfo field in combat.type.GetFields(BindingFlags.Instance | BindingFlags.Public))
@@ -255,6 +324,26 @@ public static class Scenes
 			if (ingamePanel != null)
 				ingamePanel.ingameManager = (CombatPlayManager)combatManager;
 			Wire(combatManager, 0);
+			// The combat objects refer to the scene's manager; the pads lie on a 6 x 4 grid, the skill buttons under it.
+			foreach (MonoBehaviour behaviour in root.GetComponentsInChildren<MonoBehaviour>(true).Concat(go.GetComponentsInChildren<MonoBehaviour>(true)))
+				foreach (FieldInfo field in behaviour.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+					if (typeof(CombatPlayManager).IsAssignableFrom(field.FieldType) && field.FieldType.IsAssignableFrom(combat.type) && field.GetValue(behaviour) == null)
+						field.SetValue(behaviour, combatManager);
+			// The stage scene saves its manager in the loading status, which Update starts from.
+			if (combatManager is IngameManager)
+				((CombatPlayManager)combatManager).stageStatus = Zenrilin.Model.StageStatus.LOADING;
+			List<Pad> pads = ((CombatPlayManager)combatManager).padsList;
+			for (int i = 0; i < pads.Count; i++)
+				pads[i].transform.localPosition = new Vector3((i % 6 - 2.5f) * 0.25f, (i / 6 - 1.5f) * 0.25f, 0f);
+			// Each player card moves with its tweened holder.
+			for (int i = 0; i < ((CombatPlayManager)combatManager).playerMonster.Count; i++)
+				((CombatPlayManager)combatManager).playerMonster[i].transform.parent = ((CombatPlayManager)combatManager).playerCardTween[i].transform;
+			List<GameObject> skillButtons = ((CombatPlayManager)combatManager).skillButtons;
+			for (int i = 0; i < skillButtons.Count; i++)
+			{
+				skillButtons[i].transform.localPosition = new Vector3((i - 1) * 0.3f, -0.85f, 0f);
+				skillButtons[i].transform.localScale = new Vector3(0.2f, 0.2f, 0.2f);
+			}
 		}
 	}
 
@@ -375,7 +464,10 @@ public static class Scenes
 					{
 						GameObject item = Child(owner, field.Name + i);
 						if (element == typeof(GameObject))
+						{
 							items.SetValue(item, i);
+							Parts(item, key, depth);
+						}
 						else if (typeof(Component).IsAssignableFrom(element))
 						{
 							items.SetValue(item.AddComponent(element), i);
@@ -400,10 +492,7 @@ public static class Scenes
 				else if (type == typeof(GameObject))
 				{
 					GameObject child = Child(owner, field.Name);
-					Type[] parts;
-					if (objects.TryGetValue(key, out parts))
-						foreach (Type part in parts)
-							child.AddComponent(part);
+					Parts(child, key, depth);
 					field.SetValue(target, child);
 				}
 				else if (typeof(Component).IsAssignableFrom(type) && !type.IsAbstract && type != typeof(Transform) && Wirable(type, depth))
@@ -414,6 +503,7 @@ public static class Scenes
 						foreach (Type companion in with)
 							child.AddComponent(companion);
 					Component value = child.AddComponent(type);
+					Parts(child, key, depth);
 					field.SetValue(target, value);
 					Action<Component> set;
 					if (type.Assembly != typeof(MonoBehaviour).Assembly)
@@ -430,6 +520,19 @@ public static class Scenes
 				}
 			}
 		}
+	}
+
+	/// <summary>The components that the code takes from the object of a field ("Class.field"), wired.</summary>
+	static void Parts(GameObject go, string key, int depth)
+	{
+		Type[] parts;
+		if (objects.TryGetValue(key, out parts))
+			foreach (Type part in parts)
+			{
+				Component added = go.AddComponent(part);
+				if (part.Assembly != typeof(MonoBehaviour).Assembly)
+					Wire(added, depth + 1);
+			}
 	}
 
 	/// <summary>

@@ -238,28 +238,55 @@ namespace StandIn.Server
 				"playerGems", c.Account["gems"], "gemList", Json.J(), "gemUsedSlot", 0);
 		}
 
+		/// <summary>What the yards hold: the production waiting in each money yard, the bait
+		/// yard's bait and state (NOT_PRODUCT, PRODUCT or COMPLETE), whether the worker gacha can be
+		/// pulled and the yard its buff is on. Nothing is produced here over time; gathering moves
+		/// what is held to the player.</summary>
+		static JsonData YardState(JsonData account)
+		{
+			if (!account.ContainsKey("yard"))
+				account["yard"] = Json.J("TUNE", 0, "ESSENCE", 0, "GATCHAR_POINT", 0, "baitNum", 0, "baitState", "NOT_PRODUCT",
+					"gatcharAvailable", false, "buff", null);
+			return account["yard"];
+		}
+
 		static JsonData YardDetail(int maxProduction, string deckType, JsonData account)
 		{
 			var deck = Json.List();
 			foreach (JsonData m in account["monsters"])
 				foreach (JsonData d in m["monsterDecks"])
 					if ((string)d["deckType"] == deckType) deck.Add(m);
-			return Json.J("currentProduction", 0.0, "buffedProduction", 0, "maxProduction", maxProduction, "maxDeckCost", 20,
+			string yardType = deckType.Substring(0, deckType.Length - "_YARD".Length);
+			JsonData state = YardState(account);
+			double production = state.ContainsKey(yardType) ? (int)state[yardType] : 0;
+			JsonData buff = state["buff"] != null && (string)state["buff"] == yardType ? YardBuff(yardType) : null;
+			return Json.J("currentProduction", production, "buffedProduction", 0, "maxProduction", maxProduction, "maxDeckCost", 20,
 				"defaultProductivityPerSec", 0.0, "productivityPerSec", 0.0, "deckMonsters", deck, "buffEndDtm", 0L,
-				"productivityPerSecBuffed", 0.0, "productivityPerSecSkilled", 0.0, "buffRemainSec", 0, "buff", null);
+				"productivityPerSecBuffed", 0.0, "productivityPerSecSkilled", 0.0, "buffRemainSec", buff == null ? 0 : 600, "buff", buff);
+		}
+
+		static JsonData YardBuff(string yardType)
+		{
+			return Json.J("buffNum", 1, "buffName", "Busy " + yardType.ToLower() + " workers", "buffDescription", "The workers of the yard hurry.",
+				"yardType", yardType, "buffType", "PRODUCTIVITY");
 		}
 
 		static JsonData Yard(Call c)
 		{
+			JsonData state = YardState(c.Account);
+			int baitNum = (int)state["baitNum"];
+			string baitState = (string)state["baitState"];
 			return Json.J(
 				"tuneYard", YardDetail((int)c.Player["maxYardTune"], "TUNE_YARD", c.Account),
 				"essenceYard", YardDetail((int)c.Player["maxYardEssence"], "ESSENCE_YARD", c.Account),
 				"gatcharPointYard", YardDetail((int)c.Player["maxYardGatcharPoint"], "GATCHAR_POINT_YARD", c.Account),
-				"baitYard", Json.J("baitNum", 0, "baitName", "", "baitDescription", "", "deckMonsters", YardDetail(0, "BAIT_YARD", c.Account)["deckMonsters"],
-					"currentProduction", 0.0, "maxProduction", 0, "productionTime", 60, "baitProductionEndDtm", 0L,
-					"baitProductState", "NOT_PRODUCT", "doubleProduct", false, "baitProductionRemainSec", 0),
-				"freeGatchar", false, "gatcharAvailable", false, "yardBuff", null, "yardGatcharResult", null,
-				"productionUpdateDtm", Json.Now(), "gatcharFee", 10, "freeGatcharRequiredSec", 3600, "buffRemainSec", 0);
+				"baitYard", Json.J("baitNum", baitNum, "baitName", baitNum == 0 ? "" : "Bait " + baitNum, "baitDescription", "",
+					"deckMonsters", YardDetail(0, "BAIT_YARD", c.Account)["deckMonsters"],
+					"currentProduction", baitState == "COMPLETE" ? 3.0 : 0.0, "maxProduction", baitNum == 0 ? 0 : 3, "productionTime", 60, "baitProductionEndDtm", 0L,
+					"baitProductState", baitState, "doubleProduct", false, "baitProductionRemainSec", baitState == "PRODUCT" ? 3600 : 0),
+				"freeGatchar", false, "gatcharAvailable", (bool)state["gatcharAvailable"],
+				"yardBuff", state["buff"] == null ? null : YardBuff((string)state["buff"]), "yardGatcharResult", null,
+				"productionUpdateDtm", Json.Now(), "gatcharFee", 10, "freeGatcharRequiredSec", 3600, "buffRemainSec", state["buff"] == null ? 0 : 600);
 		}
 
 		/// <summary>A friend of the list; leftTime: the minutes until a free gacha can be sent to
@@ -492,7 +519,10 @@ namespace StandIn.Server
 				JsonData account = c.State.CreateAccount();
 				account["loginId"] = c.Str("id");
 				account["password"] = c.Str("password");
-				return LogIn(c, account);
+				// A joined account has no character yet: RegisterPanel reads that as NONE.
+				JsonData result = LogIn(c, account);
+				result["status"] = "NONE";
+				return result;
 			});
 			On("CheckId", c => c.State.Find("loginId", c.Str("id")) == null);
 			On("CancelWithdraw", c =>
@@ -718,7 +748,12 @@ namespace StandIn.Server
 				Methods["SaveCombatDeck"](c);
 				return Yard(c);
 			});
-			On("UpdateBaitYardDeck", c => Methods["UpdateYardDeck"](c));
+			On("UpdateBaitYardDeck", c =>
+			{
+				YardState(c.Account)["baitNum"] = c.Int("targetBaitNum");
+				YardState(c.Account)["baitState"] = "PRODUCT";
+				return Methods["UpdateYardDeck"](c);
+			});
 			On("GemInstall", c =>
 			{
 				string slot = c.Int("slotNo") == 1 ? "gemFirst" : c.Int("slotNo") == 2 ? "gemSecond" : "gemSkill";
@@ -1046,9 +1081,41 @@ namespace StandIn.Server
 			// Essence dungeon and raid.
 			On("GetEssenceDungeonRanking", c => Ranking(c));
 			On("GetEssenceDungeonFriendRanking", c => Json.Items(Rankings(c, true)));
-			On("EssenceDungeonStart", c => Json.J("enemies", Json.List(GameState.Enemy(1), GameState.Enemy(2), GameState.Enemy(3)),
-				"playNum", c.State.NextNum()));
-			On("EssenceDungeonEnd", c => true);
+			// A run: three monsters one after another, each holding the essence of the bowl so far. A
+			// ranked run uses up one of the day's plays; a practice run is not ranked.
+			On("EssenceDungeonStart", c =>
+			{
+				JsonData run = c.Account["essenceDungeon"];
+				bool practice = c.Bool("practice");
+				if (!practice && (int)run["playCount"] <= 0) throw new ApiError(800, "NO_PLAY_LEFT");
+				if (!practice) run["playCount"] = (int)run["playCount"] - 1;
+				run["playNum"] = c.State.NextNum();
+				run["practice"] = practice;
+				var enemies = Json.List();
+				for (int i = 1; i <= 3; i++)
+				{
+					JsonData enemy = GameState.Enemy(i);
+					enemy["level"] = i;
+					enemy["gainEssence"] = 5 * i;
+					enemies.Add(enemy);
+				}
+				return Json.J("enemies", enemies, "playNum", (long)run["playNum"]);
+			});
+			// The best ranked run counts in the ranking: its score, level (counted from 1) and time.
+			On("EssenceDungeonEnd", c =>
+			{
+				JsonData run = c.Account["essenceDungeon"];
+				if (c.Long("playNum") != (long)run["playNum"]) throw new ApiError(800, "NO_SUCH_PLAY");
+				run["playNum"] = 0L;
+				if (!(bool)run["practice"] && (!(bool)run["ranked"] || c.Int("score") > (int)run["score"]))
+				{
+					run["ranked"] = true;
+					run["score"] = c.Int("score");
+					run["level"] = c.Int("level") + 1;
+					run["playTime"] = double.Parse(c.Str("playTime"), System.Globalization.CultureInfo.InvariantCulture);
+				}
+				return true;
+			});
 			On("RaidInfomation", c => Json.J(
 				"activeUserCount", 1, "demandJoinCount", 10, "nowJoinCount", 0, "leftSeconds", 3600L, "nepPoint", 10, "compCount", 0,
 				"serverTime", Json.Now(), "activeSkill", false, "enable", true, "raidActiveSkill", null,
@@ -1076,11 +1143,62 @@ namespace StandIn.Server
 
 			// Yard.
 			On("GetYardMain", c => Yard(c));
-			On("GatherYard", c => Yard(c));
-			On("CancelBait", c => Yard(c));
-			On("YardGacha", c => Yard(c));
-			On("YardTierUp", c => true);
-			On("GetYardBaits", c => Json.List());
+			On("GatherYard", c =>
+			{
+				JsonData state = YardState(c.Account);
+				string yardType = c.Str("yardType");
+				if (yardType == "BAIT")
+				{
+					if ((string)state["baitState"] == "COMPLETE")
+						AddBaits(c, (int)state["baitNum"], 3);
+					state["baitState"] = "NOT_PRODUCT";
+					state["baitNum"] = 0;
+					return Yard(c);
+				}
+				// The player takes what the yard holds, up to the cap of the money; the rest stays.
+				string field = yardType == "TUNE" ? "tune" : yardType == "ESSENCE" ? "essence" : "gatcharPoint";
+				string max = yardType == "TUNE" ? "maxTune" : yardType == "ESSENCE" ? "maxEssence" : "maxGatcharPoint";
+				int gained = Math.Max(0, Math.Min((int)state[yardType], (int)c.Player[max] - (int)c.Player[field]));
+				GameState.AddMoney(c.Account, yardType, gained);
+				state[yardType] = (int)state[yardType] - gained;
+				return Yard(c);
+			});
+			On("CancelBait", c =>
+			{
+				YardState(c.Account)["baitState"] = "NOT_PRODUCT";
+				YardState(c.Account)["baitNum"] = 0;
+				return Yard(c);
+			});
+			// The worker gacha: paid in NEP unless free, it puts a buff on the tune yard.
+			On("YardGacha", c =>
+			{
+				if (!(bool)YardState(c.Account)["gatcharAvailable"])
+					throw new ApiError(800, "GATCHAR_NOT_AVAILABLE");
+				if (!c.Bool("isFree"))
+				{
+					if (!GameState.HasMoney(c.Account, "NEP", 10))
+						throw new ApiError(800, "NOT_ENOUGH_MONEY");
+					GameState.AddMoney(c.Account, "NEP", -10);
+				}
+				YardState(c.Account)["buff"] = "TUNE";
+				JsonData yard = Yard(c);
+				yard["yardGatcharResult"] = YardBuff("TUNE");
+				return yard;
+			});
+			On("YardTierUp", c =>
+			{
+				c.Player["yardTier"] = (int)c.Player["tier"];
+				return true;
+			});
+			// The baits the bait yard can make: bait 1, needing no particular workers.
+			On("GetYardBaits", c => Json.List(Json.J("baitNum", 1, "baitType", "THEME", "baitName", "Bait 1",
+				"baitDescription", "Draws the monsters of theme 1.", "runHour", 1, "productionAmount", 3, "playerOwnedAmount", 0,
+				"effectiveMonsterCollected", false, "effectiveMonster", null, "effectiveMonsterOwned", false,
+				"firstWorkerMonsterCollected", false, "firstWorkerMonster", null, "firstWorkerMonsterOwned", false,
+				"secondWorkerMonsterCollected", false, "secondWorkerMonster", null, "secondWorkerMonsterOwned", false,
+				"thirdWorkerMonsterCollected", false, "thirdWorkerMonster", null, "thirdWorkerMonsterOwned", false,
+				"effectThemes", Json.List(GameState.ThemeStageInfo(1)), "doubleProduct", false, "possibleProduct", true,
+				"minTier", 1, "baitShowType", "THEME", "unlockTier", true)));
 		}
 	}
 }

@@ -122,15 +122,19 @@ namespace StandIn.Server
 			{
 				string name = path.Substring("/api/".Length);
 				string text = new StreamReader(request.InputStream, Encoding.UTF8).ReadToEnd();
-				var call = new Call(this, name, request.QueryString, text, request.Headers[SidHeader]);
-				JsonData envelope = GameApi.Answer(call);
-				if ((int)envelope["code"] == 200 && call.Account != null)
-					response.Headers.Set("Player", GameState.PlayerHeader(call.Account));
-				response.ContentType = "application/json;charset=utf-8";
-				body = Encoding.UTF8.GetBytes(Json.Text(envelope));
-				note = "code " + (int)envelope["code"];
-				if (saveFile != null)
-					File.WriteAllText(saveFile, Json.Text(State.Data));
+				// Whoever reads or changes the state from another thread (a test) locks it as well.
+				lock (State)
+				{
+					var call = new Call(this, name, request.QueryString, text, request.Headers[SidHeader]);
+					JsonData envelope = GameApi.Answer(call);
+					if ((int)envelope["code"] == 200 && call.Account != null)
+						response.Headers.Set("Player", GameState.PlayerHeader(call.Account));
+					response.ContentType = "application/json;charset=utf-8";
+					body = Encoding.UTF8.GetBytes(Json.Text(envelope));
+					note = "code " + (int)envelope["code"];
+					if (saveFile != null)
+						File.WriteAllText(saveFile, Json.Text(State.Data));
+				}
 			}
 			else if (path.StartsWith("/bundles/") && path.EndsWith(".zip"))
 			{

@@ -446,7 +446,7 @@ namespace StandIn.Server
 				"needMapEffect", false, "possibleCombat", true);
 		}
 
-		/// <summary>An Enemy (Model/Enemy.cs) of the species; no combat phases are known here.</summary>
+		/// <summary>An Enemy (Model/Enemy.cs) of the species, with one combat phase.</summary>
 		public static JsonData Enemy(int monsterNum)
 		{
 			object[] s = SpeciesOf(monsterNum);
@@ -455,7 +455,19 @@ namespace StandIn.Server
 				"unique", false, "statMultiplier", 1.0, "monsterType", "FIGHTER", "criticalAttackRate", 0.05,
 				"criticalAttackFactor", 1.5, "combatSec", 30, "hp", (int)s[5], "attackPower", (int)s[6],
 				"monsterName", (string)s[1], "monsterStory", "A " + (string)s[1] + ".", "xp", 10, "gainEssence", 5,
-				"eventStage", false, "monsterPhaseDatas", Json.List(), "raidMonsterPhaseData", Json.List());
+				"eventStage", false, "monsterPhaseDatas", Json.List(PhaseData((int)s[0])), "raidMonsterPhaseData", Json.List());
+		}
+
+		/// <summary>A MonsterPhaseData (Model/MonsterPhaseData.cs): an attack phase that shows one to
+		/// three pads at a time on the 6 x 4 grid, each a second to touch, and no special pads.</summary>
+		public static JsonData PhaseData(int monsterNum)
+		{
+			return Json.J(
+				"monsterNum", monsterNum, "monsterType", "FIGHTER", "phaseOrder", 1, "phaseType", "OFFENCE", "combatType", "CONTINUOUS",
+				"phaseTime", 10.0, "ticInterval", 0.5, "timescale", 1.0, "offset", 0.0, "phaseInterval", 1.0,
+				"padForecastTime", 0.5, "padAppearTime", 1.0, "padCoolTime", 0.3, "padSizeFactor", 1.0,
+				"minConcurrentPad", 1, "maxConcurrentPad", 3, "maxShowPad", 24, "gridColumnCount", 6, "gridRowCount", 4,
+				"patternDatas", Json.List());
 		}
 
 		// productNum, name, price, priceMoneyType, moneyAmount, shopType, iap

@@ -240,16 +240,31 @@ namespace UnityEngine
 		public TouchPhase phase { get; set; }
 	}
 
-	// No input device: no touches, no keys, no buttons.
+	// No input device: no touches and no keys. The mouse button (0) is pressed only by the host's
+	// Engine.Click: down in the next frame, up in the frame after, at the position given.
 	public sealed class Input
 	{
+		static Vector3 s_MousePosition;
+		static int s_DownFrame = -1;
+
+		internal static void Click(Vector3 position)
+		{
+			s_MousePosition = position;
+			s_DownFrame = Time.frameCount + 1;
+		}
+
+		internal static void Reset()
+		{
+			s_DownFrame = -1;
+		}
+
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
-		public static Vector3 mousePosition { get { return Vector3.zero; } }
+		public static Vector3 mousePosition { get { return s_MousePosition; } }
 		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return false; }
-		public static bool GetMouseButtonDown(int button) { return false; }
-		public static bool GetMouseButtonUp(int button) { return false; }
+		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_DownFrame; }
+		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_DownFrame; }
+		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_DownFrame + 1; }
 		public static bool GetKey(KeyCode key) { return false; }
 	}
 }

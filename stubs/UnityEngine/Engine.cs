@@ -150,6 +150,13 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The player clicks (or taps) at a screen position: Input reports the mouse button
+		/// down there in the next frame and up in the frame after.</summary>
+		public static void Click(Vector3 position)
+		{
+			Input.Click(position);
+		}
+
 		/// <summary>Sends OnApplicationPause(paused) to every MonoBehaviour of an active GameObject,
 		/// as Unity does when the app goes to or comes back from the background.</summary>
 		public static void ApplicationPause(bool paused)
@@ -192,6 +199,7 @@ namespace UnityEngine
 			s_QuitRequested = false;
 			Platform = null;
 			Time.ResetClock();
+			Input.Reset();
 			PlayerPrefs.Drop();
 		}
 

@@ -290,14 +290,171 @@ namespace Zenrilin.Tests
 			}
 		}
 
+		/// <summary>What the server's yards hold before the player comes in.</summary>
+		static void Yard(Game game, int tune, string baitState, bool gacha = false)
+		{
+			game.Server.State.Data["accounts"][0]["yard"] = JsonMapper.ToObject("{\"TUNE\":" + tune + ",\"ESSENCE\":0,\"GATCHAR_POINT\":0,\"baitNum\":"
+				+ (baitState == "NOT_PRODUCT" ? 0 : 1) + ",\"baitState\":\"" + baitState + "\",\"gatcharAvailable\":" + (gacha ? "true" : "false") + ",\"buff\":null}");
+		}
+
+		/// <summary>The yard once its data is shown.</summary>
+		static YardPanel YardScene(Game game)
+		{
+			YardPanel yard = game.GoTo<YardPanel>("yard");
+			Assert.True(Wait(() => yard.BaitYardDeck.BaitCard != null && yard.BaitYardDeck.BaitCard.ClickAction != null, 30));
+			return yard;
+		}
+
 		[Fact]
-		public void YardProbe()
+		public void YardGathersTheTuneItsWorkersMade()
 		{
 			using (var game = new Game())
 			{
 				game.LogIn();
-				YardPanel yard = game.GoTo<YardPanel>("yard");
-				Wait(() => false, 3);
+				Yard(game, 300, "NOT_PRODUCT");
+				YardPanel yard = YardScene(game);
+				Assert.True(Wait(() => yard.TuneYard.ProgressSlider.sliderValue == 0.15f));
+
+				yard.SendMessage("OnClickGatherTune");
+				Assert.True(Wait(() => SessionUtil.FindPlayer().tune == 1400));
+				Assert.Equal(1400, (int)Player(game)["tune"]);
+				Assert.Equal(0, (int)game.Server.State.Data["accounts"][0]["yard"]["TUNE"]);
+				Assert.True(Wait(() => yard.TuneYard.ProgressSlider.sliderValue == 0f));
+			}
+		}
+
+		[Fact]
+		public void GatheringStopsAtTheTuneCap()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Player(game)["tune"] = 4900;
+				Yard(game, 300, "NOT_PRODUCT");
+				YardPanel yard = YardScene(game);
+				Assert.True(Wait(() => yard.TuneYard.ProgressSlider.sliderValue == 0.15f));
+
+				yard.SendMessage("OnClickGatherTune");
+				Assert.True(Wait(() => Shown("CommonPopup")));
+				Assert.Equal("GATHER_COMPLETE", Message());
+				Assert.Equal(5000, SessionUtil.FindPlayer().tune);
+				Assert.Equal(200, (int)game.Server.State.Data["accounts"][0]["yard"]["TUNE"]);
+
+				Manager.Popup("CommonPopup").OnClickOk();
+				yard.SendMessage("OnClickGatherTune");
+				Assert.Equal("ALREADY_MAX_TUNE", Message());
+				Assert.True(Wait(() => yard.TuneYard.ProgressSlider.sliderValue == 0.1f));
+			}
+		}
+
+		[Fact]
+		public void TakingAWorkerOutOfTheTuneYardSavesTheYardDeck()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				JsonData worker = game.Server.State.Data["accounts"][0]["monsters"][3];
+				worker["monsterDecks"].Add(JsonMapper.ToObject("{\"deckType\":\"TUNE_YARD\",\"deckNum\":1}"));
+				YardPanel yard = YardScene(game);
+				MonsterItem slot = yard.YardDeck.Monsters[0];
+				Assert.True(Wait(() => slot.Monster != null));
+				Assert.Equal((long)worker["playerMonsterNum"], slot.Monster.playerMonsterNum);
+
+				yard.SendMessage("OnClickYardDeckSlot1");
+				Assert.Equal("YARD_REMOVE_CONFIRM", Message());
+				Manager.Popup("CommonPopup").OnClickOk();
+
+				Assert.True(Wait(() => slot.Monster == null));
+				Assert.False(slot.UI.Card.gameObject.activeSelf);
+				Assert.Equal(0, worker["monsterDecks"].Count);
+			}
+		}
+
+		[Fact]
+		public void BaitYardStartsMakingTheChosenBaitAndCancels()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				YardPanel yard = YardScene(game);
+				yard.SendMessage("OnClickBait");
+				Assert.True(game.Run(() => Game.Panel is BaitYardDeckPanel && Find<BaitCard>(((BaitYardDeckPanel)Game.Panel).BaitListTheme.Grid) != null));
+				Assert.True(((BaitYardDeckPanel)Game.Panel).ApplyButton.isEnabled);
+
+				Game.Panel.SendMessage("OnClickApply");
+				JsonData state = game.Server.State.Data["accounts"][0]["yard"];
+				GameObject countdown = yard.BaitYard.ProgressLabel.gameObject;
+				Assert.True(Wait(() => Game.Panel == yard && countdown.activeSelf));
+				Assert.Equal("PRODUCT", (string)state["baitState"]);
+				Assert.Equal(1, (int)state["baitNum"]);
+
+				yard.SendMessage("OnClickBait");
+				Assert.Equal("YARD_CONFIRM_CANCLE_BAIT", Message());
+				Manager.Popup("CommonPopup").OnClickOk();
+				Assert.True(Wait(() => !countdown.activeSelf));
+				Assert.Equal("NOT_PRODUCT", (string)state["baitState"]);
+			}
+		}
+
+		[Fact]
+		public void GatheringTheBaitYardAddsItsBaitToTheInventory()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Yard(game, 0, "COMPLETE");
+				YardPanel yard = YardScene(game);
+				yard.SendMessage("OnClickGatherBait");
+
+				Assert.True(Wait(() => Shown("CommonPopup")));
+				Assert.Equal("GATHER_COMPLETE_BAIT", Message());
+				Assert.Equal(6, InventoryData.Inventory.baits.Find(b => b.baitNum == 1).amount);
+				Assert.Equal("NOT_PRODUCT", (string)game.Server.State.Data["accounts"][0]["yard"]["baitState"]);
+			}
+		}
+
+		[Fact]
+		public void YardCatchesUpWithThePlayersTier()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Player(game)["tierUpEnable"] = true;
+				var info = game.GoTo<MyInfoPanel>("myinfo");
+				Assert.True(Wait(() => info.upgradeLabels.upgradePrice.text == "100"));
+				info.SendMessage("OnClickUpgrade");
+				info.SendMessage("OnClickOk");
+				Assert.True(game.Run(() => Game.AtMain));
+				YardPanel yard = YardScene(game);
+
+				Assert.Equal(2, (int)Player(game)["yardTier"]);
+				Assert.True(yard.helpGachaPanel.gameObject.activeSelf);
+				Assert.False(yard.upgradeEffectLayer.activeSelf);
+			}
+		}
+
+		[Theory]
+		[InlineData(false, 500, "AlertPopup", "ALERT_BUFF_GACHA_NOT_AVAILABLE")]
+		[InlineData(true, 5, "CommonPopup", "POPUP_LACK_OF_NEP")]
+		[InlineData(true, 500, "CommonPopup", "CONFIRM_BUFF_GACHA_FMT")]
+		public void WorkerGachaPutsABuffOnAYardForNep(bool available, int nep, string popup, string message)
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Player(game)["nep"] = nep;
+				Yard(game, 0, "NOT_PRODUCT", available);
+				YardPanel yard = YardScene(game);
+				yard.SendMessage("OnClickGachaBuff");
+				Assert.True(Shown(popup));
+				Assert.Equal(message, Manager.Popup(popup).Message);
+				if (message != "CONFIRM_BUFF_GACHA_FMT")
+					return;
+
+				Manager.Popup(popup).OnClickOk();
+				Assert.True(Wait(() => yard.TuneYard.buffDesc.buffSprite.activeSelf));
+				Assert.Equal(490, (int)Player(game)["nep"]);
+				Assert.Equal(490, SessionUtil.FindPlayer().nep);
 			}
 		}
 	}

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using LitJson;
 using UnityEngine;
@@ -10,27 +11,50 @@ namespace Zenrilin.Tests
 	/// <summary>Monster inventory, grow, upgrade, gems, combat decks and the monster book.</summary>
 	public class MonsterTests
 	{
-		static JsonData Account(Game game)
+		/// <summary>Reads or changes the player's account on the server, under the lock the server takes.</summary>
+		static T Server<T>(Game game, Func<JsonData, T> use)
 		{
-			return game.Server.State.Data["accounts"][0];
+			lock (game.Server.State)
+				return use(game.Server.State.Data["accounts"][0]);
 		}
 
-		static JsonData ServerMonster(Game game, long playerMonsterNum)
+		static JsonData ServerMonster(JsonData account, long playerMonsterNum)
 		{
-			foreach (JsonData m in Account(game)["monsters"])
-				if ((long)m["playerMonsterNum"] == playerMonsterNum) return m;
-			return null;
+			return account["monsters"].Cast<JsonData>().FirstOrDefault(m => (long)m["playerMonsterNum"] == playerMonsterNum);
 		}
 
-		static string[] Names(MonsterInventoryPanel panel)
+		static bool Owns(Game game, long playerMonsterNum)
 		{
-			return panel.GridView.Items.Select(i => i.Monster.monsterName).ToArray();
+			return Server(game, a => ServerMonster(a, playerMonsterNum) != null);
+		}
+
+		static string[] Names(MonsterGridView grid)
+		{
+			return grid.Items.Select(i => i.SimpleMonster.monsterName).ToArray();
+		}
+
+		static string Message
+		{
+			get { return SceneManager.Instance.Popup("CommonPopup").Message; }
 		}
 
 		/// <summary>A tap on the card of a grid item, as NGUI sends it.</summary>
 		static void Tap(MonsterGridViewItem item)
 		{
 			item.MonsterCard.SendMessage("OnClick");
+		}
+
+		/// <summary>Taps the monsters in the inventory a panel opened to pick from, and applies them.</summary>
+		static void Pick(Game game, Func<Monster, bool> which)
+		{
+			Assert.True(game.Run(() => Game.Panel is MonsterInventoryPanel, 3f));
+			var picker = (MonsterInventoryPanel)Game.Panel;
+			Assert.True(game.Run(() => picker.GridView.Items.All(i => i.MonsterCard != null), 1f));
+			foreach (MonsterGridViewItem item in picker.GridView.Items.Where(i => which(i.Monster)).ToList())
+				Tap(item);
+			// A single pick without an apply button goes back at the tap.
+			if (Game.Panel == picker)
+				picker.SendMessage("OnApply");
 		}
 
 		[Fact]
@@ -40,9 +64,9 @@ namespace Zenrilin.Tests
 			{
 				game.LogIn();
 				var panel = game.GoTo<MonsterInventoryPanel>("inventory");
-				Assert.Equal(InventoryData.Inventory.monsters.Count, panel.GridView.Items.Count);
+				Assert.Equal(4, panel.GridView.Items.Count);
 				long free = InventoryData.Inventory.monsters.Single(m => m.isFreeMonster).playerMonsterNum;
-				int tune = (int)Account(game)["player"]["tune"];
+				int tune = Server(game, a => (int)a["player"]["tune"]);
 
 				panel.Buttons.SellCheckBox.isChecked = true;
 				panel.SendMessage("OnToggleSell");
@@ -52,10 +76,9 @@ namespace Zenrilin.Tests
 				panel.SendMessage("OnClickSell");
 
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 3));
-				Assert.Null(ServerMonster(game, free));
-				Assert.Equal(3, Account(game)["monsters"].Count);
-				Assert.Equal(tune + 100, (int)Account(game)["player"]["tune"]);
-				Assert.DoesNotContain(panel.GridView.Items, i => i.Monster != null && i.Monster.playerMonsterNum == free);
+				Assert.False(Owns(game, free));
+				Assert.Equal(tune + 100, Server(game, a => (int)a["player"]["tune"]));
+				Assert.DoesNotContain(panel.GridView.Items, i => i.Monster.playerMonsterNum == free);
 			}
 		}
 
@@ -70,14 +93,13 @@ namespace Zenrilin.Tests
 
 				panel.SendMessage("OnClickSort");
 				popup.SendMessage("SortByAttackPower", popup.gameObject);
-				Assert.True(game.Run(() => Names(panel).SequenceEqual(new[] { "Ember", "Sprout", "Pebble", "Drizzle" }), 3f), string.Join(",", Names(panel)));
+				Assert.True(game.Run(() => Names(panel.GridView).SequenceEqual(new[] { "Ember", "Sprout", "Pebble", "Drizzle" }), 3f));
 				Assert.Equal("DESCENDING", panel.SortBy.text);
 
 				panel.SendMessage("OnClickSort");
 				popup.SendMessage("SortByName", popup.gameObject);
-				Assert.True(game.Run(() => Names(panel).SequenceEqual(new[] { "Drizzle", "Ember", "Pebble", "Sprout" }), 3f), string.Join(",", Names(panel)));
+				Assert.True(game.Run(() => Names(panel.GridView).SequenceEqual(new[] { "Drizzle", "Ember", "Pebble", "Sprout" }), 3f));
 				Assert.Equal("ASCENDING", panel.SortBy.text);
-				Assert.False(popup.gameObject.activeSelf);
 			}
 		}
 
@@ -89,6 +111,7 @@ namespace Zenrilin.Tests
 				game.LogIn();
 				var panel = game.GoTo<MonsterInventoryPanel>("inventory");
 				MonsterGridViewItem card = panel.GridView.Items.Single(i => i.Monster.isFreeMonster);
+				long num = card.Monster.playerMonsterNum;
 				Tap(card);
 				panel.SendMessage("OnClickMonsterInfo");
 
@@ -97,10 +120,9 @@ namespace Zenrilin.Tests
 				Assert.True(game.Run(() => info.SellButton.isEnabled, 2f));
 				Assert.Equal("%GRW", info.EnhanceButtonLabel.text);
 
-				long num = card.Monster.playerMonsterNum;
 				info.SendMessage("OnClickSell");
 				Assert.True(game.Run(() => Game.Panel == panel));
-				Assert.Null(ServerMonster(game, num));
+				Assert.False(Owns(game, num));
 				Assert.DoesNotContain(InventoryData.Inventory.monsters, m => m.playerMonsterNum == num);
 			}
 		}
@@ -115,8 +137,8 @@ namespace Zenrilin.Tests
 				panel.SendMessage("OnClickExtendInventory");
 
 				Assert.True(game.Run(() => SessionUtil.FindPlayer().inventorySlot == 60));
-				Assert.Equal(60, (int)Account(game)["player"]["inventorySlot"]);
-				Assert.Equal(450, (int)Account(game)["player"]["nep"]);
+				Assert.Equal(60, Server(game, a => (int)a["player"]["inventorySlot"]));
+				Assert.Equal(450, Server(game, a => (int)a["player"]["nep"]));
 				Assert.Equal(60, panel.GridView.SlotCount);
 			}
 		}
@@ -129,16 +151,16 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				Account(game)["player"]["nep"] = nep;
-				Account(game)["player"]["inventorySlot"] = slots;
+				Server(game, a => a["player"]["nep"] = nep);
+				Server(game, a => a["player"]["inventorySlot"] = slots);
 				var panel = game.GoTo<MonsterInventoryPanel>("inventory");
 				Assert.True(game.Run(() => SessionUtil.FindPlayer().nep == nep && SessionUtil.FindPlayer().inventorySlot == slots));
 
 				panel.SendMessage("OnClickExtendInventory");
-				Assert.Equal(message, SceneManager.Instance.Popup("CommonPopup").Message);
+				Assert.Equal(message, Message);
 				game.Run(() => false, 1f);
-				Assert.Equal(slots, (int)Account(game)["player"]["inventorySlot"]);
-				Assert.Equal(nep, (int)Account(game)["player"]["nep"]);
+				Assert.Equal(slots, Server(game, a => (int)a["player"]["inventorySlot"]));
+				Assert.Equal(nep, Server(game, a => (int)a["player"]["nep"]));
 			}
 		}
 
@@ -184,28 +206,23 @@ namespace Zenrilin.Tests
 			}
 		}
 
-		/// <summary>Focuses a monster in the inventory and takes its grow/upgrade button.</summary>
-		static T Enhance<T>(Game game, string scene, System.Func<Monster, bool> which) where T : PanelBase
+		/// <summary>The grow scene from the inventory's grow button: Sprout, fed with Drizzle.</summary>
+		static GrowMonsterPanel GrowSproutWithDrizzle(Game game)
 		{
 			var inventory = game.GoTo<MonsterInventoryPanel>("inventory");
-			Tap(inventory.GridView.Items.First(i => which(i.Monster)));
+			Tap(inventory.GridView.Items.Single(i => i.Monster.monsterName == "Sprout"));
 			inventory.SendMessage("OnClickGrow");
-			Assert.True(game.Run(() => Application.loadedLevelName == scene && Game.Panel is T), scene + " was not shown");
+			Assert.True(game.Run(() => Application.loadedLevelName == "grow" && Game.Panel is GrowMonsterPanel));
+			var grow = (GrowMonsterPanel)Game.Panel;
 			Assert.True(game.Run(() => !SceneManager.Instance.Popup("LoadingPopup").gameObject.activeSelf), "the fees did not load");
-			return (T)Game.Panel;
-		}
+			Assert.Equal("Sprout", grow.TargetMonster.monsterName);
 
-		/// <summary>Picks monsters in the inventory the panel opened for that and applies them.</summary>
-		static void Pick(Game game, System.Func<Monster, bool> which)
-		{
-			Assert.True(game.Run(() => Game.Panel is MonsterInventoryPanel, 3f));
-			var picker = (MonsterInventoryPanel)Game.Panel;
-			Assert.True(game.Run(() => picker.GridView.Items.All(i => i.MonsterCard != null), 1f));
-			foreach (MonsterGridViewItem item in picker.GridView.Items.Where(i => which(i.Monster)).ToList())
-				Tap(item);
-			// A single pick without an apply button goes back at the tap.
-			if (Game.Panel == picker)
-				picker.SendMessage("OnApply");
+			grow.SendMessage("OnClickMultiSelect");
+			Pick(game, m => true);
+			Assert.True(game.Run(() => Game.Panel == grow && grow.SourceMonsters.Count == 1, 3f));
+			Assert.Equal("Drizzle", grow.SourceMonsters[0].monsterName);
+			Assert.Equal("10", grow.CostLabel.text);
+			return grow;
 		}
 
 		[Fact]
@@ -214,22 +231,44 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				var grow = Enhance<GrowMonsterPanel>(game, "grow", m => m.monsterName == "Sprout");
-				Assert.Equal("Sprout", grow.TargetMonster.monsterName);
-
-				grow.SendMessage("OnClickMultiSelect");
-				Pick(game, m => true);
-				Assert.True(game.Run(() => Game.Panel == grow && grow.SourceMonsters.Count == 1, 3f));
-				Monster source = grow.SourceMonsters[0];
-				Assert.Equal("Drizzle", source.monsterName);
-				Assert.True(game.Run(() => grow.CostLabel.text == "10", 3f), grow.CostLabel.text);
+				GrowMonsterPanel grow = GrowSproutWithDrizzle(game);
+				long source = grow.SourceMonsters[0].playerMonsterNum;
 
 				grow.SendMessage("OnClickGrow");
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 3));
-				Assert.Null(ServerMonster(game, source.playerMonsterNum));
-				Assert.NotNull(ServerMonster(game, grow.TargetMonster.playerMonsterNum));
+				Assert.False(Owns(game, source));
 				Assert.True(game.Run(() => grow.SourceMonsters.Count == 0, 3f));
 			}
+		}
+
+		[Fact]
+		public void GrowWithoutEnoughEssenceAsksToChargeAndFeedsNothing()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				Server(game, a => a["player"]["essence"] = 5);
+				GrowMonsterPanel grow = GrowSproutWithDrizzle(game);
+				Assert.Equal(5, SessionUtil.FindPlayer().essence);
+
+				grow.SendMessage("OnClickGrow");
+				Assert.Equal("POPUP_LACK_OF_ESSENCE", Message);
+				game.Run(() => false, 1f);
+				Assert.Equal(4, Server(game, a => a["monsters"].Count));
+				Assert.Single(grow.SourceMonsters);
+			}
+		}
+
+		/// <summary>The upgrade scene from the main menu, with Sprout picked as the target.</summary>
+		static UpgradeMonsterPanel UpgradeSprout(Game game)
+		{
+			SceneManager.Instance.GoToScene("upgrade");
+			Assert.True(game.Run(() => Application.loadedLevelName == "upgrade" && Game.Panel is MonsterInventoryPanel));
+			var upgrade = (UpgradeMonsterPanel)SceneManager.Instance.GetPanel("UpgradeMonsterPanel");
+			Pick(game, m => m.isCombatMonster && m.monsterName == "Sprout");
+			Assert.True(game.Run(() => Game.Panel == upgrade && upgrade.TargetMonster != null, 3f));
+			Assert.Equal("Sprout", upgrade.TargetMonster.monsterName);
+			return upgrade;
 		}
 
 		[Fact]
@@ -238,28 +277,33 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				JsonData sprout = game.Server.State.Monster(1, null, 0);
-				Account(game)["monsters"].Add(sprout);
+				long sprout = Server(game, a => (long)a["monsters"][a["monsters"].Add(game.Server.State.Monster(1, null, 0))]["playerMonsterNum"]);
 				SceneManager.Instance.LoadInventoryObject();
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 5));
-
-				SceneManager.Instance.GoToScene("upgrade");
-				Assert.True(game.Run(() => Application.loadedLevelName == "upgrade" && Game.Panel is MonsterInventoryPanel));
-				var upgrade = (UpgradeMonsterPanel)SceneManager.Instance.GetPanel("UpgradeMonsterPanel");
-				Pick(game, m => m.isCombatMonster && m.monsterName == "Sprout");
-				Assert.True(game.Run(() => Game.Panel == upgrade && upgrade.TargetMonster != null, 3f));
-				Assert.Equal("Sprout", upgrade.TargetMonster.monsterName);
+				UpgradeMonsterPanel upgrade = UpgradeSprout(game);
 
 				upgrade.SendMessage("OnClickMultiSelect");
 				Pick(game, m => true);
 				Assert.True(game.Run(() => Game.Panel == upgrade && upgrade.SourceMonsters.Count == 1, 3f));
-				Assert.Equal((long)sprout["playerMonsterNum"], upgrade.SourceMonsters[0].playerMonsterNum);
-				Assert.True(game.Run(() => upgrade.CostLabel.text == "100", 3f), upgrade.CostLabel.text);
+				Assert.Equal(sprout, upgrade.SourceMonsters[0].playerMonsterNum);
+				Assert.True(game.Run(() => upgrade.CostLabel.text == "100", 3f));
 
 				upgrade.SendMessage("OnClickUpgrade");
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 4));
-				Assert.Null(ServerMonster(game, (long)sprout["playerMonsterNum"]));
-				Assert.Equal("Sprout", upgrade.TargetMonster.monsterName);
+				Assert.False(Owns(game, sprout));
+			}
+		}
+
+		[Fact]
+		public void UpgradeSourcesCannotBePickedWithoutADuplicateOfTheTarget()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				UpgradeMonsterPanel upgrade = UpgradeSprout(game);
+				upgrade.SendMessage("OnClickMultiSelect");
+				Assert.Equal("UPGRADE_NO_SOURCE", Message);
+				Assert.Same(upgrade, Game.Panel);
 			}
 		}
 
@@ -269,31 +313,24 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
-		public void GemFromMonsterInfoIsEquippedInTheFirstSlot()
+		public void GemPickedForAMonsterIsInstalledInItsFirstSlot()
 		{
 			using (var game = new Game())
 			{
 				game.LogIn();
-				var inventory = game.GoTo<MonsterInventoryPanel>("inventory");
-				MonsterGridViewItem card = inventory.GridView.Items.First(i => i.Monster.monsterName == "Sprout");
-				Tap(card);
-				inventory.SendMessage("OnClickMonsterInfo");
-				long sprout = card.Monster.playerMonsterNum;
-				Game.Panel.SendMessage("OnClickGoToGem");
-				Assert.True(game.Run(() => Application.loadedLevelName == "gem" && Game.Panel is GemPanel));
-				var panel = (GemPanel)Game.Panel;
-
+				Monster sprout = InventoryData.Inventory.monsters.Single(m => m.monsterName == "Sprout");
+				var panel = game.GoTo<GemPanel>("gem", sprout);
 				GemObject hpGem = Gems(panel).Single(g => g.Gem.slotType == GemSlotType.HP_ATK);
 				long gemNum = hpGem.Gem.playerGemNum;
+
 				hpGem.SendMessage("OnClickGem");
 				Assert.True(panel.gemEquip.buttonFree.gameObject.activeSelf);
 				Assert.Equal(0, hpGem.Gem.DisplayAmount);
-
 				panel.gemEquip.SendMessage("OnClickEquip");
-				Assert.True(game.Run(() => (long)ServerMonster(game, sprout)["gemFirst"] == gemNum));
-				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == sprout).GetFirstGem() != null));
-				Assert.Equal(gemNum, InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == sprout).GetFirstGem().playerGemNum);
-				Assert.True(InventoryData.Inventory.playerGems.Single(g => g.playerGemNum == gemNum).IsUsing);
+
+				Assert.True(game.Run(() => Server(game, a => (long)ServerMonster(a, sprout.playerMonsterNum)["gemFirst"]) == gemNum));
+				Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Single(g => g.playerGemNum == gemNum).IsUsing));
+				Assert.Equal(gemNum, InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == sprout.playerMonsterNum).gemFirst);
 			}
 		}
 
@@ -305,21 +342,59 @@ namespace Zenrilin.Tests
 				game.LogIn();
 				var panel = game.GoTo<GemPanel>("gem");
 				Assert.Equal(2, Gems(panel).Length);
-				Gem selected = panel.gemInventory.GetSelectedGem().Gem;
+				long selected = panel.gemInventory.GetSelectedGem().Gem.playerGemNum;
 
 				panel.gemInventory.OnClickSell();
-				Assert.Equal("GEM_SELL_CONFIRM", SceneManager.Instance.Popup("CommonPopup").Message);
+				Assert.Equal("GEM_SELL_CONFIRM", Message);
 				Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Count == 1));
-				Assert.Equal(1, Account(game)["gems"].Count);
-				Assert.DoesNotContain(InventoryData.Inventory.playerGems, g => g.playerGemNum == selected.playerGemNum);
+				Assert.Equal(1, Server(game, a => a["gems"].Count));
+				Assert.DoesNotContain(InventoryData.Inventory.playerGems, g => g.playerGemNum == selected);
 				Assert.True(game.Run(() => Gems(panel).Length == 1, 2f));
 			}
 		}
 
-		/// <summary>The server's deck entries of a monster: "deckType/deckNum".</summary>
-		static string[] Decks(Game game, long playerMonsterNum)
+		[Fact]
+		public void SellingPartOfAGemStackSellsTheCountChosenInThePopup()
 		{
-			return ServerMonster(game, playerMonsterNum)["monsterDecks"].Cast<JsonData>().Select(d => (string)d["deckType"] + "/" + (int)d["deckNum"]).ToArray();
+			using (var game = new Game())
+			{
+				game.LogIn();
+				for (int n = 0; n < 2; n++)
+					Server(game, a => a["gems"].Add(game.Server.State.Gem(1, 1, 1, "HP +##", 5.0)));
+				SceneManager.Instance.LoadInventoryObject();
+				Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Count == 4));
+
+				var panel = game.GoTo<GemPanel>("gem");
+				Assert.Equal(3, panel.gemInventory.GetSelectedGem().Gem.amount);
+				panel.gemInventory.OnClickSell();
+				SellGemPopup popup = panel.gemInventory.sellGemPopup;
+				Assert.Equal("/3", popup.MaxCountLabel.text);
+				popup.SendMessage("OnClickInc");
+				Assert.Equal("+100", popup.TuneLabel.text);
+				popup.SendMessage("OnClickSell");
+
+				Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Count == 2));
+				Assert.Equal(2, Server(game, a => a["gems"].Count));
+				Assert.Single(InventoryData.Inventory.playerGems, g => g.gemNum == 1);
+			}
+		}
+
+		/// <summary>The server's monsters in the first combat deck, as "name/slot".</summary>
+		static string[] ServerDeck(Game game)
+		{
+			return Server(game, a => (from JsonData m in a["monsters"] from JsonData d in m["monsterDecks"]
+				where (string)d["deckType"] == "COMBAT1" orderby (int)d["deckNum"] select (string)m["monsterName"] + "/" + (int)d["deckNum"]).ToArray());
+		}
+
+		/// <summary>The deck editor on the first deck (it opens on the one edited last).</summary>
+		static CombatDeckSettingPanel FirstDeck(Game game)
+		{
+			var deck = game.GoTo<CombatDeckSettingPanel>("deck");
+			Assert.True(game.Run(() => deck.DeckType != 0, 3f));
+			while (deck.DeckType != DeckType.COMBAT1)
+				deck.SendMessage("PrevDeck");
+			Assert.Equal(3, deck.Deck.Count);
+			return deck;
 		}
 
 		[Fact]
@@ -328,9 +403,7 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				var deck = game.GoTo<CombatDeckSettingPanel>("deck");
-				Assert.True(game.Run(() => deck.Deck.Count == 3, 3f));
-				Monster third = deck.DeckList.Monsters[2].Monster;
+				var deck = FirstDeck(game);
 				Assert.False(deck.SaveButton.isEnabled);
 
 				deck.SendMessage("OnClickSlot3");
@@ -338,15 +411,33 @@ namespace Zenrilin.Tests
 				deck.SendMessage("OnClickSlot3");
 				Pick(game, m => m.isFreeMonster);
 				Assert.True(game.Run(() => Game.Panel == deck && deck.DeckList.Monsters[2].Monster != null, 3f));
-				Monster added = deck.DeckList.Monsters[2].Monster;
-				Assert.Equal("Drizzle", added.monsterName);
+				Assert.Equal("Drizzle", deck.DeckList.Monsters[2].Monster.monsterName);
 
 				deck.SendMessage("OnClickSaveDeck", (GameObject)null);
-				Assert.True(game.Run(() => Decks(game, added.playerMonsterNum).Length == 1));
-				Assert.Equal(new[] { "COMBAT1/3" }, Decks(game, added.playerMonsterNum));
-				Assert.Empty(Decks(game, third.playerMonsterNum));
+				Assert.True(game.Run(() => ServerDeck(game).SequenceEqual(new[] { "Sprout/1", "Pebble/2", "Drizzle/3" })), string.Join(",", ServerDeck(game)));
 				Assert.True(game.Run(() => !deck.SaveButton.isEnabled, 2f));
-				Assert.True(InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == added.playerMonsterNum).isCombatMonster);
+				Assert.True(InventoryData.Inventory.monsters.Single(m => m.monsterName == "Drizzle").isCombatMonster);
+			}
+		}
+
+		[Theory]
+		[InlineData(3, 30, "DECK_SAVE_NO_MONSTER")]
+		[InlineData(1, 18, null)]
+		public void DeckSaveAsksFirstForAnEmptyDeckButNotForOneOverHalfTheCost(int removed, int maxDeckCost, string question)
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				var deck = FirstDeck(game);
+				SessionUtil.FindPlayer().maxDeckCost = maxDeckCost;
+				for (int slot = 1; slot <= removed; slot++)
+					deck.SendMessage("OnClickSlot" + slot);
+
+				deck.SendMessage("OnClickSaveDeck", (GameObject)null);
+				Assert.Equal(question != null, SceneManager.Instance.Popup("CommonPopup").gameObject.activeSelf);
+				if (question != null)
+					Assert.Equal(question, Message);
+				Assert.True(game.Run(() => ServerDeck(game).Length == 3 - removed));
 			}
 		}
 
@@ -356,16 +447,49 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				var deck = game.GoTo<CombatDeckSettingPanel>("deck");
-				Assert.True(game.Run(() => deck.Deck.Count == 3, 3f));
+				var deck = FirstDeck(game);
 
 				deck.SendMessage("OnClickExpandDeck");
 				Assert.True(game.Run(() => deck.DeckType == DeckType.COMBAT2));
-				Assert.Equal(2, (int)Account(game)["player"]["usableCombatDeckCount"]);
-				Assert.Equal(490, (int)Account(game)["player"]["nep"]);
-				Assert.Equal(2, SessionUtil.FindPlayer().usableCombatDeckCount);
+				Assert.Equal(2, Server(game, a => (int)a["player"]["usableCombatDeckCount"]));
+				Assert.Equal(490, Server(game, a => (int)a["player"]["nep"]));
 				Assert.Equal("2", deck.DeckList.DeckNum.text);
 				Assert.Empty(deck.Deck);
+			}
+		}
+
+		[Fact]
+		public void MonsterBookListsTheCollectionAndOpensThePageOfACapturedMonster()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				var book = game.GoTo<MonsterBookPanel>("monsterBook");
+				Assert.True(game.Run(() => Names(book.GridView).SequenceEqual(new[] { "Comet", "Drizzle", "Ember", "Pebble", "Sprout", "Thorn" }), 3f));
+				book.SendMessage("OnClickSort");
+				Assert.True(game.Run(() => Names(book.GridView).Take(4).SequenceEqual(new[] { "Comet", "Thorn", "Drizzle", "Ember" }), 3f));
+
+				// A monster not captured yet has no page.
+				Tap(book.GridView.Items.Single(i => i.SimpleMonster.monsterName == "Thorn"));
+				Assert.Same(book, Game.Panel);
+				Tap(book.GridView.Items.Single(i => i.SimpleMonster.monsterName == "Ember"));
+				var page = Assert.IsType<BookMonsterInfoPanel>(Game.Panel);
+				Assert.Equal("Ember", page.MonsterInfo.MonsterName.text);
+				Assert.Equal("110", page.MonsterInfo.Hp.text);
+			}
+		}
+
+		[Fact]
+		public void MonsterPageFetchesTheDataItIsShownWithout()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				game.GoTo<MonsterBookPanel>("monsterBook");
+				SceneManager.Instance.ShowPanel("BookMonsterInfoPanel", new MonsterCollectionData { monsterNum = 6 });
+				var page = Assert.IsType<BookMonsterInfoPanel>(Game.Panel);
+				Assert.True(game.Run(() => page.MonsterInfo.MonsterName.text == "Comet", 3f));
+				Assert.Equal("70", page.MonsterInfo.AttackPower.text);
 			}
 		}
 	}

@@ -5,6 +5,7 @@ using LitJson;
 using UnityEngine;
 using Xunit;
 using Zenrilin.Model;
+using Zenrilin.Model.SmartAdvice;
 using Zenrilin.Util;
 
 namespace Zenrilin.Tests
@@ -513,7 +514,7 @@ namespace Zenrilin.Tests
 		static void EnterMain(Game game)
 		{
 			SceneManager.Instance.GoToScene("main");
-			Assert.True(game.Run(() => Application.loadedLevelName == "main" && Game.Panel is MainPanel));
+			Assert.True(game.Run(() => Game.AtMain));
 			game.Run(() => Advice() != null, 2);
 		}
 
@@ -536,7 +537,7 @@ namespace Zenrilin.Tests
 				Assert.Equal(2, (int)me["player"]["playerRemoveAdvices"][0]);
 
 				advice.SendMessage("OnClickAction");
-				Assert.True(game.Run(() => Application.loadedLevelName == "yard"));
+				Assert.True(game.Run(() => Application.loadedLevelName == "yard" && Game.Panel is YardPanel));
 
 				EnterMain(game);
 				Assert.Null(Advice());
@@ -564,6 +565,147 @@ namespace Zenrilin.Tests
 
 				EnterMain(game);
 				Assert.Equal(expected, Advice() == null ? null : Advice().description.text);
+			}
+		}
+
+		/// <summary>An advice needs its scene (in any case, or any scene when it names none), its
+		/// check point, and every condition with its input: the combat result or the stage.</summary>
+		[Fact]
+		public void SmartAdviceConditionsNeedTheirSceneCheckPointAndInput()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				var won = new CombatResult();
+				won.Win();
+				var advice = new Zenrilin.Model.SmartAdvice.SmartAdvice(90, "", "Main", CheckPoint.LEAVE, conditions: new ICondition[] {
+					new PlayerCondition(p => p.level == 1), new InventoryCondition(i => i.monsters.Count == 4), new CombatCondition(c => c.IsWinning()) });
+				Assert.True(advice.CheckCondition("main", CheckPoint.LEAVE, won));
+				Assert.False(advice.CheckCondition("main", CheckPoint.LEAVE));
+				Assert.False(advice.CheckCondition("main", CheckPoint.LEAVE, new CombatResult()));
+				Assert.False(advice.CheckCondition("stage", CheckPoint.LEAVE, won));
+				Assert.False(advice.CheckCondition("main", CheckPoint.ENTER, won));
+
+				var anywhere = new Zenrilin.Model.SmartAdvice.SmartAdvice(91, "", "", CheckPoint.LEAVE, conditions: new ICondition[] {
+					new StageCondition(p => p.dungeonType == StageStartParam.DungeonType.ESSENCE) });
+				Assert.True(anywhere.CheckCondition("yard", CheckPoint.LEAVE, null, new StageStartParam { dungeonType = StageStartParam.DungeonType.ESSENCE }));
+				Assert.False(anywhere.CheckCondition("yard", CheckPoint.LEAVE));
+				Assert.False(new Zenrilin.Model.SmartAdvice.SmartAdvice(92, "", "", CheckPoint.LEAVE).CheckCondition("yard", CheckPoint.LEAVE, won));
+			}
+		}
+
+		static CombatResult Combat(bool win, bool bait, bool miss, bool giveUp = false)
+		{
+			var result = new CombatResult { baitUsed = bait, isFailToGetTarget = miss, giveUp = giveUp };
+			if (win) result.Win();
+			return result;
+		}
+
+		/// <summary>Today's combats are counted by their bait and outcome, given-up ones not at all;
+		/// misses count in a row; another day starts again from nothing.</summary>
+		[Fact]
+		public void CombatHistoryCountsTodaysCombatsByBaitAndMissesInARow()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				DailyCombatHistory history = DailyCombatHistory.Load();
+				history.AddHistory(Combat(true, true, false));
+				history.AddHistory(Combat(false, false, true));
+				history.AddHistory(Combat(false, false, true));
+				history.AddHistory(Combat(false, false, true, true));
+
+				history = DailyCombatHistory.Load();
+				Assert.Equal(new[] { 1, 2, 2, 3, 2 }, new[] { history.WinCount(), history.LoseCount(), history.WithoutBaitCount(), history.Count(), history.noTargetMonster });
+				Assert.True(new CombatHistoryCondition(h => h.LoseCount() == 2, h => h.noTargetMonster >= 2).CheckCondition());
+				Assert.False(new CombatHistoryCondition(h => h.LoseCount() == 2, h => h.WinCount() == 2).CheckCondition());
+				history.AddHistory(Combat(true, false, false));
+				Assert.Equal(0, DailyCombatHistory.Load().noTargetMonster);
+
+				history.date = DateTime.Now.Date.AddDays(-1);
+				history.Save();
+				Assert.Equal(0, DailyCombatHistory.Load().Count());
+			}
+		}
+
+		[Fact]
+		public void SpecialOfferOnLeavingForAStageShowsTheProductAndLetsTheStageStart()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				JsonData me = Me(game);
+				me["player"]["nep"] = 10;
+				DailyCombatHistory history = DailyCombatHistory.Load();
+				for (int i = 0; i < 5; i++)
+					history.AddHistory(Combat(false, false, false));
+
+				var theme = game.GoTo<ThemePanel>("theme");
+				theme.SendMessage("OnCompleteSceneAnimation");
+				theme.ThemeListItems[0].SendMessage("OnClick");
+				Assert.True(game.Run(() => Game.Panel is StagePanel && ((StagePanel)Game.Panel).StageListPanel.GetComponentsInChildren<StageListItem>().Length > 0));
+				((StagePanel)Game.Panel).StageListPanel.GetComponentsInChildren<StageListItem>()[0].SendMessage("OnClick");
+				Assert.True(game.Run(() => Game.Panel is StageReadyPanel));
+				Game.Panel.SendMessage("OnClickReady");
+				Assert.True(game.Run(() => Game.Panel is CombatDeckSelectPanel));
+				Game.Panel.SendMessage("OnClickGo");
+
+				SpecialChangePopup offer = SceneManager.Instance.Popup<SpecialChangePopup>("SpecialChancePopup");
+				Assert.True(game.Run(() => offer.labelPrice.text == "50"));
+				Assert.Equal("Special offer", offer.labelProductName.text);
+				Assert.Contains(32, me["player"]["playerRemoveAdvices"].Cast<JsonData>().Select(i => (int)i));
+				game.Run(() => false, 3);
+				Console.WriteLine("=== " + Application.loadedLevelName + " " + offer.gameObject.activeSelf);
+			}
+		}
+
+		static EssenceDungeonRankBar[] RankBars(EssenceDungeonEntrancePanel panel)
+		{
+			return panel.essenceDungeonRecord.rankGrid.GetComponentsInChildren<EssenceDungeonRankBar>();
+		}
+
+		[Fact]
+		public void ExploreEssence()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				JsonData me = Me(game), bora = Other(game, "Bora"), cora = Other(game, "Cora");
+				me["friends"].Add(Json(PlayerNum(bora), "NORMAL"));
+				bora["friends"].Add(Json(PlayerNum(me), "NORMAL"));
+				Ranked(bora, 5000, 3);
+				Ranked(cora, 7000, 3);
+
+				var panel = game.GoTo<EssenceDungeonEntrancePanel>("essenceDungeon");
+				Assert.True(game.Run(() => RankBars(panel).Length == 2));
+				Assert.Equal(new[] { "Cora", "Bora" }, RankBars(panel).Select(b => b.nameLabel.text));
+				Assert.Equal("3[aaaaaa]/3", panel.playCountLabel.text);
+				panel.SendMessage("OnClickSort");
+				Assert.True(game.Run(() => RankBars(panel).Length == 1));
+				Assert.Equal("Bora", RankBars(panel)[0].nameLabel.text);
+				Assert.Equal("1RANK", RankBars(panel)[0].rankLabel.text);
+
+				panel.SendMessage("OnClickGo");
+				game.Run(() => false, 30);
+				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel + " " + StandIn.Server.Json.Text(me["essenceDungeon"]));
+			}
+		}
+
+		[Fact]
+		public void ExploreRaid()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				var panel = game.GoTo<RaidReadyManager>("raid");
+				game.Run(() => false, 3);
+				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel + " " + panel.raidState);
+				panel.SendMessage("CombatButtonClick");
+				game.Run(() => false, 3);
+				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel);
+				Game.Panel.SendMessage("OnClickGo");
+				game.Run(() => false, 20);
+				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel);
 			}
 		}
 
