@@ -82,6 +82,7 @@ public static class Scenes
 		{ "DailyMissionPanel.missionPaneBaitPrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
 		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonRecord.rankBarPrefab", new[] { typeof(EssenceDungeonRankBar), typeof(UIButtonMessage) } },
+		{ "EssenceDungeonManager.essenceEffect", new[] { typeof(ED_GainEssenceEffect) } },
 	};
 
 	/// <summary>The components that sit on the same object as a wired one in the scene files, by
@@ -107,17 +108,23 @@ public static class Scenes
 	/// items of GameObject lists, or beside the component of a component field), by "Class.field".</summary>
 	static readonly Dictionary<string, Type[]> objects = new Dictionary<string, Type[]>
 	{
-		{ "MonsterCard.DisabledSprite", new[] { typeof(UISprite) } },
+		{ "MonsterCard.DisabledSprite", new[] { typeof(UISprite) } }, { "CommonPopup.DimBG", new[] { typeof(UISprite) } }, { "RaidReadyManager.bg", new[] { typeof(TweenColor) } },
+		{ "ED_ResultPanel.papers", new[] { typeof(ClickToCenter) } }, { "ED_ResultPanel.paperDragPanel", new[] { typeof(ED_ResultDragIndexCheck) } },
+		{ "ED_ResultPanel.sumScoreLabel", new[] { typeof(CommonLabelCountEffect) } }, { "ED_ResultPanel.LeftArrowButton", new[] { typeof(BoxCollider) } },
+		{ "ED_ResultPanel.RightArrowButton", new[] { typeof(BoxCollider) } }, { "ED_ResultPaper.baseScoreLabel", new[] { typeof(CommonLabelCountEffect) } },
+		{ "ED_ResultPaper.paperSumScoreLabel", new[] { typeof(CommonLabelCountEffect) } }, { "ED_ResultPaper.comboBonusLabel", new[] { typeof(CommonLabelCountEffectRandom) } },
+		{ "ED_ResultPaper.clearBonusLabel", new[] { typeof(CommonLabelCountEffectRandom) } },
 		{ "CombatPlayManager.skillButtons", new[] { typeof(BoxCollider), typeof(SkillButtonScript) } }, { "CombatPlayManager.timeWarningSprite", new[] { typeof(WarningScript) } },
 		{ "CombatPlayManager.playerBuffIconPanel", new[] { typeof(BuffIconManager) } }, { "CombatPlayManager.playerDebuffIconPanel", new[] { typeof(BuffIconManager) } },
 		{ "CombatPlayManager.enemyBuffIconPanel", new[] { typeof(BuffIconManager) } }, { "CombatPlayManager.enemyDebuffIconPanel", new[] { typeof(BuffIconManager) } },
 		{ "CombatPlayManager.playerHpEffect", new[] { typeof(PlayerHpEffectManager) } }, { "CombatPlayManager.camera3D", new[] { typeof(CameraShake) } },
 		{ "CombatPlayManager.firstCombatHelperPanel", new[] { typeof(FirstCombatHelperPanel) } }, { "CombatPlayManager.combatTimeLabel", new[] { typeof(TweenScale) } },
-		{ "CombatPlayManager.skillPointLabel", new[] { typeof(CommonLabelCountEffect) } }, { "CombatPlayManager.playerCardTween", new[] { typeof(TweenScale) } },
+		{ "CombatPlayManager.skillPointLabel", new[] { typeof(CommonLabelCountEffect) } },
+		{ "CombatPlayManager.roundSprite", new[] { typeof(UISprite) } }, { "IngameManager.captureMonsterPanel", new[] { typeof(BoxCollider) } }, { "CombatPlayManager.playerCardTween", new[] { typeof(TweenScale) } },
 		{ "MonsterMoveManager.damageEffectAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
 		{ "MonsterMoveManager.monsterMissile", new[] { typeof(ParticleSystem), typeof(MonsterMissile) } },
 		{ "MonsterMoveManager.playerMissile", new[] { typeof(ParticleSystem), typeof(PlayerMissile) } },
-		{ "MonsterMoveManager.missileBreakAniamtor", new[] { typeof(MissileBreakAnimator) } },
+		{ "MonsterMoveManager.missileBreakAniamtor", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(MissileBreakAnimator) } },
 		{ "IngameManager.expLabel", new[] { typeof(CommonLabelCountEffect) } }, { "IngameManager.expProgressLabel", new[] { typeof(CommonLabelCountEffectRandom) } },
 		{ "IngameManager.expProgressBar", new[] { typeof(CommonSliderEffect) } }, { "IngameManager.failExpLabel", new[] { typeof(CommonLabelCountEffect) } },
 		{ "IngameManager.failExpProgressLabel", new[] { typeof(CommonLabelCountEffectRandom) } }, { "IngameManager.failExpProgressBar", new[] { typeof(CommonSliderEffect) } },
@@ -143,6 +150,8 @@ public static class Scenes
 	static readonly Dictionary<Type, (string path, Type[] parts)[]> children = new Dictionary<Type, (string, Type[])[]>
 	{
 		{ typeof(MonsterItem), new[] { ("Card", new Type[0]) } },
+		// Each enemy card of the essence dungeon's result marks the fight that ended the run.
+		{ typeof(ED_ResultPanel), Enumerable.Range(0, 10).Select(i => ("cards" + i + "/CurrentCombatFocus", new Type[0])).ToArray() },
 		{ typeof(CombatDeckSettingPanel), new[] { ("Navigator/Grid", new[] { typeof(ZenrilinUIGrid) }), ("Navigator/SampleSprite1", new[] { typeof(UISprite) }),
 			("Navigator/SampleSprite2", new[] { typeof(UISprite) }), ("Navigator/Background", new Type[0]) } },
 		{ typeof(MyInfoPanel), new[] { ("ReportPrinter", new[] { typeof(ReportPrinter) }) } },
@@ -172,8 +181,14 @@ public static class Scenes
 		{ "CombatPlayManager.pauseSkillIcon", 3 }, { "CombatPlayManager.skillButtons", 3 }, { "CombatPlayManager.skillSound", 3 },
 		{ "IngameManager.captureMonsterCard", 3 }, { "IngameManager.targetMark", 3 }, { "IngameManager.pauseMonsterCard", 3 },
 		{ "IngameManager.failMonsterCard", 3 }, { "IngameManager.failMonsterFocus", 3 }, { "MonsterMoveManager.wayPoint", 9 },
-		{ "SpecialPadTutorial.amoebaTweenObjects", 3 },
+		{ "SpecialPadTutorial.amoebaTweenObjects", 3 }, { "CombatPlayManager.HitSound", 4 }, { "CombatPlayManager.ComboSound", 6 },
+		{ "IngameManager.baitSound", 2 }, { "IngameManager.largeCardPop", 2 },
 		{ "DeckListPanel.Monsters", 3 }, { "CombatDeckSelectPanel.elixirs", 4 },
+		{ "ED_ResultPanel.papers", 5 }, { "ED_ResultPanel.cards", 10 }, { "ED_ResultPanel.cardEssenceAnimator", 10 },
+		{ "RaidResultPanel.totalDamageLabel", 7 }, { "RaidCombatManager.friendFlights", 3 },
+		{ "RaidReadyManager.monsterSprites", 3 }, { "RaidReadyManager.nepIcons", 3 }, { "RaidDamageSumPanel.damageLabels", 12 },
+		{ "RaidRewardPanel.rewardLineList", 16 }, { "RaidRewardPanel.verticalHighLight", 4 }, { "RaidRewardPanel.categoryHighlightlabels", 4 },
+		{ "RaidRewardLine.rewardByRateLabel", 4 }, { "RaidRewardLine.focusHighLight", 4 },
 		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
 	};
 
@@ -184,9 +199,9 @@ public static class Scenes
 	/// </summary>
 	static readonly Dictionary<string, Type[]> combatAssets = new Dictionary<string, Type[]>
 	{
-		{ "Monster", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "Monster/TailAnimation", new[] { typeof(tk2dSprite) } },
+		{ "Monster", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(TweenScale) } }, { "Monster/TailAnimation", new[] { typeof(tk2dSprite) } },
 		{ "BabyMonster", new[] { typeof(MonsterBaby) } }, { "BabyMonster/BabyAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
-		{ "NextMonster", new Type[0] }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] }, { "Revive", new Type[0] },
+		{ "NextMonster", new[] { typeof(Zenrilin.Ingame.MissileScript) } }, { "NextMonster/Monster2DAni", new[] { typeof(tk2dSprite) } }, { "NextMonster/TailAnimation", new[] { typeof(tk2dSprite) } }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] }, { "Revive", new Type[0] },
 		{ "TouchMaster", new[] { typeof(tk2dSpriteAnimator) } }, { "BloodSuckingAnimator", new[] { typeof(tk2dSpriteAnimator) } },
 		{ "Ingame/FollowingGem", new[] { typeof(SpringPosition), typeof(FollowingGem) } },
 		{ "Ingame/Prefab/PadBreakAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
@@ -195,7 +210,7 @@ public static class Scenes
 		{ "Ingame/Prefab/CounterTextSprite", new[] { typeof(UISprite) } }, { "Ingame/Prefab/GuardTextSprite", new[] { typeof(UISprite) } },
 		{ "Ingame/Prefab/TouchPointSprite", new[] { typeof(UISprite) } }, { "Ingame/Prefab/PadParticleEffect", new[] { typeof(ParticleSystem) } },
 		{ "Ingame/Prefab/PadBackAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "Ingame/Prefab/PadBackSkillAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
-		{ "Ingame/Prefab/MovingPadEffect", new[] { typeof(ParticleSystem) } },
+		{ "Ingame/Prefab/MovingPadEffect", new[] { typeof(ParticleSystem) } }, { "Ingame/Prefab/DamageLabel", new[] { typeof(UILabel) } },
 		{ "Ingame/Prefab/PadComboEffect", new[] { typeof(TweenScale), typeof(PadComboEffect) } }, { "Ingame/Prefab/PadComboEffect/Label", new[] { typeof(UILabel) } },
 	};
 
@@ -266,6 +281,12 @@ public static class Scenes
 				manager.InitialPanel = (PanelBase)panel;
 		}
 
+		// A panel's fields of panel types refer to the scene's panels.
+		foreach (PanelBase panel in panelRoot.GetComponentsInChildren<PanelBase>(true))
+			foreach (FieldInfo field in panel.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+				if (typeof(PanelBase).IsAssignableFrom(field.FieldType) && field.GetValue(panel) == null)
+					field.SetValue(panel, panelRoot.GetComponentsInChildren(field.FieldType, true).FirstOrDefault());
+
 		// The daily event banner placed in the main scene.
 		if (scene == "main")
 			Wire(Child(root, "DailyEventBanner").AddComponent<DailyEventBanner>(), 0);
@@ -311,7 +332,6 @@ public static class Scenes
 				if (!(parent is GameObject))
 					Engine.Assets[asset.Key] = prefab;
 			}
-			((GameObject)Engine.Assets["Monster"]).tag = "monster";
 			GameObject go = new GameObject(combat.type.Name);
 			go.tag = combat.tag;
 			go.AddComponent<AudioSource>();
@@ -329,15 +349,68 @@ public static class Scenes
 				foreach (FieldInfo field in behaviour.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
 					if (typeof(CombatPlayManager).IsAssignableFrom(field.FieldType) && field.FieldType.IsAssignableFrom(combat.type) && field.GetValue(behaviour) == null)
 						field.SetValue(behaviour, combatManager);
-			// The stage scene saves its manager in the loading status, which Update starts from.
-			if (combatManager is IngameManager)
-				((CombatPlayManager)combatManager).stageStatus = Zenrilin.Model.StageStatus.LOADING;
+			// A part refers back to the object it sits in (a result sheet to its result panel).
+			foreach (MonoBehaviour behaviour in go.GetComponentsInChildren<MonoBehaviour>(true))
+				foreach (FieldInfo field in behaviour.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+					if (typeof(MonoBehaviour).IsAssignableFrom(field.FieldType) && field.GetValue(behaviour) == null)
+						for (Transform parent = behaviour.transform.parent; parent != null; parent = parent.parent)
+							if (parent.GetComponent(field.FieldType) != null)
+							{
+								field.SetValue(behaviour, parent.GetComponent(field.FieldType));
+								break;
+							}
+			// The essence flies from a beaten monster to the bowl, found by its tag; the result shows at the end.
+			if (combatManager is EssenceDungeonManager)
+			{
+				((EssenceDungeonManager)combatManager).essenceBowlTween.gameObject.tag = "EssenceBowl";
+				((EssenceDungeonManager)combatManager).resultPanel.gameObject.SetActive(false);
+			}
+			// The raid's result shows at the end; the friends' flights when the fight starts.
+			if (combatManager is RaidCombatManager)
+			{
+				((RaidCombatManager)combatManager).raidResultPanel.gameObject.SetActive(false);
+				foreach (RaidFriendFlightMove flight in ((RaidCombatManager)combatManager).friendFlights)
+					flight.gameObject.SetActive(false);
+			}
+			// An in-game scene saves its manager in the loading status, which Update starts from.
+			((CombatPlayManager)combatManager).stageStatus = Zenrilin.Model.StageStatus.LOADING;
 			List<Pad> pads = ((CombatPlayManager)combatManager).padsList;
 			for (int i = 0; i < pads.Count; i++)
 				pads[i].transform.localPosition = new Vector3((i % 6 - 2.5f) * 0.25f, (i / 6 - 1.5f) * 0.25f, 0f);
-			// Each player card moves with its tweened holder.
+			// Each player card moves with its tweened holder; when the cards are in, the HP bar fills.
 			for (int i = 0; i < ((CombatPlayManager)combatManager).playerMonster.Count; i++)
-				((CombatPlayManager)combatManager).playerMonster[i].transform.parent = ((CombatPlayManager)combatManager).playerCardTween[i].transform;
+			{
+				TweenPosition cardTween = ((CombatPlayManager)combatManager).playerCardTween[i];
+				((CombatPlayManager)combatManager).playerMonster[i].transform.parent = cardTween.transform;
+				cardTween.eventReceiver = go;
+				cardTween.callWhenFinished = "PlayerHpSliding";
+			}
+			CombatPlayManager combat2 = (CombatPlayManager)combatManager;
+			// The shots and the followers find the moving monster by its tag; the camera shakes on a critical.
+			combat2.monsterMoveManager.gameObject.tag = "monster";
+			GameObject.FindWithTag("3DCamera").AddComponent<CameraShake>();
+			GameObject countDown = Child(combat2.resumeWaitCountDown, "Label");
+			countDown.AddComponent<UILabel>();
+			countDown.AddComponent<TweenScale>();
+			countDown.AddComponent<TweenAlpha>();
+			foreach (GameObject icon in combat2.pauseSkillIcon)
+			{
+				Child(icon, "Foreground").AddComponent<UISprite>();
+				Child(icon, "Label").AddComponent<UILabel>();
+			}
+			combat2.timeBonusSlider.foreground = Child(combat2.timeBonusSlider.gameObject, "Foreground").transform;
+			combat2.timeBonusSlider.foreground.gameObject.AddComponent<TweenAlpha>();
+			// The pads' sounds, one a combo step.
+			foreach (Pad pad in combat2.padsList)
+				foreach (List<AudioClip> clips in new[] { pad.audioClipAttack, pad.audioClipDefence, pad.audioClipSlice })
+					for (int i = 0; i < 8; i++)
+						clips.Add(new AudioClip());
+			// The help, pause and result panels are shown when the fight comes to them.
+			foreach (GameObject hidden in new[] { combat2.firstCombatHelperPanel, combat2.pausePanel, combat2.resumeWaitCountDown, combat2.fadePanel, combat2.fadePanel3D, combat2.changeDeckPanel })
+				hidden.SetActive(false);
+			if (combatManager is IngameManager)
+				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel })
+					result.SetActive(false);
 			List<GameObject> skillButtons = ((CombatPlayManager)combatManager).skillButtons;
 			for (int i = 0; i < skillButtons.Count; i++)
 			{
@@ -397,7 +470,7 @@ public static class Scenes
 	/// <summary>
 	/// Fills the null fields that a scene file would have set, as Unity's serializer does: a blank
 	/// child object for each GameObject or widget field, empty arrays, and a new instance of each
-	/// serializable class.
+	/// serializable class; then the children the code finds by name, and the Inspector values.
 	/// </summary>
 	static void Wire(Component component, int depth)
 	{
@@ -476,6 +549,7 @@ public static class Scenes
 								((MonsterItem)items.GetValue(i)).slotNumber = i + 1;
 							if (element.Assembly != typeof(MonoBehaviour).Assembly)
 								Wire((Component)items.GetValue(i), depth + 1);
+							Parts(item, key, depth);
 						}
 						else
 						{

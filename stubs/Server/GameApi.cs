@@ -436,6 +436,109 @@ namespace StandIn.Server
 				"playTime", (double)run["playTime"], "possibleCombat", true);
 		}
 
+		const int RaidNepPoint = 10, RaidMinDamage = 100;
+
+		/// <summary>The raid running now (a new one after the last has ended for an hour).</summary>
+		static JsonData Raid(Call c)
+		{
+			JsonData data = c.State.Data;
+			if (!data.ContainsKey("raid") || (long)data["raid"]["endDtm"] + 3600L * 1000 < Json.Now())
+				data["raid"] = Json.J("statusNum", (int)c.State.NextNum(), "monsterNum", 1, "monsterHp", 100000L, "monsterAp", 100,
+					"damage", 0L, "healHp", 0, "raidStatus", "RUNNING", "endDtm", Json.Now() + 3600L * 1000);
+			return data["raid"];
+		}
+
+		static JsonData RaidRunningStatus(JsonData raid, int joins)
+		{
+			return Json.J("statusNum", (int)raid["statusNum"], "monsterNum", (int)raid["monsterNum"], "monsterHp", (long)raid["monsterHp"],
+				"monsterAp", (int)raid["monsterAp"], "joinCount", joins, "damage", (int)(long)raid["damage"], "healHp", (int)raid["healHp"],
+				"raidStatus", (string)raid["raidStatus"]);
+		}
+
+		/// <summary>A player's attempts at the raid running now and whether the reward is taken.</summary>
+		static JsonData RaidEntry(Call c, JsonData account)
+		{
+			int statusNum = (int)Raid(c)["statusNum"];
+			if (!account.ContainsKey("raid") || (int)account["raid"]["statusNum"] != statusNum)
+				account["raid"] = Json.J("statusNum", statusNum, "attempts", Json.List(), "rewarded", false);
+			return account["raid"];
+		}
+
+		/// <summary>A PlayerRaidHistory of the player's attempts so far, under an attempt's number.</summary>
+		static JsonData RaidSummary(Call c, JsonData entry, int raidHistoryNum)
+		{
+			int damage = 0;
+			foreach (JsonData a in entry["attempts"]) damage += (int)a["raidDamage"];
+			return Json.J("raidHistoryNum", raidHistoryNum, "raidStatusNum", (int)entry["statusNum"], "playerNum", (int)c.Player["playerNum"],
+				"raidDamage", damage, "joinCount", entry["attempts"].Count, "raidStatus", (string)Raid(c)["raidStatus"]);
+		}
+
+		/// <summary>The player's friends who have joined the raid.</summary>
+		static List<JsonData> RaidFriends(Call c)
+		{
+			var list = new List<JsonData>();
+			foreach (JsonData f in c.Account["friends"])
+			{
+				JsonData other = c.State.FindByPlayerNum((int)f["playerNum"]);
+				if ((string)f["status"] == "NORMAL" && other != null && RaidEntry(c, other)["attempts"].Count > 0) list.Add(other);
+			}
+			return list;
+		}
+
+		/// <summary>Each friend in the raid adds 5 percent to the HP and the attack power.</summary>
+		static JsonData RaidFriendBonus(Call c)
+		{
+			double bonus = 5.0 * RaidFriends(c).Count;
+			return Json.J("addAttackPower", bonus, "addHp", bonus);
+		}
+
+		/// <summary>The player's place by damage among the players of the raid (0 before joining),
+		/// and the share of the players up to that place in percent.</summary>
+		static JsonData RaidRank(Call c)
+		{
+			var damages = new List<(int damage, bool mine)>();
+			foreach (JsonData account in c.State.Data["accounts"])
+			{
+				JsonData entry = RaidEntry(c, account);
+				if (entry["attempts"].Count == 0) continue;
+				int damage = 0;
+				foreach (JsonData a in entry["attempts"]) damage += (int)a["raidDamage"];
+				damages.Add((damage, account == c.Account));
+			}
+			damages.Sort((x, y) => y.damage - x.damage);
+			int rank = damages.FindIndex(d => d.mine) + 1;
+			return Json.J("rank", (long)rank, "persent", damages.Count == 0 ? 0.0 : 100.0 * rank / damages.Count, "cutLineDamages", Json.List());
+		}
+
+		/// <summary>The reward line of a rank: 1, 2-10, 11-50, then the top 1, 5, 8, 10, 20, ... 100 percent.</summary>
+		static int RaidRankLine(JsonData rank)
+		{
+			long place = (long)rank["rank"];
+			if (place == 1) return 0;
+			if (place <= 10) return 1;
+			if (place <= 50) return 2;
+			double[] shares = { 1, 5, 8, 10, 20, 30, 40, 50, 60, 70, 80, 90, 100 };
+			int line = 0;
+			while (line < shares.Length - 1 && (double)rank["persent"] > shares[line]) line++;
+			return 3 + line;
+		}
+
+		/// <summary>The raid rewards (RaidRewardComtable): one row for each share of HP left (10, 30, 50
+		/// and 100 percent), the NEP of each of the 16 rank lines.</summary>
+		static JsonData RaidRewardTable()
+		{
+			var rows = Json.List();
+			int[] leftHp = { 10, 30, 50, 100 };
+			for (int row = 0; row < leftHp.Length; row++)
+			{
+				JsonData line = Json.J("leftHp", leftHp[row]);
+				for (int level = 1; level <= 16; level++)
+					line["comLevel" + level] = (17 - level) * (4 - row) * 5;
+				rows.Add(line);
+			}
+			return rows;
+		}
+
 		/// <summary>New monsters from a gacha, added to the inventory and sent as insertMonsters.</summary>
 		static JsonData GachaMonsters(Call c, int count)
 		{
@@ -592,7 +695,12 @@ namespace StandIn.Server
 				c.Player["tutorialStatus"] = c.Str("tutorialStatus");
 				return true;
 			});
-			On("DamageTutorialEnd", c => true);
+			// The first fight's damage help shows until the client reports it seen.
+			On("DamageTutorialEnd", c =>
+			{
+				c.Account["damageTutorialEnded"] = true;
+				return true;
+			});
 
 			// Start-up, home and notices.
 			// The image notices kept in the state under "imagePopupNotices"; none unless set.
@@ -800,16 +908,39 @@ namespace StandIn.Server
 				int theme = c.Int("themeNum"), stage = c.Int("stageNum");
 				if (!GameState.ValidStage(theme, stage))
 					throw new ApiError(3500, "NO_SUCH_STAGE");
+				// The play fee is paid and the bait thrown (one of those held) when the stage begins.
+				int fee = (int)c.State.Stage(c.Account, theme, stage, false)["playFee"];
+				if (!GameState.HasMoney(c.Account, "TUNE", fee))
+					throw new ApiError(800, "NOT_ENOUGH_MONEY");
+				JsonData bait = null;
+				foreach (JsonData held in c.Account["baits"])
+					if ((int)held["baitNum"] == c.Int("baitNum") && (int)held["amount"] > 0) bait = held;
+				if (c.Int("baitNum") > 0 && bait == null)
+					throw new ApiError(800, "NO_BAIT");
+				GameState.AddMoney(c.Account, "TUNE", -fee);
+				if (bait != null)
+				{
+					bait["amount"] = (int)bait["amount"] - 1;
+					c.Changed("modifyBaits", bait);
+				}
 				c.Player["recentThemeNum"] = theme;
 				c.Player["recentStageNum"] = stage;
 				c.Player["totalStagePlay"] = (int)c.Player["totalStagePlay"] + 1;
 				int first = (theme - 1) * 3 + stage;
-				return Json.J("stagePlayNum", c.State.NextNum(), "showDamageTutorial", false, "damageTurotialAdviceNum", 0,
+				return Json.J("stagePlayNum", c.State.NextNum(), "showDamageTutorial", c.Account.ContainsKey("damageTutorialEnded"), "damageTurotialAdviceNum", 0,
 					"enemies", Json.List(GameState.Enemy(first), GameState.Enemy(first + 1), GameState.Enemy(first + 2)),
 					"newFlags", Json.List(false, false, false), "combatDailyMissions", Json.List(), "gem", null);
 			});
 			On("BeginTowerStage", c => Methods["BeginStage"](c));
-			On("CalculateCombat", c => true);
+			// The combat's score is the stage's best when it beats it.
+			On("CalculateCombat", c =>
+			{
+				JsonData results = c.Account["stageResults"];
+				string key = c.Int("themeNum") + "-" + c.Int("stageNum");
+				if (results.ContainsKey(key))
+					results[key]["bestScore"] = Math.Max((int)results[key]["bestScore"], c.Int("score"));
+				return true;
+			});
 			On("EndStage", c =>
 			{
 				int theme = c.Int("themeNum"), stage = c.Int("stageNum");
@@ -826,8 +957,35 @@ namespace StandIn.Server
 					c.Player["totalStageClear"] = (int)c.Player["totalStageClear"] + 1;
 				}
 				results[key]["bestScore"] = Math.Max((int)results[key]["bestScore"], c.Int("score"));
-				return Json.J("cleared", cleared, "gainedXp", Json.List(0, 0, 0), "levelup", false, "levelupRequiredXp", 0,
-					"levelupResultXp", 0, "monsters", Json.List(), "newFlags", Json.List(false, false, false),
+				// Each enemy beaten gives its xp; a cleared stage gives the player its three enemies
+				// as new monsters. A level takes 100 xp.
+				int first = (theme - 1) * 3 + stage, gained = 0;
+				var gainedXp = Json.List();
+				var monsters = Json.List();
+				for (int i = 0; i < 3; i++)
+				{
+					bool won = i < c.Body["turnResults"].Count && (bool)c.Body["turnResults"][i];
+					int xp = won ? (int)GameState.Enemy(first + i)["xp"] : 0;
+					gainedXp.Add(xp);
+					gained += xp;
+					if (cleared)
+					{
+						JsonData monster = c.State.Monster(first + i, null, 0);
+						monster["newCollected"] = true;
+						c.Account["monsters"].Add(monster);
+						c.Changed("insertMonsters", monster);
+						monsters.Add(monster);
+					}
+				}
+				int level = (int)c.Player["level"];
+				int total = (int)c.Player["xp"] + gained;
+				c.Player["xp"] = total;
+				c.Player["level"] = 1 + total / 100;
+				c.Player["levelXp"] = total % 100;
+				c.Player["levelupRemainXp"] = 100 - total % 100;
+				c.Player["levelupProgressRate"] = total % 100;
+				return Json.J("cleared", cleared, "gainedXp", gainedXp, "levelup", (int)c.Player["level"] > level, "levelupRequiredXp", 100,
+					"levelupResultXp", total % 100, "monsters", monsters, "newFlags", Json.List(false, false, false),
 					"bestCombatRecord", null, "playerCombatRecord", null);
 			});
 			On("RetryStage", c => true);
@@ -1116,30 +1274,87 @@ namespace StandIn.Server
 				}
 				return true;
 			});
-			On("RaidInfomation", c => Json.J(
-				"activeUserCount", 1, "demandJoinCount", 10, "nowJoinCount", 0, "leftSeconds", 3600L, "nepPoint", 10, "compCount", 0,
-				"serverTime", Json.Now(), "activeSkill", false, "enable", true, "raidActiveSkill", null,
-				"raidRunningStatus", Json.J("statusNum", 1, "monsterNum", 1, "monsterHp", 100000L, "monsterAp", 100, "joinCount", 0,
-					"damage", 0, "healHp", 0, "raidStatus", "RUNNING"),
-				"playerRaidHistory", Json.J("raidHistoryNum", 1, "raidStatusNum", 1, "playerNum", (int)c.Player["playerNum"],
-					"raidDamage", 0, "joinCount", 0, "raidStatus", "RUNNING"),
-				"raidMonster", Json.J("monsterNum", 1, "needCount", 10, "minDamage", 1000, "monsterName", "Sprout King",
-					"monsterStory", "The raid boss.", "imgUrl", c.State.ImageUrl + "raid1.png", "createDtm", Json.Now(), "updateDtm", Json.Now(),
-					"monsterRarity", "R5"),
-				"friendBonus", Json.J("addAttackPower", 0.0, "addHp", 0.0), "comTable", Json.List(),
-				"raidRank", Json.J("rank", 1L, "persent", 0.0, "cutLineDamages", Json.List()), "raidHistories", Json.List()));
+			// The raid: one boss for every player, fought until its HP is gone (END) or its time is
+			// over. Each player joins up to 12 times, the last 3 for NEP.
+			On("RaidInfomation", c =>
+			{
+				JsonData raid = Raid(c), mine = RaidEntry(c, c.Account);
+				int players = 0, joins = 0;
+				foreach (JsonData account in c.State.Data["accounts"])
+				{
+					JsonData entry = RaidEntry(c, account);
+					players += entry["attempts"].Count > 0 ? 1 : 0;
+					joins += entry["attempts"].Count;
+				}
+				return Json.J(
+					"activeUserCount", players, "demandJoinCount", 10, "nowJoinCount", joins, "nepPoint", RaidNepPoint,
+					"leftSeconds", Math.Max(0L, ((long)raid["endDtm"] - Json.Now()) / 1000), "compCount", (bool)mine["rewarded"] ? 1 : 0,
+					"serverTime", Json.Now(), "activeSkill", false, "enable", true, "raidActiveSkill", null,
+					"raidRunningStatus", RaidRunningStatus(raid, joins),
+					"playerRaidHistory", mine["attempts"].Count > 0 ? RaidSummary(c, mine, (int)mine["attempts"][mine["attempts"].Count - 1]["raidHistoryNum"]) : null,
+					"raidMonster", Json.J("monsterNum", (int)raid["monsterNum"], "needCount", 10, "minDamage", RaidMinDamage, "monsterName", "Sprout King",
+						"monsterStory", "The raid boss.", "imgUrl", c.State.ImageUrl + "raid1.png", "createDtm", Json.Now(), "updateDtm", Json.Now(),
+						"monsterRarity", "R5"),
+					"friendBonus", RaidFriendBonus(c), "comTable", RaidRewardTable(), "raidRank", RaidRank(c), "raidHistories", mine["attempts"]);
+			});
 			On("RaidStart", c =>
 			{
+				JsonData raid = Raid(c), mine = RaidEntry(c, c.Account);
+				if (c.Int("statusNum") != (int)raid["statusNum"] || (string)raid["raidStatus"] != "RUNNING") throw new ApiError(6001, "TIMEOUT_EXPIRED");
+				int joined = mine["attempts"].Count;
+				if (joined >= 12) throw new ApiError(6005, "FAIL_INVALID_PARAMETER");
+				if (joined >= 9)
+				{
+					if (!GameState.HasMoney(c.Account, "NEP", RaidNepPoint)) throw new ApiError(800, "NOT_ENOUGH_MONEY");
+					GameState.AddMoney(c.Account, "NEP", -RaidNepPoint);
+				}
 				c.Player["totalRaidPlay"] = (int)c.Player["totalRaidPlay"] + 1;
-				JsonData raid = Methods["RaidInfomation"](c) as JsonData;
-				return Json.J("playerRaidHistory", raid["playerRaidHistory"], "raidRunningStatus", raid["raidRunningStatus"],
-					"raidEnemy", GameState.Enemy(1), "friendsNames", Json.List(), "friendsLevel", Json.List());
+				JsonData summary = RaidSummary(c, mine, (int)c.State.NextNum());
+				mine["attempts"].Add(Json.J("raidHistoryNum", (int)summary["raidHistoryNum"], "raidStatusNum", (int)raid["statusNum"],
+					"playerNum", (int)c.Player["playerNum"], "raidDamage", 0, "joinCount", joined + 1, "raidStatus", "RUNNING"));
+				summary["joinCount"] = joined + 1;
+				JsonData boss = GameState.Enemy((int)raid["monsterNum"]);
+				boss["raidMonsterPhaseData"] = boss["monsterPhaseDatas"];
+				var names = Json.List();
+				var levels = Json.List();
+				foreach (JsonData friend in RaidFriends(c))
+				{
+					names.Add((string)friend["player"]["nickname"]);
+					levels.Add((int)friend["player"]["level"]);
+				}
+				return Json.J("playerRaidHistory", summary, "raidRunningStatus", RaidRunningStatus(raid, 0), "raidEnemy", boss,
+					"friendsNames", names, "friendsLevel", levels);
 			});
-			On("RaidEnd", c => true);
-			On("RaidHistory", c => Json.List());
-			On("RaidRewardInfo", c => Json.List());
-			On("RaidFriendBonus", c => Json.J("addAttackPower", 0.0, "addHp", 0.0));
-			On("RaidGetReward", c => true);
+			// The damage of an attempt is its score; the boss is beaten when the damage reaches its HP.
+			On("RaidEnd", c =>
+			{
+				JsonData raid = Raid(c), attempt = null;
+				foreach (JsonData a in RaidEntry(c, c.Account)["attempts"])
+					if ((int)a["raidHistoryNum"] == c.Int("num") && (string)a["raidStatus"] == "RUNNING") attempt = a;
+				if (attempt == null) throw new ApiError(6008, "FAIL_INVALID_HISTORY_NUM");
+				int damage = (int)c.Body["combatResult"]["score"];
+				attempt["raidDamage"] = damage;
+				attempt["raidStatus"] = "END";
+				raid["damage"] = (long)raid["damage"] + damage;
+				if ((long)raid["damage"] >= (long)raid["monsterHp"]) raid["raidStatus"] = "END";
+				return true;
+			});
+			On("RaidHistory", c => RaidEntry(c, c.Account)["attempts"]);
+			On("RaidRewardInfo", c => RaidRewardTable());
+			On("RaidFriendBonus", c => RaidFriendBonus(c));
+			// The reward of a beaten boss, once: the NEP of the table for the HP left and the player's rank.
+			On("RaidGetReward", c =>
+			{
+				JsonData raid = Raid(c), mine = RaidEntry(c, c.Account), rank = RaidRank(c);
+				int damage = 0;
+				foreach (JsonData a in mine["attempts"]) damage += (int)a["raidDamage"];
+				if ((string)raid["raidStatus"] != "END" || (bool)mine["rewarded"] || (long)rank["rank"] == 0 || damage <= RaidMinDamage) return false;
+				mine["rewarded"] = true;
+				double left = (double)((long)raid["monsterHp"] - (long)raid["damage"]) / (long)raid["monsterHp"];
+				int column = left <= 0.1 ? 0 : left <= 0.3 ? 1 : left <= 0.5 ? 2 : 3;
+				GameState.AddMoney(c.Account, "NEP", (int)RaidRewardTable()[column]["comLevel" + (RaidRankLine(rank) + 1)]);
+				return true;
+			});
 
 			// Yard.
 			On("GetYardMain", c => Yard(c));

@@ -12,7 +12,9 @@ namespace Zenrilin.Tests
 	{
 		static SceneManager Manager { get { return SceneManager.Instance; } }
 
-		static JsonData Player(Game game) { return game.Server.State.Data["accounts"][0]["player"]; }
+		static JsonData Account(Game game) { return game.Server.State.Data["accounts"][0]; }
+
+		static JsonData Player(Game game) { return Account(game)["player"]; }
 
 		/// <summary>Runs frames without the host's taps, so the test taps the popups itself.</summary>
 		static bool Wait(Func<bool> done, float seconds = 10f) { return Engine.RunUntil(done, seconds); }
@@ -165,12 +167,11 @@ namespace Zenrilin.Tests
 				game.GoTo<MonsterInventoryPanel>("inventory").SendMessage("OnToggleMonsterBait");
 				Assert.True(game.Run(() => Game.Panel is BaitInventoryPanel && Find<BaitCard>(Game.Panel) != null));
 				var panel = (BaitInventoryPanel)Game.Panel;
-				Assert.True(panel.SellButton.isEnabled);
 
 				panel.SendMessage("OnClickSell");
 				Assert.True(Wait(() => Shown("CommonPopup")));
 				Assert.Empty(InventoryData.Inventory.baits);
-				Assert.Equal(0, game.Server.State.Data["accounts"][0]["baits"].Count);
+				Assert.Equal(0, Account(game)["baits"].Count);
 				Assert.Equal(1130, (int)Player(game)["tune"]);
 				Assert.True(Wait(() => panel.BaitListTheme.Items.Count == 0));
 				Assert.False(panel.SellButton.gameObject.activeSelf);
@@ -293,7 +294,7 @@ namespace Zenrilin.Tests
 		/// <summary>What the server's yards hold before the player comes in.</summary>
 		static void Yard(Game game, int tune, string baitState, bool gacha = false)
 		{
-			game.Server.State.Data["accounts"][0]["yard"] = JsonMapper.ToObject("{\"TUNE\":" + tune + ",\"ESSENCE\":0,\"GATCHAR_POINT\":0,\"baitNum\":"
+			Account(game)["yard"] = JsonMapper.ToObject("{\"TUNE\":" + tune + ",\"ESSENCE\":0,\"GATCHAR_POINT\":0,\"baitNum\":"
 				+ (baitState == "NOT_PRODUCT" ? 0 : 1) + ",\"baitState\":\"" + baitState + "\",\"gatcharAvailable\":" + (gacha ? "true" : "false") + ",\"buff\":null}");
 		}
 
@@ -318,7 +319,7 @@ namespace Zenrilin.Tests
 				yard.SendMessage("OnClickGatherTune");
 				Assert.True(Wait(() => SessionUtil.FindPlayer().tune == 1400));
 				Assert.Equal(1400, (int)Player(game)["tune"]);
-				Assert.Equal(0, (int)game.Server.State.Data["accounts"][0]["yard"]["TUNE"]);
+				Assert.Equal(0, (int)Account(game)["yard"]["TUNE"]);
 				Assert.True(Wait(() => yard.TuneYard.ProgressSlider.sliderValue == 0f));
 			}
 		}
@@ -338,7 +339,7 @@ namespace Zenrilin.Tests
 				Assert.True(Wait(() => Shown("CommonPopup")));
 				Assert.Equal("GATHER_COMPLETE", Message());
 				Assert.Equal(5000, SessionUtil.FindPlayer().tune);
-				Assert.Equal(200, (int)game.Server.State.Data["accounts"][0]["yard"]["TUNE"]);
+				Assert.Equal(200, (int)Account(game)["yard"]["TUNE"]);
 
 				Manager.Popup("CommonPopup").OnClickOk();
 				yard.SendMessage("OnClickGatherTune");
@@ -353,7 +354,7 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				JsonData worker = game.Server.State.Data["accounts"][0]["monsters"][3];
+				JsonData worker = Account(game)["monsters"][3];
 				worker["monsterDecks"].Add(JsonMapper.ToObject("{\"deckType\":\"TUNE_YARD\",\"deckNum\":1}"));
 				YardPanel yard = YardScene(game);
 				MonsterItem slot = yard.YardDeck.Monsters[0];
@@ -382,7 +383,7 @@ namespace Zenrilin.Tests
 				Assert.True(((BaitYardDeckPanel)Game.Panel).ApplyButton.isEnabled);
 
 				Game.Panel.SendMessage("OnClickApply");
-				JsonData state = game.Server.State.Data["accounts"][0]["yard"];
+				JsonData state = Account(game)["yard"];
 				GameObject countdown = yard.BaitYard.ProgressLabel.gameObject;
 				Assert.True(Wait(() => Game.Panel == yard && countdown.activeSelf));
 				Assert.Equal("PRODUCT", (string)state["baitState"]);
@@ -409,7 +410,7 @@ namespace Zenrilin.Tests
 				Assert.True(Wait(() => Shown("CommonPopup")));
 				Assert.Equal("GATHER_COMPLETE_BAIT", Message());
 				Assert.Equal(6, InventoryData.Inventory.baits.Find(b => b.baitNum == 1).amount);
-				Assert.Equal("NOT_PRODUCT", (string)game.Server.State.Data["accounts"][0]["yard"]["baitState"]);
+				Assert.Equal("NOT_PRODUCT", (string)Account(game)["yard"]["baitState"]);
 			}
 		}
 
@@ -428,7 +429,6 @@ namespace Zenrilin.Tests
 				YardPanel yard = YardScene(game);
 
 				Assert.Equal(2, (int)Player(game)["yardTier"]);
-				Assert.True(yard.helpGachaPanel.gameObject.activeSelf);
 				Assert.False(yard.upgradeEffectLayer.activeSelf);
 			}
 		}

@@ -664,8 +664,15 @@ namespace Zenrilin.Tests
 			return panel.essenceDungeonRecord.rankGrid.GetComponentsInChildren<EssenceDungeonRankBar>();
 		}
 
+		static EssenceDungeonEntrancePanel DungeonEntrance(Game game, int bars)
+		{
+			var panel = game.GoTo<EssenceDungeonEntrancePanel>("essenceDungeon");
+			Assert.True(game.Run(() => RankBars(panel).Length == bars && !string.IsNullOrEmpty(panel.playCountLabel.text)));
+			return panel;
+		}
+
 		[Fact]
-		public void ExploreEssence()
+		public void EssenceDungeonRanksPlayersAndFriendsAndRanksARunFromStartToEnd()
 		{
 			using (var game = new Game())
 			{
@@ -676,8 +683,7 @@ namespace Zenrilin.Tests
 				Ranked(bora, 5000, 3);
 				Ranked(cora, 7000, 3);
 
-				var panel = game.GoTo<EssenceDungeonEntrancePanel>("essenceDungeon");
-				Assert.True(game.Run(() => RankBars(panel).Length == 2));
+				var panel = DungeonEntrance(game, 2);
 				Assert.Equal(new[] { "Cora", "Bora" }, RankBars(panel).Select(b => b.nameLabel.text));
 				Assert.Equal("3[aaaaaa]/3", panel.playCountLabel.text);
 				panel.SendMessage("OnClickSort");
@@ -685,9 +691,21 @@ namespace Zenrilin.Tests
 				Assert.Equal("Bora", RankBars(panel)[0].nameLabel.text);
 				Assert.Equal("1RANK", RankBars(panel)[0].rankLabel.text);
 
+				// A ranked run: the player does nothing, and the time runs out on the first monster.
 				panel.SendMessage("OnClickGo");
-				game.Run(() => false, 30);
-				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel + " " + StandIn.Server.Json.Text(me["essenceDungeon"]));
+				Assert.True(game.Run(() => Application.loadedLevelName == "essenceDungeonIngame", 30));
+				var manager = UnityEngine.Object.FindObjectOfType<EssenceDungeonManager>();
+				Assert.True(game.Run(() => manager.resultPanel.gameObject.activeSelf, 60));
+				JsonData run = me["essenceDungeon"];
+				Assert.Equal(2, (int)run["playCount"]);
+				Assert.True((bool)run["ranked"]);
+				Assert.Equal(1, (int)run["level"]);
+				Assert.Equal(manager.combatResult.GetScoreSum(), (int)run["score"]);
+				Assert.Equal("1", manager.resultPanel.lastLvLabel.text);
+
+				manager.SendMessage("PauseExit");
+				Assert.True(game.Run(() => Game.Panel is EssenceDungeonEntrancePanel && RankBars((EssenceDungeonEntrancePanel)Game.Panel).Length == 3));
+				Assert.Equal("2[aaaaaa]/3", ((EssenceDungeonEntrancePanel)Game.Panel).playCountLabel.text);
 			}
 		}
 
@@ -704,8 +722,14 @@ namespace Zenrilin.Tests
 				game.Run(() => false, 3);
 				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel);
 				Game.Panel.SendMessage("OnClickGo");
-				game.Run(() => false, 20);
-				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel);
+				Assert.True(game.Run(() => Application.loadedLevelName == "raidIngame", 30));
+				var manager = UnityEngine.Object.FindObjectOfType<RaidCombatManager>();
+				for (int k = 0; k < 10; k++)
+				{
+					game.Run(() => false, 1);
+					Console.WriteLine("=== " + k + " status " + manager.stageStatus + " live " + manager.padsList.Count(p => p.IsLive()) + " result " + manager.raidResultPanel.gameObject.activeSelf + " t=" + Time.time);
+				}
+				Console.WriteLine("=== AT " + Application.loadedLevelName + " " + Game.Panel + StandIn.Server.Json.Text(Me(game)["raid"]) + StandIn.Server.Json.Text(game.Server.State.Data["raid"]));
 			}
 		}
 

@@ -36,12 +36,32 @@ namespace Zenrilin.Tests
 				Game.Panel.SendMessage("OnClickGo");
 				Assert.True(game.Run(() => Application.loadedLevelName == "ingame", 30));
 				var manager = UnityEngine.Object.FindObjectOfType<IngameManager>();
-				for (int k = 0; k < 20; k++)
+				float end = Time.realtimeSinceStartup + 60;
+				int taps = 0;
+				while (Time.realtimeSinceStartup < end && manager != null && !manager.captureMonsterPanel.activeSelf)
 				{
-					game.Run(() => false, 1);
-					output.WriteLine(k + " status " + manager.stageStatus + " live " + manager.padsList.Count(p => p.IsLive()) + " touch " + manager.padTouchPossible + " loading " + manager.loadingPanel.activeSelf + " t=" + Time.time);
+					if (manager.firstCombatHelperPanel.activeSelf)
+					{
+						output.WriteLine("help at " + manager.stageStatus);
+						manager.SendMessage("Resume");
+					}
+					Pad pad = manager.padsList.FirstOrDefault(p => p.IsLive() && p.status == PadStatus.POSSIBLE_TOUCH_DELAY);
+					if (pad != null && manager.padTouchPossible)
+					{
+						Engine.Click(pad.screenPos);
+						taps++;
+					}
+					Engine.RunFrames(2);
+					if (taps % 10 == 1) output.WriteLine("status " + manager.stageStatus + " taps " + taps + " enemyHp " + (manager.enemyCombatStat == null ? -1 : manager.enemyCombatStat.GetCurrentHp(manager.integrity)));
 				}
-			}
+				output.WriteLine("end status " + (manager == null ? "gone" : manager.stageStatus.ToString()) + " scene " + Application.loadedLevelName);
+				output.WriteLine("confirm " + game.Run(() => manager.combatEndConfirmButton.isEnabled));
+				var server = game.Server.State.Data["accounts"][0];
+				output.WriteLine("server: " + server["stageResults"].ToJson() + " monsters " + server["monsters"].Count + " xp " + server["player"]["xp"] + " inv " + InventoryData.Inventory.monsters.Count);
+				manager.SendMessage("MoveStage");
+				output.WriteLine("back " + game.Run(() => Application.loadedLevelName != "ingame" && Game.Panel != null && Game.Panel.gameObject.activeInHierarchy));
+				game.Run(() => false, 2);
+				output.WriteLine("scene " + Application.loadedLevelName + " panel " + Game.Panel);			}
 		}
 	}
 }
