@@ -20,6 +20,7 @@ public static class Scenes
 		{ "theme", new[] { ("ThemePanel", typeof(ThemePanel)) } },
 		{ "stage", new[] { ("StagePanel", typeof(StagePanel)), ("StageReadyPanel", typeof(StageReadyPanel)), ("CombatDeckSelectPanel", typeof(CombatDeckSelectPanel)) } },
 		{ "loading", new[] { ("LoadingPanel", typeof(LoadingPanel)) } },
+		{ "cutScene0", new[] { ("Tutorial_CutScene01", typeof(Tutorial_CutScene01)) } }, { "cutScene1", new[] { ("CutSceneManager", typeof(CutSceneManager)) } },
 		{ "ingame", new[] { ("IngamePanel", typeof(IngamePanel)), ("StageReadyPanel", typeof(StageReadyPanel)), ("CombatDeckSelectPanel", typeof(CombatDeckSelectPanel)) } },
 		{ "essenceDungeonIngame", new[] { ("IngamePanel", typeof(IngamePanel)) } },
 		{ "raidIngame", new[] { ("IngamePanel", typeof(IngamePanel)) } },
@@ -109,6 +110,7 @@ public static class Scenes
 	static readonly Dictionary<string, Type[]> objects = new Dictionary<string, Type[]>
 	{
 		{ "MonsterCard.DisabledSprite", new[] { typeof(UISprite) } }, { "CommonPopup.DimBG", new[] { typeof(UISprite) } }, { "RaidReadyManager.bg", new[] { typeof(TweenColor) } },
+		{ "SpecialChangePopup.bannerImageLayer", new[] { typeof(MeshRenderer) } },
 		{ "ED_ResultPanel.papers", new[] { typeof(ClickToCenter) } }, { "ED_ResultPanel.paperDragPanel", new[] { typeof(ED_ResultDragIndexCheck) } },
 		{ "ED_ResultPanel.sumScoreLabel", new[] { typeof(CommonLabelCountEffect) } }, { "ED_ResultPanel.LeftArrowButton", new[] { typeof(BoxCollider) } },
 		{ "ED_ResultPanel.RightArrowButton", new[] { typeof(BoxCollider) } }, { "ED_ResultPaper.baseScoreLabel", new[] { typeof(CommonLabelCountEffect) } },
@@ -181,7 +183,7 @@ public static class Scenes
 		{ "CombatPlayManager.pauseSkillIcon", 3 }, { "CombatPlayManager.skillButtons", 3 }, { "CombatPlayManager.skillSound", 3 },
 		{ "IngameManager.captureMonsterCard", 3 }, { "IngameManager.targetMark", 3 }, { "IngameManager.pauseMonsterCard", 3 },
 		{ "IngameManager.failMonsterCard", 3 }, { "IngameManager.failMonsterFocus", 3 }, { "MonsterMoveManager.wayPoint", 9 },
-		{ "SpecialPadTutorial.amoebaTweenObjects", 3 }, { "CombatPlayManager.HitSound", 4 }, { "CombatPlayManager.ComboSound", 6 },
+		{ "SpecialPadTutorial.amoebaTweenObjects", 3 }, { "FirstCombatHelperPanel.Steps", 3 }, { "CombatPlayManager.HitSound", 4 }, { "CombatPlayManager.ComboSound", 6 },
 		{ "IngameManager.baitSound", 2 }, { "IngameManager.largeCardPop", 2 },
 		{ "DeckListPanel.Monsters", 3 }, { "CombatDeckSelectPanel.elixirs", 4 },
 		{ "ED_ResultPanel.papers", 5 }, { "ED_ResultPanel.cards", 10 }, { "ED_ResultPanel.cardEssenceAnimator", 10 },
@@ -275,6 +277,9 @@ public static class Scenes
 			Wire(panel, 0);
 			if (panel is StagePanel)
 				((StagePanel)panel).StageListItemPrefab = StageListItem(((StagePanel)panel).StageListPanel);
+			// The raid lobby's damage list opens on its button.
+			if (panel is RaidReadyManager)
+				((RaidReadyManager)panel).raidDamageSumPanel.gameObject.SetActive(false);
 			if (panel is StageReadyPanel)
 				MapImage(((StageReadyPanel)panel).WinCountClearPanel.Panel);
 			if (manager.InitialPanel == null)
@@ -303,6 +308,9 @@ public static class Scenes
 				go.GetComponent<MoneyPopup>().chargeType = name == "TunePopup" ? Zenrilin.Model.MoneyType.TUNE : Zenrilin.Model.MoneyType.ESSENCE;
 			if (type == typeof(SceneTransition))
 				go.AddComponent<TweenAlpha>();
+			// The special offer has its own buy and close buttons in place of OK.
+			if (type == typeof(SpecialChangePopup))
+				go.GetComponent<CommonPopup>().OkButton.SetActive(false);
 			// The full-inventory popup relabels its OK button through the button's "Label".
 			if (type == typeof(FullInventoryPopup))
 			{
@@ -385,28 +393,28 @@ public static class Scenes
 				cardTween.eventReceiver = go;
 				cardTween.callWhenFinished = "PlayerHpSliding";
 			}
-			CombatPlayManager combat2 = (CombatPlayManager)combatManager;
+			CombatPlayManager playManager = (CombatPlayManager)combatManager;
 			// The shots and the followers find the moving monster by its tag; the camera shakes on a critical.
-			combat2.monsterMoveManager.gameObject.tag = "monster";
+			playManager.monsterMoveManager.gameObject.tag = "monster";
 			GameObject.FindWithTag("3DCamera").AddComponent<CameraShake>();
-			GameObject countDown = Child(combat2.resumeWaitCountDown, "Label");
+			GameObject countDown = Child(playManager.resumeWaitCountDown, "Label");
 			countDown.AddComponent<UILabel>();
 			countDown.AddComponent<TweenScale>();
 			countDown.AddComponent<TweenAlpha>();
-			foreach (GameObject icon in combat2.pauseSkillIcon)
+			foreach (GameObject icon in playManager.pauseSkillIcon)
 			{
 				Child(icon, "Foreground").AddComponent<UISprite>();
 				Child(icon, "Label").AddComponent<UILabel>();
 			}
-			combat2.timeBonusSlider.foreground = Child(combat2.timeBonusSlider.gameObject, "Foreground").transform;
-			combat2.timeBonusSlider.foreground.gameObject.AddComponent<TweenAlpha>();
+			playManager.timeBonusSlider.foreground = Child(playManager.timeBonusSlider.gameObject, "Foreground").transform;
+			playManager.timeBonusSlider.foreground.gameObject.AddComponent<TweenAlpha>();
 			// The pads' sounds, one a combo step.
-			foreach (Pad pad in combat2.padsList)
+			foreach (Pad pad in playManager.padsList)
 				foreach (List<AudioClip> clips in new[] { pad.audioClipAttack, pad.audioClipDefence, pad.audioClipSlice })
 					for (int i = 0; i < 8; i++)
 						clips.Add(new AudioClip());
 			// The help, pause and result panels are shown when the fight comes to them.
-			foreach (GameObject hidden in new[] { combat2.firstCombatHelperPanel, combat2.pausePanel, combat2.resumeWaitCountDown, combat2.fadePanel, combat2.fadePanel3D, combat2.changeDeckPanel })
+			foreach (GameObject hidden in new[] { playManager.firstCombatHelperPanel, playManager.pausePanel, playManager.resumeWaitCountDown, playManager.fadePanel, playManager.fadePanel3D, playManager.changeDeckPanel })
 				hidden.SetActive(false);
 			if (combatManager is IngameManager)
 				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel })

@@ -210,7 +210,7 @@ namespace StandIn.Server
 				"newCollectionMonster", false, "newArrivalMail", c.Account.ContainsKey("mailbox") && c.Account["mailbox"].Count > 0, "emergencyDailyMission", false, "yardFull", false,
 				"playableTheme", c.State.Theme(c.Account, (int)c.Player["recentThemeNum"]), "stageNum", (int)c.Player["recentStageNum"],
 				"newRecommenderCompensation", false, "approchAchievement", false, "onTimeEventReward", false,
-				"essenceDungeonPlayCount", 3, "hole", Json.J("leftSeconds", 0, "open", false, "timeLastUpdated", 0.0),
+				"essenceDungeonPlayCount", 3, "hole", c.State.Hole(),
 				"tierUpComplete", false, "reviveEnable", false, "reviveCost", Json.List(), "reincarnation", false);
 		}
 

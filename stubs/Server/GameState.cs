@@ -400,7 +400,18 @@ namespace StandIn.Server
 
 		public static bool ValidStage(int themeNum, int stageNum)
 		{
-			return themeNum >= 1 && themeNum <= ThemeCount && stageNum >= 1 && stageNum <= StagesPerTheme;
+			return themeNum >= 1 && themeNum <= ThemeCount && stageNum >= 1 && stageNum <= StagesPerTheme
+				|| themeNum == TowerThemeNum && stageNum == TowerStageNum;
+		}
+
+		/// <summary>The stage the client asks for as the tower in the sky.</summary>
+		public const int TowerThemeNum = 101, TowerStageNum = 101;
+
+		/// <summary>The tower in the sky event (Model/TowerInTheSkyInformation.cs): closed unless
+		/// Data["hole"] says otherwise.</summary>
+		public JsonData Hole()
+		{
+			return Data.ContainsKey("hole") ? Data["hole"] : Json.J("leftSeconds", 0, "open", false, "timeLastUpdated", 0.0);
 		}
 
 		/// <summary>A Theme (Model/Theme.cs) with the open state of its stages.</summary>
@@ -413,7 +424,14 @@ namespace StandIn.Server
 				"themeNum", themeNum, "themeName", "Theme " + themeNum, "themeDescription", "Stages of theme " + themeNum + ".",
 				"eventTheme", false, "unlockTier", 1, "totalMonster", SpeciesCount, "collectedMonster", 0,
 				"collectionCompleted", false, "beginDtm", 0L, "endDtm", 0L, "stageInfos", infos,
-				"dailyEvent", false, "displayCutScene", true, "hole", null);
+				"dailyEvent", false, "displayCutScene", CutSceneShown(account, themeNum), "hole", Hole());
+		}
+
+		/// <summary>Whether the theme's story cut scene has been shown to the player: yes unless the
+		/// account's "cutScenes" record says no for it.</summary>
+		static bool CutSceneShown(JsonData account, int themeNum)
+		{
+			return !account.ContainsKey("cutScenes") || !account["cutScenes"].ContainsKey(themeNum.ToString()) || (bool)account["cutScenes"][themeNum.ToString()];
 		}
 
 		public JsonData Themes(JsonData account)
