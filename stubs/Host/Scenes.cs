@@ -571,6 +571,11 @@ public static class Scenes
 				{
 					field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
 				}
+				else if (type == typeof(AudioClip))
+				{
+					// A sound of the scene: a blank placeholder (the sounds are missing).
+					field.SetValue(target, new AudioClip { name = field.Name });
+				}
 				else if (type == typeof(GameObject))
 				{
 					GameObject child = Child(owner, field.Name);
