@@ -270,10 +270,10 @@ public class CombatRulesTests
 		Assert.False(manager.integrity.isChangedValue);
 
 		// HP written behind the store's back is refused, and flagged.
-		typeof(PlayerCombatStat).GetField("currentHp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager.playerCombatStat, 999999);
+		typeof(FighterStat).GetField("currentHp", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(manager.playerCombatStat, 999999);
 		Assert.Equal(0, manager.playerCombatStat.GetCurrentHp(manager.integrity));
 		manager.playerCombatStat.ModifyHp(manager.integrity, -10);
-		Assert.Equal(999999, (int)typeof(PlayerCombatStat).GetField("currentHp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager.playerCombatStat));
+		Assert.Equal(999999, (int)typeof(FighterStat).GetField("currentHp", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(manager.playerCombatStat));
 		Assert.True(manager.integrity.isChangedValue);
 	}
 
