@@ -783,6 +783,54 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	}
 
 	/// <summary>
+	/// Start of the essence dungeon's and the raid's scenes: once the scene manager is loaded the
+	/// start request goes out; without a result the player goes back where they came from, else
+	/// setCombatants sets the deck and the opponent and the pads wait for the start message.
+	/// </summary>
+	protected IEnumerator StartCombat(IEnumerator callStartApi, Func<bool> started, Action setCombatants)
+	{
+		LoadCombat();
+
+		skillOpt = new List<string>(3);
+		startMessage.SetActive(false);
+		originComboLabelColor = comboLabel.color;
+		padDisplayPanel.SetActive(true);
+
+		while (!ingamePanel.sceneManagerLoaded || !ingamePanel.panelInit)
+		{
+			yield return null;
+		}
+
+		yield return StartCoroutine(callStartApi);
+
+		if (!started())
+		{
+			ingamePanel.SceneManager.ResetPanelHistory();
+			ingamePanel.SceneManager.GoBack();
+			yield break;
+		}
+
+		PrepareCombat();
+
+		if (ingamePanel.SceneManager.Inventory == null)
+		{
+			yield return StartCoroutine(ingamePanel.SceneManager.LoadInventory());
+		}
+		setCombatants();
+
+		defenceCutSound = (AudioClip)Resources.Load("Sound/CombatSE/se_defence_cut");
+
+		SetButtonsEnable(false);
+		playerHpBar.sliderValue = 0;
+		enemyHpBar.sliderValue = 0;
+		comboBonusSlider.sliderValue = 0;
+
+		loadEnd = true;
+
+		InitPadRadius();
+	}
+
+	/// <summary>
 	/// Shows the deck's monsters on the player's cards and gives each slot its monster's skill, a
 	/// NoneSkill where the slot or the monster's skill is empty.
 	/// </summary>

@@ -47,46 +47,11 @@ public class EssenceDungeonManager : CombatPlayManager
 
 	private IEnumerator Start()
 	{
-		LoadCombat();
-
-		skillOpt = new List<string>(3);
-		startMessage.SetActive(false);
-		originComboLabelColor = comboLabel.color;
-		padDisplayPanel.SetActive(true);
-
-		while (!ingamePanel.sceneManagerLoaded || !ingamePanel.panelInit)
+		return StartCombat(CallEssenceDungeonStartApi(), () => startResult != null, () =>
 		{
-			yield return null;
-		}
-
-		yield return StartCoroutine(CallEssenceDungeonStartApi());
-
-		if (startResult == null)
-		{
-			ingamePanel.SceneManager.ResetPanelHistory();
-			ingamePanel.SceneManager.GoBack();
-			yield break;
-		}
-
-		PrepareCombat();
-
-		if (ingamePanel.SceneManager.Inventory == null)
-		{
-			yield return StartCoroutine(ingamePanel.SceneManager.LoadInventory());
-		}
-		SetDeck(ingamePanel.stageParam.deckType);
-		SetEnemy();
-
-		defenceCutSound = (AudioClip)Resources.Load("Sound/CombatSE/se_defence_cut");
-
-		SetButtonsEnable(false);
-		playerHpBar.sliderValue = 0;
-		enemyHpBar.sliderValue = 0;
-		comboBonusSlider.sliderValue = 0;
-
-		loadEnd = true;
-
-		InitPadRadius();
+			SetDeck(ingamePanel.stageParam.deckType);
+			SetEnemy();
+		});
 	}
 
 	/// <summary>

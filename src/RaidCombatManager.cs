@@ -36,58 +36,24 @@ public class RaidCombatManager : CombatPlayManager
 
 	private IEnumerator Start()
 	{
-		LoadCombat();
-
-		skillOpt = new List<string>(3);
-		startMessage.SetActive(false);
-		originComboLabelColor = comboLabel.color;
-		padDisplayPanel.SetActive(true);
-
-		while (!ingamePanel.sceneManagerLoaded || !ingamePanel.panelInit)
+		return StartCombat(CallRaidStartApi(), () => startResult != null, () =>
 		{
-			yield return null;
-		}
+			SetDeck(ingamePanel.stageParam.deckType);
+			enemyCombatStat = new EnemyCombatStat(integrity, startResult.raidEnemy, Zenrilin.Model.PlayType.INGAME_COMBAT, startResult.raidRunningStatus);
+			startHp = enemyCombatStat.GetCurrentHp(integrity);
+			// The raid boss fights with its raid phases.
+			startResult.raidEnemy.monsterPhaseDatas = startResult.raidEnemy.raidMonsterPhaseData;
+			combatStat = new CombatStat(startResult.raidEnemy, this);
+			combatStat.GetCombat().SetPadIndex();
 
-		yield return StartCoroutine(CallRaidStartApi());
-
-		if (startResult == null)
-		{
-			ingamePanel.SceneManager.ResetPanelHistory();
-			ingamePanel.SceneManager.GoBack();
-			yield break;
-		}
-
-		PrepareCombat();
-
-		if (ingamePanel.SceneManager.Inventory == null)
-		{
-			yield return StartCoroutine(ingamePanel.SceneManager.LoadInventory());
-		}
-		SetDeck(ingamePanel.stageParam.deckType);
-		enemyCombatStat = new EnemyCombatStat(integrity, startResult.raidEnemy, Zenrilin.Model.PlayType.INGAME_COMBAT, startResult.raidRunningStatus);
-		startHp = enemyCombatStat.GetCurrentHp(integrity);
-		// The raid boss fights with its raid phases.
-		startResult.raidEnemy.monsterPhaseDatas = startResult.raidEnemy.raidMonsterPhaseData;
-		combatStat = new CombatStat(startResult.raidEnemy, this);
-		combatStat.GetCombat().SetPadIndex();
-
-		defenceCutSound = (AudioClip)Resources.Load("Sound/CombatSE/se_defence_cut");
-		if (configBGM)
-		{
-			gameObject.GetComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sound/Raid/raid_ingame_bgm");
-			gameObject.GetComponent<AudioSource>().loop = true;
-			gameObject.GetComponent<AudioSource>().volume = 0.5f;
-			gameObject.GetComponent<AudioSource>().Play();
-		}
-
-		SetButtonsEnable(false);
-		playerHpBar.sliderValue = 0;
-		enemyHpBar.sliderValue = 0;
-		comboBonusSlider.sliderValue = 0;
-
-		loadEnd = true;
-
-		InitPadRadius();
+			if (configBGM)
+			{
+				gameObject.GetComponent<AudioSource>().clip = (AudioClip)Resources.Load("Sound/Raid/raid_ingame_bgm");
+				gameObject.GetComponent<AudioSource>().loop = true;
+				gameObject.GetComponent<AudioSource>().volume = 0.5f;
+				gameObject.GetComponent<AudioSource>().Play();
+			}
+		});
 	}
 
 	/// <summary>
