@@ -745,41 +745,24 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	}
 
 	// Statuses only IngameManager acts on: its result, retry, tutorial and defeat countdown.
-	protected virtual void ProcessFinish() {}
-	protected virtual void ProcessRetryWait() {}
-	protected virtual void ProcessTutorial() {}
-	protected virtual void ProcessFail() {}
-	protected virtual void ProcessFailWait() {}
-
-	/// <summary>
-	/// The start of a combat manager's Start: sounds, asset bundles, pad effects and the integrity
-	/// store.
-	/// </summary>
-	protected void LoadCombat()
+	protected virtual void ProcessFinish()
 	{
-		resumeCountSound = (AudioClip)Resources.Load("Sound/CombatSE/SkillSE/se_skill_22");
-		timeBonusSound = (AudioClip)Resources.Load("Sound/Common/se_icon");
-		LoadBundle();
-		LoadSound();
-
-		padEffectManager.Init(this);
-		integrity = new CombatIntegrity();
-		integrity.Init();
 	}
 
-	/// <summary>
-	/// Three empty skill slots, a new combat result and the player, once the fight is started.
-	/// </summary>
-	protected void PrepareCombat()
+	protected virtual void ProcessRetryWait()
 	{
-		combatSkills.Add(null);
-		combatSkills.Add(null);
-		combatSkills.Add(null);
+	}
 
-		combatResult = new CombatResult();
-		combatResult.Init(integrity);
-		player = SessionUtil.FindPlayer();
-		oldPlayer = player;
+	protected virtual void ProcessTutorial()
+	{
+	}
+
+	protected virtual void ProcessFail()
+	{
+	}
+
+	protected virtual void ProcessFailWait()
+	{
 	}
 
 	/// <summary>
@@ -789,7 +772,14 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	/// </summary>
 	protected IEnumerator StartCombat(IEnumerator callStartApi, Func<bool> started, Action setCombatants)
 	{
-		LoadCombat();
+		resumeCountSound = (AudioClip)Resources.Load("Sound/CombatSE/SkillSE/se_skill_22");
+		timeBonusSound = (AudioClip)Resources.Load("Sound/Common/se_icon");
+		LoadBundle();
+		LoadSound();
+
+		padEffectManager.Init(this);
+		integrity = new CombatIntegrity();
+		integrity.Init();
 
 		skillOpt = new List<string>(3);
 		startMessage.SetActive(false);
@@ -810,7 +800,14 @@ public abstract class CombatPlayManager : MonoBehaviour {
 			yield break;
 		}
 
-		PrepareCombat();
+		combatSkills.Add(null);
+		combatSkills.Add(null);
+		combatSkills.Add(null);
+
+		combatResult = new CombatResult();
+		combatResult.Init(integrity);
+		player = SessionUtil.FindPlayer();
+		oldPlayer = player;
 
 		if (ingamePanel.SceneManager.Inventory == null)
 		{
@@ -874,7 +871,12 @@ public abstract class CombatPlayManager : MonoBehaviour {
 			yield return null;
 		}
 
-		ResetCombatTime();
+		SetButtonsEnable(false);
+		combatTime = combatStat.GetCombatTime();
+		combatTimeInt = Mathf.CeilToInt(combatTime);
+		combatTimeLabel.text = combatTimeInt.ToString();
+		TimeBonusSetting(false, false);
+		timeWarningSprite.GetComponent<WarningScript>().StopWarning();
 
 		startMessage.SetActive(true);
 		PlayPhaseMove();
@@ -893,27 +895,6 @@ public abstract class CombatPlayManager : MonoBehaviour {
 
 		winning = false;
 		phaseTime = combatStat.GetPhaseTime();
-		EnterPhase();
-	}
-
-	/// <summary>
-	/// Buttons off, the clock at the fight's combat time, no bonus time and no time warning.
-	/// </summary>
-	protected void ResetCombatTime()
-	{
-		SetButtonsEnable(false);
-		combatTime = combatStat.GetCombatTime();
-		combatTimeInt = Mathf.CeilToInt(combatTime);
-		combatTimeLabel.text = combatTimeInt.ToString();
-		TimeBonusSetting(false, false);
-		timeWarningSprite.GetComponent<WarningScript>().StopWarning();
-	}
-
-	/// <summary>
-	/// The fight runs: pads, the first tic at once, PHASE, buttons on and the monster alive.
-	/// </summary>
-	protected void EnterPhase()
-	{
 		padTouchPossible = true;
 		ticInterval = 0;
 		stageStatus = StageStatus.PHASE;
@@ -927,12 +908,41 @@ public abstract class CombatPlayManager : MonoBehaviour {
 
 	/// <summary>
 	/// One frame of the fight's clock: the real combat time grows, combat time and then bonus time
-	/// run down at GetTimeFactor's speed (not while timeStop), the label and warnings follow, and
-	/// at 0 TimeOver ends the fight. Returns TimeOver's false when it spent a Revive instead.
+	/// run down (faster under TimeBoost or TimeBreak, not while timeStop), the label and warnings
+	/// follow, and at 0 the fight ends in TIME OVER. Returns false when a Revive was spent instead.
 	/// </summary>
 	protected bool CountDownCombatTime()
 	{
-		float timeFactor = GetTimeFactor();
+		float timeFactor = 1f;
+
+		for (int i = 0; i < skillOpt.Count; i++)
+		{
+			if (skillOpt[i] == "TimeBoost")
+			{
+				for (int j = 0; j < combatSkills.Count; j++)
+				{
+					if (combatSkills[j].GetIconSpriteName() == "skill_icon_20")
+					{
+						timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
+						break;
+					}
+				}
+				break;
+			}
+			if (skillOpt[i] == "TimeBreak")
+			{
+				for (int j = 0; j < combatSkills.Count; j++)
+				{
+					if ((combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_21") ||
+						(combatSkills[j].GetIconSpriteName() == "skill_icon_45"))
+					{
+						timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
+						break;
+					}
+				}
+				break;
+			}
+		}
 		combatResult.AddRealCombatTime(Time.deltaTime * timeFactor);
 		padTouchPossible = true;
 
@@ -982,81 +992,34 @@ public abstract class CombatPlayManager : MonoBehaviour {
 
 		if (combatTimeInt == 0 && bonusTimeInt == 0)
 		{
-			return TimeOver();
-		}
-		return true;
-	}
-
-	/// <summary>
-	/// The clock's speed: an active TimeBoost or TimeBreak skill makes it 2 - its buffEffectStat.
-	/// </summary>
-	protected float GetTimeFactor()
-	{
-		float timeFactor = 1f;
-
-		for (int i = 0; i < skillOpt.Count; i++)
-		{
-			if (skillOpt[i] == "TimeBoost")
+			combatStat.EndCombat();
+			ResetSkill(false);
+			SetButtonsEnable(false);
+			padTouchPossible = false;
+			for (int i = 0; i < skillOpt.Count; i++)
 			{
-				for (int j = 0; j < combatSkills.Count; j++)
+				if (skillOpt[i] == "Revive")
 				{
-					if (combatSkills[j].GetIconSpriteName() == "skill_icon_20")
-					{
-						timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
-						break;
-					}
+					ReleaseSkillOption("Revive");
+					playerBuffIconPanel.GetComponent<BuffIconManager>().SendMessage("ResetBuffIcon", "skill_icon_32");
+					return false;
 				}
-				break;
 			}
-			if (skillOpt[i] == "TimeBreak")
+			timeWarningSprite.GetComponent<WarningScript>().StopWarning();
+			stageStatus = StageStatus.NONE;
+
+			if (configSFX)
 			{
-				for (int j = 0; j < combatSkills.Count; j++)
-				{
-					if ((combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_21") ||
-						(combatSkills[j].GetIconSpriteName() == "skill_icon_45"))
-					{
-						timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
-						break;
-					}
-				}
-				break;
+				AudioSource.PlayClipAtPoint(HitSound[3], transform.position);
 			}
+
+			fadePanel3D.SetActive(true);
+			ingamePanel.SceneManager.Popup<BannerText>("BannerText").ShowBanner("TIME OVER", true);
+
+			wasCallCoroutineStageResult = true;
+			StartCoroutine("ProcessStageResult");
+			return true;
 		}
-		return timeFactor;
-	}
-
-	/// <summary>
-	/// Combat and bonus time are out: the fight ends in TIME OVER and the stage result. A Revive
-	/// skill held is spent instead, and then it returns false: the caller's Update ends there.
-	/// </summary>
-	protected bool TimeOver()
-	{
-		combatStat.EndCombat();
-		ResetSkill(false);
-		SetButtonsEnable(false);
-		padTouchPossible = false;
-		for (int i = 0; i < skillOpt.Count; i++)
-		{
-			if (skillOpt[i] == "Revive")
-			{
-				ReleaseSkillOption("Revive");
-				playerBuffIconPanel.GetComponent<BuffIconManager>().SendMessage("ResetBuffIcon", "skill_icon_32");
-				return false;
-			}
-		}
-		timeWarningSprite.GetComponent<WarningScript>().StopWarning();
-		stageStatus = StageStatus.NONE;
-
-		if (configSFX)
-		{
-			AudioSource.PlayClipAtPoint(HitSound[3], transform.position);
-		}
-
-		fadePanel3D.SetActive(true);
-		ingamePanel.SceneManager.Popup<BannerText>("BannerText").ShowBanner("TIME OVER", true);
-
-		wasCallCoroutineStageResult = true;
-		StartCoroutine("ProcessStageResult");
 		return true;
 	}
 
@@ -1093,123 +1056,79 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	{
 		if (wasCallCoroutineStageResult == false)
 		{
-			EnterPause();
+			isPause = true;
+			pauseButton.SetActive(false);
+			SetButtonsEnable(false);
+			padTouchPossible = false;
+
+			resumeWaitCountDown.SetActive(false);
+
+			if (stageStatus != StageStatus.RESUME_WAIT_COUNTDOWN)
+			{
+				if (stageStatus == StageStatus.SHOW_SKILL_EFFECT)
+				{
+					secondBeforeStatus = beforeStatus;
+				}
+				else
+				{
+					combatStat.GetCombat().ChangePadStatusToNone();
+				}
+
+				beforeStatus = stageStatus;
+			}
+			stageStatus = StageStatus.PAUSE;
 
 			fadePanel.SetActive(true);
 			pausePanel.SetActive(true);
 
+			// Camera & Skill Animations
 			camera3D.GetComponent<CameraShake>().Pause();
-			SetAnimationsPaused(true);
-		}
-	}
 
-	/// <summary>
-	/// Stops play and keeps the status to come back to (the one before a skill effect as well).
-	/// </summary>
-	protected void EnterPause()
-	{
-		isPause = true;
-		pauseButton.SetActive(false);
-		SetButtonsEnable(false);
-		padTouchPossible = false;
-
-		resumeWaitCountDown.SetActive(false);
-
-		if (stageStatus != StageStatus.RESUME_WAIT_COUNTDOWN)
-		{
-			if (stageStatus == StageStatus.SHOW_SKILL_EFFECT)
+			foreach(GameObject item in skillButtons)
 			{
-				secondBeforeStatus = beforeStatus;
-			}
-			else
-			{
-				combatStat.GetCombat().ChangePadStatusToNone();
+				item.GetComponent<SkillButtonScript>().pause = true;
 			}
 
-			beforeStatus = stageStatus;
-		}
-		stageStatus = StageStatus.PAUSE;
-	}
+			// Monster Animations
+			monsterMoveManager.pause = true;
 
-	/// <summary>
-	/// Freezes or restarts skill buttons, the monster, missiles, pads and looping skill sounds.
-	/// </summary>
-	protected void SetAnimationsPaused(bool pause)
-	{
-		foreach (GameObject item in skillButtons)
-		{
-			item.GetComponent<SkillButtonScript>().pause = pause;
-		}
-		monsterMoveManager.pause = pause;
-
-		foreach (GameObject missile in monsterMoveManager.monsterMissileList)
-		{
-			if (pause)
+			foreach (GameObject missile in monsterMoveManager.monsterMissileList)
 			{
 				missile.GetComponent<MonsterMissile>().Pause();
 				missile.GetComponent<ParticleSystem>().Pause();
 			}
-			else
+			foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
 			{
-				missile.GetComponent<MonsterMissile>().Resume();
-				missile.GetComponent<ParticleSystem>().Play();
-			}
-		}
-		foreach (GameObject missileAni in monsterMoveManager.missileBreakAnimators)
-		{
-			if (missileAni.activeSelf)
-			{
-				if (pause)
+				if (pos.activeSelf)
 				{
-					missileAni.GetComponent<MissileBreakAnimator>().Pause();
-				}
-				else
-				{
-					missileAni.GetComponent<MissileBreakAnimator>().Resume();
+					pos.GetComponent<MissileBreakAnimator>().Pause();
 				}
 			}
-		}
-		foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
-		{
-			if (playerMissile.activeSelf)
+			foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
 			{
-				if (pause)
+				if (playerMissile.activeSelf == true)
 				{
 					playerMissile.GetComponent<PlayerMissile>().Pause();
 					playerMissile.GetComponent<ParticleSystem>().Pause();
 				}
-				else
-				{
-					playerMissile.GetComponent<PlayerMissile>().Resume();
-					playerMissile.GetComponent<ParticleSystem>().Play();
-				}
 			}
-		}
-		foreach (Pad pad in padsList)
-		{
-			if (pause)
+
+			// Pad Animations
+			foreach (Pad pad in padsList)
 			{
 				pad.Pause();
 			}
-			else
-			{
-				pad.Resume();
-			}
-		}
 
-		if (configSFX)
-		{
-			for (int i = 0; i < combatSkills.Count; i++)
+			if (configSFX)
 			{
-				if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null && combatSkills[i].skillSoundSource.loop)
+				for (int i = 0; i < combatSkills.Count; i++)
 				{
-					if (pause)
+					if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
 					{
-						combatSkills[i].skillSoundSource.Stop();
-					}
-					else
-					{
-						combatSkills[i].skillSoundSource.Play();
+						if ((combatSkills[i].skillSoundSource).loop == true)
+						{
+							(combatSkills[i].skillSoundSource).Stop();
+						}
 					}
 				}
 			}
@@ -1217,19 +1136,6 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	}
 
 	public virtual void Resume()
-	{
-		StartResumeCountDown();
-
-		fadePanel.SetActive(false);
-		pausePanel.SetActive(false);
-
-		stageStatus = StageStatus.RESUME_WAIT_COUNTDOWN;
-	}
-
-	/// <summary>
-	/// Shows the resume count from 3 with its sound and the pause button again.
-	/// </summary>
-	protected void StartResumeCountDown()
 	{
 		resumeWaitCount = 3;
 		resumeWaitTime = RESUME_WAIT_TIME;
@@ -1241,6 +1147,11 @@ public abstract class CombatPlayManager : MonoBehaviour {
 		}
 		resumeWaitCountDown.GetComponentInChildren<UILabel>().text = resumeWaitCount.ToString();
 		pauseButton.SetActive(true);
+
+		fadePanel.SetActive(false);
+		pausePanel.SetActive(false);
+
+		stageStatus = StageStatus.RESUME_WAIT_COUNTDOWN;
 	}
 
 	/// <summary>
@@ -1250,54 +1161,124 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	{
 		if (resumeWaitTime > 0)
 		{
-			CountDownResume();
+			switch (resumeWaitCount)
+			{
+				case 3:
+					if (resumeWaitTime < 2.1f)
+					{
+						resumeWaitCount--;
+						resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "2";
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+						if (configSFX)
+						{
+							AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+						}
+					}
+					break;
+				case 2:
+					if (resumeWaitTime < 1.4f)
+					{
+						resumeWaitCount--;
+						resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "1";
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+						if (configSFX)
+						{
+							AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+						}
+					}
+					break;
+				case 1:
+					if (resumeWaitTime < 0.7f)
+					{
+						resumeWaitCount--;
+						resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "GO!";
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+						resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+						if (configSFX)
+						{
+							AudioSource.PlayClipAtPoint(ComboSound[1], transform.position);
+						}
+					}
+					break;
+
+				default:
+					break;
+			}
+			resumeWaitTime -= Time.deltaTime;
 		}
 		else
 		{
-			EndPause();
-		}
-	}
+			resumeWaitCountDown.SetActive(false);
 
-	/// <summary>
-	/// One frame of the resume count: 2 under 2.1 s, 1 under 1.4 s, GO! under 0.7 s.
-	/// </summary>
-	protected void CountDownResume()
-	{
-		if ((resumeWaitCount == 3 && resumeWaitTime < 2.1f) || (resumeWaitCount == 2 && resumeWaitTime < 1.4f) || (resumeWaitCount == 1 && resumeWaitTime < 0.7f))
-		{
-			resumeWaitCount--;
-			resumeWaitCountDown.GetComponentInChildren<UILabel>().text = resumeWaitCount > 0 ? resumeWaitCount.ToString() : "GO!";
-			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
-			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
-			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
-			resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+			isPause = false;
+			padTouchPossible = true;
+
+			if (beforeStatus != StageStatus.SHOW_SKILL_EFFECT)
+			{
+				combatStat.GetCombat().ChangePadStatusToBefore();
+			}
+			stageStatus = beforeStatus;
+			SetButtonsEnable(true);
+
+			camera3D.GetComponent<CameraShake>().Resume();
+			foreach (GameObject item in skillButtons)
+			{
+				item.GetComponent<SkillButtonScript>().pause = false;
+			}
+
+			// Monster Animations
+			monsterMoveManager.pause = false;
+
+			foreach (GameObject missile in monsterMoveManager.monsterMissileList)
+			{
+				missile.GetComponent<MonsterMissile>().Resume();
+				missile.GetComponent<ParticleSystem>().Play();
+			}
+
+			foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
+			{
+				if (pos.activeSelf)
+				{
+					pos.GetComponent<MissileBreakAnimator>().Resume();
+				}
+			}
+			foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
+			{
+				if (playerMissile.activeSelf == true)
+				{
+					playerMissile.GetComponent<PlayerMissile>().Resume();
+					playerMissile.GetComponent<ParticleSystem>().Play();
+				}
+			}
+
+			// Pad Animations
+			foreach (Pad pad in padsList)
+			{
+				pad.Resume();
+			}
+
 			if (configSFX)
 			{
-				AudioSource.PlayClipAtPoint(resumeWaitCount > 0 ? resumeCountSound : ComboSound[1], transform.position);
+				for (int i = 0; i < combatSkills.Count; i++)
+				{
+					if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
+					{
+						if ((combatSkills[i].skillSoundSource).loop == true)
+						{
+							(combatSkills[i].skillSoundSource).Play();
+						}
+					}
+				}
 			}
 		}
-		resumeWaitTime -= Time.deltaTime;
-	}
-
-	/// <summary>
-	/// Play goes on from the status kept by EnterPause, and the camera and animations move again.
-	/// </summary>
-	protected void EndPause()
-	{
-		resumeWaitCountDown.SetActive(false);
-
-		isPause = false;
-		padTouchPossible = true;
-
-		if (beforeStatus != StageStatus.SHOW_SKILL_EFFECT)
-		{
-			combatStat.GetCombat().ChangePadStatusToBefore();
-		}
-		stageStatus = beforeStatus;
-		SetButtonsEnable(true);
-
-		camera3D.GetComponent<CameraShake>().Resume();
-		SetAnimationsPaused(false);
 	}
 
 	/// <summary>
@@ -2305,7 +2286,24 @@ public abstract class CombatPlayManager : MonoBehaviour {
 		{
 			playerHpBarHighLight.Warning();
 
-			int receiveDamage = DamageAfterInvincibility(damage);
+			int receiveDamage = damage;
+			for (int i = 0; i < skillOpt.Count; i++)
+			{
+				if (skillOpt[i] == "Invincibility")
+				{
+					for (int j = 0; j < 3; j++)
+					{
+						if (combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_15" || combatSkills[j].GetIconSpriteName() == "skill_icon_46")
+						{
+							playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", combatSkills[j].GetIconSpriteName());
+							receiveDamage = 0;
+							playerHpBarHighLight.WarningInvincibility();
+							break;
+						}
+					}
+					break;
+				}
+			}
 			playerCombatStat.ModifyHp(integrity, receiveDamage * -1);
 			ShowPlayerHpLabel();
 
@@ -2314,31 +2312,6 @@ public abstract class CombatPlayManager : MonoBehaviour {
 				PlayerDead();
 			}
 		}
-	}
-
-	/// <summary>
-	/// What is left of a hit on the player: nothing while an Invincibility skill is active.
-	/// </summary>
-	protected int DamageAfterInvincibility(int receiveDamage)
-	{
-		for (int i = 0; i < skillOpt.Count; i++)
-		{
-			if (skillOpt[i] == "Invincibility")
-			{
-				for (int j = 0; j < 3; j++)
-				{
-					if (combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_15" || combatSkills[j].GetIconSpriteName() == "skill_icon_46")
-					{
-						playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", combatSkills[j].GetIconSpriteName());
-						receiveDamage = 0;
-						playerHpBarHighLight.WarningInvincibility();
-						break;
-					}
-				}
-				break;
-			}
-		}
-		return receiveDamage;
 	}
 	
 	 
@@ -3129,9 +3102,13 @@ public abstract class CombatPlayManager : MonoBehaviour {
 	}
 	
 	// The tutorial is IngameManager's.
-	public virtual void TutorialDamageToPlayer(int val) {}
+	public virtual void TutorialDamageToPlayer(int val)
+	{
+	}
 	
-	public virtual void TutorialDamageToEnemy(int val) {}
+	public virtual void TutorialDamageToEnemy(int val)
+	{
+	}
 
 	public virtual void SetMaxComboToResult()
 	{

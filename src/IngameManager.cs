@@ -260,7 +260,14 @@ public class IngameManager : CombatPlayManager
 
 		IEnumerator Start()
 		{
-				LoadCombat();
+				resumeCountSound = (AudioClip)Resources.Load("Sound/CombatSE/SkillSE/se_skill_22");
+				timeBonusSound = (AudioClip)Resources.Load("Sound/Common/se_icon");
+				LoadBundle();
+				LoadSound();
+
+				padEffectManager.Init(this);
+				integrity = new CombatIntegrity();
+				integrity.Init();
 
 				monsterOriginScale = monster2D.transform.localScale;
 				monsterOriginRotation = monster2D.transform.localRotation;
@@ -314,7 +321,14 @@ public class IngameManager : CombatPlayManager
 					enemyRageCheck.Add(false);
 					enemyRageCheck.Add(false);
 
-					PrepareCombat();
+					combatSkills.Add(null);
+					combatSkills.Add(null);
+					combatSkills.Add(null);
+
+					combatResult = new CombatResult();
+					combatResult.Init(integrity);
+					player = SessionUtil.FindPlayer();
+					oldPlayer = player;
 
 					if (ingamePanel.SceneManager.Inventory == null)
 					{
@@ -663,13 +677,108 @@ public class IngameManager : CombatPlayManager
 
 		void Update()
 		{
-				ProcessStageStatus();
+				switch (stageStatus)
+				{
+						case StageStatus.LOADING:
+								ProcessLoading();
+								break;
+						case StageStatus.INIT_STAGE:
+								ProcessInitStage();
+								break;
+						case StageStatus.THROW_BAIT:
+								ProcessThrowBait();
+								break;
+						case StageStatus.INIT_ENEMY:
+								ProcessInitEnemy();
+								break;
+
+						case StageStatus.PHASE:
+								ProcessPhase();
+								break;
+
+						case StageStatus.PHASE_END_WAIT:
+								ProcessPhaseEndWait();
+								break;
+
+						case StageStatus.PHASE_CHANGE:
+								ProcessPhaseChange();
+								break;
+
+						case StageStatus.SHOW_SKILL_EFFECT:
+							ProcessShowSkillEffect();
+							break;
+
+						case StageStatus.DEFEAT_MONSTER:
+								ProcessDefeatMonster();
+								break;
+
+						case StageStatus.NEXT_ENEMY:
+								ProcessNextEnemy();
+								break;
+
+						case StageStatus.NEXT_ENEMY_WAIT:
+								ProcessNextEnemyWait();
+								break;
+
+						case StageStatus.FINISH:
+								ProcessFinish();
+								break;
+
+						case StageStatus.RETRY_WAIT:
+								ProcessRetryWait();
+								break;
+
+						case StageStatus.TUTORIAL:
+								ProcessTutorial();
+								break;
+
+						case StageStatus.FAIL:
+								ProcessFail();
+								break;
+
+						case StageStatus.FAIL_WAIT:
+								ProcessFailWait();
+								break;
+
+						case StageStatus.RESUME_WAIT_COUNTDOWN:
+								ProcessResumeCountDown();
+								break;
+				}
 
 				if (!isTutorial)
 				{
 					if (IsCombatPhase() == true && wasCallCoroutineStageResult == false)
 					{
-						float timeFactor = GetTimeFactor();
+						float timeFactor = 1f;
+
+						for (int i = 0; i < skillOpt.Count; i++)
+						{
+							if (skillOpt[i] == "TimeBoost")
+							{
+								for (int j = 0; j < combatSkills.Count; j++)
+								{
+									if (combatSkills[j].GetIconSpriteName() == "skill_icon_20")
+									{
+										timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
+										break;
+									}
+								}
+								break;
+							}
+							if (skillOpt[i] == "TimeBreak")
+							{
+								for (int j = 0; j < combatSkills.Count; j++)
+								{
+									if ((combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_21") ||
+										(combatSkills[j].GetIconSpriteName() == "skill_icon_45"))
+									{
+										timeFactor = 2f - (float)combatSkills[j].combatSkill.buffEffectStat;
+										break;
+									}
+								}
+								break;
+							}
+						}
 
 						combatResult.AddRealCombatTime(Time.deltaTime * timeFactor);
 
@@ -738,14 +847,57 @@ public class IngameManager : CombatPlayManager
 
 						if (combatTimeInt == 0 && bonusTimeInt == 0)
 						{
-								if (!TimeOver())
+							
+								combatStat.EndCombat();
+								ResetSkill(false);
+								SetButtonsEnable(false);
+								padTouchPossible = false;
+								for (int i = 0; i < skillOpt.Count; i++)
 								{
-										return;
+										if (skillOpt[i] == "Revive")
+										{
+												ReleaseSkillOption("Revive");
+												playerBuffIconPanel.GetComponent<BuffIconManager>().SendMessage("ResetBuffIcon", "skill_icon_32");
+												return;
+										}
 								}
+								timeWarningSprite.GetComponent<WarningScript>().StopWarning();
+								stageStatus = StageStatus.NONE;
+
+								if (configSFX)
+								{
+										AudioSource.PlayClipAtPoint(HitSound[3], transform.position);
+								}
+
+								fadePanel3D.SetActive(true);
+								ingamePanel.SceneManager.Popup<BannerText>("BannerText").ShowBanner("TIME OVER", true);
+
+								wasCallCoroutineStageResult = true;
+								StartCoroutine("ProcessStageResult");
 						}
 					}
 
-					ProcessSkillTimers();
+					if (IsCombatPhase())
+					{
+						playerBuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+						playerDebuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+						enemyBuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+						enemyDebuffIconPanel.GetComponent<BuffIconManager>().DecreaseBuffIconTime(Time.deltaTime);
+
+						ProcessPassiveActiveTimer();
+
+						foreach (GameObject skill in skillButtons)
+						{
+							skill.GetComponent<SkillButtonScript>().DecreaseCoolTime(Time.deltaTime);
+						}
+					}
+					else
+					{
+						foreach (GameObject skill in skillButtons)
+						{
+							skill.GetComponent<SkillButtonScript>().DisableButton();
+						}
+					}
 
 					if (pausePanel.activeSelf == false && resumeWaitCountDown.activeSelf == false && firstCombatHelperPanel.activeSelf == false)
 					{
@@ -1704,13 +1856,27 @@ public class IngameManager : CombatPlayManager
 				yield return null;
 			}
 
-				ResetCombatTime();
+				SetButtonsEnable(false);
+				combatTime = combatStat.GetCombatTime();
+				combatTimeInt = Mathf.CeilToInt(combatTime);
+				combatTimeLabel.text = combatTimeInt.ToString();
+				TimeBonusSetting(false, false);
+				timeWarningSprite.GetComponent<WarningScript>().StopWarning();
 				roundSprite.GetComponent<UISprite>().spriteName = "icon_round" + turn;
 				roundNumImageLabel.text = turn.ToString();
 
 				startMessage.SetActive(true);
 
-				PlayPhaseMove();
+				if (combatStat.GetCurrentPhase() == Phase.DEFENCE)
+				{
+						fadePanel3D.SetActive(true);
+						monster2D.GetComponent<tk2dSpriteAnimator>().Play("attackMove");
+				}
+				else
+				{
+						fadePanel3D.SetActive(false);
+						monster2D.GetComponent<tk2dSpriteAnimator>().Play("move");
+				}
 
 				if (turn == 1 && configSFX)
 				{
@@ -1743,7 +1909,15 @@ public class IngameManager : CombatPlayManager
 					}
 					defenceCutScenePanel.SetActive(false);
 				}
-				EnterPhase();
+				padTouchPossible = true;
+				ticInterval = 0;
+				stageStatus = StageStatus.PHASE;
+
+				wasCallCoroutineStageResult = false;
+
+				SetButtonsEnable(true);
+
+				monsterLive = true;
 		}
 
 		protected override IEnumerator ProcessStageResult()
@@ -2318,7 +2492,23 @@ public class IngameManager : CombatPlayManager
 								receiveDamage = 0;
 						}
 						
-						receiveDamage = DamageAfterInvincibility(receiveDamage);
+						for (int i = 0; i < skillOpt.Count; i++)
+						{
+								if (skillOpt[i] == "Invincibility")
+								{
+										for (int j = 0; j < 3; j++)
+										{
+												if (combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_15" || combatSkills[j].GetIconSpriteName() == "skill_icon_46")
+												{
+														playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", combatSkills[j].GetIconSpriteName());
+														receiveDamage = 0;
+														playerHpBarHighLight.WarningInvincibility();
+														break;
+												}
+										}
+										break;
+								}
+						}
 
 						if (isCritical == true)
 						{
@@ -2352,7 +2542,23 @@ public class IngameManager : CombatPlayManager
 						playerHpBarHighLight.Warning();
 
 						int receiveDamage = damage;
-						receiveDamage = DamageAfterInvincibility(receiveDamage);
+						for (int i = 0; i < skillOpt.Count; i++)
+						{
+								if (skillOpt[i] == "Invincibility")
+								{
+										for (int j = 0; j < 3; j++)
+										{
+												if (combatSkills[j].IsActive() && combatSkills[j].GetIconSpriteName() == "skill_icon_15" || combatSkills[j].GetIconSpriteName() == "skill_icon_46")
+												{
+														playerBuffIconPanel.SendMessage("ActivateBuffIconEffect", combatSkills[j].GetIconSpriteName());
+														receiveDamage = 0;
+														playerHpBarHighLight.WarningInvincibility();
+														break;
+												}
+										}
+										break;
+								}
+						}
 						if (!cheatPlayerInvincible)
 						{
 								playerCombatStat.ModifyHp(integrity, receiveDamage * -1);
@@ -2692,14 +2898,82 @@ public class IngameManager : CombatPlayManager
 		{
 				if (wasCallCoroutineStageResult == false)
 				{
-						EnterPause();
+						isPause = true;
+						pauseButton.SetActive(false);
+						SetButtonsEnable(false);
+						padTouchPossible = false;
+
+						resumeWaitCountDown.SetActive(false);
+
+						if (stageStatus != StageStatus.RESUME_WAIT_COUNTDOWN)
+						{
+								if (stageStatus == StageStatus.SHOW_SKILL_EFFECT)
+								{
+										secondBeforeStatus = beforeStatus;
+								}
+								else
+								{
+										combatStat.GetCombat().ChangePadStatusToNone();
+								}
+
+								beforeStatus = stageStatus;
+						}
+						stageStatus = StageStatus.PAUSE;
 
 						fadePanel.SetActive(true);
 						pausePanel.SetActive(true);
 
 						// Camera & Skill Animations
 						camera3D.GetComponent<CameraShake>().Pause();
-						SetAnimationsPaused(true);
+
+						foreach(GameObject item in skillButtons)
+						{
+								item.GetComponent<SkillButtonScript>().pause = true;
+						}
+
+						// Monster Animations
+						monsterMoveManager.pause = true;
+
+						foreach (GameObject missile in monsterMoveManager.monsterMissileList)
+						{
+								missile.GetComponent<MonsterMissile>().Pause();
+								missile.GetComponent<ParticleSystem>().Pause();
+						}
+						foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
+						{
+								if (pos.activeSelf)
+								{
+										pos.GetComponent<MissileBreakAnimator>().Pause();
+								}
+						}
+						foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
+						{
+								if (playerMissile.activeSelf == true)
+								{
+										playerMissile.GetComponent<PlayerMissile>().Pause();
+										playerMissile.GetComponent<ParticleSystem>().Pause();
+								}
+						}
+
+						// Pad Animations
+						foreach (Pad pad in padsList)
+						{
+								pad.Pause();
+						}
+
+						if (configSFX)
+						{
+								for (int i = 0; i < combatSkills.Count; i++)
+								{
+										if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
+										{
+												if ((combatSkills[i].skillSoundSource).loop == true)
+												{
+														(combatSkills[i].skillSoundSource).Stop();
+												}
+										}
+								}
+						}
 
 						if (killCheatCountLeft > 4)
 						{
@@ -2710,13 +2984,81 @@ public class IngameManager : CombatPlayManager
 
 		public void FirstCombatHelpPause()
 		{
-				EnterPause();
+				isPause = true;
+				pauseButton.SetActive(false);
+				SetButtonsEnable(false);
+				padTouchPossible = false;
+
+				resumeWaitCountDown.SetActive(false);
+
+				if (stageStatus != StageStatus.RESUME_WAIT_COUNTDOWN)
+				{
+						if (stageStatus == StageStatus.SHOW_SKILL_EFFECT)
+						{
+								secondBeforeStatus = beforeStatus;
+						}
+						else
+						{
+								combatStat.GetCombat().ChangePadStatusToNone();
+						}
+
+						beforeStatus = stageStatus;
+				}
+				stageStatus = StageStatus.PAUSE;
 
 				firstCombatHelperPanel.SetActive(true);
 
 				// Camera & Skill Animations
 				camera3D.GetComponent<CameraShake>().Pause();
-				SetAnimationsPaused(true);
+
+				foreach (GameObject item in skillButtons)
+				{
+						item.GetComponent<SkillButtonScript>().pause = true;
+				}
+
+				// Monster Animations
+				monsterMoveManager.pause = true;
+
+				foreach (GameObject missile in monsterMoveManager.monsterMissileList)
+				{
+						missile.GetComponent<MonsterMissile>().Pause();
+						missile.GetComponent<ParticleSystem>().Pause();
+				}
+				foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
+				{
+						if (pos.activeSelf)
+						{
+								pos.GetComponent<MissileBreakAnimator>().Pause();
+						}
+				}
+				foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
+				{
+						if (playerMissile.activeSelf == true)
+						{
+								playerMissile.GetComponent<PlayerMissile>().Pause();
+								playerMissile.GetComponent<ParticleSystem>().Pause();
+						}
+				}
+
+				// Pad Animations
+				foreach (Pad pad in padsList)
+				{
+						pad.Pause();
+				}
+
+				if (configSFX)
+				{
+						for (int i = 0; i < combatSkills.Count; i++)
+						{
+								if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
+								{
+										if ((combatSkills[i].skillSoundSource).loop == true)
+										{
+												(combatSkills[i].skillSoundSource).Stop();
+										}
+								}
+						}
+				}
 
 				if (killCheatCountLeft > 4)
 				{
@@ -2726,7 +3068,16 @@ public class IngameManager : CombatPlayManager
 
 		public override void Resume()
 		{
-				StartResumeCountDown();
+				resumeWaitCount = 3;
+				resumeWaitTime = RESUME_WAIT_TIME;
+				resumeWaitCountDown.SetActive(true);
+
+				if (configSFX)
+				{
+						AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+				}
+				resumeWaitCountDown.GetComponentInChildren<UILabel>().text = resumeWaitCount.ToString();
+				pauseButton.SetActive(true);
 
 				fadePanel.SetActive(false);
 				pausePanel.SetActive(false);
@@ -2739,11 +3090,123 @@ public class IngameManager : CombatPlayManager
 		{
 				if (resumeWaitTime > 0)
 				{
-						CountDownResume();
+						switch (resumeWaitCount)
+						{
+								case 3:
+										if (resumeWaitTime < 2.1f)
+										{
+												resumeWaitCount--;
+												resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "2";
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+												if (configSFX)
+												{
+														AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+												}
+										}
+										break;
+								case 2:
+										if (resumeWaitTime < 1.4f)
+										{
+												resumeWaitCount--;
+												resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "1";
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+												if (configSFX)
+												{
+														AudioSource.PlayClipAtPoint(resumeCountSound, transform.position);
+												}
+										}
+										break;
+								case 1:
+										if (resumeWaitTime < 0.7f)
+										{
+												resumeWaitCount--;
+												resumeWaitCountDown.GetComponentInChildren<UILabel>().text = "GO!";
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Reset();
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Reset();
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenScale>().Play(true);
+												resumeWaitCountDown.transform.FindChild("Label").GetComponent<TweenAlpha>().Play(true);
+												if (configSFX)
+												{
+														AudioSource.PlayClipAtPoint(ComboSound[1], transform.position);
+												}
+										}
+										break;
+
+								default:
+										break;
+						}
+						resumeWaitTime -= Time.deltaTime;
 				}
 				else
 				{
-						EndPause();
+						resumeWaitCountDown.SetActive(false);
+
+						isPause = false;
+						padTouchPossible = true;
+
+						if (beforeStatus != StageStatus.SHOW_SKILL_EFFECT)
+						{
+								combatStat.GetCombat().ChangePadStatusToBefore();
+						}
+						stageStatus = beforeStatus;
+						SetButtonsEnable(true);
+
+						camera3D.GetComponent<CameraShake>().Resume();
+						foreach (GameObject item in skillButtons)
+						{
+								item.GetComponent<SkillButtonScript>().pause = false;
+						}
+
+						// Monster Animations
+						monsterMoveManager.pause = false;
+
+						foreach (GameObject missile in monsterMoveManager.monsterMissileList)
+						{
+								missile.GetComponent<MonsterMissile>().Resume();
+								missile.GetComponent<ParticleSystem>().Play();
+						}
+
+						foreach (GameObject pos in monsterMoveManager.missileBreakAnimators)
+						{
+								if (pos.activeSelf)
+								{
+										pos.GetComponent<MissileBreakAnimator>().Resume();
+								}
+						}
+						foreach (GameObject playerMissile in monsterMoveManager.playerMissileList)
+						{
+								if (playerMissile.activeSelf == true)
+								{
+										playerMissile.GetComponent<PlayerMissile>().Resume();
+										playerMissile.GetComponent<ParticleSystem>().Play();
+								}
+						}
+
+						// Pad Animations
+						foreach (Pad pad in padsList)
+						{
+								pad.Resume();
+						}
+
+						if (configSFX)
+						{
+								for (int i = 0; i < combatSkills.Count; i++)
+								{
+										if (combatSkills[i].IsActive() && combatSkills[i].skillSoundSource != null)
+										{
+												if ((combatSkills[i].skillSoundSource).loop == true)
+												{
+														(combatSkills[i].skillSoundSource).Play();
+												}
+										}
+								}
+						}
 
 						cheatButton.SetActive(false);
 						if (cheatPanel.activeSelf)

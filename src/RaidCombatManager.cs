@@ -161,9 +161,17 @@ public class RaidCombatManager : CombatPlayManager
 	}
 
 	// One boss only: nothing to defeat and bring on.
-	protected override void ProcessDefeatMonster() {}
-	protected override void ProcessNextEnemyWait() {}
-	protected override void ProcessNextEnemy() {}
+	protected override void ProcessDefeatMonster()
+	{
+	}
+
+	protected override void ProcessNextEnemyWait()
+	{
+	}
+
+	protected override void ProcessNextEnemy()
+	{
+	}
 
 	/// <summary>
 	/// Reports the damage, then shows it with the player's damage saved before this fight.
@@ -183,5 +191,7 @@ public class RaidCombatManager : CombatPlayManager
 	}
 
 	// Decks change only in the essence dungeon.
-	public override void ChangeDeck(DeckType type) {}
+	public override void ChangeDeck(DeckType type)
+	{
+	}
 }
