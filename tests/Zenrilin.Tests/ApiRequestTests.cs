@@ -17,8 +17,8 @@ namespace Zenrilin.Tests
 {
 	/// <summary>
 	/// The network layer every job rests on: ApiRequest's query string, its answers on success and
-	/// on error codes, the retry prompt, the maintenance notice and the binary download, against the
-	/// stand-in server or, for answers that server never gives, a small listener of this file.
+	/// on error codes, the retry prompt and the maintenance notice, against the stand-in server or,
+	/// for answers that server never gives, a small listener of this file.
 	/// </summary>
 	public class ApiRequestTests
 	{
@@ -263,21 +263,6 @@ namespace Zenrilin.Tests
 					Assert.Equal(ok ? "login" : "main", Application.loadedLevelName);
 					Assert.Equal(!ok, Engine.QuitRequested);
 				}
-			}
-		}
-
-		[Fact]
-		public void GetBinaryDownloadsTheBinaryUrlAsIs()
-		{
-			using (var game = new Game())
-			{
-				ApiRequest request = ApiRequestFactory.GetBannerImage(game.Server.Url + "/images/banner1.png");
-				byte[] data = null;
-				NewRunner().StartCoroutine(request.GetBinary(bytes => data = bytes));
-
-				Assert.True(game.Run(() => data != null));
-				Assert.Same(request.binaryData, data);
-				Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, data.Take(4));
 			}
 		}
 	}

@@ -45,7 +45,7 @@ namespace Zenrilin.Tests
 
 		/// <summary>Theme 1, its stage map, stage 1's ready screen (its bait chosen when bait is set)
 		/// and the deck screen.</summary>
-		static CombatDeckSelectPanel DeckScreen(Game game, ThemePanel theme = null, bool bait = false)
+		internal static CombatDeckSelectPanel DeckScreen(Game game, ThemePanel theme = null, bool bait = false)
 		{
 			Opened(game, theme ?? ThemeMap(game)).ThemeListItems[0].SendMessage("OnClick");
 			Assert.True(game.Run(() => Game.Panel is StagePanel && ((StagePanel)Game.Panel).StageListItemPrefab.activeSelf));
@@ -60,7 +60,7 @@ namespace Zenrilin.Tests
 		}
 
 		/// <summary>Starts the stage from the deck screen and waits for the fight's pads.</summary>
-		static IngameManager Start(Game game, CombatDeckSelectPanel deck)
+		internal static IngameManager Start(Game game, CombatDeckSelectPanel deck)
 		{
 			IngameManager before = Object.FindObjectOfType<IngameManager>(), manager = null;
 			deck.SendMessage("OnClickGo");
