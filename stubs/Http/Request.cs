@@ -43,11 +43,6 @@ namespace HTTP
         public int status;
         public Headers headers = new Headers();
         public byte[] Bytes;
-
-        public string Text
-        {
-            get { return Bytes == null ? null : Encoding.UTF8.GetString(Bytes); }
-        }
     }
 
     public class Request

@@ -54,7 +54,7 @@ public class UICheckbox : MonoBehaviour
     }
 }
 
-public class UISlider : IgnoreTimeScale
+public class UISlider : MonoBehaviour
 {
     public Transform foreground;
 
@@ -91,12 +91,6 @@ public class UIInput : MonoBehaviour
     public enum KeyboardType
     {
         Default,
-        ASCIICapable,
-        NumbersAndPunctuation,
-        URL,
-        NumberPad,
-        PhonePad,
-        NamePhonePad,
         EmailAddress,
     }
 

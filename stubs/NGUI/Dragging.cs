@@ -4,7 +4,7 @@
 // the game's local addition: called on release with the last drag step.
 using UnityEngine;
 
-public class UIDraggablePanel : IgnoreTimeScale
+public class UIDraggablePanel : MonoBehaviour
 {
     public delegate void OnDragFinishedWithSpeed(Vector3 speed);
 
@@ -117,11 +117,11 @@ public class UIDragPanelContents : MonoBehaviour
     }
 }
 
-public class UIDraggableCamera : IgnoreTimeScale
+public class UIDraggableCamera : MonoBehaviour
 {
 }
 
-public class UIDragCamera : IgnoreTimeScale
+public class UIDragCamera : MonoBehaviour
 {
     public UIDraggableCamera draggableCamera;
 }

@@ -3,7 +3,7 @@
 // disable themselves and call onFinished.
 using UnityEngine;
 
-public class SpringPanel : IgnoreTimeScale
+public class SpringPanel : MonoBehaviour
 {
     public delegate void OnFinished();
 
@@ -51,7 +51,7 @@ public class SpringPanel : IgnoreTimeScale
     }
 }
 
-public class SpringPosition : IgnoreTimeScale
+public class SpringPosition : MonoBehaviour
 {
     public delegate void OnFinished(SpringPosition spring);
 

@@ -4,7 +4,7 @@
 // to eventReceiver. onCompleteDelay is the game's local addition, called when the delay is over.
 using UnityEngine;
 
-public abstract class UITweener : IgnoreTimeScale
+public abstract class UITweener : MonoBehaviour
 {
     public enum Style
     {

@@ -38,7 +38,6 @@ public class UILabel : UIWidget
     public enum Effect
     {
         None,
-        Shadow,
         Outline,
     }
 

@@ -705,7 +705,6 @@ namespace StandIn.Server
 			// Start-up, home and notices.
 			// The image notices kept in the state under "imagePopupNotices"; none unless set.
 			On("GetImagePopupNotice", c => c.State.Data.ContainsKey("imagePopupNotices") ? c.State.Data["imagePopupNotices"] : Json.List());
-			On("GetBannerImage", c => null);
 			On("GetPlayerDailyRewawrd", c => Home(c, DailyReward(c, c.Bool("isLogin"))));
 			On("GetHome", c => Home(c, DailyReward(c, false)));
 			// Pages run newest first: the page after lastNoticeNo holds the older notices; the counts cover the page.

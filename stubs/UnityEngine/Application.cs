@@ -12,7 +12,6 @@ namespace UnityEngine
 	public sealed class Application
 	{
 		public static string loadedLevelName { get { return Engine.s_LoadedLevelName; } }
-		public static int loadedLevel { get { return Engine.s_LoadedLevel; } }
 
 		// The level is loaded at the end of the current frame (see Engine).
 		public static void LoadLevel(string name) { Engine.RequestLevel(name, false); }
@@ -28,7 +27,6 @@ namespace UnityEngine
 				return RuntimePlatform.LinuxPlayer;
 			}
 		}
-		public static bool isEditor { get { return false; } }
 
 		public static void Quit() { Engine.s_QuitRequested = true; }
 
@@ -60,66 +58,43 @@ namespace UnityEngine
 			}
 		}
 
-		public static string dataPath { get { return AppContext.BaseDirectory.TrimEnd('/', '\\'); } }
-		public static string streamingAssetsPath { get { return Path.Combine(dataPath, "StreamingAssets"); } }
-
-		public static NetworkReachability internetReachability { get { return NetworkReachability.ReachableViaLocalAreaNetwork; } }
-		public static bool runInBackground { get; set; }
-		public static int targetFrameRate { get; set; }
 		public static ThreadPriority backgroundLoadingPriority { get; set; }
 	}
 
 	public sealed class Time
 	{
-		static float s_Time, s_DeltaTime, s_UnscaledDeltaTime, s_RealTime;
+		static float s_Time, s_DeltaTime, s_RealTime;
 		static int s_FrameCount;
-		static float s_TimeScale = 1f;
 
 		public static float time { get { return s_Time; } }
 		public static float deltaTime { get { return s_DeltaTime; } }
 		public static float smoothDeltaTime { get { return s_DeltaTime; } }
-		public static float unscaledDeltaTime { get { return s_UnscaledDeltaTime; } }
 		public static float realtimeSinceStartup { get { return s_RealTime; } }
 		public static int frameCount { get { return s_FrameCount; } }
-
-		public static float timeScale
-		{
-			get { return s_TimeScale; }
-			set { s_TimeScale = value; }
-		}
 
 		internal static void Advance(float dt)
 		{
 			s_FrameCount++;
-			s_UnscaledDeltaTime = dt;
-			s_DeltaTime = dt * s_TimeScale;
+			s_DeltaTime = dt;
 			s_Time += s_DeltaTime;
 			s_RealTime += dt;
 		}
 
 		internal static void ResetClock()
 		{
-			s_Time = s_DeltaTime = s_UnscaledDeltaTime = s_RealTime = 0f;
+			s_Time = s_DeltaTime = s_RealTime = 0f;
 			s_FrameCount = 0;
-			s_TimeScale = 1f;
 		}
 	}
 
 	public sealed class Debug
 	{
-		public static bool isDebugBuild { get { return true; } }
-
 		public static void Log(object message) { Write("[Log] ", message); }
-		public static void Log(object message, Object context) { Write("[Log] ", message); }
 		public static void LogWarning(object message) { Write("[Warning] ", message); }
 		public static void LogWarning(object message, Object context) { Write("[Warning] ", message); }
 		public static void LogError(object message) { Write("[Error] ", message); }
-		public static void LogError(object message, Object context) { Write("[Error] ", message); }
 		public static void LogException(Exception exception) { Write("[Exception] ", exception); }
 		public static void LogException(Exception exception, Object context) { Write("[Exception] ", exception); }
-
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 
 		static void Write(string prefix, object message)
 		{
@@ -178,7 +153,6 @@ namespace UnityEngine
 	{
 		byte[] m_Bytes = new byte[0];
 
-		public string text { get { return Encoding.UTF8.GetString(m_Bytes); } }
 		public byte[] bytes { get { return m_Bytes; } }
 	}
 
@@ -189,13 +163,6 @@ namespace UnityEngine
 
 		public static int width { get { return s_Width; } }
 		public static int height { get { return s_Height; } }
-
-		// The host picks the screen size with this (1136x640 by default).
-		public static void SetResolution(int width, int height, bool fullscreen)
-		{
-			s_Width = width;
-			s_Height = height;
-		}
 
 		public static ScreenOrientation orientation
 		{
@@ -234,9 +201,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
-		public float deltaTime { get; set; }
-		public int tapCount { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -261,8 +225,6 @@ namespace UnityEngine
 		public static int touchCount { get { return 0; } }
 		public static Touch GetTouch(int index) { throw new ArgumentException("Index out of bounds."); }
 		public static Vector3 mousePosition { get { return s_MousePosition; } }
-		public static Vector3 acceleration { get { return Vector3.zero; } }
-		public static bool GetMouseButton(int button) { return button == 0 && Time.frameCount == s_DownFrame; }
 		public static bool GetMouseButtonDown(int button) { return button == 0 && Time.frameCount == s_DownFrame; }
 		public static bool GetMouseButtonUp(int button) { return button == 0 && Time.frameCount == s_DownFrame + 1; }
 		public static bool GetKey(KeyCode key) { return false; }

@@ -49,7 +49,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return m_IsDone; } }
 		public float progress { get { return m_Progress; } }
-		public int priority { get; set; }
 
 		// When false, a level load holds at progress 0.9 until it is set to true.
 		public bool allowSceneActivation

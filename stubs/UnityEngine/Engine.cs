@@ -5,7 +5,7 @@
 // is done here, on the thread that calls Frame.
 //
 // One Frame(dt):
-//   1. Time advances by dt (scaled by Time.timeScale for time/deltaTime); work queued with Post runs.
+//   1. Time advances by dt.
 //   2. Pending Start calls (an IEnumerator Start runs as a coroutine).
 //   3. Update on every enabled MonoBehaviour of an active GameObject.
 //   4. Due Invoke/InvokeRepeating calls.
@@ -37,9 +37,7 @@ namespace UnityEngine
 		static List<Coroutine> s_Coroutines = new List<Coroutine>();
 		static List<Invocation> s_Invokes = new List<Invocation>();
 		static List<PendingDestroy> s_PendingDestroys = new List<PendingDestroy>();
-		static ConcurrentQueue<Action> s_Posted = new ConcurrentQueue<Action>();
 		static Dictionary<string, Action> s_Scenes = new Dictionary<string, Action>();
-		static List<string> s_SceneOrder = new List<string>();
 		static string s_PendingLevel;
 		static AsyncOperation s_PendingLevelOp;
 		static bool s_Loading;
@@ -48,7 +46,6 @@ namespace UnityEngine
 		static ConcurrentDictionary<string, MethodInfo[]> s_MethodCache = new ConcurrentDictionary<string, MethodInfo[]>();
 
 		internal static string s_LoadedLevelName = "";
-		internal static int s_LoadedLevel = -1;
 		internal static bool s_QuitRequested;
 
 		class Invocation
@@ -68,12 +65,10 @@ namespace UnityEngine
 
 		// ================= host API =================
 
-		/// <summary>Registers the code that builds the scene loaded by Application.LoadLevel(name).
-		/// Registration order gives the level index (Application.loadedLevel).</summary>
+		/// <summary>Registers the code that builds the scene loaded by Application.LoadLevel(name).</summary>
 		public static void RegisterScene(string name, Action build)
 		{
 			s_Scenes[name] = build;
-			if (!s_SceneOrder.Contains(name)) s_SceneOrder.Add(name);
 		}
 
 		/// <summary>Set by Application.Quit().</summary>
@@ -97,23 +92,10 @@ namespace UnityEngine
 		/// default, and after Reset) reports the system the host runs on.</summary>
 		public static RuntimePlatform? Platform { get; set; }
 
-		/// <summary>Queues work (from any thread) to run on the frame thread at the start of the next frame.</summary>
-		public static void Post(Action action)
-		{
-			s_Posted.Enqueue(action);
-		}
-
-		/// <summary>Runs one frame; Time advances by deltaTime (unscaled) first.</summary>
+		/// <summary>Runs one frame; Time advances by deltaTime first.</summary>
 		public static void Frame(float deltaTime = 1f / 30f)
 		{
 			Time.Advance(deltaTime);
-
-			Action posted;
-			while (s_Posted.TryDequeue(out posted))
-			{
-				try { posted(); }
-				catch (Exception e) { Debug.LogException(e); }
-			}
 
 			RunPendingStarts();
 			foreach (MonoBehaviour mb in s_Behaviours.ToArray())
@@ -169,7 +151,7 @@ namespace UnityEngine
 			}
 		}
 
-		/// <summary>Drops every object, scene, coroutine, pending call, queued Post and the PlayerPrefs held
+		/// <summary>Drops every object, scene, coroutine, pending call and the PlayerPrefs held
 		/// in memory (the file stays), and resets Time, loadedLevelName and QuitRequested. The
 		/// PersistentDataPath override is kept. No OnDisable/OnDestroy is sent.</summary>
 		public static void Reset()
@@ -186,16 +168,12 @@ namespace UnityEngine
 			s_Coroutines.Clear();
 			s_Invokes.Clear();
 			s_PendingDestroys.Clear();
-			Action ignored;
-			while (s_Posted.TryDequeue(out ignored)) { }
 			s_Scenes.Clear();
-			s_SceneOrder.Clear();
 			s_PendingLevel = null;
 			s_PendingLevelOp = null;
 			s_Loading = false;
 			s_InEndOfFrame = false;
 			s_LoadedLevelName = "";
-			s_LoadedLevel = -1;
 			s_QuitRequested = false;
 			Platform = null;
 			Time.ResetClock();
@@ -551,14 +529,6 @@ namespace UnityEngine
 					inv.cancelled = true;
 		}
 
-		internal static bool IsInvoking(MonoBehaviour owner, string methodName)
-		{
-			foreach (Invocation inv in s_Invokes)
-				if (!inv.cancelled && (object)inv.owner == (object)owner && (methodName == null || inv.methodName == methodName))
-					return true;
-			return false;
-		}
-
 		static void RunInvokes()
 		{
 			foreach (Invocation inv in s_Invokes.ToArray())
@@ -871,7 +841,6 @@ namespace UnityEngine
 				if (!go.m_Destroyed && (object)go.m_Transform.m_Parent == null && !go.m_DontDestroyOnLoad) DestroyGameObject(go);
 
 			s_LoadedLevelName = name;
-			s_LoadedLevel = s_SceneOrder.IndexOf(name);
 			s_Loading = true;
 			try
 			{

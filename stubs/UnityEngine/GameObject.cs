@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine.GameObject (Unity 4.x): the component bag, active flags, tag and
-// layer, lookup by name and tag, and SendMessage/BroadcastMessage/SendMessageUpwards.
+// layer, lookup by name and tag, and SendMessage/SendMessageUpwards.
 // A new GameObject is a root object of the current scene.
 using System;
 using System.Collections.Generic;
@@ -31,11 +31,6 @@ namespace UnityEngine
 			Engine.s_GameObjects.Add(this);
 		}
 
-		public GameObject(string name, params Type[] components) : this(name)
-		{
-			foreach (Type t in components) AddComponent(t);
-		}
-
 		// Used by Instantiate: the clone is registered by Engine once its hierarchy is complete.
 		internal GameObject(GameObject original)
 		{
@@ -59,7 +54,6 @@ namespace UnityEngine
 			get { return m_Tag; }
 			set { m_Tag = value; }
 		}
-		public bool CompareTag(string tag) { return m_Tag == tag; }
 
 		public bool activeSelf { get { return m_ActiveSelf; } }
 
@@ -86,9 +80,6 @@ namespace UnityEngine
 		// Shortcuts of Unity 4.
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
-		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
 
 		// ---- components ----
 
@@ -142,8 +133,6 @@ namespace UnityEngine
 
 		public T GetComponentInChildren<T>() where T : Component { return (T)GetComponentInChildren(typeof(T)); }
 
-		public Component[] GetComponentsInChildren(Type type) { return GetComponentsInChildren(type, false); }
-
 		public Component[] GetComponentsInChildren(Type type, bool includeInactive)
 		{
 			List<Component> found = new List<Component>();
@@ -192,24 +181,6 @@ namespace UnityEngine
 				received |= Engine.DeliverMessage(t.m_GameObject, methodName, value);
 			if (!received && options == SendMessageOptions.RequireReceiver)
 				Debug.LogError("SendMessage " + methodName + " has no receiver!");
-		}
-
-		public void BroadcastMessage(string methodName) { BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, object parameter) { BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver); }
-		public void BroadcastMessage(string methodName, SendMessageOptions options) { BroadcastMessage(methodName, null, options); }
-		public void BroadcastMessage(string methodName, object parameter, SendMessageOptions options)
-		{
-			bool received = Broadcast(this, methodName, parameter);
-			if (!received && options == SendMessageOptions.RequireReceiver)
-				Debug.LogError("BroadcastMessage " + methodName + " has no receiver!");
-		}
-
-		static bool Broadcast(GameObject go, string methodName, object parameter)
-		{
-			bool received = Engine.DeliverMessage(go, methodName, parameter);
-			foreach (Transform child in go.m_Transform.m_Children.ToArray())
-				received |= Broadcast(child.m_GameObject, methodName, parameter);
-			return received;
 		}
 
 		// ---- lookup ----

@@ -162,37 +162,6 @@ namespace UnityEngine
 		}
 		public static Quaternion Euler(Vector3 euler) { return Euler(euler.x, euler.y, euler.z); }
 
-		public Vector3 eulerAngles
-		{
-			get
-			{
-				// Inverse of Euler(): rotation matrix elements for the order Y * X * Z.
-				float m12 = 2f * (y * z - w * x);
-				float sx = Mathf.Clamp(-m12, -1f, 1f);
-				float ex = (float)Math.Asin(sx);
-				float ey, ez;
-				if (Math.Abs(sx) < 0.9999f)
-				{
-					ey = (float)Math.Atan2(2f * (x * z + w * y), 1f - 2f * (x * x + y * y));
-					ez = (float)Math.Atan2(2f * (x * y + w * z), 1f - 2f * (x * x + z * z));
-				}
-				else
-				{
-					ey = (float)Math.Atan2(-2f * (x * z - w * y), 1f - 2f * (y * y + z * z));
-					ez = 0f;
-				}
-				return new Vector3(Wrap(ex * Mathf.Rad2Deg), Wrap(ey * Mathf.Rad2Deg), Wrap(ez * Mathf.Rad2Deg));
-			}
-			set { this = Euler(value); }
-		}
-
-		static float Wrap(float angle)
-		{
-			angle %= 360f;
-			if (angle < 0f) angle += 360f;
-			return angle;
-		}
-
 		public static Quaternion Inverse(Quaternion q)
 		{
 			float n = q.x * q.x + q.y * q.y + q.z * q.z + q.w * q.w;
@@ -374,7 +343,6 @@ namespace UnityEngine
 
 		public Vector3 center { get { return m_Center; } set { m_Center = value; } }
 		public Vector3 size { get { return m_Extents * 2f; } set { m_Extents = value * 0.5f; } }
-		public Vector3 extents { get { return m_Extents; } set { m_Extents = value; } }
 		public Vector3 min { get { return m_Center - m_Extents; } }
 		public Vector3 max { get { return m_Center + m_Extents; } }
 
@@ -401,7 +369,6 @@ namespace UnityEngine
 
 	public struct Mathf
 	{
-		public const float PI = 3.14159274f;
 		public const float Deg2Rad = 0.0174532924f;
 		public const float Rad2Deg = 57.29578f;
 
@@ -433,15 +400,6 @@ namespace UnityEngine
 	public sealed class Random
 	{
 		static System.Random rng = new System.Random();
-		static int m_Seed;
-
-		public static int seed
-		{
-			get { return m_Seed; }
-			set { m_Seed = value; rng = new System.Random(value); }
-		}
-
-		public static float value { get { return (float)rng.NextDouble(); } }
 
 		// max is excluded for ints (min comes back when max <= min).
 		public static float Range(float min, float max) { return min + (max - min) * (float)rng.NextDouble(); }

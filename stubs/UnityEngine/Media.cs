@@ -99,13 +99,8 @@ namespace UnityEngine
 		public IEnumerator GetEnumerator() { return m_States.ToArray().GetEnumerator(); }
 	}
 
-	public class RuntimeAnimatorController : Object
-	{
-	}
-
 	public sealed class Animator : Behaviour
 	{
-		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
 		public string playingState { get; private set; }
 
 		public void Play(string stateName) { playingState = stateName; }
@@ -187,28 +182,6 @@ namespace UnityEngine
 		public float pixelHeight { get { return pixelRect.height; } }
 		public float aspect { get { return pixelHeight > 0f ? pixelWidth / pixelHeight : 1f; } }
 
-		// The camera with tag "MainCamera" that is enabled on an active object.
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in allCameras)
-					if (c.gameObject.CompareTag("MainCamera")) return c;
-				return null;
-			}
-		}
-
-		public static Camera[] allCameras
-		{
-			get
-			{
-				List<Camera> found = new List<Camera>();
-				foreach (Object o in FindObjectsOfType(typeof(Camera)))
-					if (((Camera)o).enabled) found.Add((Camera)o);
-				return found.ToArray();
-			}
-		}
-
 		float HalfHeightAt(float z) { return orthographic ? orthographicSize : z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad); }
 
 		public Vector3 WorldToViewportPoint(Vector3 position)
@@ -259,12 +232,6 @@ namespace UnityEngine
 		public Renderer() { enabled = true; }
 
 		public bool enabled { get; set; }
-
-		public Material sharedMaterial
-		{
-			get { return m_SharedMaterial; }
-			set { m_SharedMaterial = value; m_Instanced = false; }
-		}
 
 		// Like Unity, the first read makes this renderer its own copy of the shared material.
 		public Material material

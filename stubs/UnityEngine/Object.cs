@@ -33,8 +33,6 @@ namespace UnityEngine
 
 		public HideFlags hideFlags { get; set; }
 
-		public int GetInstanceID() { return m_InstanceID; }
-
 		// A fresh identity for a copy made by MemberwiseClone.
 		internal void ResetObjectState()
 		{
@@ -77,7 +75,6 @@ namespace UnityEngine
 			Engine.ScheduleDestroy(obj, t);
 		}
 		public static void DestroyImmediate(Object obj) { Engine.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { Engine.DestroyNow(obj); }
 
 		public static void DontDestroyOnLoad(Object target)
 		{
@@ -118,8 +115,6 @@ namespace UnityEngine
 
 	public class UnityException : SystemException
 	{
-		public UnityException() : base("A Unity Runtime error occurred!") { }
 		public UnityException(string message) : base(message) { }
-		public UnityException(string message, Exception innerException) : base(message, innerException) { }
 	}
 }

@@ -26,30 +26,5 @@ namespace UnityEngine
 			}
 			return sb.ToString();
 		}
-
-		public static string UnEscapeURL(string s) { return UnEscapeURL(s, Encoding.UTF8); }
-
-		public static string UnEscapeURL(string s, Encoding e)
-		{
-			if (s == null) return null;
-			List<byte> bytes = new List<byte>();
-			for (int i = 0; i < s.Length; i++)
-			{
-				char c = s[i];
-				if (c == '+') bytes.Add((byte)' ');
-				else if (c == '%' && i + 2 < s.Length && Uri.IsHexDigit(s[i + 1]) && Uri.IsHexDigit(s[i + 2]))
-				{
-					bytes.Add(Convert.ToByte(s.Substring(i + 1, 2), 16));
-					i += 2;
-				}
-				else if (char.IsHighSurrogate(c) && i + 1 < s.Length)
-				{
-					bytes.AddRange(e.GetBytes(s.Substring(i, 2)));
-					i++;
-				}
-				else bytes.AddRange(e.GetBytes(c.ToString()));
-			}
-			return e.GetString(bytes.ToArray());
-		}
 	}
 }
