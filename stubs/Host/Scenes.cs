@@ -16,7 +16,7 @@ public static class Scenes
 		{ "login", new[] { ("ResourceDownloadPanel", typeof(ResourceDownloadPanel)), ("Panel2_SelectMethod", typeof(SelectLoginMethodPanel)),
 			("Panel3_NeptuneLogin", typeof(LoginPanel)), ("Panel4_Register", typeof(RegisterPanel)), ("Panel5_FindPassword", typeof(FindPasswordPanel)),
 			("Panel6_Terms&Conditions", typeof(TermsConditionsPanel)), ("Panel7_InputCharacter", typeof(InputNicknamePanel)), ("Panel9_PopupNotice", typeof(PopupBanner)) } },
-		{ "main", new[] { ("RewardPanel", typeof(RewardPanel)), ("UIPanel", typeof(MainPanel)), ("NoticePanel", typeof(NoticePanel)) } },
+		{ "main", new[] { ("RewardPanel", typeof(RewardPanel)), ("UIPanel", typeof(MainPanel)), ("NoticePanel", typeof(NoticePanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "theme", new[] { ("ThemePanel", typeof(ThemePanel)) } },
 		{ "stage", new[] { ("StagePanel", typeof(StagePanel)), ("StageReadyPanel", typeof(StageReadyPanel)), ("CombatDeckSelectPanel", typeof(CombatDeckSelectPanel)) } },
 		{ "loading", new[] { ("LoadingPanel", typeof(LoadingPanel)) } },
@@ -84,6 +84,7 @@ public static class Scenes
 		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonRecord.rankBarPrefab", new[] { typeof(EssenceDungeonRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonManager.essenceEffect", new[] { typeof(ED_GainEssenceEffect) } },
+		{ "SocialFeed.socialFeedItemPrefab", new[] { typeof(SocialFeedItem) } },
 	};
 
 	/// <summary>The components that sit on the same object as a wired one in the scene files, by
@@ -292,9 +293,12 @@ public static class Scenes
 				if (typeof(PanelBase).IsAssignableFrom(field.FieldType) && field.GetValue(panel) == null)
 					field.SetValue(panel, panelRoot.GetComponentsInChildren(field.FieldType, true).FirstOrDefault());
 
-		// The daily event banner placed in the main scene.
+		// The daily event banner and the social feed placed in the main scene.
 		if (scene == "main")
+		{
 			Wire(Child(root, "DailyEventBanner").AddComponent<DailyEventBanner>(), 0);
+			Wire(Child(root, "SocialFeed").AddComponent<SocialFeed>(), 0);
+		}
 
 		GameObject popupRoot = Child(root, "Popup");
 		foreach (var (name, type) in popups)

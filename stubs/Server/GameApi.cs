@@ -168,11 +168,14 @@ namespace StandIn.Server
 
 		static void Pay(Call c, JsonData product, int count)
 		{
-			string moneyType = (string)product["priceMoneyType"];
-			int price = (int)product["price"] * count;
-			if (!GameState.HasMoney(c.Account, moneyType, price))
+			Charge(c, (string)product["priceMoneyType"], (int)product["price"] * count);
+		}
+
+		static void Charge(Call c, string moneyType, int amount)
+		{
+			if (!GameState.HasMoney(c.Account, moneyType, amount))
 				throw new ApiError(800, "NOT_ENOUGH_MONEY");
-			GameState.AddMoney(c.Account, moneyType, -price);
+			GameState.AddMoney(c.Account, moneyType, -amount);
 		}
 
 		static JsonData LoginResult(JsonData account)
@@ -202,15 +205,14 @@ namespace StandIn.Server
 
 		static JsonData Home(Call c, JsonData reward)
 		{
-			var notice = Json.J("num", 1, "title", "Welcome", "content", "The stand-in server is running.",
-				"url", null, "createDtm", Json.Now(), "confirmed", false);
+			JsonData notices = c.State.Notices();
 			return Json.J(
-				"playerDailyReward", reward, "notices", Json.List(notice), "newNotice", true, "newMonster", false,
-				"gatcharEvent", false, "shopEvent", false, "themeEvent", false, "remainDailyMissionCount", 0,
+				"playerDailyReward", reward, "notices", notices, "newNotice", notices.Count > 0, "newMonster", false,
+				"gatcharEvent", false, "shopEvent", false, "themeEvent", false, "remainDailyMissionCount", (int)c.Account["dailyMission"]["remainMissionCount"],
 				"newCollectionMonster", false, "newArrivalMail", c.Account.ContainsKey("mailbox") && c.Account["mailbox"].Count > 0, "emergencyDailyMission", false, "yardFull", false,
 				"playableTheme", c.State.Theme(c.Account, (int)c.Player["recentThemeNum"]), "stageNum", (int)c.Player["recentStageNum"],
 				"newRecommenderCompensation", false, "approchAchievement", false, "onTimeEventReward", false,
-				"essenceDungeonPlayCount", 3, "hole", c.State.Hole(),
+				"essenceDungeonPlayCount", (int)c.Account["essenceDungeon"]["playCount"], "hole", c.State.Hole(),
 				"tierUpComplete", false, "reviveEnable", false, "reviveCost", Json.List(), "reincarnation", false);
 		}
 
@@ -583,6 +585,40 @@ namespace StandIn.Server
 			c.Changed("insertBaits", added);
 		}
 
+		/// <summary>The fee table of grow and upgrade (InventoryFee, Model/InventoryFee.cs).</summary>
+		static JsonData InventoryFee()
+		{
+			return Json.J(
+				"growBaseFee", 10, "growMoneyType", "ESSENCE",
+				"normalUpgradeFee", Json.J("R1", 100, "R2", 200, "R3", 300, "R4", 400, "R5", 500), "normalUpgradeMoneyType", "ESSENCE",
+				"premiumUpgradeBaseFee", Json.J("R1", Json.J("D", 10, "C", 10, "B", 10, "A", 10, "S", 10), "R2", Json.J("D", 20, "C", 20, "B", 20, "A", 20, "S", 20),
+					"R3", Json.J("D", 30, "C", 30, "B", 30, "A", 30, "S", 30), "R4", Json.J("D", 40, "C", 40, "B", 40, "A", 40, "S", 40),
+					"R5", Json.J("D", 50, "C", 50, "B", 50, "A", 50, "S", 50)),
+				"premiumUpgradeSubtractionFee", Json.J("R1", 1, "R2", 2, "R3", 3, "R4", 4, "R5", 5),
+				"premiumUpgradeBonusRate", Json.J("D", 0, "C", 5, "B", 10, "A", 15, "S", 20), "premiumUpgradeMoneyType", "NEP");
+		}
+
+		// The grades from the lowest up; "R" names grade B.
+		static readonly string[] Grades = { "D", "C", "B", "A", "S" };
+
+		static string Grade(JsonData monster)
+		{
+			return (string)monster["monsterGrade"] == "R" ? "B" : (string)monster["monsterGrade"];
+		}
+
+		/// <summary>The source monsters of a grow or upgrade.</summary>
+		static List<JsonData> Sources(Call c)
+		{
+			var sources = new List<JsonData>();
+			foreach (long num in c.Longs("sourcePlayerMonsterNums"))
+				sources.Add(Item(c.Account["monsters"], "playerMonsterNum", num));
+			return sources;
+		}
+
+		// The fee to take a gem out, by gem level 1 to 8 (Gem.gemRemoveInfo), and the price of a gem sold.
+		static readonly int[] GemRemoveFees = { 200, 400, 1000, 2000, 50, 100, 170, 250 };
+		const int GemSellPrice = 50;
+
 		static void RemoveMonster(Call c, long playerMonsterNum)
 		{
 			JsonData monster = Item(c.Account["monsters"], "playerMonsterNum", playerMonsterNum);
@@ -728,8 +764,8 @@ namespace StandIn.Server
 				((IDictionary)c.Account).Remove("gcmKey");
 				return null;
 			});
-			On("GetFeedList", c => Json.List());
-			On("GetFeedMonsterInfo", c => c.State.Monster(1, null, 0));
+			On("GetFeedList", c => c.State.Feeds());
+			On("GetFeedMonsterInfo", c => c.State.Monster((int)Item(c.State.Feeds(), "feedListNum", c.Int("feedListNum"))["monsterNum"], null, 0));
 			On("GetConfiguration", c =>
 			{
 				JsonData push = c.Account["push"];
@@ -772,14 +808,7 @@ namespace StandIn.Server
 					m["newCollected"] = false;
 				return null;
 			});
-			On("GetInventoryFee", c => Json.J(
-				"growBaseFee", 10, "growMoneyType", "TUNE",
-				"normalUpgradeFee", Json.J("R1", 100, "R2", 200, "R3", 300, "R4", 400, "R5", 500), "normalUpgradeMoneyType", "TUNE",
-				"premiumUpgradeBaseFee", Json.J("R1", Json.J("D", 10, "C", 10, "B", 10, "A", 10, "S", 10), "R2", Json.J("D", 20, "C", 20, "B", 20, "A", 20, "S", 20),
-					"R3", Json.J("D", 30, "C", 30, "B", 30, "A", 30, "S", 30), "R4", Json.J("D", 40, "C", 40, "B", 40, "A", 40, "S", 40),
-					"R5", Json.J("D", 50, "C", 50, "B", 50, "A", 50, "S", 50)),
-				"premiumUpgradeSubtractionFee", Json.J("R1", 1, "R2", 2, "R3", 3, "R4", 4, "R5", 5),
-				"premiumUpgradeBonusRate", Json.J("D", 0, "C", 5, "B", 10, "A", 15, "S", 20), "premiumUpgradeMoneyType", "NEP"));
+			On("GetInventoryFee", c => InventoryFee());
 			On("GetCollectionList", c => c.State.Collection(c.Account));
 			On("GetMonsterCollectionInformation", c => c.State.CollectionData(c.Int("monsterNum"), false));
 			On("SellMonster", c =>
@@ -805,15 +834,46 @@ namespace StandIn.Server
 				return Json.J("baitNum", (int)bait["baitNum"], "moneyType", (string)bait["sellMoneyType"], "sellPrice", (int)bait["sellPrice"],
 					"sellAmount", amount, "totalPrice", total);
 			});
-			// Grow and upgrade use up the source monsters; the target stays as it is (no rules here).
+			// Grow and upgrade take the fee of the fee table and use up the source monsters: grow adds
+			// their xp to the target, upgrade raises its grade by one.
 			On("GrowMonster", c =>
 			{
-				foreach (long num in c.Longs("sourcePlayerMonsterNums"))
-					RemoveMonster(c, num);
-				c.Changed("modifyMonsters", Item(c.Account["monsters"], "playerMonsterNum", c.Long("targetPlayerMonsterNum")));
+				JsonData fee = InventoryFee(), target = Item(c.Account["monsters"], "playerMonsterNum", c.Long("targetPlayerMonsterNum"));
+				List<JsonData> sources = Sources(c);
+				Charge(c, (string)fee["growMoneyType"], (int)target["level"] * (int)fee["growBaseFee"] * sources.Count);
+				int xp = (int)target["xp"];
+				foreach (JsonData source in sources)
+				{
+					xp += (int)source["sacrificeXp"];
+					RemoveMonster(c, (long)source["playerMonsterNum"]);
+				}
+				GameState.SetMonsterXp(target, xp);
+				c.Changed("modifyMonsters", target);
 				return true;
 			});
-			On("UpgradeMonster", c => Methods["GrowMonster"](c));
+			On("UpgradeMonster", c =>
+			{
+				JsonData fee = InventoryFee(), target = Item(c.Account["monsters"], "playerMonsterNum", c.Long("targetPlayerMonsterNum"));
+				List<JsonData> sources = Sources(c);
+				string rarity = (string)target["monsterRarity"], grade = Grade(target);
+				int cost = (int)fee["normalUpgradeFee"][rarity] * sources.Count;
+				if (c.Bool("premium"))
+				{
+					int subtraction = 0, bonusRate = 100;
+					foreach (JsonData source in sources)
+					{
+						subtraction += (int)fee["premiumUpgradeSubtractionFee"][(string)source["monsterRarity"]];
+						bonusRate += (int)fee["premiumUpgradeBonusRate"][Grade(source)];
+					}
+					cost = Math.Max(0, (int)Math.Floor((int)fee["premiumUpgradeBaseFee"][rarity][grade] - (float)subtraction * bonusRate / 100));
+				}
+				Charge(c, (string)fee[c.Bool("premium") ? "premiumUpgradeMoneyType" : "normalUpgradeMoneyType"], cost);
+				foreach (JsonData source in sources)
+					RemoveMonster(c, (long)source["playerMonsterNum"]);
+				target["monsterGrade"] = Grades[Math.Min(Grades.Length - 1, Array.IndexOf(Grades, grade) + 1)];
+				c.Changed("modifyMonsters", target);
+				return true;
+			});
 			On("ExtendInventory", c =>
 			{
 				if (!GameState.HasMoney(c.Account, "NEP", 50))
@@ -874,14 +934,23 @@ namespace StandIn.Server
 				c.Changed("modifyGems", gem);
 				return true;
 			});
-			On("GemUninstall", c => Methods["GemInstall"](c));
+			// Taking a gem out costs the fee of its level (Gem.gemRemoveInfo): essence up to level 4, then NEP.
+			On("GemUninstall", c =>
+			{
+				int level = (int)Item(c.Account["gems"], "playerGemNum", c.Long("playerGemNum"))["gemLevel"];
+				Charge(c, level <= 4 ? "ESSENCE" : "NEP", GemRemoveFees[level - 1]);
+				return Methods["GemInstall"](c);
+			});
+			// Each gem sold pays 50 tune, up to the player's most tune (GemInventory.SellGem).
 			On("SellGem", c =>
 			{
-				foreach (long num in c.Longs("playerGemNums"))
+				List<long> nums = c.Longs("playerGemNums");
+				foreach (long num in nums)
 				{
 					((IList)c.Account["gems"]).Remove(Item(c.Account["gems"], "playerGemNum", num));
 					c.Changed("deleteGemNums", num);
 				}
+				GameState.AddMoney(c.Account, "TUNE", Math.Max(0, Math.Min(GemSellPrice * nums.Count, (int)c.Player["maxTune"] - (int)c.Player["tune"])));
 				return null;
 			});
 
@@ -1005,22 +1074,23 @@ namespace StandIn.Server
 			On("ChargeEssence", c => Methods["ChargeTune"](c));
 			On("ChargeNep", c => { throw new ApiError(800, "PAYMENT_NOT_VERIFIED"); });
 			On("ChargeNepNew", c => { throw new ApiError(800, "PAYMENT_NOT_VERIFIED"); });
-			On("GetBaitShopList", c => Json.List(c.State.BaitProduct(1)));
-			On("PurchaseBait", c =>
-			{
-				JsonData product = c.State.Product(401);
-				Pay(c, product, 1);
-				AddBaits(c, 1, (int)product["baitAmount"]);
-				return true;
-			});
+			On("GetBaitShopList", c => Json.List(c.State.BaitProduct(c.Account, 1), c.State.BaitProduct(c.Account, 2)));
+			// A product's goods: the baits it sells, else its amount of the money of its shop.
 			On("PurchaseProducts", c =>
 			{
-				JsonData product = c.State.Product(c.Int("productNum"));
+				int productNum = c.Int("productNum"), baitNum;
+				JsonData product = c.State.Product(productNum);
 				Pay(c, product, 1);
-				AddBaits(c, 1, (int)product["moneyAmount"]);
-				return Json.List(Json.J("resultBait", c.State.Bait(1, (int)product["moneyAmount"]), "resultMoneyAmount", 0,
-					"resultBaitAmount", (int)product["moneyAmount"]));
+				if (!GameState.ProductBaits.TryGetValue(productNum, out baitNum))
+				{
+					GameState.AddMoney(c.Account, (string)product["shopType"], (int)product["moneyAmount"]);
+					return Json.List(Json.J("resultMoneyType", (string)product["shopType"], "resultMoneyAmount", (int)product["moneyAmount"], "resultBaitAmount", 0));
+				}
+				AddBaits(c, baitNum, (int)product["baitAmount"]);
+				return Json.List(Json.J("resultBait", c.State.Bait(baitNum, (int)product["baitAmount"]), "resultMoneyAmount", 0,
+					"resultBaitAmount", (int)product["baitAmount"]));
 			});
+			On("PurchaseBait", c => Methods["PurchaseProducts"](c) != null);
 			On("GetGachaFee", c => Json.J("normalGatchars", c.State.Product(301), "betterGatchars", Json.List(c.State.Product(302)),
 				"bestGatchars", Json.List(c.State.Product(303)), "gemGatchars", Json.List(c.State.Product(304))));
 			On("DoNormalGacha", c =>

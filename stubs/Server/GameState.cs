@@ -274,10 +274,12 @@ namespace StandIn.Server
 				account["player"][field] = (int)account["player"][field] + amount;
 		}
 
+		/// <summary>Whether the player holds the amount; never for a money the player does not hold
+		/// (real money, which only the store takes).</summary>
 		public static bool HasMoney(JsonData account, string moneyType, int amount)
 		{
 			string field = MoneyField(moneyType);
-			return field == null || (int)account["player"][field] >= amount;
+			return field != null && (int)account["player"][field] >= amount;
 		}
 
 		static string MoneyField(string moneyType)
@@ -313,7 +315,7 @@ namespace StandIn.Server
 				"monsterRarity", (string)s[2], "deckCost", 5, "level", 1, "monsterType", (string)s[4],
 				"sellPrice", 100, "sellMoneyType", "TUNE", "newCollected", false, "monsterPhaseDatas", Json.List(),
 				"growable", true, "sacrificeXp", 10, "upgradable", true, "mixable", false,
-				"levelXp", 0, "levelupRemainXp", 50, "levelupProgressRate", 0,
+				"levelXp", 0, "levelupRemainXp", MonsterLevelXp, "levelupProgressRate", 0,
 				"monsterStat", Stat((int)s[5], (int)s[6]), "maxLevelByGrade", 20, "maxLevelByRarity", 30,
 				"monsterName", (string)s[1], "monsterStory", "A " + (string)s[1] + ".",
 				"combatSkillNum", 0, "workerSkillNum", 0, "combatSkills", Json.List(), "workerSkills", Json.List(),
@@ -322,6 +324,21 @@ namespace StandIn.Server
 				"monsterDecks", deckType == null ? Json.List() : Json.List(Json.J("deckType", deckType, "deckNum", deckNum)),
 				"imgUrl", ImageUrl + "monster" + (int)s[0] + ".png", "awakenImgUrl", ImageUrl + "monster" + (int)s[0] + "a.png",
 				"gemFirst", 0L, "gemSecond", 0L, "gemSkill", 0L, "gemSkillKind", "NONE");
+		}
+
+		/// <summary>The xp a monster level takes.</summary>
+		public const int MonsterLevelXp = 50;
+
+		/// <summary>Sets a monster's xp and the level it makes, up to the level its grade allows.</summary>
+		public static void SetMonsterXp(JsonData monster, int xp)
+		{
+			int level = Math.Min(1 + xp / MonsterLevelXp, (int)monster["maxLevelByGrade"]);
+			int levelXp = xp - (level - 1) * MonsterLevelXp;
+			monster["xp"] = xp;
+			monster["level"] = level;
+			monster["levelXp"] = levelXp;
+			monster["levelupRemainXp"] = Math.Max(0, MonsterLevelXp - levelXp);
+			monster["levelupProgressRate"] = Math.Min(100, levelXp * 100 / MonsterLevelXp);
 		}
 
 		/// <summary>A MonsterCollectionData (Model/CollectionInfo.cs) of the species.</summary>
@@ -414,6 +431,23 @@ namespace StandIn.Server
 			return Data.ContainsKey("hole") ? Data["hole"] : Json.J("leftSeconds", 0, "open", false, "timeLastUpdated", 0.0);
 		}
 
+		/// <summary>The notices of the home screen, newest first: a welcome one until others are put there.</summary>
+		public JsonData Notices()
+		{
+			if (!Data.ContainsKey("notices"))
+				Data["notices"] = Json.List(Json.J("num", 1, "title", "Welcome", "content", "The stand-in server is running.",
+					"url", null, "createDtm", Json.Now(), "confirmed", false));
+			return Data["notices"];
+		}
+
+		/// <summary>The entries of the social feed (Model/Feeds.cs): none until put there.</summary>
+		public JsonData Feeds()
+		{
+			if (!Data.ContainsKey("feeds"))
+				Data["feeds"] = Json.List();
+			return Data["feeds"];
+		}
+
 		/// <summary>A Theme (Model/Theme.cs) with the open state of its stages.</summary>
 		public JsonData Theme(JsonData account, int themeNum)
 		{
@@ -457,7 +491,7 @@ namespace StandIn.Server
 				"stageBestScore", result == null ? 0 : (int)result["bestScore"], "bestScorePlayerNickname", (string)account["player"]["nickname"],
 				"playerBestScore", result == null ? 0 : (int)result["bestScore"],
 				"stageAppearMonsters", Json.List(CollectionData(monsterNum, false), CollectionData(monsterNum + 1, false)),
-				"baitProducts", Json.List(BaitProduct(1)),
+				"baitProducts", Json.List(BaitProduct(account, 1)),
 				"powerElixirPrice", 100, "powerElixirMoneyType", "TUNE", "hpElixirPrice", 100, "hpElixirMoneyType", "TUNE",
 				"shieldMasterPrice", 5, "shieldMasterMoneyType", "NEP", "timeElixirPrice", 5, "timeElixirMoneyType", "NEP",
 				"qualifyMonsterName", (string)SpeciesOf(monsterNum)[1], "dailyEvent", false, "isHardMode", hard,
@@ -500,30 +534,43 @@ namespace StandIn.Server
 			new object[] { 303, "Best gacha", 100, "NEP", 1, "GATCHAR", false },
 			new object[] { 304, "Gem gacha", 300, "ESSENCE", 1, "GEM_GATCHAR", false },
 			new object[] { 401, "Bait x3", 50, "TUNE", 3, "BAIT", false },
+			new object[] { 402, "Bait 2 x3", 80, "TUNE", 3, "BAIT", false },
 			new object[] { 501, "Special offer", 50, "NEP", 3, "ADVICE", false },
 		};
 
-		/// <summary>A Product (Model/Product.cs); unknown numbers fall back to the first product.</summary>
+		/// <summary>The bait that a product sells (its baitAmount of it), by product number.</summary>
+		public static readonly Dictionary<int, int> ProductBaits = new Dictionary<int, int> { { 401, 1 }, { 402, 2 }, { 501, 1 } };
+
+		/// <summary>A Product (Model/Product.cs); an unknown number is refused.</summary>
 		public JsonData Product(int productNum)
 		{
-			object[] p = Products[0];
+			object[] p = null;
 			foreach (object[] candidate in Products)
 				if ((int)candidate[0] == productNum) p = candidate;
+			if (p == null)
+				throw new ApiError(800, "NO_SUCH_PRODUCT");
 			return Json.J(
 				"productNum", (int)p[0], "name", (string)p[1], "description", (string)p[1], "imgUrl", ImageUrl + "product" + (int)p[0] + ".png",
 				"imgWidth", 1, "imgHeight", 1, "price", (int)p[2], "originalPrice", (int)p[2], "priceMoneyType", (string)p[3],
 				"discountRate", 0.0, "bonusRate", 0.0, "bonusAmount", 0, "eventFlag", false, "amount", (int)p[4],
-				"moneyAmount", (int)p[4], "baitAmount", (string)p[5] == "BAIT" ? (int)p[4] : 0, "shopType", (string)p[5],
+				"moneyAmount", (int)p[4], "baitAmount", ProductBaits.ContainsKey((int)p[0]) ? (int)p[4] : 0, "shopType", (string)p[5],
 				"iap", (bool)p[6], "iapAppId", "", "iapProductId", (bool)p[6] ? "nep" + (int)p[0] : "");
 		}
 
-		/// <summary>A BaitProduct (Model/BaitProduct.cs) selling the bait for tune.</summary>
-		public JsonData BaitProduct(int baitNum)
+		/// <summary>A BaitProduct (Model/BaitProduct.cs) selling the bait in the bait shop, with the
+		/// amount of it the player holds.</summary>
+		public JsonData BaitProduct(JsonData account, int baitNum)
 		{
+			var products = Json.List();
+			foreach (object[] p in Products)
+				if ((string)p[5] == "BAIT" && ProductBaits[(int)p[0]] == baitNum) products.Add(Product((int)p[0]));
+			int amount = 0;
+			foreach (JsonData bait in account["baits"])
+				if ((int)bait["baitNum"] == baitNum) amount += (int)bait["amount"];
 			return Json.J(
 				"baitNum", baitNum, "baitType", "THEME", "baitName", "Bait " + baitNum, "baitDescription", "Draws the monsters of theme 1.",
-				"effectiveMonster", CollectionData(1, false), "products", Json.List(Product(401)),
-				"effectiveStages", Json.List(ThemeStageInfo(1)), "amount", 3, "baitShowType", "THEME", "shopBait", true);
+				"effectiveMonster", CollectionData(1, false), "products", products,
+				"effectiveStages", Json.List(ThemeStageInfo(1)), "amount", amount, "baitShowType", "THEME", "shopBait", true);
 		}
 	}
 }

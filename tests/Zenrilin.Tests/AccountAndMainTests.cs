@@ -217,6 +217,11 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
+				// The counters of the day's plays left come from the player's own record.
+				Account(game)["player"]["level"] = 7;
+				Account(game)["dailyMission"]["remainMissionCount"] = 2;
+				Account(game)["essenceDungeon"]["playCount"] = 1;
+				LogInAgain(game);
 				var notices = Assert.IsType<NoticePanel>(Game.Panel);
 				var main = (MainPanel)Manager.GetPanel("UIPanel");
 				Assert.Equal((string)Account(game)["player"]["nickname"], main.playerInfoPanel.id.text);
@@ -225,9 +230,28 @@ namespace Zenrilin.Tests
 				notices.OnBackButtonPressed();
 				Assert.Same(main, Game.Panel);
 				Assert.True(Wait(() => main.buttonGroup.notice.newTag.activeSelf));
+				Assert.True(Wait(() => main.buttonGroup.dailyMission.counterLabel.text == "2/3"));
+				Assert.Equal("1/3", main.buttonGroup.essenceDungeon.counterLabel.text);
 				GameObject.Find("IAPobject").SendMessage("onRegistered", "push-key-1");
 				Assert.True(Wait(() => Account(game).ContainsKey("gcmKey")));
 				Assert.Equal("push-key-1", (string)Account(game)["gcmKey"]);
+			}
+		}
+
+		[Fact]
+		public void AFeedEntryShowsOnMainAndOpensItsOwnMonster()
+		{
+			using (var game = new Game())
+			{
+				game.Server.State.Feeds().Add(Json.J("feedListNum", 5, "playerNum", 2, "monsterNum", 6, "feedType", "GET", "comment", "Bora caught Comet"));
+				game.LogIn();
+				SocialFeedItem item = null;
+				Assert.True(Wait(() => (item = UnityEngine.Object.FindObjectOfType<SocialFeedItem>()) != null));
+				Assert.Equal("Bora caught Comet", item.feedLabel.text);
+
+				item.SendMessage("OnClickItem");
+				Assert.True(Wait(() => Game.Panel is MonsterInfoPanel));
+				Assert.Equal("Comet", ((MonsterInfoPanel)Game.Panel).Monster.monsterName);
 			}
 		}
 
@@ -237,13 +261,15 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
+				game.Server.State.Data["notices"] = Json.List(Json.J("num", 2, "title", "Maintenance", "content", "Tonight.", "createDtm", 0L, "confirmed", false),
+					game.Server.State.Notices()[0]);
 				var board = game.GoTo<NoticePanel>("notice");
-				Assert.True(Wait(() => board.noticeCountLabel.text == "0 [ffffff]/ 1"));
+				Assert.True(Wait(() => board.noticeCountLabel.text == "0 [ffffff]/ 2"));
 				Assert.True(board.moreNoticeButton.activeSelf);
 				board.SendMessage("OnClickMore");
 				Assert.True(Wait(() => Message() == "LAST_ARTICLE"));
 				Assert.False(board.moreNoticeButton.activeSelf);
-				Assert.Equal("0 [ffffff]/ 1", board.noticeCountLabel.text);
+				Assert.Equal("0 [ffffff]/ 2", board.noticeCountLabel.text);
 			}
 		}
 
@@ -434,8 +460,11 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				// The server let the session run out; only the 10-minute check asks.
-				if (minutes < 100)
+				bool asked = false;
+				game.Server.Log = line => asked |= line.Contains("/CheckSID");
+				// The server let the session run out; only the 10-minute check asks (after a short
+				// pause it stays, as the main screen's feed asks the server too).
+				if (minutes >= 10 && minutes < 100)
 					Account(game)["sid"] = GameState.NewSid();
 				Engine.ApplicationPause(true);
 				// The pause is timed with the wall clock: its start is set back as if the minutes had passed.
@@ -443,6 +472,7 @@ namespace Zenrilin.Tests
 				Engine.ApplicationPause(false);
 				game.Run(() => Application.loadedLevelName != "main", 2f);
 				Assert.Equal(scene, Application.loadedLevelName);
+				Assert.Equal(minutes >= 10 && minutes < 100, asked);
 			}
 		}
 

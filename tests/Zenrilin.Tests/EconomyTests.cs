@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -100,6 +101,7 @@ namespace Zenrilin.Tests
 				Assert.True(Wait(() => !Shown("NepPopup")));
 				Assert.Equal(500, (int)Player(game)["nep"]);
 				Assert.Equal(500, SessionUtil.FindPlayer().nep);
+				Assert.Equal(new[] { 1100, 500, 3 }, new[] { (int)Player(game)["tune"], (int)Player(game)["essence"], (int)Account(game)["baits"][0]["amount"] });
 			}
 		}
 
@@ -136,6 +138,17 @@ namespace Zenrilin.Tests
 
 				Manager.Popup("CommonPopup").OnClickOk();
 				Assert.Equal("6", card.Amount.text);
+
+				// The second bait, not held yet, lands under its own number.
+				BaitCard second = shop.BaitListTheme.Grid.GetComponentsInChildren<BaitCard>()[1];
+				Assert.Equal("0", second.Amount.text);
+				second.SendMessage("OnPress", true);
+				Assert.True(Wait(() => Find<ButtonBuyBait>(shop).product.productNum == 402));
+				Find<ButtonBuyBait>(shop).OnClickButton();
+				Manager.Popup("BuyBaitPopup").SendMessage("OnClickBuy");
+				Assert.True(Wait(() => InventoryData.Inventory.baits.Count == 2));
+				Assert.Equal(new[] { 6, 3 }, new[] { 1, 2 }.Select(n => InventoryData.Inventory.baits.Find(b => b.baitNum == n).amount));
+				Assert.Equal(970, (int)Player(game)["tune"]);
 			}
 		}
 

@@ -206,8 +206,9 @@ namespace Zenrilin.Tests
 			}
 		}
 
-		/// <summary>The grow scene from the inventory's grow button: Sprout, fed with Drizzle.</summary>
-		static GrowMonsterPanel GrowSproutWithDrizzle(Game game)
+		/// <summary>The grow scene from the inventory's grow button: Sprout, fed with Drizzle (and the
+		/// other free monsters).</summary>
+		static GrowMonsterPanel GrowSproutWithDrizzle(Game game, int sources = 1)
 		{
 			var inventory = game.GoTo<MonsterInventoryPanel>("inventory");
 			Tap(inventory.GridView.Items.Single(i => i.Monster.monsterName == "Sprout"));
@@ -219,25 +220,30 @@ namespace Zenrilin.Tests
 
 			grow.SendMessage("OnClickMultiSelect");
 			Pick(game, m => true);
-			Assert.True(game.Run(() => Game.Panel == grow && grow.SourceMonsters.Count == 1, 3f));
+			Assert.True(game.Run(() => Game.Panel == grow && grow.SourceMonsters.Count == sources, 3f));
 			Assert.Equal("Drizzle", grow.SourceMonsters[0].monsterName);
-			Assert.Equal("10", grow.CostLabel.text);
+			Assert.Equal((10 * sources).ToString(), grow.CostLabel.text);
 			return grow;
 		}
 
 		[Fact]
-		public void GrowFeedsTheChosenFreeMonsterToTheTarget()
+		public void GrowFeedsTheChosenFreeMonstersToTheTargetForItsFee()
 		{
 			using (var game = new Game())
 			{
 				game.LogIn();
-				GrowMonsterPanel grow = GrowSproutWithDrizzle(game);
-				long source = grow.SourceMonsters[0].playerMonsterNum;
+				Server(game, a => a["monsters"].Add(game.Server.State.Monster(2, null, 0)));
+				SceneManager.Instance.LoadInventoryObject();
+				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 5));
+				GrowMonsterPanel grow = GrowSproutWithDrizzle(game, 2);
+				long source = grow.SourceMonsters[0].playerMonsterNum, target = grow.TargetMonster.playerMonsterNum;
 
 				grow.SendMessage("OnClickGrow");
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 3));
 				Assert.False(Owns(game, source));
 				Assert.True(game.Run(() => grow.SourceMonsters.Count == 0, 3f));
+				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == target).xp == 20));
+				Assert.Equal(new[] { 20, 480 }, new[] { Server(game, a => (int)ServerMonster(a, target)["xp"]), SessionUtil.FindPlayer().essence });
 			}
 		}
 
@@ -291,6 +297,8 @@ namespace Zenrilin.Tests
 				upgrade.SendMessage("OnClickUpgrade");
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 4));
 				Assert.False(Owns(game, sprout));
+				Assert.True(game.Run(() => upgrade.TargetMonster.monsterGrade == MonsterGrade.C, 5f));
+				Assert.Equal(400, Server(game, a => (int)a["player"]["essence"]));
 			}
 		}
 
@@ -331,6 +339,16 @@ namespace Zenrilin.Tests
 				Assert.True(game.Run(() => Server(game, a => (long)ServerMonster(a, sprout.playerMonsterNum)["gemFirst"]) == gemNum));
 				Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Single(g => g.playerGemNum == gemNum).IsUsing));
 				Assert.Equal(gemNum, InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == sprout.playerMonsterNum).gemFirst);
+
+				// Taking it out again costs the essence of its level.
+				Assert.True(game.Run(() => Game.AtMain));
+				panel = game.GoTo<GemPanel>("gem", InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == sprout.playerMonsterNum));
+				panel.gemEquip.gemSlot1.SendMessage("OnClickGem");
+				Assert.True(panel.gemEquip.buttonEssence.gameObject.activeSelf);
+				panel.gemEquip.SendMessage("OnClickEquip");
+				Assert.True(game.Run(() => Server(game, a => (long)ServerMonster(a, sprout.playerMonsterNum)["gemFirst"]) == 0));
+				Assert.Equal(300, Server(game, a => (int)a["player"]["essence"]));
+				Assert.True(game.Run(() => SessionUtil.FindPlayer().essence == 300));
 			}
 		}
 
@@ -348,6 +366,7 @@ namespace Zenrilin.Tests
 				Assert.Equal("GEM_SELL_CONFIRM", Message);
 				Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Count == 1));
 				Assert.Equal(1, Server(game, a => a["gems"].Count));
+				Assert.Equal(1150, Server(game, a => (int)a["player"]["tune"]));
 				Assert.DoesNotContain(InventoryData.Inventory.playerGems, g => g.playerGemNum == selected);
 				Assert.True(game.Run(() => Gems(panel).Length == 1, 2f));
 			}
@@ -375,6 +394,7 @@ namespace Zenrilin.Tests
 
 				Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Count == 2));
 				Assert.Equal(2, Server(game, a => a["gems"].Count));
+				Assert.True(game.Run(() => SessionUtil.FindPlayer().tune == 1200));
 				Assert.Single(InventoryData.Inventory.playerGems, g => g.gemNum == 1);
 			}
 		}
