@@ -84,6 +84,7 @@ public static class Scenes
 		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonRecord.rankBarPrefab", new[] { typeof(EssenceDungeonRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonManager.essenceEffect", new[] { typeof(ED_GainEssenceEffect) } },
+		{ "NoticePanel.noticePanePrefab", new[] { typeof(NoticePane) } }, { "StageSelectPopup.itemPrefab", new[] { typeof(UIButtonMessage), typeof(UILabel) } },
 	};
 
 	/// <summary>The components that sit on the same object as a wired one in the scene files, by

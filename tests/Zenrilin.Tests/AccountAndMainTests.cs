@@ -240,6 +240,7 @@ namespace Zenrilin.Tests
 				var board = game.GoTo<NoticePanel>("notice");
 				Assert.True(Wait(() => board.noticeCountLabel.text == "0 [ffffff]/ 1"));
 				Assert.True(board.moreNoticeButton.activeSelf);
+				Assert.Equal("Welcome", board.table.GetComponentsInChildren<NoticePane>().Single().title.text);
 				board.SendMessage("OnClickMore");
 				Assert.True(Wait(() => Message() == "LAST_ARTICLE"));
 				Assert.False(board.moreNoticeButton.activeSelf);

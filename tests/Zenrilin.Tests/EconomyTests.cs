@@ -136,6 +136,15 @@ namespace Zenrilin.Tests
 
 				Manager.Popup("CommonPopup").OnClickOk();
 				Assert.Equal("6", card.Amount.text);
+
+				// The filter lists the stages of the player's theme; a stage filters the shop.
+				shop.SendMessage("OnClickFilter");
+				var filter = Manager.Popup<StageSelectPopup>("StageSelectPopup");
+				UIButtonMessage[] stages = filter.GetComponentsInChildren<UIButtonMessage>();
+				Assert.NotEmpty(stages);
+				stages[0].SendMessage("OnClick");
+				Assert.Equal(stages[0].GetComponent<UILabel>().text, shop.FilterLabel.text);
+				Assert.False(filter.gameObject.activeSelf);
 			}
 		}
 
