@@ -16,7 +16,7 @@ public static class Scenes
 		{ "login", new[] { ("ResourceDownloadPanel", typeof(ResourceDownloadPanel)), ("Panel2_SelectMethod", typeof(SelectLoginMethodPanel)),
 			("Panel3_NeptuneLogin", typeof(LoginPanel)), ("Panel4_Register", typeof(RegisterPanel)), ("Panel5_FindPassword", typeof(FindPasswordPanel)),
 			("Panel6_Terms&Conditions", typeof(TermsConditionsPanel)), ("Panel7_InputCharacter", typeof(InputNicknamePanel)), ("Panel9_PopupNotice", typeof(PopupBanner)) } },
-		{ "main", new[] { ("RewardPanel", typeof(RewardPanel)), ("UIPanel", typeof(MainPanel)), ("NoticePanel", typeof(NoticePanel)) } },
+		{ "main", new[] { ("RewardPanel", typeof(RewardPanel)), ("UIPanel", typeof(MainPanel)), ("NoticePanel", typeof(NoticePanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "theme", new[] { ("ThemePanel", typeof(ThemePanel)) } },
 		{ "stage", new[] { ("StagePanel", typeof(StagePanel)), ("StageReadyPanel", typeof(StageReadyPanel)), ("CombatDeckSelectPanel", typeof(CombatDeckSelectPanel)) } },
 		{ "loading", new[] { ("LoadingPanel", typeof(LoadingPanel)) } },
@@ -84,7 +84,8 @@ public static class Scenes
 		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonRecord.rankBarPrefab", new[] { typeof(EssenceDungeonRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonManager.essenceEffect", new[] { typeof(ED_GainEssenceEffect) } },
-		{ "NoticePanel.noticePanePrefab", new[] { typeof(NoticePane) } }, { "StageSelectPopup.itemPrefab", new[] { typeof(UIButtonMessage), typeof(UILabel) } },
+		{ "NoticePanel.noticePanePrefab", new[] { typeof(NoticePane) } }, { "SocialFeed.socialFeedItemPrefab", new[] { typeof(SocialFeedItem), typeof(TweenPosition) } },
+		{ "MonsterDeckInfo.CardPrefab", new[] { typeof(MonsterCard) } }, { "StageSelectPopup.itemPrefab", new[] { typeof(UIButtonMessage), typeof(UILabel) } },
 	};
 
 	/// <summary>The components that sit on the same object as a wired one in the scene files, by
@@ -192,7 +193,7 @@ public static class Scenes
 		{ "RaidReadyManager.monsterSprites", 3 }, { "RaidReadyManager.nepIcons", 3 }, { "RaidDamageSumPanel.damageLabels", 12 },
 		{ "RaidRewardPanel.rewardLineList", 16 }, { "RaidRewardPanel.verticalHighLight", 4 }, { "RaidRewardPanel.categoryHighlightlabels", 4 },
 		{ "RaidRewardLine.rewardByRateLabel", 4 }, { "RaidRewardLine.focusHighLight", 4 },
-		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
+		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipBanner.titleIcons", 2 }, { "MonsterDeckInfo.monsters", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
 	};
 
 	/// <summary>
@@ -293,9 +294,10 @@ public static class Scenes
 				if (typeof(PanelBase).IsAssignableFrom(field.FieldType) && field.GetValue(panel) == null)
 					field.SetValue(panel, panelRoot.GetComponentsInChildren(field.FieldType, true).FirstOrDefault());
 
-		// The daily event banner placed in the main scene.
+		// The daily event banner, the championship banner and the social feed placed in the main scene.
 		if (scene == "main")
-			Wire(Child(root, "DailyEventBanner").AddComponent<DailyEventBanner>(), 0);
+			foreach (Type type in new[] { typeof(DailyEventBanner), typeof(ChampionShipBanner), typeof(SocialFeed) })
+				Wire(Child(root, type.Name).AddComponent(type), 0);
 
 		GameObject popupRoot = Child(root, "Popup");
 		foreach (var (name, type) in popups)

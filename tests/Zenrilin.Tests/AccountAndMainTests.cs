@@ -220,6 +220,8 @@ namespace Zenrilin.Tests
 				var notices = Assert.IsType<NoticePanel>(Game.Panel);
 				var main = (MainPanel)Manager.GetPanel("UIPanel");
 				Assert.Equal((string)Account(game)["player"]["nickname"], main.playerInfoPanel.id.text);
+				Assert.Equal("1,380", main.monsterDeckInfo.hp.text);
+				Assert.Equal("15[cccccc]/30", main.monsterDeckInfo.costCounter.text);
 
 				Engine.Platform = RuntimePlatform.Android;
 				notices.OnBackButtonPressed();
@@ -228,6 +230,14 @@ namespace Zenrilin.Tests
 				GameObject.Find("IAPobject").SendMessage("onRegistered", "push-key-1");
 				Assert.True(Wait(() => Account(game).ContainsKey("gcmKey")));
 				Assert.Equal("push-key-1", (string)Account(game)["gcmKey"]);
+
+				// The feed polls the server; an entry it answers shows on main and opens its monster there.
+				var feed = UnityEngine.Object.FindObjectOfType<SocialFeed>();
+				feed.SendMessage("onLoadFeedComplete", new System.Collections.Generic.List<Feeds> { new Feeds { feedListNum = 1, monsterNum = 1, comment = "Caught" } });
+				Assert.True(Wait(() => feed.GetComponentInChildren<SocialFeedItem>() != null));
+				Assert.Equal("Caught", feed.GetComponentInChildren<SocialFeedItem>().feedLabel.text);
+				feed.GetComponentInChildren<SocialFeedItem>().SendMessage("OnClickItem");
+				Assert.True(Wait(() => Game.Panel is MonsterInfoPanel));
 			}
 		}
 

@@ -231,7 +231,7 @@ namespace Zenrilin.Tests
 				Ranked(bora, 5000);
 				Ranked(me, 3000);
 
-				SceneManager.Instance.GoToScene("championShip");
+				UnityEngine.Object.FindObjectOfType<ChampionShipBanner>().SendMessage("GoToChampionShip");
 				ChampionShipPanel panel = Next<ChampionShipPanel>(game, p => p.rankGrid.transform.childCount == 2);
 				ChampionShipRankBar[] bars = panel.rankGrid.GetComponentsInChildren<ChampionShipRankBar>();
 				Assert.Equal("1RANKBora5,000", bars[0].rankLabel.text + bars[0].nameLabel.text + bars[0].scorelabel.text);
