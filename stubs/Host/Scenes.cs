@@ -29,7 +29,7 @@ public static class Scenes
 		{ "grow", new[] { ("GrowMonsterPanel", typeof(GrowMonsterPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "upgrade", new[] { ("UpgradeMonsterPanel", typeof(UpgradeMonsterPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "gem", new[] { ("GemPanel", typeof(GemPanel)) } },
-		{ "yard", new[] { ("YardPanel", typeof(YardPanel)), ("BaitYardDeckPanel", typeof(BaitYardDeckPanel)) } },
+		{ "yard", new[] { ("YardPanel", typeof(YardPanel)), ("BaitYardDeckPanel", typeof(BaitYardDeckPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)) } },
 		{ "gacha", new[] { ("GachaPanel", typeof(GachaPanel)) } },
 		{ "shop", new[] { ("ShopPanel", typeof(ShopPanel)), ("BaitShopPanel", typeof(BaitShopPanel)) } },
 		{ "myinfo", new[] { ("MyInfoPanel", typeof(MyInfoPanel)) } },

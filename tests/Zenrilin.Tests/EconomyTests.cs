@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using LitJson;
 using UnityEngine;
 using Xunit;
@@ -358,7 +359,7 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
-		public void TakingAWorkerOutOfTheTuneYardSavesTheYardDeck()
+		public void TakingAWorkerOutOfTheTuneYardAndPuttingOneInSavesTheYardDeck()
 		{
 			using (var game = new Game())
 			{
@@ -377,6 +378,15 @@ namespace Zenrilin.Tests
 				Assert.True(Wait(() => slot.Monster == null));
 				Assert.False(slot.UI.Card.gameObject.activeSelf);
 				Assert.Equal(0, worker["monsterDecks"].Count);
+
+				// The empty slot picks a worker from the inventory.
+				yard.SendMessage("OnClickYardDeckSlot1");
+				var picker = Assert.IsType<MonsterInventoryPanel>(Game.Panel);
+				Assert.True(Wait(() => picker.GridView.Items.Count == 4 && picker.GridView.Items.All(i => i.MonsterCard != null)));
+				picker.GridView.Items.Single(i => i.Monster.playerMonsterNum == (long)worker["playerMonsterNum"]).MonsterCard.SendMessage("OnClick");
+				picker.SendMessage("OnApply");
+				Assert.True(Wait(() => Game.Panel == yard && slot.Monster != null && worker["monsterDecks"].Count == 1));
+				Assert.Equal("TUNE_YARD", (string)worker["monsterDecks"][0]["deckType"]);
 			}
 		}
 

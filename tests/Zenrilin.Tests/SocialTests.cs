@@ -86,6 +86,11 @@ namespace Zenrilin.Tests
 				bars()[0].SendMessage("onClickConfirmButton");
 				Assert.True(game.Run(() => Status(bora, me) == "NORMAL" && bars().Length == 1 && bars()[0].sendGachaButton.activeSelf));
 				FriendBar bar = bars()[0];
+				// The friend's information counts the friend's deck.
+				bar.SendMessage("onClickInfoButton");
+				Assert.Equal("1,380", Next<FriendInformationPopup>(game).monsterDeckInfo.hp.text);
+				Game.Panel.SendMessage("OnClickOk");
+				Assert.Same(panel, Next<FriendPanel>(game));
 				bar.SendMessage("onClickSendButton");
 				Assert.True(game.Run(() => bar.noButton.activeSelf && me["friends"][0].ContainsKey("gachaSentDtm")));
 
