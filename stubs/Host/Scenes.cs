@@ -159,6 +159,8 @@ public static class Scenes
 		{ typeof(CombatDeckSettingPanel), new[] { ("Navigator/Grid", new[] { typeof(ZenrilinUIGrid) }), ("Navigator/SampleSprite1", new[] { typeof(UISprite) }),
 			("Navigator/SampleSprite2", new[] { typeof(UISprite) }), ("Navigator/Background", new Type[0]) } },
 		{ typeof(MyInfoPanel), new[] { ("ReportPrinter", new[] { typeof(ReportPrinter) }) } },
+		// The upgrade scene's background, which SceneManager.Background finds under the root, colours the chosen mode.
+		{ typeof(UpgradeMonsterPanel), new[] { ("/Background/UpgradeMonsterBG", new[] { typeof(UpgradeMonsterBG) }) } },
 		{ typeof(BannerText), new[] { ("Letter", new[] { typeof(UILabel), typeof(TweenScale), typeof(TweenPosition) }) } },
 		{ typeof(NepListItem), new[] { ("LabelPrice", new[] { typeof(UILabel) }), ("LabelAmount", new[] { typeof(UILabel) }), ("SpriteIcon", new[] { typeof(UISprite) }) } },
 		{ typeof(GachaPanel), new[] { ("/Camera/Anchor/Popup/CommonDimBG", new[] { typeof(CommonDimBG) }),

@@ -295,7 +295,7 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
-		public void UpgradeSourcesCannotBePickedWithoutADuplicateOfTheTarget()
+		public void UpgradeSourcesNeedADuplicateOfTheTargetOnlyInNormalMode()
 		{
 			using (var game = new Game())
 			{
@@ -304,6 +304,14 @@ namespace Zenrilin.Tests
 				upgrade.SendMessage("OnClickMultiSelect");
 				Assert.Equal("UPGRADE_NO_SOURCE", Message);
 				Assert.Same(upgrade, Game.Panel);
+
+				// Premium mode, paid in NEP, takes any source.
+				SceneManager.Instance.Popup("CommonPopup").OnClickOk();
+				upgrade.SendMessage("OnClickToggleMode");
+				Assert.Equal(UpgradeMonsterPanel.UpgradeMode.PREMIUM, upgrade.Mode);
+				Assert.True(upgrade.PremiumModeToggle.activeSelf && upgrade.UpgradeButton.isEnabled);
+				upgrade.SendMessage("OnClickMultiSelect");
+				Assert.True(game.Run(() => Game.Panel is MonsterInventoryPanel, 3f));
 			}
 		}
 
