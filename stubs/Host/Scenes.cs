@@ -124,7 +124,7 @@ public static class Scenes
 		{ "CombatPlayManager.playerHpEffect", new[] { typeof(PlayerHpEffectManager) } }, { "CombatPlayManager.camera3D", new[] { typeof(CameraShake) } },
 		{ "CombatPlayManager.firstCombatHelperPanel", new[] { typeof(FirstCombatHelperPanel) } }, { "CombatPlayManager.combatTimeLabel", new[] { typeof(TweenScale) } },
 		{ "CombatPlayManager.skillPointLabel", new[] { typeof(CommonLabelCountEffect) } },
-		{ "CombatPlayManager.roundSprite", new[] { typeof(UISprite) } }, { "IngameManager.captureMonsterPanel", new[] { typeof(BoxCollider) } }, { "CombatPlayManager.playerCardTween", new[] { typeof(TweenScale) } },
+		{ "CombatPlayManager.roundSprite", new[] { typeof(UISprite) } }, { "CombatPlayManager.monsterSkillNameSprite", new[] { typeof(UISprite) } }, { "IngameManager.captureMonsterPanel", new[] { typeof(BoxCollider) } }, { "CombatPlayManager.playerCardTween", new[] { typeof(TweenScale) } },
 		{ "MonsterMoveManager.damageEffectAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
 		{ "MonsterMoveManager.monsterMissile", new[] { typeof(ParticleSystem), typeof(MonsterMissile) } },
 		{ "MonsterMoveManager.playerMissile", new[] { typeof(ParticleSystem), typeof(PlayerMissile) } },
@@ -188,7 +188,8 @@ public static class Scenes
 		{ "IngameManager.captureMonsterCard", 3 }, { "IngameManager.targetMark", 3 }, { "IngameManager.pauseMonsterCard", 3 },
 		{ "IngameManager.failMonsterCard", 3 }, { "IngameManager.failMonsterFocus", 3 }, { "MonsterMoveManager.wayPoint", 9 },
 		{ "SpecialPadTutorial.amoebaTweenObjects", 3 }, { "FirstCombatHelperPanel.Steps", 3 }, { "CombatPlayManager.HitSound", 4 }, { "CombatPlayManager.ComboSound", 6 },
-		{ "IngameManager.baitSound", 2 }, { "IngameManager.largeCardPop", 2 },
+		{ "IngameManager.baitSound", 2 }, { "IngameManager.largeCardPop", 2 }, { "IngameManager.levelUpInfoText", 4 }, { "IngameManager.levelUpInfoNum", 4 },
+		{ "IngameRoulettePanel.cards", 3 }, { "IngameRoulettePanel.newLabels", 3 }, { "IngameRoulettePanel.names", 3 }, { "IngameRoulettePanel.highlihgts", 3 },
 		{ "DeckListPanel.Monsters", 3 }, { "CombatDeckSelectPanel.elixirs", 4 },
 		{ "ED_ResultPanel.papers", 5 }, { "ED_ResultPanel.cards", 10 }, { "ED_ResultPanel.cardEssenceAnimator", 10 },
 		{ "RaidResultPanel.totalDamageLabel", 7 }, { "RaidCombatManager.friendFlights", 3 },
@@ -207,7 +208,8 @@ public static class Scenes
 	{
 		{ "Monster", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(TweenScale) } }, { "Monster/TailAnimation", new[] { typeof(tk2dSprite) } },
 		{ "BabyMonster", new[] { typeof(MonsterBaby) } }, { "BabyMonster/BabyAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
-		{ "NextMonster", new[] { typeof(Zenrilin.Ingame.MissileScript) } }, { "NextMonster/Monster2DAni", new[] { typeof(tk2dSprite) } }, { "NextMonster/TailAnimation", new[] { typeof(tk2dSprite) } }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] }, { "Revive", new Type[0] },
+		{ "NextMonster", new[] { typeof(Zenrilin.Ingame.MissileScript) } }, { "NextMonster/Monster2DAni", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "NextMonster/TailAnimation", new[] { typeof(tk2dSprite) } }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] },
+		{ "Revive", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SkillAnimator) } },
 		{ "TouchMaster", new[] { typeof(tk2dSpriteAnimator) } }, { "BloodSuckingAnimator", new[] { typeof(tk2dSpriteAnimator) } },
 		{ "Ingame/FollowingGem", new[] { typeof(SpringPosition), typeof(FollowingGem) } },
 		{ "Ingame/Prefab/PadBreakAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
@@ -422,8 +424,14 @@ public static class Scenes
 			foreach (GameObject hidden in new[] { playManager.firstCombatHelperPanel, playManager.pausePanel, playManager.resumeWaitCountDown, playManager.fadePanel, playManager.fadePanel3D, playManager.changeDeckPanel })
 				hidden.SetActive(false);
 			if (combatManager is IngameManager)
-				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel })
+			{
+				IngameRoulettePanel roulette = ((IngameManager)combatManager).roulettePanel;
+				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel, roulette.gameObject })
 					result.SetActive(false);
+				// The tower's roulette shows each card in its own frame.
+				foreach (MonsterCard card in roulette.cards)
+					card.transform.parent = Child(roulette.gameObject, card.name + "Frame").transform;
+			}
 			List<GameObject> skillButtons = ((CombatPlayManager)combatManager).skillButtons;
 			for (int i = 0; i < skillButtons.Count; i++)
 			{

@@ -401,14 +401,26 @@ namespace Zenrilin.Tests
 				panel.SendMessage("OnClickSort");
 				Assert.True(game.Run(() => RankBars().Length == 1 && RankBars()[0].nameLabel.text == "Bora"));
 
-				// A ranked run: the player does nothing and the time runs out.
+				// A ranked run: the player beats the first monster, then lets the time run out at the second.
 				panel.SendMessage("OnClickGo");
 				Assert.True(game.Run(() => Application.loadedLevelName == "essenceDungeonIngame", 30));
 				var manager = UnityEngine.Object.FindObjectOfType<EssenceDungeonManager>();
+				Assert.True(game.Run(() =>
+				{
+					if (manager.firstCombatHelperPanel.activeSelf)
+						manager.SendMessage("Resume");
+					Pad pad = manager.padsList.FirstOrDefault(p => p.IsLive() && p.status == PadStatus.POSSIBLE_TOUCH_DELAY);
+					if (manager.playLevel == 0 && pad != null && manager.padTouchPossible)
+					{
+						Engine.Click(pad.screenPos);
+						Engine.Frame();
+					}
+					return manager.playLevel == 1 && manager.stageStatus == StageStatus.PHASE;
+				}, 60));
 				Assert.True(game.Run(() => manager.resultPanel.gameObject.activeSelf, 60));
-				Assert.Equal(new[] { 2, 1, manager.combatResult.GetScoreSum() }, new[] { (int)run["playCount"], (int)run["level"], (int)run["score"] });
+				Assert.Equal(new[] { 2, 2, manager.combatResult.GetScoreSum() }, new[] { (int)run["playCount"], (int)run["level"], (int)run["score"] });
 				Assert.True((bool)run["ranked"]);
-				Assert.Equal("1", manager.resultPanel.lastLvLabel.text);
+				Assert.Equal("2", manager.resultPanel.lastLvLabel.text);
 				manager.SendMessage("PauseExit");
 				Assert.Equal("2[aaaaaa]/3", Next<EssenceDungeonEntrancePanel>(game, p => RankBars().Length == 3).playCountLabel.text);
 			}

@@ -125,6 +125,7 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
+				Account(game)["player"]["xp"] = 90;
 				IngameManager manager = Start(game, DeckScreen(game));
 				Fight(game, manager, true);
 
@@ -135,7 +136,11 @@ namespace Zenrilin.Tests
 				Assert.True(game.Run(() => (int)account["stageResults"]["1-1"]["bestScore"] > 0));
 				Assert.Equal(7, account["monsters"].Count);
 				Assert.Equal(7, InventoryData.Inventory.monsters.Count);
-				Assert.Equal(30, SessionUtil.FindPlayer().xp);
+				Assert.Equal(120, SessionUtil.FindPlayer().xp);
+				// The 30 xp of the win take the player to level 2, shown when the result's xp count ends (an animation event).
+				manager.SendMessage("ExpShowEnd");
+				Assert.True(game.Run(() => manager.levelUpPanel.activeSelf));
+				Assert.Equal("2", manager.newLevelLabel.text);
 
 				// The result's confirm button goes back to the stage map, where stage 2 is open now.
 				manager.SendMessage("MoveStage");
@@ -172,7 +177,7 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
-		public void RunningOutOfTimeLosesTheStage()
+		public void RunningOutOfTimeLosesTheStageAgainAfterARetry()
 		{
 			using (var game = new Game())
 			{
@@ -186,6 +191,14 @@ namespace Zenrilin.Tests
 				JsonData account = Account(game);
 				Assert.Equal(0, (int)account["stageResults"]["1-1"]["clearedCount"]);
 				Assert.Equal(4, account["monsters"].Count);
+
+				// A retry brings the player back to life in the same fight, which is then lost again.
+				manager.SendMessage("Retry");
+				Assert.False(manager.failPanel.activeSelf);
+				Assert.True(game.Run(() => manager.stageStatus == StageStatus.PHASE));
+				Assert.Equal(MonsterMoveManager.MonsterState.NOMAL, manager.monsterMoveManager.monsterState);
+				Fight(game, manager, false);
+				Assert.True(manager.failPanel.activeSelf);
 
 				// Leaving the defeat goes back to the stage map.
 				manager.SendMessage("FailExit");
@@ -212,6 +225,13 @@ namespace Zenrilin.Tests
 				Assert.Equal(StageStartParam.DungeonType.TOWER, deck.GetParam().dungeonType);
 				Assert.Equal(GameState.TowerThemeNum, deck.GetParam().stage.themeNum);
 				Assert.True(deck.buttonCombatCostAndEntCount.activeSelf);
+
+				// The roulette picks the tower's three enemies, then the fight starts.
+				IngameManager before = Object.FindObjectOfType<IngameManager>(), manager = null;
+				deck.SendMessage("OnClickGo");
+				Assert.True(game.Run(() => (manager = Object.FindObjectOfType<IngameManager>()) != before && manager != null && manager.roulettePanel.gameObject.activeSelf));
+				Assert.True(game.Run(() => manager.stageStatus == StageStatus.PHASE, 30));
+				Assert.True(manager.rouletteShowEnd);
 			}
 		}
 
