@@ -88,6 +88,21 @@ public static class Scenes
 		{ "MonsterDeckInfo.CardPrefab", new[] { typeof(MonsterCard) } }, { "StageSelectPopup.itemPrefab", new[] { typeof(UIButtonMessage), typeof(UILabel) } },
 	};
 
+	/// <summary>
+	/// The prefabs that a scene loads by name from the "tutorial" and "cutscene" bundles or from
+	/// Resources and then drives through a component of its own: a blank placeholder holding that
+	/// component (a cut scene is driven by its tweens alone), by scene.
+	/// </summary>
+	static readonly Dictionary<string, (string name, Type[] types)[]> scripted = new Dictionary<string, (string, Type[])[]>
+	{
+		{ "main", new[] { ("Tutorial_01_Main", new[] { typeof(Tutorial_01_Main) }) } }, { "gacha", new[] { ("Tutorial_02_Gacha", new[] { typeof(Tutorial_02_Gacha) }) } },
+		{ "yard", new[] { ("Tutorial_03_Yard", new[] { typeof(Tutorial_03_Yard) }) } }, { "deck", new[] { ("Tutorial_04_Deck", new[] { typeof(Tutorial_04_Deck) }) } },
+		{ "theme", new[] { ("Tutorial_04_Theme", new[] { typeof(Tutorial_04_Theme) }) } },
+		{ "ingame", new[] { ("Ingame/Prefab/IngameTutorial", new[] { typeof(Zenrilin.Ingame.CombatTutorial) }) } },
+		// One cut scene a theme of the theme map.
+		{ "cutScene1", Enumerable.Range(1, 5).Select(n => ("CutSceneTheme" + n, new Type[0])).ToArray() },
+	};
+
 	/// <summary>The components that sit on the same object as a wired one in the scene files, by
 	/// the wired type (a grid view clips its cards with its own panel).</summary>
 	static readonly Dictionary<Type, Type[]> companions = new Dictionary<Type, Type[]>
@@ -196,6 +211,8 @@ public static class Scenes
 		{ "RaidReadyManager.monsterSprites", 3 }, { "RaidReadyManager.nepIcons", 3 }, { "RaidDamageSumPanel.damageLabels", 12 },
 		{ "RaidRewardPanel.rewardLineList", 16 }, { "RaidRewardPanel.verticalHighLight", 4 }, { "RaidRewardPanel.categoryHighlightlabels", 4 },
 		{ "RaidRewardLine.rewardByRateLabel", 4 }, { "RaidRewardLine.focusHighLight", 4 },
+		{ "CombatTutorial.steps", 7 }, { "CombatTutorial.talkLabel", 18 }, { "CombatTutorial.step2Pads", 3 }, { "CombatTutorial.step5Pads", 1 },
+		{ "CombatTutorial.step2Fingers", 3 }, { "CombatTutorial.step3Highlights", 3 }, { "CombatTutorial.step5_6Fingers", 2 },
 		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipBanner.titleIcons", 2 }, { "MonsterDeckInfo.monsters", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
 	};
 
@@ -330,6 +347,9 @@ public static class Scenes
 		Engine.Assets["BannerText"] = Prefab("BannerText", new[] { typeof(BannerText) });
 		Engine.Assets["SceneTransition"] = Prefab("SceneTransition", new[] { typeof(SceneTransition), typeof(TweenAlpha) });
 		Engine.Assets["SmartAdviceGameObject"] = Prefab("SmartAdviceGameObject", new[] { typeof(SmartAdviceGameObject) });
+		if (scripted.TryGetValue(scene, out var assets))
+			foreach (var (name, types) in assets)
+				Engine.Assets[name] = Prefab(name.Substring(name.LastIndexOf('/') + 1), types);
 
 		if (managers.TryGetValue(scene, out var combat))
 		{
@@ -525,7 +545,7 @@ public static class Scenes
 		{
 			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(target) != null)
+				if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsNotSerialized || field.GetValue(target) != null)
 					continue;
 				string key = t.Name + "." + field.Name;
 				Type[] prefabTypes;
@@ -580,7 +600,8 @@ public static class Scenes
 					}
 					field.SetValue(target, type.IsArray ? items : Activator.CreateInstance(type, items));
 				}
-				else if (type.IsArray && (type.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(type.GetElementType())))
+				// (A tutorial's dialog, a list of localization keys, is empty too.)
+				else if (type.IsArray && (type.GetElementType() == typeof(GameObject) || type.GetElementType() == typeof(string) || typeof(Component).IsAssignableFrom(type.GetElementType())))
 				{
 					field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
 				}

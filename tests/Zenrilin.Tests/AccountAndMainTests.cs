@@ -437,7 +437,7 @@ namespace Zenrilin.Tests
 		}
 
 		[Theory]
-		[InlineData(5, "main")]
+		[InlineData(5, "setup")]
 		[InlineData(11, "login")]
 		[InlineData(100, "login")]
 		public void ResumingChecksTheSessionAfter10MinutesAndLogsInAgainAfter100(int minutes, string scene)
@@ -445,6 +445,8 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
+				// Away from main, whose feed asks the server all the time.
+				OpenSettings(game);
 				// The server let the session run out; only the 10-minute check asks.
 				if (minutes < 100)
 					Account(game)["sid"] = GameState.NewSid();
@@ -452,7 +454,7 @@ namespace Zenrilin.Tests
 				// The pause is timed with the wall clock: its start is set back as if the minutes had passed.
 				typeof(SceneManager).GetField("pauseTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Manager, DateTime.Now.AddMinutes(-minutes));
 				Engine.ApplicationPause(false);
-				game.Run(() => Application.loadedLevelName != "main", 2f);
+				game.Run(() => Application.loadedLevelName != "setup", 2f);
 				Assert.Equal(scene, Application.loadedLevelName);
 			}
 		}

@@ -243,8 +243,9 @@ namespace Zenrilin.Tests
 				game.LogIn();
 				Account(game)["cutScenes"] = JsonMapper.ToObject("{\"1\":false}");
 				Opened(game, ThemeMap(game)).ThemeListItems[0].SendMessage("OnClick");
-				// The cut scene itself is a prefab of the "cutscene" bundle, whose art is missing here.
+				// The cut scene, a prefab of the "cutscene" bundle, plays its tweens (none here), then the stage map opens.
 				Assert.True(game.Run(() => Application.loadedLevelName == "cutScene1" && Game.Panel is CutSceneManager));
+				Assert.True(game.Run(() => Application.loadedLevelName == "stage" && Game.Panel is StagePanel));
 			}
 		}
 
@@ -259,7 +260,10 @@ namespace Zenrilin.Tests
 				Assert.True(game.Run(() => Application.loadedLevelName == "ingame" && Game.Panel is IngamePanel));
 				IngameManager manager = Object.FindObjectOfType<IngameManager>();
 				Assert.True(manager.isTutorial);
-				// The tutorial's script and pads are the prefab "Ingame/Prefab/IngameTutorial", whose art is missing here.
+				// The tutorial's script and pads, the prefab "Ingame/Prefab/IngameTutorial", open with the guide's first words.
+				Zenrilin.Ingame.CombatTutorial tutorial = null;
+				Assert.True(game.Run(() => manager.tutorialObject != null && (tutorial = manager.tutorialObject.GetComponent<Zenrilin.Ingame.CombatTutorial>()).steps[0].activeSelf));
+				Assert.True(tutorial.character.activeSelf && tutorial.talkLabel[0].gameObject.activeSelf);
 			}
 		}
 
