@@ -98,7 +98,7 @@ public static class Scenes
 		{ "main", new[] { ("Tutorial_01_Main", new[] { typeof(Tutorial_01_Main) }) } }, { "gacha", new[] { ("Tutorial_02_Gacha", new[] { typeof(Tutorial_02_Gacha) }) } },
 		{ "yard", new[] { ("Tutorial_03_Yard", new[] { typeof(Tutorial_03_Yard) }) } }, { "deck", new[] { ("Tutorial_04_Deck", new[] { typeof(Tutorial_04_Deck) }) } },
 		{ "theme", new[] { ("Tutorial_04_Theme", new[] { typeof(Tutorial_04_Theme) }) } },
-		{ "ingame", new[] { ("Ingame/Prefab/IngameTutorial", new[] { typeof(Zenrilin.Ingame.CombatTutorial) }) } },
+		{ "ingame", new[] { ("Ingame/Prefab/IngameTutorial", new[] { typeof(Zenrilin.Ingame.CombatTutorial), typeof(BoxCollider) }) } },
 		// One cut scene a theme of the theme map.
 		{ "cutScene1", Enumerable.Range(1, 5).Select(n => ("CutSceneTheme" + n, new Type[0])).ToArray() },
 	};
@@ -212,6 +212,7 @@ public static class Scenes
 		{ "RaidRewardPanel.rewardLineList", 16 }, { "RaidRewardPanel.verticalHighLight", 4 }, { "RaidRewardPanel.categoryHighlightlabels", 4 },
 		{ "RaidRewardLine.rewardByRateLabel", 4 }, { "RaidRewardLine.focusHighLight", 4 },
 		{ "CombatTutorial.steps", 7 }, { "CombatTutorial.talkLabel", 18 }, { "CombatTutorial.step2Pads", 3 }, { "CombatTutorial.step5Pads", 1 },
+		{ "TutorialPad.audioClipAttack", 8 }, { "TutorialPad.audioClipDefence", 8 }, { "TutorialPad.audioClipSlice", 8 },
 		{ "CombatTutorial.step2Fingers", 3 }, { "CombatTutorial.step3Highlights", 3 }, { "CombatTutorial.step5_6Fingers", 2 },
 		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipBanner.titleIcons", 2 }, { "MonsterDeckInfo.monsters", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
 	};
