@@ -29,7 +29,7 @@ public static class Scenes
 		{ "grow", new[] { ("GrowMonsterPanel", typeof(GrowMonsterPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "upgrade", new[] { ("UpgradeMonsterPanel", typeof(UpgradeMonsterPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)), ("MonsterInfoPanel", typeof(MonsterInfoPanel)) } },
 		{ "gem", new[] { ("GemPanel", typeof(GemPanel)) } },
-		{ "yard", new[] { ("YardPanel", typeof(YardPanel)), ("BaitYardDeckPanel", typeof(BaitYardDeckPanel)) } },
+		{ "yard", new[] { ("YardPanel", typeof(YardPanel)), ("BaitYardDeckPanel", typeof(BaitYardDeckPanel)), ("MonsterInventoryPanel", typeof(MonsterInventoryPanel)) } },
 		{ "gacha", new[] { ("GachaPanel", typeof(GachaPanel)) } },
 		{ "shop", new[] { ("ShopPanel", typeof(ShopPanel)), ("BaitShopPanel", typeof(BaitShopPanel)) } },
 		{ "myinfo", new[] { ("MyInfoPanel", typeof(MyInfoPanel)) } },
@@ -84,7 +84,23 @@ public static class Scenes
 		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonRecord.rankBarPrefab", new[] { typeof(EssenceDungeonRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonManager.essenceEffect", new[] { typeof(ED_GainEssenceEffect) } },
-		{ "SocialFeed.socialFeedItemPrefab", new[] { typeof(SocialFeedItem) } },
+		{ "NoticePanel.noticePanePrefab", new[] { typeof(NoticePane) } }, { "SocialFeed.socialFeedItemPrefab", new[] { typeof(SocialFeedItem), typeof(TweenPosition) } },
+		{ "MonsterDeckInfo.CardPrefab", new[] { typeof(MonsterCard) } }, { "StageSelectPopup.itemPrefab", new[] { typeof(UIButtonMessage), typeof(UILabel) } },
+	};
+
+	/// <summary>
+	/// The prefabs that a scene loads by name from the "tutorial" and "cutscene" bundles or from
+	/// Resources and then drives through a component of its own: a blank placeholder holding that
+	/// component (a cut scene is driven by its tweens alone), by scene.
+	/// </summary>
+	static readonly Dictionary<string, (string name, Type[] types)[]> scripted = new Dictionary<string, (string, Type[])[]>
+	{
+		{ "main", new[] { ("Tutorial_01_Main", new[] { typeof(Tutorial_01_Main) }) } }, { "gacha", new[] { ("Tutorial_02_Gacha", new[] { typeof(Tutorial_02_Gacha) }) } },
+		{ "yard", new[] { ("Tutorial_03_Yard", new[] { typeof(Tutorial_03_Yard) }) } }, { "deck", new[] { ("Tutorial_04_Deck", new[] { typeof(Tutorial_04_Deck) }) } },
+		{ "theme", new[] { ("Tutorial_04_Theme", new[] { typeof(Tutorial_04_Theme) }) } },
+		{ "ingame", new[] { ("Ingame/Prefab/IngameTutorial", new[] { typeof(Zenrilin.Ingame.CombatTutorial), typeof(BoxCollider) }) } },
+		// One cut scene a theme of the theme map.
+		{ "cutScene1", Enumerable.Range(1, 5).Select(n => ("CutSceneTheme" + n, new Type[0])).ToArray() },
 	};
 
 	/// <summary>The components that sit on the same object as a wired one in the scene files, by
@@ -123,7 +139,7 @@ public static class Scenes
 		{ "CombatPlayManager.playerHpEffect", new[] { typeof(PlayerHpEffectManager) } }, { "CombatPlayManager.camera3D", new[] { typeof(CameraShake) } },
 		{ "CombatPlayManager.firstCombatHelperPanel", new[] { typeof(FirstCombatHelperPanel) } }, { "CombatPlayManager.combatTimeLabel", new[] { typeof(TweenScale) } },
 		{ "CombatPlayManager.skillPointLabel", new[] { typeof(CommonLabelCountEffect) } },
-		{ "CombatPlayManager.roundSprite", new[] { typeof(UISprite) } }, { "IngameManager.captureMonsterPanel", new[] { typeof(BoxCollider) } }, { "CombatPlayManager.playerCardTween", new[] { typeof(TweenScale) } },
+		{ "CombatPlayManager.roundSprite", new[] { typeof(UISprite) } }, { "CombatPlayManager.monsterSkillNameSprite", new[] { typeof(UISprite) } }, { "IngameManager.captureMonsterPanel", new[] { typeof(BoxCollider) } }, { "CombatPlayManager.playerCardTween", new[] { typeof(TweenScale) } },
 		{ "MonsterMoveManager.damageEffectAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
 		{ "MonsterMoveManager.monsterMissile", new[] { typeof(ParticleSystem), typeof(MonsterMissile) } },
 		{ "MonsterMoveManager.playerMissile", new[] { typeof(ParticleSystem), typeof(PlayerMissile) } },
@@ -158,6 +174,8 @@ public static class Scenes
 		{ typeof(CombatDeckSettingPanel), new[] { ("Navigator/Grid", new[] { typeof(ZenrilinUIGrid) }), ("Navigator/SampleSprite1", new[] { typeof(UISprite) }),
 			("Navigator/SampleSprite2", new[] { typeof(UISprite) }), ("Navigator/Background", new Type[0]) } },
 		{ typeof(MyInfoPanel), new[] { ("ReportPrinter", new[] { typeof(ReportPrinter) }) } },
+		// The upgrade scene's background, which SceneManager.Background finds under the root, colours the chosen mode.
+		{ typeof(UpgradeMonsterPanel), new[] { ("/Background/UpgradeMonsterBG", new[] { typeof(UpgradeMonsterBG) }) } },
 		{ typeof(BannerText), new[] { ("Letter", new[] { typeof(UILabel), typeof(TweenScale), typeof(TweenPosition) }) } },
 		{ typeof(NepListItem), new[] { ("LabelPrice", new[] { typeof(UILabel) }), ("LabelAmount", new[] { typeof(UILabel) }), ("SpriteIcon", new[] { typeof(UISprite) }) } },
 		{ typeof(GachaPanel), new[] { ("/Camera/Anchor/Popup/CommonDimBG", new[] { typeof(CommonDimBG) }),
@@ -185,14 +203,18 @@ public static class Scenes
 		{ "IngameManager.captureMonsterCard", 3 }, { "IngameManager.targetMark", 3 }, { "IngameManager.pauseMonsterCard", 3 },
 		{ "IngameManager.failMonsterCard", 3 }, { "IngameManager.failMonsterFocus", 3 }, { "MonsterMoveManager.wayPoint", 9 },
 		{ "SpecialPadTutorial.amoebaTweenObjects", 3 }, { "FirstCombatHelperPanel.Steps", 3 }, { "CombatPlayManager.HitSound", 4 }, { "CombatPlayManager.ComboSound", 6 },
-		{ "IngameManager.baitSound", 2 }, { "IngameManager.largeCardPop", 2 },
+		{ "IngameManager.baitSound", 2 }, { "IngameManager.largeCardPop", 2 }, { "IngameManager.levelUpInfoText", 4 }, { "IngameManager.levelUpInfoNum", 4 },
+		{ "IngameRoulettePanel.cards", 3 }, { "IngameRoulettePanel.newLabels", 3 }, { "IngameRoulettePanel.names", 3 }, { "IngameRoulettePanel.highlihgts", 3 },
 		{ "DeckListPanel.Monsters", 3 }, { "CombatDeckSelectPanel.elixirs", 4 },
 		{ "ED_ResultPanel.papers", 5 }, { "ED_ResultPanel.cards", 10 }, { "ED_ResultPanel.cardEssenceAnimator", 10 },
 		{ "RaidResultPanel.totalDamageLabel", 7 }, { "RaidCombatManager.friendFlights", 3 },
 		{ "RaidReadyManager.monsterSprites", 3 }, { "RaidReadyManager.nepIcons", 3 }, { "RaidDamageSumPanel.damageLabels", 12 },
 		{ "RaidRewardPanel.rewardLineList", 16 }, { "RaidRewardPanel.verticalHighLight", 4 }, { "RaidRewardPanel.categoryHighlightlabels", 4 },
 		{ "RaidRewardLine.rewardByRateLabel", 4 }, { "RaidRewardLine.focusHighLight", 4 },
-		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
+		{ "CombatTutorial.steps", 7 }, { "CombatTutorial.talkLabel", 18 }, { "CombatTutorial.step2Pads", 3 }, { "CombatTutorial.step5Pads", 1 },
+		{ "TutorialPad.audioClipAttack", 8 }, { "TutorialPad.audioClipDefence", 8 }, { "TutorialPad.audioClipSlice", 8 },
+		{ "CombatTutorial.step2Fingers", 3 }, { "CombatTutorial.step3Highlights", 3 }, { "CombatTutorial.step5_6Fingers", 2 },
+		{ "ChampionShipInfoView.infoByTargets", 3 }, { "ChampionShipBanner.titleIcons", 2 }, { "MonsterDeckInfo.monsters", 3 }, { "ChampionShipRewardPopup.rewardTabs", 3 }, { "ChampionShipRecordPopup.rankCounts", 3 },
 	};
 
 	/// <summary>
@@ -204,7 +226,8 @@ public static class Scenes
 	{
 		{ "Monster", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(TweenScale) } }, { "Monster/TailAnimation", new[] { typeof(tk2dSprite) } },
 		{ "BabyMonster", new[] { typeof(MonsterBaby) } }, { "BabyMonster/BabyAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
-		{ "NextMonster", new[] { typeof(Zenrilin.Ingame.MissileScript) } }, { "NextMonster/Monster2DAni", new[] { typeof(tk2dSprite) } }, { "NextMonster/TailAnimation", new[] { typeof(tk2dSprite) } }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] }, { "Revive", new Type[0] },
+		{ "NextMonster", new[] { typeof(Zenrilin.Ingame.MissileScript) } }, { "NextMonster/Monster2DAni", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "NextMonster/TailAnimation", new[] { typeof(tk2dSprite) } }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] },
+		{ "Revive", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SkillAnimator) } },
 		{ "TouchMaster", new[] { typeof(tk2dSpriteAnimator) } }, { "BloodSuckingAnimator", new[] { typeof(tk2dSpriteAnimator) } },
 		{ "Ingame/FollowingGem", new[] { typeof(SpringPosition), typeof(FollowingGem) } },
 		{ "Ingame/Prefab/PadBreakAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
@@ -293,12 +316,10 @@ public static class Scenes
 				if (typeof(PanelBase).IsAssignableFrom(field.FieldType) && field.GetValue(panel) == null)
 					field.SetValue(panel, panelRoot.GetComponentsInChildren(field.FieldType, true).FirstOrDefault());
 
-		// The daily event banner and the social feed placed in the main scene.
+		// The daily event banner, the championship banner and the social feed placed in the main scene.
 		if (scene == "main")
-		{
-			Wire(Child(root, "DailyEventBanner").AddComponent<DailyEventBanner>(), 0);
-			Wire(Child(root, "SocialFeed").AddComponent<SocialFeed>(), 0);
-		}
+			foreach (Type type in new[] { typeof(DailyEventBanner), typeof(ChampionShipBanner), typeof(SocialFeed) })
+				Wire(Child(root, type.Name).AddComponent(type), 0);
 
 		GameObject popupRoot = Child(root, "Popup");
 		foreach (var (name, type) in popups)
@@ -327,6 +348,9 @@ public static class Scenes
 		Engine.Assets["BannerText"] = Prefab("BannerText", new[] { typeof(BannerText) });
 		Engine.Assets["SceneTransition"] = Prefab("SceneTransition", new[] { typeof(SceneTransition), typeof(TweenAlpha) });
 		Engine.Assets["SmartAdviceGameObject"] = Prefab("SmartAdviceGameObject", new[] { typeof(SmartAdviceGameObject) });
+		if (scripted.TryGetValue(scene, out var assets))
+			foreach (var (name, types) in assets)
+				Engine.Assets[name] = Prefab(name.Substring(name.LastIndexOf('/') + 1), types);
 
 		if (managers.TryGetValue(scene, out var combat))
 		{
@@ -421,8 +445,14 @@ public static class Scenes
 			foreach (GameObject hidden in new[] { playManager.firstCombatHelperPanel, playManager.pausePanel, playManager.resumeWaitCountDown, playManager.fadePanel, playManager.fadePanel3D, playManager.changeDeckPanel })
 				hidden.SetActive(false);
 			if (combatManager is IngameManager)
-				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel })
+			{
+				IngameRoulettePanel roulette = ((IngameManager)combatManager).roulettePanel;
+				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel, roulette.gameObject })
 					result.SetActive(false);
+				// The tower's roulette shows each card in its own frame.
+				foreach (MonsterCard card in roulette.cards)
+					card.transform.parent = Child(roulette.gameObject, card.name + "Frame").transform;
+			}
 			List<GameObject> skillButtons = ((CombatPlayManager)combatManager).skillButtons;
 			for (int i = 0; i < skillButtons.Count; i++)
 			{
@@ -516,7 +546,7 @@ public static class Scenes
 		{
 			foreach (FieldInfo field in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.GetValue(target) != null)
+				if ((!field.IsPublic && field.GetCustomAttribute<SerializeField>() == null) || field.IsNotSerialized || field.GetValue(target) != null)
 					continue;
 				string key = t.Name + "." + field.Name;
 				Type[] prefabTypes;
@@ -571,7 +601,8 @@ public static class Scenes
 					}
 					field.SetValue(target, type.IsArray ? items : Activator.CreateInstance(type, items));
 				}
-				else if (type.IsArray && (type.GetElementType() == typeof(GameObject) || typeof(Component).IsAssignableFrom(type.GetElementType())))
+				// (A tutorial's dialog, a list of localization keys, is empty too.)
+				else if (type.IsArray && (type.GetElementType() == typeof(GameObject) || type.GetElementType() == typeof(string) || typeof(Component).IsAssignableFrom(type.GetElementType())))
 				{
 					field.SetValue(target, Array.CreateInstance(type.GetElementType(), 0));
 				}

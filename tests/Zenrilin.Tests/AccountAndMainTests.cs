@@ -225,6 +225,8 @@ namespace Zenrilin.Tests
 				var notices = Assert.IsType<NoticePanel>(Game.Panel);
 				var main = (MainPanel)Manager.GetPanel("UIPanel");
 				Assert.Equal((string)Account(game)["player"]["nickname"], main.playerInfoPanel.id.text);
+				Assert.Equal("1,380", main.monsterDeckInfo.hp.text);
+				Assert.Equal("15[cccccc]/30", main.monsterDeckInfo.costCounter.text);
 
 				Engine.Platform = RuntimePlatform.Android;
 				notices.OnBackButtonPressed();
@@ -266,6 +268,7 @@ namespace Zenrilin.Tests
 				var board = game.GoTo<NoticePanel>("notice");
 				Assert.True(Wait(() => board.noticeCountLabel.text == "0 [ffffff]/ 2"));
 				Assert.True(board.moreNoticeButton.activeSelf);
+				Assert.Equal("Welcome", board.table.GetComponentsInChildren<NoticePane>().Single().title.text);
 				board.SendMessage("OnClickMore");
 				Assert.True(Wait(() => Message() == "LAST_ARTICLE"));
 				Assert.False(board.moreNoticeButton.activeSelf);
@@ -452,7 +455,7 @@ namespace Zenrilin.Tests
 		}
 
 		[Theory]
-		[InlineData(5, "main")]
+		[InlineData(5, "setup")]
 		[InlineData(11, "login")]
 		[InlineData(100, "login")]
 		public void ResumingChecksTheSessionAfter10MinutesAndLogsInAgainAfter100(int minutes, string scene)
@@ -460,19 +463,17 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				bool asked = false;
-				game.Server.Log = line => asked |= line.Contains("/CheckSID");
-				// The server let the session run out; only the 10-minute check asks (after a short
-				// pause it stays, as the main screen's feed asks the server too).
-				if (minutes >= 10 && minutes < 100)
+				// Away from main, whose feed asks the server all the time.
+				OpenSettings(game);
+				// The server let the session run out; only the 10-minute check asks.
+				if (minutes < 100)
 					Account(game)["sid"] = GameState.NewSid();
 				Engine.ApplicationPause(true);
 				// The pause is timed with the wall clock: its start is set back as if the minutes had passed.
 				typeof(SceneManager).GetField("pauseTime", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(Manager, DateTime.Now.AddMinutes(-minutes));
 				Engine.ApplicationPause(false);
-				game.Run(() => Application.loadedLevelName != "main", 2f);
+				game.Run(() => Application.loadedLevelName != "setup", 2f);
 				Assert.Equal(scene, Application.loadedLevelName);
-				Assert.Equal(minutes >= 10 && minutes < 100, asked);
 			}
 		}
 

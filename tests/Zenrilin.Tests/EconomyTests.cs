@@ -149,6 +149,14 @@ namespace Zenrilin.Tests
 				Assert.True(Wait(() => InventoryData.Inventory.baits.Count == 2));
 				Assert.Equal(new[] { 6, 3 }, new[] { 1, 2 }.Select(n => InventoryData.Inventory.baits.Find(b => b.baitNum == n).amount));
 				Assert.Equal(970, (int)Player(game)["tune"]);
+				// The filter lists the stages of the player's theme; a stage filters the shop.
+				shop.SendMessage("OnClickFilter");
+				var filter = Manager.Popup<StageSelectPopup>("StageSelectPopup");
+				UIButtonMessage[] stages = filter.GetComponentsInChildren<UIButtonMessage>();
+				Assert.NotEmpty(stages);
+				stages[0].SendMessage("OnClick");
+				Assert.Equal(stages[0].GetComponent<UILabel>().text, shop.FilterLabel.text);
+				Assert.False(filter.gameObject.activeSelf);
 			}
 		}
 
@@ -362,7 +370,7 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
-		public void TakingAWorkerOutOfTheTuneYardSavesTheYardDeck()
+		public void TakingAWorkerOutOfTheTuneYardAndPuttingOneInSavesTheYardDeck()
 		{
 			using (var game = new Game())
 			{
@@ -381,6 +389,15 @@ namespace Zenrilin.Tests
 				Assert.True(Wait(() => slot.Monster == null));
 				Assert.False(slot.UI.Card.gameObject.activeSelf);
 				Assert.Equal(0, worker["monsterDecks"].Count);
+
+				// The empty slot picks a worker from the inventory.
+				yard.SendMessage("OnClickYardDeckSlot1");
+				var picker = Assert.IsType<MonsterInventoryPanel>(Game.Panel);
+				Assert.True(Wait(() => picker.GridView.Items.Count == 4 && picker.GridView.Items.All(i => i.MonsterCard != null)));
+				picker.GridView.Items.Single(i => i.Monster.playerMonsterNum == (long)worker["playerMonsterNum"]).MonsterCard.SendMessage("OnClick");
+				picker.SendMessage("OnApply");
+				Assert.True(Wait(() => Game.Panel == yard && slot.Monster != null && worker["monsterDecks"].Count == 1));
+				Assert.Equal("TUNE_YARD", (string)worker["monsterDecks"][0]["deckType"]);
 			}
 		}
 

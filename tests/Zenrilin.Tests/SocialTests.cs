@@ -86,6 +86,11 @@ namespace Zenrilin.Tests
 				bars()[0].SendMessage("onClickConfirmButton");
 				Assert.True(game.Run(() => Status(bora, me) == "NORMAL" && bars().Length == 1 && bars()[0].sendGachaButton.activeSelf));
 				FriendBar bar = bars()[0];
+				// The friend's information counts the friend's deck.
+				bar.SendMessage("onClickInfoButton");
+				Assert.Equal("1,380", Next<FriendInformationPopup>(game).monsterDeckInfo.hp.text);
+				Game.Panel.SendMessage("OnClickOk");
+				Assert.Same(panel, Next<FriendPanel>(game));
 				bar.SendMessage("onClickSendButton");
 				Assert.True(game.Run(() => bar.noButton.activeSelf && me["friends"][0].ContainsKey("gachaSentDtm")));
 
@@ -231,7 +236,7 @@ namespace Zenrilin.Tests
 				Ranked(bora, 5000);
 				Ranked(me, 3000);
 
-				SceneManager.Instance.GoToScene("championShip");
+				UnityEngine.Object.FindObjectOfType<ChampionShipBanner>().SendMessage("GoToChampionShip");
 				ChampionShipPanel panel = Next<ChampionShipPanel>(game, p => p.rankGrid.transform.childCount == 2);
 				ChampionShipRankBar[] bars = panel.rankGrid.GetComponentsInChildren<ChampionShipRankBar>();
 				Assert.Equal("1RANKBora5,000", bars[0].rankLabel.text + bars[0].nameLabel.text + bars[0].scorelabel.text);
@@ -396,14 +401,26 @@ namespace Zenrilin.Tests
 				panel.SendMessage("OnClickSort");
 				Assert.True(game.Run(() => RankBars().Length == 1 && RankBars()[0].nameLabel.text == "Bora"));
 
-				// A ranked run: the player does nothing and the time runs out.
+				// A ranked run: the player beats the first monster, then lets the time run out at the second.
 				panel.SendMessage("OnClickGo");
 				Assert.True(game.Run(() => Application.loadedLevelName == "essenceDungeonIngame", 30));
 				var manager = UnityEngine.Object.FindObjectOfType<EssenceDungeonManager>();
+				Assert.True(game.Run(() =>
+				{
+					if (manager.firstCombatHelperPanel.activeSelf)
+						manager.SendMessage("Resume");
+					Pad pad = manager.padsList.FirstOrDefault(p => p.IsLive() && p.status == PadStatus.POSSIBLE_TOUCH_DELAY);
+					if (manager.playLevel == 0 && pad != null && manager.padTouchPossible)
+					{
+						Engine.Click(pad.screenPos);
+						Engine.Frame();
+					}
+					return manager.playLevel == 1 && manager.stageStatus == StageStatus.PHASE;
+				}, 60));
 				Assert.True(game.Run(() => manager.resultPanel.gameObject.activeSelf, 60));
-				Assert.Equal(new[] { 2, 1, manager.combatResult.GetScoreSum() }, new[] { (int)run["playCount"], (int)run["level"], (int)run["score"] });
+				Assert.Equal(new[] { 2, 2, manager.combatResult.GetScoreSum() }, new[] { (int)run["playCount"], (int)run["level"], (int)run["score"] });
 				Assert.True((bool)run["ranked"]);
-				Assert.Equal("1", manager.resultPanel.lastLvLabel.text);
+				Assert.Equal("2", manager.resultPanel.lastLvLabel.text);
 				manager.SendMessage("PauseExit");
 				Assert.Equal("2[aaaaaa]/3", Next<EssenceDungeonEntrancePanel>(game, p => RankBars().Length == 3).playCountLabel.text);
 			}
