@@ -268,7 +268,7 @@ namespace Zenrilin.Tests
 				var board = game.GoTo<NoticePanel>("notice");
 				Assert.True(Wait(() => board.noticeCountLabel.text == "0 [ffffff]/ 2"));
 				Assert.True(board.moreNoticeButton.activeSelf);
-				Assert.Equal("Welcome", board.table.GetComponentsInChildren<NoticePane>().Single().title.text);
+				Assert.Equal(new[] { "Maintenance", "Welcome" }, board.table.GetComponentsInChildren<NoticePane>().Select(pane => pane.title.text).OrderBy(t => t));
 				board.SendMessage("OnClickMore");
 				Assert.True(Wait(() => Message() == "LAST_ARTICLE"));
 				Assert.False(board.moreNoticeButton.activeSelf);
