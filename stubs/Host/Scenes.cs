@@ -226,7 +226,7 @@ public static class Scenes
 	{
 		{ "Monster", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(TweenScale) } }, { "Monster/TailAnimation", new[] { typeof(tk2dSprite) } },
 		{ "BabyMonster", new[] { typeof(MonsterBaby) } }, { "BabyMonster/BabyAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
-		{ "NextMonster", new[] { typeof(Zenrilin.Ingame.MissileScript) } }, { "NextMonster/Monster2DAni", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "NextMonster/TailAnimation", new[] { typeof(tk2dSprite) } }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] },
+		{ "NextMonster", new[] { typeof(Zenrilin.Ingame.MissileScript) } }, { "NextMonster/Monster2DAni", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "NextMonster/TailAnimation", new[] { typeof(tk2dSprite) } }, { "WindLeft", new Type[0] }, { "WindRight", new Type[0] }, { "AttackPowerIncrease", new Type[0] }, { "SummonLightning", new Type[0] },
 		{ "Revive", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator), typeof(SkillAnimator) } },
 		{ "TouchMaster", new[] { typeof(tk2dSpriteAnimator) } }, { "BloodSuckingAnimator", new[] { typeof(tk2dSpriteAnimator) } },
 		{ "Ingame/FollowingGem", new[] { typeof(SpringPosition), typeof(FollowingGem) } },

@@ -237,8 +237,6 @@ public class CombatRulesTests
 		{
 			IngameManager manager = Fight(game, Skill(7));
 			Assert.IsType<SummonLightning>(manager.combatSkills[0]);
-			// The strike's effect is the prefab "SummonLightning" of the skill bundle, whose art is missing here.
-			manager.combatSkills[0].effectPrefab = new GameObject("SummonLightning");
 			manager.combatSkills[0].Activate();
 			Assert.Contains("SummonLightning", manager.skillOpt);
 
