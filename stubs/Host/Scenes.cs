@@ -236,7 +236,7 @@ public static class Scenes
 		{ "Ingame/Prefab/CounterTextSprite", new[] { typeof(UISprite) } }, { "Ingame/Prefab/GuardTextSprite", new[] { typeof(UISprite) } },
 		{ "Ingame/Prefab/TouchPointSprite", new[] { typeof(UISprite) } }, { "Ingame/Prefab/PadParticleEffect", new[] { typeof(ParticleSystem) } },
 		{ "Ingame/Prefab/PadBackAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } }, { "Ingame/Prefab/PadBackSkillAnimator", new[] { typeof(tk2dSprite), typeof(tk2dSpriteAnimator) } },
-		{ "Ingame/Prefab/MovingPadEffect", new[] { typeof(ParticleSystem) } }, { "Ingame/Prefab/DamageLabel", new[] { typeof(UILabel) } },
+		{ "Ingame/Prefab/MovingPadEffect", new[] { typeof(ParticleSystem) } }, { "Ingame/Prefab/DamageLabel", new[] { typeof(UILabel), typeof(DamageLabel) } }, { "Ingame/Skill/HPToSkillCountEffectLabel", new[] { typeof(UILabel), typeof(DamageLabel) } },
 		{ "Ingame/Prefab/PadComboEffect", new[] { typeof(TweenScale), typeof(PadComboEffect) } }, { "Ingame/Prefab/PadComboEffect/Label", new[] { typeof(UILabel) } },
 	};
 

@@ -134,6 +134,7 @@ public class CombatRulesTests
 
 			manager.DamageToEnemy(10);
 			Assert.Equal(enemy.GetMaxHp() - 10, enemy.GetCurrentHp(integrity));
+			Assert.Equal("-10", manager.monsterMoveManager.GetComponentInChildren<DamageLabel>().GetComponent<UILabel>().text);
 
 			// A miss in the attack phase costs the player the enemy's attack power, give or take a tenth.
 			manager.combatStat.GetCombat().MissTouch(false);
