@@ -53,14 +53,14 @@ public class ChampionShipPanel : PanelBase {
         {
             Player player = SessionUtil.FindPlayer();
 
-            // Own rank bar is built locally from the session player with fixed rank and score.
+            // Own rank bar is built locally from the session player with the answer's rank and score.
             Ranking myRank = new Ranking();
             myRank.level = (short)player.level;
             myRank.nickname = player.nickname;
             myRank.playerNum = player.playerNum;
-            myRank.rank = 2;
+            myRank.rank = rank.myRank;
             myRank.reviveCount = player.reviveCount;
-            myRank.score = 123123;
+            myRank.score = rank.scrore;
             myRankBar.SetRankBar(myRank, true);
 
             if (rank.rankings != null)

@@ -83,6 +83,24 @@ public class LoginPanel : PanelBase {
             password = password,
         };
         loginButton.isEnabled = false;        
+        this.SceneManager.Popup("LoadingPopup").ShowProgress<LoginResult>(ApiRequestFactory.Login(login), this.onLogin, this.onLoginError);
+    }
+
+    /// <summary>
+    /// The session id is kept as LoginManager keeps it before the player is sent on.
+    /// </summary>
+    private void onLogin(LoginResult result)
+    {
+        SessionUtil.SessionID = result.sid;
+        PlayerPrefs.SetString("sid", result.sid);
+        PlayerPrefs.Save();
+        this.onLoginSuccess(result.status);
+    }
+
+    private bool onLoginError(int code, string msg)
+    {
+        this.onLoginFail(code);
+        return true;
     }
 
     /// <summary>

@@ -57,9 +57,9 @@ public class TermsConditionsPanel : PanelBase {
 		// none.
 		backupPlayer = SessionUtil.FindPlayer();
 
-		this.SceneManager.Popup("LoadingPopup").ShowProgress<object>(
-            ApiRequestFactory.AgreeTerm(),
-            this.onAgreeComplete,
+		this.SceneManager.Popup("LoadingPopup").ShowProgress<TermAndCondition>(
+            ApiRequestFactory.GetTerms(),
+            this.onLoadTerm,
 			this.onApiError);
 	}
 
@@ -98,8 +98,8 @@ public class TermsConditionsPanel : PanelBase {
 	private void onAgreeComplete(object o) {
 		// Only a boxed true counts as success; any other result resets the scene.
 		if (o is bool && (bool) o) {
-			// 동의 성공시, 계정 선택 페이지로 이동.
-			this.SceneManager.ShowPanel("Panel2_SelectMethod");
+			// 동의 성공시, 계정 선택 페이지로 이동 (or to the register panel when shown for it).
+			this.SceneManager.ShowPanel(this.parameter == "Panel4_Register" ? this.parameter : "Panel2_SelectMethod");
 		} else {
 			SceneManager.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK, "SERVER_NO_RESPONSE", () => {
 				SceneManager.ResetScene(false);

@@ -58,8 +58,8 @@ public static class Program
 	}
 
 	/// <summary>
-	/// The player's taps where the start-up waits for one: OK on a message, the guest log-in, a
-	/// nickname when the game asks for one, and the daily reward screens.
+	/// The player's taps where the start-up waits for one: OK on a message, both boxes and Agree on
+	/// the terms, the guest log-in, a nickname when the game asks for one, and the daily reward screens.
 	/// </summary>
 	public static void Tap()
 	{
@@ -91,6 +91,13 @@ public static class Program
 		{
 			Console.WriteLine("[Host] tap \"guest\"");
 			panel.SendMessage("OnClickGuest");
+		}
+		else if (panel is TermsConditionsPanel)
+		{
+			TermsConditionsPanel terms = (TermsConditionsPanel)panel;
+			Console.WriteLine("[Host] tick both terms boxes, tap \"agree\"");
+			terms.checkbox1.isChecked = terms.checkbox2.isChecked = true;
+			terms.SendMessage("OnClickAgree");
 		}
 		else if (panel is InputNicknamePanel)
 		{

@@ -82,6 +82,7 @@ public static class Scenes
 		{ "DailyMissionPanel.missionPaneMonsterPrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
 		{ "DailyMissionPanel.missionPaneBaitPrefab", new[] { typeof(DailyMissionPane), typeof(UIDragPanelContents) } },
 		{ "ChampionShipPanel.rankBarPrefab", new[] { typeof(ChampionShipRankBar), typeof(UIButtonMessage) } },
+		{ "PostBox.mailPrefab", new[] { typeof(PostBoxMail), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonRecord.rankBarPrefab", new[] { typeof(EssenceDungeonRankBar), typeof(UIButtonMessage) } },
 		{ "EssenceDungeonManager.essenceEffect", new[] { typeof(ED_GainEssenceEffect) } },
 	};

@@ -102,11 +102,11 @@ namespace StandIn.Server
 
 	public static class GameApi
 	{
-		// Methods that answer without a session: the log-in steps and the terms agreement, which
+		// Methods that answer without a session: the log-in steps, the terms and their agreement, which
 		// the client sends before its first log-in.
 		static readonly HashSet<string> Open = new HashSet<string>
 		{
-			"MN", "Login", "AutoLogin", "Join", "CheckId", "CancelWithdraw", "ResetPassword", "AgreeTerm",
+			"MN", "Login", "AutoLogin", "Join", "CheckId", "CancelWithdraw", "ResetPassword", "GetTerms", "AgreeTerm",
 		};
 
 		static readonly Dictionary<string, Func<Call, object>> Methods = new Dictionary<string, Func<Call, object>>();
@@ -436,6 +436,14 @@ namespace StandIn.Server
 				"playTime", (double)run["playTime"], "possibleCombat", true);
 		}
 
+		/// <summary>The account's mail (MailboxItem, and the baitNum of its baits).</summary>
+		static JsonData Mailbox(Call c)
+		{
+			if (!c.Account.ContainsKey("mailbox"))
+				c.Account["mailbox"] = Json.List();
+			return c.Account["mailbox"];
+		}
+
 		const int RaidNepPoint = 10, RaidMinDamage = 100;
 
 		/// <summary>The raid running now (a new one after the last has ended for an hour).</summary>
@@ -599,6 +607,13 @@ namespace StandIn.Server
 				string memberNum = c.Str("memberNum");
 				bool naver = c.Str("loginType") == "NAVER";
 				JsonData account = naver ? c.State.Find("naverMemberNo", memberNum) : c.State.Find("memberNum", memberNum);
+				// A game account (LoginPanel) is the one Join stored with that id and password.
+				if (c.Str("id") != null)
+				{
+					account = c.State.Find("loginId", c.Str("id"));
+					if (account == null || (string)account["password"] != c.Str("password"))
+						throw new ApiError(2003, "WRONG_ID_OR_PASSWORD");
+				}
 				if (account == null)
 				{
 					account = c.State.CreateAccount();
@@ -643,6 +658,13 @@ namespace StandIn.Server
 				return LoginResult(c.Account);
 			});
 			On("ResetPassword", c => null);
+			On("GetTerms", c =>
+			{
+				if (!c.State.Data.ContainsKey("terms"))
+					c.State.Data["terms"] = Json.J("useTermContent", "Terms of use of the stand-in server.",
+						"personTermContent", "The stand-in server keeps the accounts in its state file only.");
+				return c.State.Data["terms"];
+			});
 			On("AgreeTerm", c =>
 			{
 				if (c.Account != null) c.Account["termAgreed"] = true;
@@ -1234,6 +1256,18 @@ namespace StandIn.Server
 					"baseHP", (int)p["baseHp"], "baseAttackPower", (int)p["baseAttackPower"], "raidDamage", 0, "raidCount", 0,
 					"nickname", Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes((string)p["nickname"])),
 					"maxDeckCost", (int)p["maxDeckCost"], "level", (int)p["level"], "reviveCount", 0);
+			});
+
+			// Mail: receiving one pays its money as NEP and its baits (of its baitNum), and removes it.
+			On("GetMailboxList", c => Json.J("totalCount", Mailbox(c).Count, "mailboxList", Mailbox(c)));
+			On("ReceiveMailbox", c =>
+			{
+				JsonData mail = Item(Mailbox(c), "mailboxNum", c.Long("mailboxNum"));
+				GameState.AddMoney(c.Account, "NEP", mail.ContainsKey("moneyAmount") ? (int)mail["moneyAmount"] : 0);
+				if (mail.ContainsKey("baitCount") && (int)mail["baitCount"] > 0)
+					AddBaits(c, (int)mail["baitNum"], (int)mail["baitCount"]);
+				((IList)Mailbox(c)).Remove(mail);
+				return true;
 			});
 
 			// Essence dungeon and raid.

@@ -43,7 +43,7 @@ namespace Zenrilin.Tests
 		{
 			Account(game)["sid"] = GameState.NewSid();
 			Application.LoadLevel("login");
-			Assert.True(Wait(() => Game.Panel is SelectLoginMethodPanel), "the log-in choice was not shown");
+			Assert.True(TapUntil(() => Game.Panel is SelectLoginMethodPanel), "the log-in choice was not shown");
 			Assert.Equal("", PlayerPrefs.GetString("sid", ""));
 		}
 
@@ -70,23 +70,27 @@ namespace Zenrilin.Tests
 		}
 
 		[Theory]
-		[InlineData("", "secret", "INPUT_EMAIL")]
-		[InlineData("hunter@example.com", "", "INPUT_PASSWORD")]
-		[InlineData("hunter@example", "secret", "INVALID_EMAIL")]
-		[InlineData(" Hunter@Example.COM", "secret", null)]
-		public void LogInWithAGameAccountChecksTheFields(string email, string password, string refusal)
+		[InlineData("", "secret", "INPUT_EMAIL", typeof(LoginPanel))]
+		[InlineData("hunter@example.com", "", "INPUT_PASSWORD", typeof(LoginPanel))]
+		[InlineData("hunter@example", "secret", "INVALID_EMAIL", typeof(LoginPanel))]
+		[InlineData(" Hunter@Example.COM", "secret", null, typeof(NoticePanel))]
+		[InlineData("hunter@example.com", "wrong", null, typeof(SelectLoginMethodPanel))]
+		public void LogInWithAGameAccountChecksTheFieldsAndThePassword(string email, string password, string refusal, Type next)
 		{
 			using (var game = new Game())
 			{
 				game.LogIn();
+				// The account as Join stores it.
+				Account(game)["loginId"] = "hunter@example.com";
+				Account(game)["password"] = "secret";
 				ExpireSessionAndOpenLogin(game);
 				var login = Show<LoginPanel>("Panel3_NeptuneLogin");
 				login.inputEmail.text = email;
 				login.inputPassword.text = password;
 				login.SendMessage("OnClickLogin");
 				Assert.Equal(refusal, Message());
-				// An accepted form holds the button (this code never sends it).
-				Assert.Equal(refusal != null, login.loginButton.isEnabled);
+				Assert.True(TapUntil(() => next.IsInstanceOfType(Game.Panel)));
+				Assert.Equal(next == typeof(NoticePanel) ? (string)Account(game)["sid"] : "", PlayerPrefs.GetString("sid", ""));
 			}
 		}
 
@@ -98,7 +102,12 @@ namespace Zenrilin.Tests
 				game.LogIn();
 				Account(game)["loginId"] = "taken@example.com";
 				ExpireSessionAndOpenLogin(game);
-				var register = Show<RegisterPanel>("Panel4_Register");
+				Show<LoginPanel>("Panel3_NeptuneLogin").SendMessage("OnClickRegister");
+				var terms = Assert.IsType<TermsConditionsPanel>(Game.Panel);
+				terms.checkbox1.isChecked = terms.checkbox2.isChecked = true;
+				terms.SendMessage("OnClickAgree");
+				Assert.True(Wait(() => Game.Panel is RegisterPanel));
+				var register = (RegisterPanel)Game.Panel;
 
 				register.inputEmail.onSubmit("Taken@Example.com ");
 				Assert.True(Wait(() => register.labelWarningEmail.text == "LOGIN_REG_EMAIL_DUP"));
@@ -142,14 +151,25 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
-		public void TermsAreAgreedOnTheServerBeforeTheLogInChoice()
+		public void TermsShowTheServersTextAndAreAgreedWithBothBoxesBeforeTheLogInChoice()
 		{
 			using (var game = new Game())
 			{
 				game.LogIn();
 				Account(game)["termAgreed"] = false;
+				game.Server.State.Data["terms"] = Json.J("useTermContent", "Play fair.", "personTermContent", "We keep your nickname.");
 				Application.LoadLevel("login");
 				Assert.True(TapUntil(() => Game.Panel is TermsConditionsPanel));
+				var terms = (TermsConditionsPanel)Game.Panel;
+				Assert.True(Wait(() => terms.terms.text == "Play fair."));
+				Assert.Equal("We keep your nickname.", terms.personalCondition.text);
+				terms.checkbox1.isChecked = true;
+				terms.SendMessage("OnClickAgree");
+				Assert.Equal("PLEASE_AGREE", Message());
+				TapOk();
+				Assert.False((bool)Account(game)["termAgreed"]);
+				terms.checkbox2.isChecked = true;
+				terms.SendMessage("OnClickAgree");
 				Assert.True(Wait(() => Game.Panel is SelectLoginMethodPanel));
 				Assert.True((bool)Account(game)["termAgreed"]);
 				Assert.True(game.Run(() => Game.AtMain));
@@ -248,22 +268,32 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
-		public void TheMailboxOpensFromMainAndClosingItClearsTheNewMark()
+		public void TheMailboxListsTheMailReceivesOneAndClosingWithMailLeftKeepsTheNewMark()
 		{
 			using (var game = new Game())
 			{
 				game.LogIn();
-				Account(game)["mailbox"] = Json.List(Json.J("mailboxNum", 1, "name", "Gift", "moneyAmount", 10));
+				Account(game)["mailbox"] = Json.List(Json.J("mailboxNum", 1, "name", "Gift", "description", "For you", "moneyAmount", 10, "day", 6, "hour", 5),
+					Json.J("mailboxNum", 2, "name", "Bait", "baitNum", 1, "baitCount", 2, "day", 0, "hour", 3));
 				LogInAgain(game);
 				Game.Panel.OnBackButtonPressed();
 				var main = Assert.IsType<MainPanel>(Game.Panel);
 				Assert.True(Wait(() => main.buttonGroup.mailbox.newTag.activeSelf));
+				int nep = SessionUtil.FindPlayer().nep;
 
 				main.SendMessage("OnClickPostBox");
-				Assert.True(main.postBox.gameObject.activeSelf);
+				Assert.True(Wait(() => main.postBox.mailGrid.transform.childCount == 2));
+				PostBoxMail[] mails = main.postBox.mailGrid.GetComponentsInChildren<PostBoxMail>();
+				Assert.Equal("Gift|For you|10|6FRD_TIME_DAY 5FRD_TIME_HOUR", string.Join("|", mails[0].nameLabel.text, mails[0].descriptionLabel.text, mails[0].amountLabel.text, mails[0].leftTimeLabel.text));
+				Assert.Equal("2", mails[1].amountLabel.text);
+				mails[0].SendMessage("OnClick");
+				Assert.True(Wait(() => main.postBox.mailGrid.transform.childCount == 1));
+				Assert.Equal(nep + 10, SessionUtil.FindPlayer().nep);
+				Assert.Equal(2, (int)Account(game)["mailbox"][0]["mailboxNum"]);
+
 				main.postBox.SendMessage("OnClickClose");
 				Assert.False(main.postBox.gameObject.activeSelf);
-				Assert.True(Wait(() => !main.buttonGroup.mailbox.newTag.activeSelf));
+				Assert.True(main.buttonGroup.mailbox.newTag.activeSelf);
 			}
 		}
 

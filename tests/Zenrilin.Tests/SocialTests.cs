@@ -227,16 +227,18 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				JsonData me = Me(game), bora = Other(game, "Bora");
+				JsonData me = Me(game), bora = Other(game, "Bora"), cora = Other(game, "Cora");
 				Ranked(bora, 5000);
+				Ranked(cora, 4000);
 				Ranked(me, 3000);
 
 				SceneManager.Instance.GoToScene("championShip");
-				ChampionShipPanel panel = Next<ChampionShipPanel>(game, p => p.rankGrid.transform.childCount == 2);
+				ChampionShipPanel panel = Next<ChampionShipPanel>(game, p => p.rankGrid.transform.childCount == 3);
 				ChampionShipRankBar[] bars = panel.rankGrid.GetComponentsInChildren<ChampionShipRankBar>();
 				Assert.Equal("1RANKBora5,000", bars[0].rankLabel.text + bars[0].nameLabel.text + bars[0].scorelabel.text);
-				Assert.True(bars[1].myRankHighlight.activeSelf);
-				panel.SendMessage("OnClickRankBar", bars[1].gameObject);
+				Assert.True(bars[2].myRankHighlight.activeSelf);
+				Assert.Equal("3RANK3,000", panel.myRankBar.rankLabel.text + panel.myRankBar.scorelabel.text);
+				panel.SendMessage("OnClickRankBar", bars[2].gameObject);
 				Assert.False(game.Run(() => Game.Panel != panel, 1));
 				panel.SendMessage("OnClickRankBar", bars[0].gameObject);
 				Assert.Equal("Bora", Next<FriendInformationPopup>(game).nicknameLabel.text);

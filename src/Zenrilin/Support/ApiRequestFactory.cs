@@ -324,6 +324,11 @@ namespace Zenrilin.Support
             return Get<InventoryFee>("GetInventoryFee");
         }
 
+        public static ApiRequest<MailboxList> GetMailboxList()
+        {
+            return Get<MailboxList>("GetMailboxList");
+        }
+
         public static ApiRequest<MonsterCollectionData> GetMonsterCollectionInformation(short monsterNum)
         {
             return Get<MonsterCollectionData>("GetMonsterCollectionInformation", new Dictionary<string, object> { { "monsterNum", monsterNum } });
@@ -352,6 +357,11 @@ namespace Zenrilin.Support
         public static ApiRequest<StageListContainer> GetStageList(int themeNum)
         {
             return Get<StageListContainer>("GetStageList", new Dictionary<string, object> { { "themeNum", themeNum } });
+        }
+
+        public static ApiRequest<TermAndCondition> GetTerms()
+        {
+            return Get<TermAndCondition>("GetTerms");
         }
 
         public static ApiRequest<List<Theme>> GetThemeList()
@@ -442,6 +452,11 @@ namespace Zenrilin.Support
         public static ApiRequest<RaidStartResult> RaidStart(int statusNum, short combatDeckNum)
         {
             return Post<RaidStartResult>("RaidStart", new Dictionary<string, object> { { "statusNum", statusNum }, { "combatDeckNum", combatDeckNum } });
+        }
+
+        public static ApiRequest<object> ReceiveMailbox(int mailboxNum)
+        {
+            return Post<object>("ReceiveMailbox", new Dictionary<string, object> { { "mailboxNum", mailboxNum } });
         }
 
         public static ApiRequest<List<FriendRecommends>> RecommendedFriends()
