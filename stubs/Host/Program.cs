@@ -21,7 +21,8 @@ public static class Program
 		GameServer server = Start(Path.Combine(Application.persistentDataPath, "server.json"));
 		Application.LoadLevel("login");
 
-		// Idle: nothing printed for three seconds; at most two minutes.
+		// Idle: nothing new printed for three seconds (the lines of a repeated poll, such as the main
+		// scene's feed, are not new); at most two minutes.
 		DateTime start = DateTime.Now;
 		var output = new CountingWriter(Console.Out);
 		Console.SetOut(output);
@@ -121,6 +122,7 @@ public static class Program
 	{
 		readonly TextWriter inner;
 		public DateTime Last = DateTime.Now;
+		readonly HashSet<string> seen = new HashSet<string>();
 
 		public CountingWriter(TextWriter inner) { this.inner = inner; }
 
@@ -130,6 +132,6 @@ public static class Program
 
 		public override void Write(string value) { Last = DateTime.Now; inner.Write(value); }
 
-		public override void WriteLine(string value) { Last = DateTime.Now; inner.WriteLine(value); }
+		public override void WriteLine(string value) { if (seen.Add(value)) Last = DateTime.Now; inner.WriteLine(value); }
 	}
 }
