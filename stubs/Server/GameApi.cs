@@ -984,7 +984,7 @@ namespace StandIn.Server
 				for (int s = 1; GameState.ValidStage(theme, s); s++)
 					stages.Add(c.State.Stage(c.Account, theme, s, false));
 				return Json.J("stages", stages, "hardStages", Json.List(), "theme", c.State.Theme(c.Account, theme),
-					"hardOpen", false, "possibleCombat", true, "remainDailyMissionCount", 0);
+					"hardOpen", false, "possibleCombat", true, "remainDailyMissionCount", (int)c.Account["dailyMission"]["remainMissionCount"]);
 			});
 			On("GetStage", c =>
 			{
