@@ -121,6 +121,8 @@ public static class Scenes
 		{ typeof(YardPanel), c => { for (int i = 0; i < 3; i++) ((YardPanel)c).YardDeck.Monsters[i].slotNumber = i + 1; } },
 		// The worker gacha's sun rises and sets with the tween of group 1.
 		{ typeof(HelpGacha), c => ((HelpGacha)c).buffSun.GetComponent<TweenPosition>().tweenGroup = 1 },
+		// A monster slot's level label (its card is made by the slot's owner, under the child "Card").
+		{ typeof(MonsterItem), c => ((MonsterItem)c).UI.Level = Child(c.gameObject, "Level").AddComponent<UILabel>() },
 	};
 
 	/// <summary>The components that the code takes from the objects of GameObject fields (or of the
@@ -448,7 +450,7 @@ public static class Scenes
 			if (combatManager is IngameManager)
 			{
 				IngameRoulettePanel roulette = ((IngameManager)combatManager).roulettePanel;
-				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel, roulette.gameObject })
+				foreach (GameObject result in new[] { ((IngameManager)combatManager).captureMonsterPanel, ((IngameManager)combatManager).failPanel, ((IngameManager)combatManager).failExpPanel, ((IngameManager)combatManager).levelUpPanel, ((IngameManager)combatManager).cheatPanel, roulette.gameObject })
 					result.SetActive(false);
 				// The tower's roulette shows each card in its own frame.
 				foreach (MonsterCard card in roulette.cards)

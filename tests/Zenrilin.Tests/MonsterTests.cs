@@ -243,6 +243,10 @@ namespace Zenrilin.Tests
 				Assert.False(Owns(game, source));
 				Assert.True(game.Run(() => grow.SourceMonsters.Count == 0, 3f));
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Single(m => m.playerMonsterNum == target).xp == 20));
+				// The screen's xp climb ends on the grown target: its level and its level's progress.
+				Assert.True(game.Run(() => grow.MonsterStat.Monster.xp == 20, 3f));
+				Assert.Equal(grow.MonsterStat.Monster.level.ToString("N0"), grow.MonsterStat.UI.Level.text);
+				Assert.Equal(grow.MonsterStat.Monster.levelupProgressRate / 100f, grow.LevelProgressSlider.sliderValue);
 				Assert.Equal(new[] { 20, 480 }, new[] { Server(game, a => (int)ServerMonster(a, target)["xp"]), SessionUtil.FindPlayer().essence });
 			}
 		}

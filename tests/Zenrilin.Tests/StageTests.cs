@@ -192,10 +192,16 @@ namespace Zenrilin.Tests
 				Assert.Equal(0, (int)account["stageResults"]["1-1"]["clearedCount"]);
 				Assert.Equal(4, account["monsters"].Count);
 
+				// The loss's advice turns the retry button off until its close button closes it.
+				Assert.False(manager.retryButton.isEnabled);
+				UnityEngine.Object.FindObjectOfType<SmartAdviceGameObject>().SendMessage("OnClickClose");
+				Assert.True(game.Run(() => manager.retryButton.isEnabled));
+
 				// A retry brings the player back to life in the same fight, which is then lost again.
 				manager.SendMessage("Retry");
 				Assert.False(manager.failPanel.activeSelf);
 				Assert.True(game.Run(() => manager.stageStatus == StageStatus.PHASE));
+				Assert.Equal(manager.playerCombatStat.GetMaxHp(), manager.playerCombatStat.GetCurrentHp(manager.integrity));
 				Assert.Equal(MonsterMoveManager.MonsterState.NOMAL, manager.monsterMoveManager.monsterState);
 				Fight(game, manager, false);
 				Assert.True(manager.failPanel.activeSelf);
