@@ -261,6 +261,7 @@ public class ConfigPanel : PanelBase
 	}
 	void onConfirmQuit()
 	{
+		SceneManager.iapObject.Logout(onSuccessUnregist, onFailUnregist);
 	}
 	/// <summary>
 	/// The key unregister and the withdraw request run at the same time; the withdraw result does

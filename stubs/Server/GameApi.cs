@@ -694,6 +694,13 @@ namespace StandIn.Server
 				return LoginResult(c.Account);
 			});
 			On("ResetPassword", c => null);
+			On("ChangePassword", c =>
+			{
+				if ((string)c.Account["password"] != c.Str("passwd"))
+					throw new ApiError(2003, "WRONG_PASSWORD");
+				c.Account["password"] = c.Str("newPasswd");
+				return null;
+			});
 			On("GetTerms", c =>
 			{
 				if (!c.State.Data.ContainsKey("terms"))

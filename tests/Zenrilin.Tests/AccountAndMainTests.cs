@@ -446,6 +446,70 @@ namespace Zenrilin.Tests
 		}
 
 		[Fact]
+		public void AGameAccountChangesItsPasswordInTheSettingsThenLogsInWithTheNewOneOnly()
+		{
+			using (var game = new Game())
+			{
+				game.LogIn();
+				// A guest who registered an e-mail (RegisterPanel keeps it in tempEmail).
+				Account(game)["loginId"] = "hunter@example.com";
+				Account(game)["password"] = "secret";
+				PlayerPrefs.SetString("tempEmail", "hunter@example.com");
+				var config = OpenSettings(game);
+				config.SendMessage("OnClickChangePassword");
+				var panel = Assert.IsType<ChangePasswordPanel>(Game.Panel);
+				foreach (var (current, next, answer) in new[] { ("secret", "", "INPUT_PASSWORD"), ("wrong", "fresh", "WRONG_PASSWORD"), ("secret", "fresh", "CHANGE_PASSWORD_MSG_1") })
+				{
+					Assert.Same(panel, Game.Panel);
+					panel.inputPassword.text = current;
+					panel.inputNewPassword.text = next;
+					panel.SendMessage("OnClickOK");
+					Assert.True(Wait(() => Message() == answer));
+					TapOk();
+				}
+				Assert.Same(config, Game.Panel);
+
+				config.SendMessage("OnClickLogout");
+				Assert.True(TapUntil(() => Game.Panel is SelectLoginMethodPanel));
+				foreach (string password in new[] { "secret", "fresh" })
+				{
+					var login = Show<LoginPanel>("Panel3_NeptuneLogin");
+					login.inputEmail.text = "hunter@example.com";
+					login.inputPassword.text = password;
+					login.SendMessage("OnClickLogin");
+					Assert.True(TapUntil(() => (password == "fresh" ? typeof(NoticePanel) : typeof(SelectLoginMethodPanel)).IsInstanceOfType(Game.Panel)));
+				}
+				Assert.Equal((string)Account(game)["sid"], PlayerPrefs.GetString("sid"));
+			}
+		}
+
+		[Theory]
+		[InlineData(true)]
+		[InlineData(false)]
+		public void OhNoTwiceWithdrawsANaverPlayerOnceTheNaverLogOutSucceeds(bool android)
+		{
+			using (var game = new Game())
+			{
+				// Only on Android does the plug-in's log-out run and answer.
+				if (android)
+					Engine.Platform = RuntimePlatform.Android;
+				game.LogIn();
+				Constant.naverPlayer = new NaverPlayer { memberNo = "naver-1" };
+				var config = OpenSettings(game);
+				config.SendMessage("OnClickOhNo");
+				Assert.Equal("CONFIRM_QUIT", Message());
+				TapOk();
+				Assert.Equal("CONFIRM_QUIT2", Message());
+				TapOk();
+				if (android)
+					GameObject.Find("IAPobject").SendMessage("OnLogoutSuccess", "");
+				Assert.True(Wait(() => android ? Application.loadedLevelName == "login" : Message() == "ON_ERROR_QUIT"));
+				Assert.Equal(android, (bool)Account(game)["withdrawn"]);
+				Assert.Equal(!android, PlayerPrefs.HasKey("sid"));
+			}
+		}
+
+		[Fact]
 		public void AnInquiryNeedsEveryFieldAndTheTermsThenReachesTheServer()
 		{
 			using (var game = new Game())

@@ -23,6 +23,8 @@ namespace Zenrilin.Tests
 			Directory.CreateDirectory(Folder);
 			Engine.Reset();
 			Engine.PersistentDataPath = Folder;
+			// Not signed in with Naver, as at a start.
+			Zenrilin.Support.Constant.naverPlayer = null;
 			Server = Program.Start(Path.Combine(Folder, "server.json"));
 			Server.Log = line => { };
 		}

@@ -70,6 +70,11 @@ namespace Zenrilin.Support
             return PostJson<LoginResult>("CancelWithdraw", form);
         }
 
+        public static ApiRequest<object> ChangePassword(ChangePasswordData data)
+        {
+            return PostJson<object>("ChangePassword", data);
+        }
+
         public static ApiRequest<object> ChargeEssence(int productNum)
         {
             return Post<object>("ChargeEssence", new Dictionary<string, object> { { "productNum", productNum } });
