@@ -23,7 +23,7 @@ public class ChangePasswordPanel : PanelBase
             passwd = inputPassword.text.Trim(),
             newPasswd = inputNewPassword.text.Trim(),
         };
-        this.SceneManager.Popup<LoadingPopup>().ShowProgress(ApiRequestFactory.ChangePassword(data), onCompleteChange, onErrorChange);
+        this.SceneManager.Popup("LoadingPopup").ShowProgress(ApiRequestFactory.ChangePassword(data), onCompleteChange, onErrorChange);
     }
 
     void onCompleteChange()
