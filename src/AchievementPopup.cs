@@ -34,6 +34,7 @@ public class AchievementPopup : MonoBehaviour
 
 	private status workStatus;
 	private int paneCount;
+	private int pendingPanes;
 	
 	private void OnEnable()
 	{
@@ -66,8 +67,8 @@ public class AchievementPopup : MonoBehaviour
 				break;
 			}
 		}
-		// workStatus is set to PENDING by ShowAchievementPopup and never set back to WAITING here,
-		// so at most one pass runs per component instance.
+		// workStatus is set to PENDING by ShowAchievementPopup and set back to WAITING here once
+		// the pass's panes are confirmed, so only one pass runs at a time.
 		if (isOK && this.workStatus == status.WAITING) {
 			// Pane numbering restarts at zero so the first pane of each pass sits at the top slot.
 			this.paneCount = 0;
@@ -78,6 +79,10 @@ public class AchievementPopup : MonoBehaviour
 				yield return StartCoroutine(ShowAchievementPopup(popupType.DAILY_MISSION));
 			}
 			StartAnimation();
+			while (this.pendingPanes > 0) {
+				yield return null;
+			}
+			this.workStatus = status.WAITING;
 		}
 	}
 
@@ -130,6 +135,7 @@ public class AchievementPopup : MonoBehaviour
 		AchievementPopupPane pane = NGUITools.AddChild(this.childObject, this.achievementPane).GetComponent<AchievementPopupPane>();
 		pane.onClosePane = this.onClosePopupPane;
 		pane.gameObject.SetActive(false);
+		pendingPanes++;
 		// Each pane sits 80 units below the last: pane 0 at y 0, pane 2 at y -160.
 		pane.transform.localPosition = new Vector3(-400, - (paneCount * 80), -30);
 		return pane;
@@ -156,6 +162,7 @@ public class AchievementPopup : MonoBehaviour
 		if (p.UnConfirmAchievement != null) {
 			yield return StartCoroutine(ApiRequestFactory.ClearUnconfirmedAchievementList().Send<bool>(null, null, null));
 		}
+		pendingPanes--;
 	}
 
 	public void ShowDailyMissionPopup(PlayerDailyMission mission)
