@@ -400,6 +400,12 @@ public class BaitYardDeckPanel : PanelBase
     void OnWorkerSelect(Zenrilin.Model.Monster monster)
     {
         selectedWorker.Monster = monster;
+        selectedWorker.DeckBand = MonsterDeckband(monster);
+        selectedWorker.Dimmed = MonsterDimmed(monster, true);
+        ApplyButton.isEnabled = focused != null &&
+            focused.YardBait.unlockTier && focused.YardBait.possibleProduct &&
+            baitYardDetail != null &&
+            !workerMonsterCards.Any(c => c.Dimmed);
 
         // The x2 mark shows only when all worker slots hold S-grade monsters; one empty slot turns
         // it off.
