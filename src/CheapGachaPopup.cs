@@ -8,6 +8,8 @@ public class CheapGachaPopup : MonoBehaviour {
 
 	private bool isShow = false;
 
+	private Vector3? button1Position = null;
+
 	// Use this for initialization
 	void Start () {
 	
@@ -58,9 +60,15 @@ public class CheapGachaPopup : MonoBehaviour {
 		if(gacha < price * 2)
 		{
 			transform.FindChild("Button2").gameObject.SetActive(false);
+			if(null == button1Position)
+				button1Position = transform.FindChild("Button1").localPosition;
 			transform.FindChild("Button1").localPosition = new Vector3(0, -151, -5);
 			return ;
 		}
+
+		transform.FindChild("Button2").gameObject.SetActive(true);
+		if(null != button1Position)
+			transform.FindChild("Button1").localPosition = button1Position.Value;
 
 		int multiple = gacha / price;
 		multiple = Mathf.Min(10, multiple);
