@@ -295,9 +295,9 @@ public class CombatDeckSelectPanel : PanelBase
                 elixir.layer.SetActive(false);
             }
         }
-        // param.stage is dereferenced here without a null check, unlike the guarded branch above,
-        // so this line needs a stage.
-        this.eventStageDescription.SetActive(param.stage.dailyEvent && Constant.dailyEvent != null && Constant.dailyEvent.eventType == DailyEventType.EVENT_STAGE);
+        // param.stage is checked for null here, like the guarded branch above, so a missing stage
+        // hides the description.
+        this.eventStageDescription.SetActive(param.stage != null && param.stage.dailyEvent && Constant.dailyEvent != null && Constant.dailyEvent.eventType == DailyEventType.EVENT_STAGE);
 
         if (param.dungeonType != StageStartParam.DungeonType.TOWER)
         {
