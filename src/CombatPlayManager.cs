@@ -1634,7 +1634,7 @@ public abstract class CombatPlayManager : MonoBehaviour {
 
 	public void CreateMonsterDamageLabel(int val, bool isCritical, bool raidChangeScale = false)
 	{
-		GameObject labelEffect = NGUITools.AddChild(this.monsterMoveManager.gameObject, Instantiate(Resources.Load("Ingame/Prefab/DamageLabel")) as GameObject);
+		GameObject labelEffect = NGUITools.AddChild(this.monsterMoveManager.gameObject, Resources.Load("Ingame/Prefab/DamageLabel") as GameObject);
 		labelEffect.SendMessage("SetLabelText", "-" + val);
 		if (raidChangeScale) {
 			labelEffect.transform.localScale = new Vector3(0.05f, 0.05f, 1f);
