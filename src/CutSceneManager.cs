@@ -34,12 +34,13 @@ public class CutSceneManager : PanelBase
 		string sceneName = string.Format("CutSceneTheme{0}", theme.themeNum);
 		if( bundle != null){
 			GameObject go = bundle.Load(sceneName, typeof(GameObject)) as GameObject;
-			// If the bundle has no prefab for this theme, nothing is scheduled and the scene does
-			// not move on.
+			// If the bundle has no prefab for this theme, the stage loads directly.
 			if(go != null){	
 				GameObject child = NGUITools.AddChild(gameObject, go);
 				child.SetActive(true);
 				StartCoroutine(Delay(calculateTweenTime(child)));
+			}else{
+				SceneManager.GoToScene("stage", theme);
 			}
 		}else{
 			SceneManager.GoToScene("stage", theme);
