@@ -30,7 +30,7 @@ public class DailyMissionRewardPanel : PanelBase {
 	bool flagInitCard = false;
 	
 	/// <summary>
-	/// Without a DailyMissionResult the panel goes back but still sends a request, for grade 0.
+	/// Without a DailyMissionResult the panel goes back without sending a request.
 	/// </summary>
 	public override void Show(params object[] param) {
 		
@@ -44,7 +44,9 @@ public class DailyMissionRewardPanel : PanelBase {
 		}
 		
 		if (missionResult == null) {
+			SceneManager.Popup("LoadingPopup").Hide();
 			SceneManager.GoBack();
+			return;
 		}
 		
 		StartCoroutine(ServerApiRequest(grade));
@@ -65,6 +67,10 @@ public class DailyMissionRewardPanel : PanelBase {
 	
 	void OnTakeCard(bool result) {
 		SceneManager.Popup("LoadingPopup").Hide();
+		
+		if (!result) {
+			return;
+		}
 
 		SceneManager.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK, "REWARD_TAKEN", delegate {
 			// After the popup, the mission scene is reloaded either when a smart advice closes or
