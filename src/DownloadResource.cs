@@ -48,6 +48,7 @@ public class DownloadResource : MonoBehaviour
 
             string downloadFilename = bundle.Url + ".zip";
             Debug.Log(downloadFilename);
+            bool downloadFailed = false;
 
             using (WebDownload client = new WebDownload())
             {
@@ -71,11 +72,12 @@ public class DownloadResource : MonoBehaviour
 
                 bool complete = false;
                 // Runs on error too. Whether the download succeeded is decided afterwards by
-                // checking whether the zip exists.
+                // checking the recorded error and whether the zip exists.
                 System.ComponentModel.AsyncCompletedEventHandler complateHandler = (sender, e) =>
                 {
                     if(e.Error != null)
                     {
+                        downloadFailed = true;
                         Debug.LogWarning(e.Error.Message);
                         Debug.LogWarning(e.Error.StackTrace);
                     }
@@ -102,7 +104,7 @@ public class DownloadResource : MonoBehaviour
                 }
             }
 
-            if (File.Exists(bundleFilename + ".zip") == true)
+            if (downloadFailed == false && File.Exists(bundleFilename + ".zip") == true)
             {
                 Debug.LogWarning("[Resource] Download complete. unzipping...");
                 onProgressChanged(1f);
