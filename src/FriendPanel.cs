@@ -164,9 +164,8 @@ public class FriendPanel : PanelBase {
 		}
 		newRewardObject.SetActive(newReward);
 		
-		// The lists are dereferenced here before the null checks below, so a null list throws at
-		// this line.
-		noFriendsObject.SetActive(friendsList.friendsList.Count <= 0 && friendsList.pendingList.Count <= 0 && friendsList.deleteList.Count <= 0);
+		// A null list counts as empty here.
+		noFriendsObject.SetActive((friendsList.friendsList == null || friendsList.friendsList.Count <= 0) && (friendsList.pendingList == null || friendsList.pendingList.Count <= 0) && (friendsList.deleteList == null || friendsList.deleteList.Count <= 0));
 		
 		// Bars are added in this order: deletions first, then pending requests, then friends.
 		// Status is stamped here because FriendBar's buttons act on it.
@@ -477,7 +476,7 @@ public class FriendPanel : PanelBase {
 				}
 				// This comparer ranks recommended entries first. onLoadRecommendList sorts the
 				// list again right after.
-				result.Sort((x, y) => (x.recommend) ? -1 : ((y.recommend) ? 1 : 0));
+				result.Sort((x, y) => (x.recommend == y.recommend) ? 0 : ((x.recommend) ? -1 : 1));
 			}
 		}
 		onLoadRecommendList(result);
@@ -486,9 +485,8 @@ public class FriendPanel : PanelBase {
 	private void onLoadRecommendList(List<FriendRecommends> result) {
 		SceneManager.EnableClick(true);
 		if (result != null) {
-			// Recommended entries come first and the rest are ordered by nickname. When both are
-			// recommended, y wins regardless of x.
-			result.Sort((x,y) => ((y.recommend) ? 1 : ((x.recommend) ? -1 : x.nickname.CompareTo(y.nickname))));
+			// Recommended entries come first, and entries of the same kind are ordered by nickname.
+			result.Sort((x,y) => ((x.recommend == y.recommend) ? x.nickname.CompareTo(y.nickname) : ((x.recommend) ? -1 : 1)));
 		}
 		this.friendRecommends = result;
 		searchFriend.Initialize(this.friendRecommends);
