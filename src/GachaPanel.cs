@@ -660,6 +660,8 @@ public class GachaPanel : PanelBase
         }
       }
       transform.FindChild("SkipButton").gameObject.SetActive(false);
+      SceneManager.AchievementPopup.Unpause();
+      SceneManager.HeaderPanel.EnablePopup(true);
       HeaderOptions.BackButton = CommonHeader.HeaderOptions.BackButtonType.BACK;
       SceneManager.HeaderPanel.Options = HeaderOptions;
       prevBackAction = SceneManager.HeaderPanel.BackAction;
