@@ -206,7 +206,7 @@ public class GemEquip : MonoBehaviour
         // Holds back one from the source's shown count until the change is saved or rolled back.
         source.TemporaryDeltaAmount(-1);
 
-        tartgetSlot.Gem = previousGem;
+        tartgetSlot.Gem = gem;
 
         // Clears the cached equipped stats so the monster card recalculates them.
         monsterItem.Monster._gemEquipedStat = null;
