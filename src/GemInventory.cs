@@ -201,10 +201,10 @@ public class GemInventory : MonoBehaviour {
 
 		gemSelectBorder.SetActive(false);
 		sortMode = sort;
-		// The display mode is applied before the cells exist, so the filters here touch only the
-		// leftover children; RefreshInventory then rebuilds the grid.
-		ChangeDisplayMode (display, monster, first:true);
+		displayMode = display;
+		// The cells are built first, so the display mode's filters then apply to them.
 		RefreshInventory ();
+		ChangeDisplayMode (display, monster, first:true);
 	}
 
 	private void ClearInventory() {
