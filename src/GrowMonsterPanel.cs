@@ -621,7 +621,7 @@ public class GrowMonsterPanel : PanelBase
                 string tag = Localization.Localize("GROW_MAX_BAND");
                 foreach (Monster monster in SceneManager.Inventory.monsters)
                 {
-                    if (!monster.growable)
+                    if (!monster.growable && !tags.ContainsKey(monster.playerMonsterNum))
                     {
                         tags.Add(monster.playerMonsterNum, tag);
                     }
@@ -821,7 +821,7 @@ public class GrowMonsterPanel : PanelBase
         if (prevSacrificeXp != sacrificeXp)
         {
             float addXp = xpAnimationSpeed * Time.deltaTime;
-            prevSacrificeXp += Mathf.FloorToInt(addXp);
+            prevSacrificeXp += addXp > 0 ? Mathf.Max(1, Mathf.FloorToInt(addXp)) : Mathf.FloorToInt(addXp);
             // Snaps to the target once it is within two frames' worth of change, so the floored
             // steps cannot overshoot and oscillate.
             if (Mathf.Abs(prevSacrificeXp - sacrificeXp) <= Mathf.Abs(addXp * 2))
