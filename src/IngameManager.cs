@@ -1207,30 +1207,35 @@ public class IngameManager : CombatPlayManager
 										ApiRequest<object> request1 =
 												ApiRequestFactory.DailyMissionCounting(mission.missionId,
 												                                       (short)combatResult.GetOffencePadClearCount());
-										return request1.Send();
+										StartCoroutine(request1.Send());
+										break;
 								case CombatDailyMissionType.DEFENCE_PAD:
 										ApiRequest<object> request2 =
 												ApiRequestFactory.DailyMissionCounting(mission.missionId,
 												                                       (short)combatResult.GetDefencePadClearCount());
-										return request2.Send();
+										StartCoroutine(request2.Send());
+										break;
 								case CombatDailyMissionType.MAX_COMBO_COUNT:
 										ApiRequest<object> request3 =
 												ApiRequestFactory.DailyMissionCounting(mission.missionId,
 												                                       (short)combatResult.GetMaxComboCount());
-										return request3.Send();
+										StartCoroutine(request3.Send());
+										break;
 								case CombatDailyMissionType.MULTI_TOUCH_PAD:
 										ApiRequest<object> request4 =
 												ApiRequestFactory.DailyMissionCounting(mission.missionId,
 												                                       (short)combatResult.GetMultiTouchPadClearCount());
-										return request4.Send();
+										StartCoroutine(request4.Send());
+										break;
 								case CombatDailyMissionType.SLICE_PAD:
 										ApiRequest<object> request5 =
 												ApiRequestFactory.DailyMissionCounting(mission.missionId,
 												                                       (short)combatResult.GetSlicePadClearCount());
-										return request5.Send();
+										StartCoroutine(request5.Send());
+										break;
 						}
 				}
-				return null;
+				yield break;
 		}
 
 		// ==================== Process  =======================	
