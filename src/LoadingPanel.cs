@@ -207,11 +207,15 @@ public class LoadingPanel : PanelBase
                 sourceAirplane1.Play();
 
                 // wait playing ( 소리 combine )
-                yield return new WaitForSeconds (soundAirplane2.length - 1.79f);
+                yield return new WaitForSeconds (soundAirplane1.length - 1.79f);
 
                 // 반복
                 playTimes--;
-            }                       
+            }
+
+            // play sound 2 while the last sound 1 is still sounding
+            sourceAirplane2.Play();
+            yield return new WaitForSeconds (soundAirplane2.length);
         }
     }
 
