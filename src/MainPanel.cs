@@ -827,7 +827,7 @@ public class MainPanel : PanelBase
 
     void MoveStage()
     {
-        if (home != null)
+        if (home != null && home.playableTheme != null)
         {
             // The cut scene plays first while displayCutScene is false; otherwise the last stage
             // restarts directly.
