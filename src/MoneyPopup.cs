@@ -87,8 +87,9 @@ public class MoneyPopup : CommonPopup
 	    yield return StartCoroutine(ApiRequestFactory.GetShopInformation()
 	                                .Send<Shop>(r => shop = r));
 
-        // Runs even if the request failed, in which case shop may still be null here.
-        Initialize();
+        // Skipped if the request failed and shop is still null.
+        if (shop != null)
+            Initialize();
 
 	    while (Time.time < time)
 	    {
@@ -179,10 +180,11 @@ public class MoneyPopup : CommonPopup
                 // 1.05; when full it is 0.
                 float r = 1.5f * (1f - (float)p.essence / (float)p.maxEssence);
 
-                // Both the scene header and this popup's own header animate, so header must have
-                // been created in Awake.
+                // The scene header animates, and this popup's own header too when Awake created
+                // one.
                 SceneManager.Instance.HeaderPanel.AnimateLastChange(r);
-                header.AnimateLastChange(r);
+                if (header != null)
+                    header.AnimateLastChange(r);
 
                 Hide();
                 SceneManager.Instance.ShowMessage("POPUP_COMPLETE_ESSENCE");
@@ -200,7 +202,8 @@ public class MoneyPopup : CommonPopup
                 float r = 1.5f * (1f - (float)p.tune / (float)p.maxTune);
 
                 SceneManager.Instance.HeaderPanel.AnimateLastChange(r);
-                header.AnimateLastChange(r);
+                if (header != null)
+                    header.AnimateLastChange(r);
 
                 Hide();
 				
