@@ -265,11 +265,15 @@ public class MonsterCard : ListViewItem<MonsterCard> {
     }
 
     /// <summary>
-    /// Only the large unload runs here, which just clears the reference; a small card's standalone
-    /// texture is not destroyed by this call.
+    /// The unload matching the card type runs here, so a small card's standalone texture is
+    /// destroyed by this call.
     /// </summary>
     private void OnDestroy() {
-        MonsterCardAtlas.UnloadLargeMonsterCard(CardTexture);
+        if (Type == CardType.LARGE) {
+            MonsterCardAtlas.UnloadLargeMonsterCard(CardTexture);
+        } else {
+            MonsterCardAtlas.UnloadSmallMonsterCard(CardTexture);
+        }
     }
 
     void UpdateStatLabel()
@@ -451,7 +455,7 @@ public class MonsterCard : ListViewItem<MonsterCard> {
             if (monster != null && !monster.growable) {
                 // Non-growable monsters show the level in red, dimmed like the other labels;
                 // growable ones use a fixed gold that ignores dimming.
-                Level.color = !state.dimmed ? new Color(216 / 255.0f, 0 / 255.0f, 0 / 255.0f, 255) : CalcDisabledColor(new Color(216 / 255.0f, 0 / 255.0f, 0 / 255.0f, 255));
+                Level.color = !state.dimmed || disabledColor == null ? new Color(216 / 255.0f, 0 / 255.0f, 0 / 255.0f, 255) : CalcDisabledColor(new Color(216 / 255.0f, 0 / 255.0f, 0 / 255.0f, 255));
             } else {
                 Level.color = new Color(246 / 255.0f, 198 / 255.0f, 126 / 255.0f);
             }
