@@ -15,8 +15,8 @@ public class MonsterEffectManager : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		// Play() is re-issued every frame while active to keep the current clip running.
-		if (isPlay) monsterAnimator.Play();
+		// Once the current clip has finished playing, the effect is stopped and hidden.
+		if (isPlay && !monsterAnimator.Playing) StopEffect();
 	}
 	
 	private void PlayEffect(string clipName)
