@@ -830,7 +830,7 @@ public class MonsterGridView : MonoBehaviour {
         for (int row = 0; row < topVisibleRow && row < numRows; row++) {
             ForEachRowItem(row, OnItemInvisible, true);
         }
-        for (int row = bottomVisibleRow + 1; row < numRows; row++) {
+        for (int row = Mathf.Max(bottomVisibleRow + 1, 0); row < numRows; row++) {
             ForEachRowItem(row, OnItemInvisible, true);
         }
         for (int row = topVisibleRow; row <= bottomVisibleRow; row++) {
