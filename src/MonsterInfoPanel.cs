@@ -158,6 +158,12 @@ public class MonsterInfoPanel : PanelBase {
 				Monster.level = 1;
 			}
 		}
+		else {
+			BoxCollider leftoverBox = gameObject.GetComponent<BoxCollider>();
+			if (leftoverBox != null) {
+				Destroy(leftoverBox);
+			}
+		}
 		
 		MonsterItem item = transform.GetComponent<MonsterItem>();
 		// The card is created only once and reused when the panel is shown again.
