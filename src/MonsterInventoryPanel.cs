@@ -846,6 +846,8 @@ public class MonsterInventoryPanel : PanelBase
 			if (param != null && param.excluded != null)
 				ml = ml.FindAll(delegate(Monster m) { return param.excluded.Find(m2 => m2.playerMonsterNum == m.playerMonsterNum) == null; });
 
+			if(filterAwakenNoMonsters != null)
+				filterAwakenNoMonsters.SetActive(false);
 			if(!options.includeAwakend){
 				ml.RemoveAll(m => m.awakenBefore);
 				if(ml.Count <= 0 && filterAwaken.gameObject.activeSelf == true){
