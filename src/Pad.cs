@@ -250,9 +250,9 @@ public class Pad : MonoBehaviour {
             this.forecastTime = 0.1f;
         }
 
-        // When the span left after the forecast is under 0.5, appearTime is set to 0.5 itself
-        // rather than to forecast plus 0.5. Otherwise the passed value is kept.
-        appearTime = appeartime - this.forecastTime < 0.5f ? 0.5f : appeartime;
+        // When the span left after the forecast is under 0.5, appearTime is set to forecast
+        // plus 0.5. Otherwise the passed value is kept.
+        appearTime = appeartime - this.forecastTime < 0.5f ? this.forecastTime + 0.5f : appeartime;
 
         for (int i = 0; i < ingameManager.skillOpt.Count; ++i)
         {
@@ -275,9 +275,8 @@ public class Pad : MonoBehaviour {
                         }
                     }
                 }
+                break;
             }
-
-            break;
         }
         
         currentAppearTime = appearTime;
