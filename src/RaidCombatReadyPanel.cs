@@ -350,6 +350,11 @@ public class RaidCombatReadyPanel : PanelBase
     /// </summary>
     private void OnClickGo()
     {
+        if (toggleButton)
+        {
+            return;
+        }
+
         Player player = SessionUtil.FindPlayer();
 
         //注） 通信エラー時はプレイヤーデータが無いまま突入する、この場合は弾く
@@ -365,6 +370,7 @@ public class RaidCombatReadyPanel : PanelBase
             return;
         }
 
+        toggleButton = true;
         param.dungeonType = StageStartParam.DungeonType.RAID;
         param.deckType = DeckType;
         param.configBGM = Constant.Configuration("bgm");
@@ -420,6 +426,8 @@ public class RaidCombatReadyPanel : PanelBase
     public override void Show(params object[] param)
     {
         this.param = new StageStartParam();
+        nepCost = 0;
+        toggleButton = false;
         if (raidReadyManager.raidInfo.playerRaidHistory != null)
         {
 
