@@ -225,11 +225,14 @@ public class RaidReadyManager : PanelBase
         yield return StartCoroutine("CallRaidInfoApi");
         if (raidInfo != null)
         {
-            // CallRaidHistoryListApi reads raidRunningStatus.statusNum, so a response with only
-            // raidMonster or raidRank set leaves raidRunningStatus null and that request throws.
+            // CallRaidHistoryListApi reads raidRunningStatus.statusNum, so it is only requested
+            // when raidRunningStatus is set.
             if (raidInfo.raidRunningStatus != null || raidInfo.raidMonster != null || raidInfo.raidRank != null)
             {
-                yield return StartCoroutine("CallRaidHistoryListApi");
+                if (raidInfo.raidRunningStatus != null)
+                {
+                    yield return StartCoroutine("CallRaidHistoryListApi");
+                }
                 yield return StartCoroutine("CallRaidFriendBonusApi");
                 yield return StartCoroutine("CallRaidRewardInfoApi");
             }
