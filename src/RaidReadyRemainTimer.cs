@@ -103,6 +103,7 @@ public class RaidReadyRemainTimer : MonoBehaviour
 					if (skillLeftTimeInt <= 0)
 					{
 						monsterSkillTitle.SetActive(false);
+						skillLeftTime = 0;
 						raidReadyManager.RefreshRaidInfo();
 					}
 				}
