@@ -398,21 +398,14 @@ public class ResourceDownloadPanel : PanelBase
 			int retrying = 0;
 			bool error = false;
 
-			FileDownloader.OnDownloadComplete += delegate(string url) {
-				isWaitingPopup = false;
-			};
+			FileDownloader.OnDownloadComplete -= onFileDownloadComplete;
+			FileDownloader.OnDownloadComplete += onFileDownloadComplete;
 					
-			FileDownloader.OnDownloadError += delegate(FileDownloader.RequestState state) {
-				isWaitingPopup = false;
-			};
+			FileDownloader.OnDownloadError -= onFileDownloadError;
+			FileDownloader.OnDownloadError += onFileDownloadError;
 
-			FileDownloader.OnDownloadProgressChanged += delegate(string filename, float progress) {
-				progressbar.sliderValue = progress;    
-				if(loadingPercent != null)
-				{
-					loadingPercent.text = string.Format("({0}%) {1}/{2}", Mathf.CeilToInt(progress * 100f), countResouceUpdate, AssetBundleManager.zenrilinAssetBundles.Count);
-				}
-			};
+			FileDownloader.OnDownloadProgressChanged -= onFileDownloadProgress;
+			FileDownloader.OnDownloadProgressChanged += onFileDownloadProgress;
 
 			while(!zenrilinBundle.IsBundleCached)
 			{
@@ -464,7 +457,40 @@ public class ResourceDownloadPanel : PanelBase
 		progressbar.gameObject.SetActive(false);
 		loadingPercent.gameObject.SetActive(false);
 		
+		removeFileDownloadHandlers();
+
 		ResetBackgroundImage();
+	}
+
+	void OnDestroy()
+	{
+		removeFileDownloadHandlers();
+	}
+
+	private void removeFileDownloadHandlers()
+	{
+		FileDownloader.OnDownloadComplete -= onFileDownloadComplete;
+		FileDownloader.OnDownloadError -= onFileDownloadError;
+		FileDownloader.OnDownloadProgressChanged -= onFileDownloadProgress;
+	}
+
+	private void onFileDownloadComplete(string url)
+	{
+		isWaitingPopup = false;
+	}
+
+	private void onFileDownloadError(FileDownloader.RequestState state)
+	{
+		isWaitingPopup = false;
+	}
+
+	private void onFileDownloadProgress(string filename, float progress)
+	{
+		progressbar.sliderValue = progress;    
+		if(loadingPercent != null)
+		{
+			loadingPercent.text = string.Format("({0}%) {1}/{2}", Mathf.CeilToInt(progress * 100f), countResouceUpdate, AssetBundleManager.zenrilinAssetBundles.Count);
+		}
 	}
 
 	private void onDownloadCompletedEvent(bool unzipping)
