@@ -46,7 +46,7 @@ public class RewardFriend : MonoBehaviour {
 			for (int i = 0; i < gifts.Length; ++i) {
 				int rewardLevel = (i + 1) * 10;
 				bool already = list.recommenderLevelList != null && list.recommenderLevelList.Contains(rewardLevel);
-				if (list.recommenderLevelList != null && list.recommendCount >= levelsPerCount[i]
+				if (list.recommendCount >= levelsPerCount[i]
 					&& !already) {
 					newReward = true;
 				}
