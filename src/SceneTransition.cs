@@ -52,7 +52,7 @@ public class SceneTransition : MonoBehaviour
 	
 	IEnumerator LoadLevel(string scene)
 	{
-        done = true;
+        done = false;
 		async = Application.LoadLevelAsync(scene);
     	yield return async;
 	}
