@@ -251,9 +251,13 @@ public class SocialFeed : MonoBehaviour
 		if (this.feedQueue != null)
 		{
 			int id = LastFeedKey;
+			foreach (Feeds queued in feedQueue)
+			{
+				if (queued != null && queued.feedListNum > id) id = queued.feedListNum;
+			}
 			
-			// Drops entries that have already been shown, then sorts the rest in ascending order
-			// so they are displayed oldest first.
+			// Drops entries that have already been shown or are still queued, then sorts the rest
+			// in ascending order so they are displayed oldest first.
 			result.RemoveAll(f => {return f.feedListNum <= id;});
 			
 			result.Sort(delegate(Feeds a, Feeds b) {
@@ -345,7 +349,7 @@ public class SocialFeed : MonoBehaviour
 		item.OnFadeOutComplete += OnFadeOutComplete;
 		
 		// The key is saved when an item is displayed rather than when it is fetched, so queued
-		// entries that were never shown can come back on the next fetch.
+		// entries that were never shown can come back after a restart.
 		LastFeedKey = feed.feedListNum; 
 		items.Add(item);
 
