@@ -306,14 +306,11 @@ public class StageReadyPanel : PanelBase {
         public bool Show( Stage stage ) {
             CapturedMonsterCountLabel.text = stage.collectedMonsterCount.ToString();
             TotalMonsterCountLabel.text = stage.appearMonsterCount.ToString();
-            // Event-stage monsters come first, then unique ones, then the rest. Two event monsters
-            // both return -1, so the comparison is not consistent and List.Sort may order them
-            // either way.
+            // Event-stage monsters come first, then unique ones, then the rest. Monsters in the
+            // same group compare equal, and List.Sort may leave them in any order.
             stage.stageAppearMonsters.Sort( delegate( MonsterCollectionData x, MonsterCollectionData y ) {
-				if( x.eventStageAppear ) return -1;
-				if( y.eventStageAppear ) return 1;
-				if( x.unique ) return -1;
-				if( y.unique ) return 1;
+				if( x.eventStageAppear != y.eventStageAppear ) return x.eventStageAppear ? -1 : 1;
+				if( x.unique != y.unique ) return x.unique ? -1 : 1;
                 return 0;
             });
 
