@@ -88,10 +88,10 @@ public class UICenterOnChildWithDrag : MonoBehaviour
 			float pageUpDownAdjust = Mathf.Ceil( Mathf.Abs(speedVal / 6.0f) ) * (speedVal >= 0 ? -1 : 1);
 		
 			if(grid.arrangement == UIGrid.Arrangement.Vertical) {
-				pickingCenter.y += pageUpDownAdjust * dt.parent.TransformPoint(0, grid.cellHeight, 0).y;
+				pickingCenter.y += pageUpDownAdjust * (dt.parent.TransformPoint(0, grid.cellHeight, 0) - dt.parent.TransformPoint(Vector3.zero)).y;
 			}else {
-				// The horizontal case also uses the transformed Y of cellWidth.
-				pickingCenter.x += pageUpDownAdjust * dt.parent.TransformPoint(0, grid.cellWidth, 0).y;
+				// The horizontal case uses the world-space X extent of cellWidth.
+				pickingCenter.x += pageUpDownAdjust * (dt.parent.TransformPoint(grid.cellWidth, 0, 0) - dt.parent.TransformPoint(Vector3.zero)).x;
 			}
 		}// fixed pagesize - end
 
