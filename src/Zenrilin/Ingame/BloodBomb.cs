@@ -9,6 +9,7 @@ namespace Zenrilin.Ingame
     public class BloodBomb : ISkill
     {
         private float originBgSpeed;
+        private float originCameraSpeed;
 
         public BloodBomb()
         {
@@ -57,6 +58,7 @@ namespace Zenrilin.Ingame
             gameManager.monsterMoveManager.pause = false;
             // Restores the speed saved in PlayPreEffect, so PlayPreEffect must run first.
             gameManager.bgSpeed = originBgSpeed;
+            gameManager.camera3D.GetComponent<Animation>().animation[gameManager.camera3D.GetComponent<Animation>().clip.name].speed = originCameraSpeed;
             
             active = false;
         }
@@ -70,6 +72,7 @@ namespace Zenrilin.Ingame
                 gameManager.fadePanelForSkill.SetActive(false);
                 gameManager.monsterMoveManager.pause = false;
                 gameManager.bgSpeed = originBgSpeed;
+                gameManager.camera3D.GetComponent<Animation>().animation[gameManager.camera3D.GetComponent<Animation>().clip.name].speed = originCameraSpeed;
                 active = false;
             }
         }
@@ -84,6 +87,7 @@ namespace Zenrilin.Ingame
             skill.transform.position = gameManager.padDisplayPanel.transform.position + new Vector3(0.0f, 0.0f, -0.5f);            
             skill.transform.position = gameManager.padDisplayPanel.transform.position + new Vector3(0.0f, 0.0f, -0.1f);
             gameManager.fadePanelForSkill.SetActive(true);
+            originCameraSpeed = gameManager.camera3D.GetComponent<Animation>().animation[gameManager.camera3D.GetComponent<Animation>().clip.name].speed;
             gameManager.camera3D.GetComponent<Animation>().animation[gameManager.camera3D.GetComponent<Animation>().clip.name].speed = 0f; 
             gameManager.monsterMoveManager.pause = true;
             // Saved before stopping so Activate or DeActivate can restore it.
