@@ -344,7 +344,7 @@ namespace Zenrilin.Model
 					// The gem value is added as flat seconds, e.g. 3.0 + 1.5 = 4.5.
 					dotDamageDuration = System.Math.Round(dotDamageDuration + gem.gemValue, 1, System.MidpointRounding.AwayFromZero);
 					
-					if (dotDamageDuration + gem.gemValue > coolTime)
+					if (dotDamageDuration > coolTime)
 					{
 						coolTime = dotDamageDuration;
 					}
@@ -353,7 +353,7 @@ namespace Zenrilin.Model
 				{
 					buffEffectDuration = System.Math.Round(buffEffectDuration + gem.gemValue, 1, System.MidpointRounding.AwayFromZero);
 					
-					if (buffEffectDuration + gem.gemValue > coolTime)
+					if (buffEffectDuration > coolTime)
 					{
 						coolTime = buffEffectDuration;
 					}
