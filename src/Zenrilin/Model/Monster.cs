@@ -176,15 +176,14 @@ namespace Zenrilin.Model {
         public CombatSkill combatSkill {
             get {
                 if (combatSkills != null && combatSkills.Count > 0) {
-                    // Mutates the shared skill object by setting the gem slot type, and the gem
-                    // when one is equipped.
+                    // Mutates the shared skill object by setting the gem slot type, and the gem,
+                    // which is null when none is equipped.
                     CombatSkill skill = combatSkills.Find(s => s != null && s.skillNum == combatSkillNum);
                     if (skill != null)
                     {
                         skill.gemSlotType = gemSkillKind;
 
-                        if (gemSkill > 0)
-                            skill.gem = GetSkillGem();
+                        skill.gem = GetSkillGem();
                         }
 
                     return skill;
