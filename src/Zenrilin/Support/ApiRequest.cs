@@ -250,6 +250,12 @@ namespace Zenrilin.Support
                     }
          
                     bool waiting = true;
+
+                    // Between scenes there is no scene manager; the prompt waits for the next one.
+                    while (SceneManager.Instance == null)
+                    {
+                        yield return null;
+                    }
                                     
                     // OK sets retry and may also reload the current scene; in ingame and
                     // essenceDungeonIngame the scene is kept so the request is simply resent.
@@ -400,6 +406,12 @@ namespace Zenrilin.Support
                     }
                     
                     bool waiting = true;
+
+                    // Between scenes there is no scene manager; the prompt waits for the next one.
+                    while (SceneManager.Instance == null)
+                    {
+                        yield return null;
+                    }
                     
                     SceneManager.Instance.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK, "INTERNET_PROBLEM", delegate()
                     {
@@ -536,6 +548,12 @@ namespace Zenrilin.Support
                     }
 
                     bool waiting = true;
+
+                    // Between scenes there is no scene manager; the prompt waits for the next one.
+                    while (SceneManager.Instance == null)
+                    {
+                        yield return null;
+                    }
 
                     SceneManager.Instance.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK, "INTERNET_PROBLEM", delegate()
                     {
