@@ -31,7 +31,7 @@ namespace Zenrilin.Ingame
 				this.gameManager.GetEnemyCombatStat().SetCurrentHp(this.gameManager.integrity, this.gameManager.GetEnemyCombatStat().GetMaxHp());
 			}
 			this.gameManager.ShowEnemyHpLabel();
-			GameObject gameObject = NGUITools.AddChild(this.gameManager.monsterMoveManager.gameObject, (GameObject)Object.Instantiate((GameObject)Resources.Load("Ingame/Prefab/DamageLabel")));
+			GameObject gameObject = NGUITools.AddChild(this.gameManager.monsterMoveManager.gameObject, (GameObject)Resources.Load("Ingame/Prefab/DamageLabel"));
 			gameObject.SendMessage("SetLabelText", "+" + num.ToString());
 			gameObject.transform.localScale = new Vector3(0.1f, 0.1f, 1f);
 			gameObject.transform.localPosition = new Vector3(0.00035f, -0.1134f, -0.188f);

@@ -63,8 +63,7 @@ namespace Zenrilin.Ingame
 			
 			// Spawns a fresh label under the monster each tick from the DamageLabel prefab.
 			GameObject damageLabel = NGUITools.AddChild(this.gameManager.monsterMoveManager.gameObject
-			                                            , (GameObject)GameObject.Instantiate(
-			                                            Resources.Load("Ingame/Prefab/DamageLabel")));
+			                                            , (GameObject)Resources.Load("Ingame/Prefab/DamageLabel"));
 			damageLabel.SendMessage("SetLabelText", "+" + effect);
 			damageLabel.transform.localScale = new Vector3(0.1f, 0.1f, 1);
 			damageLabel.transform.localPosition = new Vector3(0.00035f, -0.1134f, -0.188f);
