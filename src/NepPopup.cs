@@ -105,7 +105,8 @@ public class NepPopup : CommonPopup {
 		yield return StartCoroutine(ApiRequestFactory.GetShopInformation().Send<Shop>((r) => {
 			shop = r;
 		}));
-		Initialize();
+		if(shop != null)
+			Initialize();
 
 		while(Time.time < time) {
 			yield return null;
