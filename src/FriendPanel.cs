@@ -153,13 +153,11 @@ public class FriendPanel : PanelBase {
 		int recommendCount = friendsList.recommendCount;
 		bool newReward = false;
 		
-		if (friendsList.recommenderLevelList != null) {
-			for (int i = 0; i < levelsPerCount.Length; ++i) {
-				int level = (i + 1) * 10;
-				if (recommendCount >= levelsPerCount[i] && !friendsList.recommenderLevelList.Contains(level)) {
-					newReward = true;
-					break;
-				}
+		for (int i = 0; i < levelsPerCount.Length; ++i) {
+			int level = (i + 1) * 10;
+			if (recommendCount >= levelsPerCount[i] && (friendsList.recommenderLevelList == null || !friendsList.recommenderLevelList.Contains(level))) {
+				newReward = true;
+				break;
 			}
 		}
 		newRewardObject.SetActive(newReward);
