@@ -5,6 +5,7 @@ using UnityEngine;
 using Xunit;
 using Zenrilin.Model;
 using Zenrilin.Model.SmartAdvice;
+using Zenrilin.Util;
 using J = StandIn.Server.Json;
 
 namespace Zenrilin.Tests
@@ -99,8 +100,13 @@ namespace Zenrilin.Tests
 				bars()[0].SendMessage("onClickConfirmButton");
 				Assert.True(game.Run(() => Status(me, bora) == null && bars().Length == 0 && LastMessage == "FRD_DELETE_REAL_COMPLETE"));
 
+				// More than 16 recommended players all show, in nickname order.
+				string[] names = new[] { "Bora", "Cora" }.Concat(Enumerable.Range(0, 17).Select(i => "Nara" + i.ToString("00"))).ToArray();
+				foreach (string name in names.Skip(2).Reverse())
+					Other(game, name);
 				Tab(panel, 4);
-				Assert.True(game.Run(() => Shown<FriendSearchBar>(panel.listGrid).Length == 2));
+				Assert.True(game.Run(() => Shown<FriendSearchBar>(panel.listGrid).Length == names.Length));
+				Assert.Equal(names, Shown<FriendSearchBar>(panel.listGrid).Select(b => b.nicknameLabel.text));
 				panel.searchFriend.inputNickName.text = " Cor ";
 				panel.searchFriend.SendMessage("OnClickSearch");
 				Assert.True(game.Run(() => Shown<FriendSearchBar>(panel.listGrid).Length == 1));
@@ -513,7 +519,11 @@ namespace Zenrilin.Tests
 				if (cost < 0)
 					return;
 				lobby.SendMessage("CombatButtonClick");
-				Next<RaidCombatReadyPanel>(game, p => p.DeckList.Cost.text != null).SendMessage("OnClickGo");
+				var ready = Next<RaidCombatReadyPanel>(game, p => p.DeckList.Cost.text != null);
+				// A second tap within the delay before loading charges nothing more.
+				ready.SendMessage("OnClickGo");
+				ready.SendMessage("OnClickGo");
+				Assert.Equal(nep - cost, SessionUtil.FindPlayer().nep);
 				Assert.True(game.Run(() => me["raid"]["attempts"].Count == joined + 1, 30));
 				Assert.Equal(nep - cost, (int)me["player"]["nep"]);
 			}
