@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using LitJson;
 using UnityEngine;
 using Xunit;
 using Zenrilin.Ingame;
@@ -15,11 +16,13 @@ using Zenrilin.Util;
 /// </summary>
 public class CombatRulesTests
 {
-	/// <summary>Logs in and starts stage 1-1 with the deck's monsters holding the skills given,
-	/// slot by slot. The fight's frames stand still until the test runs them.</summary>
+	/// <summary>Logs in (unless at the main screen already) and starts stage 1-1 with the deck's
+	/// monsters holding the skills given, slot by slot. The fight's frames stand still until the
+	/// test runs them.</summary>
 	static IngameManager Fight(Game game, params CombatSkill[] skills)
 	{
-		game.LogIn();
+		if (!Game.AtMain)
+			game.LogIn();
 		foreach (Monster monster in InventoryData.Inventory.GetDeck(DeckType.COMBAT1))
 		{
 			int slot = monster.GetSlotNumber(DeckType.COMBAT1) - 1;
@@ -228,6 +231,31 @@ public class CombatRulesTests
 			manager.combatSkills[0].DurationActivateLastTic(2f);
 			Assert.Equal(player.GetMaxHp(), player.GetCurrentHp(manager.integrity));
 			Assert.False(manager.integrity.isChangedValue);
+		}
+	}
+
+	[Fact]
+	public void DurationGemLengthensTheSkillButKeepsALongerCoolTime()
+	{
+		using (var game = new Game())
+		{
+			// The first deck monster's skill slot holds a gem adding 1.5 s to the skill's effect.
+			game.LogIn();
+			lock (game.Server.State)
+			{
+				JsonData account = game.Server.State.Data["accounts"][0], gem = game.Server.State.Gem(9, 8, 3, "Duration +##", 1.5);
+				account["gems"].Add(gem);
+				account["monsters"].Cast<JsonData>().Single(m => m["monsterDecks"].Cast<JsonData>().Any(d => (string)d["deckType"] == "COMBAT1" && (int)d["deckNum"] == 1))["gemSkill"] = gem["playerGemNum"];
+			}
+			SceneManager.Instance.LoadInventoryObject();
+			Assert.True(game.Run(() => InventoryData.Inventory.playerGems.Any(g => g.gemKind == 8)));
+			CombatSkill skill = Skill(25);
+			skill.coolTime = 7;
+			IngameManager manager = Fight(game, skill);
+
+			// 5 s + 1.5 s is still shorter than the 7 s cool time, which stays.
+			Assert.Equal(6.5f, manager.combatSkills[0].GetDuration());
+			Assert.Equal(7f, manager.combatSkills[0].GetCoolTime());
 		}
 	}
 

@@ -223,6 +223,7 @@ namespace Zenrilin.Tests
 			Assert.True(game.Run(() => Game.Panel == grow && grow.SourceMonsters.Count == sources, 3f));
 			Assert.Equal("Drizzle", grow.SourceMonsters[0].monsterName);
 			Assert.Equal((10 * sources).ToString(), grow.CostLabel.text);
+			Assert.True(game.Run(() => grow.ExpLabel.text == "+" + 10 * sources, 3f), "the sacrifices' xp stayed at " + grow.ExpLabel.text);
 			return grow;
 		}
 
@@ -232,11 +233,17 @@ namespace Zenrilin.Tests
 			using (var game = new Game())
 			{
 				game.LogIn();
-				Server(game, a => a["monsters"].Add(game.Server.State.Monster(2, null, 0)));
+				// The second sacrifice is fully grown.
+				Server(game, a => a["monsters"][a["monsters"].Add(game.Server.State.Monster(2, null, 0))]["growable"] = false);
 				SceneManager.Instance.LoadInventoryObject();
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 5));
 				GrowMonsterPanel grow = GrowSproutWithDrizzle(game, 2);
 				long source = grow.SourceMonsters[0].playerMonsterNum, target = grow.TargetMonster.playerMonsterNum;
+
+				// The target picker still opens with it placed, and the same target is picked back.
+				grow.SendMessage("OnClickTargetSlot");
+				Pick(game, m => m.playerMonsterNum == target);
+				Assert.True(game.Run(() => Game.Panel == grow && grow.TargetMonster.playerMonsterNum == target && grow.SourceMonsters.Count == 2, 3f));
 
 				grow.SendMessage("OnClickGrow");
 				Assert.True(game.Run(() => InventoryData.Inventory.monsters.Count == 3));
@@ -346,6 +353,11 @@ namespace Zenrilin.Tests
 				hpGem.SendMessage("OnClickGem");
 				Assert.True(panel.gemEquip.buttonFree.gameObject.activeSelf);
 				Assert.Equal(0, hpGem.Gem.DisplayAmount);
+				// The slot shows the picked gem, so taking it out again gives the inventory its count back.
+				Assert.Equal(gemNum, panel.gemEquip.gemSlot1.Gem?.playerGemNum);
+				panel.gemEquip.gemSlot1.SendMessage("OnClickGem");
+				Assert.Equal(1, hpGem.Gem.DisplayAmount);
+				hpGem.SendMessage("OnClickGem");
 				panel.gemEquip.SendMessage("OnClickEquip");
 
 				Assert.True(game.Run(() => Server(game, a => (long)ServerMonster(a, sprout.playerMonsterNum)["gemFirst"]) == gemNum));
