@@ -75,7 +75,7 @@ public class MonsterCardPopup : MonoBehaviour {
 		
 		// Releases the previous texture before creating a new one, so toggling forms does not keep
 		// two card textures alive.
-		temp01();
+		ReleaseCardTexture();
 		
 		Texture2D texture = new Texture2D(720, 1013, TextureFormat.ARGB32, false);
         texture.LoadImage(data);
@@ -103,14 +103,14 @@ public class MonsterCardPopup : MonoBehaviour {
     void OnClickBack()
     {
         gameObject.SetActive(false);
-        temp01();
+        ReleaseCardTexture();
     }
 	
 	/// <summary>
 	/// Drops the card texture reference and forces collection so the large card image is unloaded
 	/// when the popup closes or swaps images.
 	/// </summary>
-	void temp01() {
+	void ReleaseCardTexture() {
         if (CardImageObject != null)
         {
             CardImageObject.renderer.material.mainTexture = null;
