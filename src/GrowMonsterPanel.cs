@@ -157,9 +157,9 @@ public class GrowMonsterPanel : PanelBase
             aniSuccess.gameObject.SetActive(false);
         }
 
-        public void StartAnimation(string tmp)
+        public void StartAnimation(string animationName)
         {
-            switch (tmp)
+            switch (animationName)
             {
                 case "fill":
                     // Each step reassigns AnimationCompleted rather than adding to it. Each clip

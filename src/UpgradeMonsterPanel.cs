@@ -195,9 +195,9 @@ public class UpgradeMonsterPanel : PanelBase
         /// its own completion to onCompleteAnimation, so the caller sets that handler before
         /// starting a stage.
         /// </summary>
-        public void StartAnimation(string tmp)
+        public void StartAnimation(string animationName)
         {
-            switch (tmp)
+            switch (animationName)
             {
                 case "fill":
                     
