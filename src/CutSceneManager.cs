@@ -62,7 +62,8 @@ public class CutSceneManager : PanelBase
 
 	private void SkipCutscene()
 	{
-		if(!isPlaying){
+		if(isPlaying){
+			isPlaying = false;
 			SceneManager.GoToScene("stage", theme);
 		}
 	}

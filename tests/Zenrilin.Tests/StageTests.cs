@@ -252,6 +252,14 @@ namespace Zenrilin.Tests
 				// The cut scene, a prefab of the "cutscene" bundle, plays its tweens (none here), then the stage map opens.
 				Assert.True(game.Run(() => Application.loadedLevelName == "cutScene1" && Game.Panel is CutSceneManager));
 				Assert.True(game.Run(() => Application.loadedLevelName == "stage" && Game.Panel is StagePanel));
+
+				// Skipped, the cut scene goes on to the stage map at once, not 2.3 s later.
+				Account(game)["cutScenes"] = JsonMapper.ToObject("{\"1\":false}");
+				Opened(game, ThemeMap(game)).ThemeListItems[0].SendMessage("OnClick");
+				Assert.True(game.Run(() => Application.loadedLevelName == "cutScene1" && Game.Panel is CutSceneManager));
+				Game.Panel.SendMessage("SkipCutscene");
+				Engine.RunFrames(10);
+				Assert.True(Application.loadedLevelName == "stage" && Game.Panel is StagePanel);
 			}
 		}
 
