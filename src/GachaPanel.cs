@@ -473,8 +473,7 @@ public class GachaPanel : PanelBase
 
   /// <summary>
   /// obj is a Product for premium draws, a GemPurchaseForm for the gem machine, or a boxed int
-  /// count for the cheap machine. A Product in gacha points or tune that is affordable gets no
-  /// confirm popup and nothing happens.
+  /// count for the cheap machine. Each affordable draw is confirmed in a popup before it is made.
   /// </summary>
   public void ConfirmGacha(object obj)
   {
@@ -500,14 +499,11 @@ public class GachaPanel : PanelBase
         return;
       }
 
-      if (product.priceMoneyType == MoneyType.NEP)
+      Debug.Log(Localization.Localize("CONFIRM_GACHA"));
+      SceneManager.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK_CANCEL, string.Format(Localization.Localize("CONFIRM_GACHA"), product.name, product.price), () =>
       {
-        Debug.Log(Localization.Localize("CONFIRM_GACHA"));
-        SceneManager.Popup("CommonPopup").Show(CommonPopup.ButtonType.OK_CANCEL, string.Format(Localization.Localize("CONFIRM_GACHA"), product.name, product.price), () =>
-        {
-          PerformClickGacha(obj, true);
-        });
-      }
+        PerformClickGacha(obj, true);
+      });
 
     }
     else if (obj is GemPurchaseForm)

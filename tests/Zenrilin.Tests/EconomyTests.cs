@@ -248,6 +248,11 @@ namespace Zenrilin.Tests
 				game.LogIn();
 				int monsters = InventoryData.Inventory.monsters.Count;
 				GachaPanel gacha = Gacha(game);
+				// A premium product priced in gacha points asks to be confirmed as well.
+				gacha.OnClickGacha(new Product { productNum = 302, name = "Better gacha", price = 100, priceMoneyType = MoneyType.GATCHAR_POINT });
+				Assert.True(Shown("CommonPopup") && Message() == "CONFIRM_GACHA");
+				Manager.Popup("CommonPopup").SendMessage("OnClickCancel");
+
 				gacha.OnClickPhone1();
 				Find<CheapGachaPopup>(gacha).OnClickButton1();
 				Assert.Equal("CONFIRM_CHEAP_GACHA", Message());
